@@ -1,0 +1,112 @@
+using System;
+using Newtonsoft.Json;
+using ElvoLia.Interactors.Commands;
+using UnityEngine;
+
+namespace ElvoLia.Indexing
+{
+    /// <summary>
+    /// Every member is always non-null: each constructor replaces a missing part with an empty
+    /// group.
+    /// </summary>
+    [Serializable]
+    internal class PlacementContext
+    {
+        /// <summary>
+        /// The _PC and _PAO suffixes are part of the stored key names; changing them leaves
+        /// existing saved JSON unreadable for these members.
+        /// </summary>
+        [JsonProperty("CurrentScene_PC")]
+        [SerializeField] internal ObjectContextGroup CurrentScene;
+
+        [JsonProperty("AvailableObjects_PC")]
+        [SerializeField] internal PlacementAvailableObjects AvailableObjects;
+
+        internal PlacementContext()
+        {
+            CurrentScene = new ObjectContextGroup();
+            AvailableObjects = new PlacementAvailableObjects();
+        }
+
+        internal PlacementContext(PlacementContext d)
+        {
+            if (d == null)
+            {
+                CurrentScene = new ObjectContextGroup();
+                AvailableObjects = new PlacementAvailableObjects();
+                return;
+            }
+
+            CurrentScene = d.CurrentScene == null ? new ObjectContextGroup() : new ObjectContextGroup(d.CurrentScene);
+            AvailableObjects = d.AvailableObjects == null ? new PlacementAvailableObjects() : new PlacementAvailableObjects(d.AvailableObjects);
+        }
+
+        [JsonConstructor]
+        internal PlacementContext(
+            [JsonProperty("CurrentScene_PC")]
+            ObjectContextGroup currentScene,
+            [JsonProperty("AvailableObjects_PC")]
+            PlacementAvailableObjects availableObjects)
+        {
+            // Incoming objects are cloned even when deserializing, so this instance never shares
+            // groups with its argument.
+            CurrentScene = currentScene == null ? new ObjectContextGroup() : new ObjectContextGroup(currentScene);
+            AvailableObjects = availableObjects == null ? new PlacementAvailableObjects() : new PlacementAvailableObjects(availableObjects);
+        }
+    }
+
+    /// <summary>
+    /// Scene objects, prefab objects and files that can be offered for placement, each guaranteed
+    /// non-null by all three constructors.
+    /// </summary>
+    [Serializable]
+    internal class PlacementAvailableObjects
+    {
+        [JsonProperty("AvailableSceneObjects_PAO")]
+        [SerializeField] internal ObjectContextGroup AvailableSceneObjects;
+
+        [JsonProperty("AvailablePrefabObjects_PAO")]
+        [SerializeField] internal ObjectContextGroup AvailablePrefabObjects;
+
+        [JsonProperty("AvailableFiles_PAO")]
+        [SerializeField] internal FileContextGroup AvailableFiles;
+
+        internal PlacementAvailableObjects()
+        {
+            AvailableSceneObjects = new ObjectContextGroup();
+            AvailablePrefabObjects = new ObjectContextGroup();
+            AvailableFiles = new FileContextGroup();
+        }
+
+        internal PlacementAvailableObjects(PlacementAvailableObjects d)
+        {
+            if (d == null)
+            {
+                AvailableSceneObjects = new ObjectContextGroup();
+                AvailablePrefabObjects = new ObjectContextGroup();
+                AvailableFiles = new FileContextGroup();
+                return;
+            }
+
+            AvailableSceneObjects = d.AvailableSceneObjects == null ? new ObjectContextGroup() : new ObjectContextGroup(d.AvailableSceneObjects);
+            AvailablePrefabObjects = d.AvailablePrefabObjects == null ? new ObjectContextGroup() : new ObjectContextGroup(d.AvailablePrefabObjects);
+            AvailableFiles = d.AvailableFiles == null ? new FileContextGroup() : new FileContextGroup(d.AvailableFiles);
+        }
+
+        [JsonConstructor]
+        internal PlacementAvailableObjects(
+            [JsonProperty("AvailableSceneObjects_PAO")]
+            ObjectContextGroup availableSceneObjects,
+            [JsonProperty("AvailablePrefabObjects_PAO")]
+            ObjectContextGroup availablePrefabObjects,
+            [JsonProperty("AvailableFiles_PAO")]
+            FileContextGroup availableFiles)
+        {
+            // A null argument becomes an empty group instead of staying null, so readers need no
+            // null checks.
+            AvailableSceneObjects = availableSceneObjects == null ? new ObjectContextGroup() : new ObjectContextGroup(availableSceneObjects);
+            AvailablePrefabObjects = availablePrefabObjects == null ? new ObjectContextGroup() : new ObjectContextGroup(availablePrefabObjects);
+            AvailableFiles = availableFiles == null ? new FileContextGroup() : new FileContextGroup(availableFiles);
+        }
+    }
+}

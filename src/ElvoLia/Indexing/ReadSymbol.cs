@@ -1,0 +1,57 @@
+using System;
+using TicketProcessing;
+using Common;
+using App.AssetPaths;
+using Localization;
+using UnityEditor;
+using UnityEngine;
+using Newtonsoft.Json;
+
+namespace ElvoLia.Indexing
+{
+    /// <summary>
+    /// Represents a symbol with its name and type.
+    /// </summary>
+    [Serializable]
+    internal class ReadSymbol
+    {
+        [JsonProperty("Name"), SerializeField] internal string Name;
+        [JsonProperty("SymbolType"), SerializeField] internal int SymType = -1;
+
+        internal ReadSymbol()
+        {
+            Name = string.Empty;
+            SymType = -1;
+        }
+
+        [JsonConstructor]
+        internal ReadSymbol([JsonProperty("Name")] string name, [JsonProperty("SymbolType")] int symbolType)
+        {
+            Name = name;
+            SymType = symbolType;
+        }
+
+        internal ReadSymbol(ReadSymbol d)
+        {
+            if (d == null)
+                return;
+
+            Name = d.Name;
+            SymType = d.SymType;
+        }
+
+        internal bool IsSameAs(ReadSymbol d)
+        {
+            if (d == null)
+                return false;
+
+            return Name == d.Name && SymType == d.SymType;
+        }
+
+        public override string ToString()
+        {
+            string symbolTypeStr = SymType == 1 ? StringTable.Lx() : StringTable.o();
+            return $"{StringTable.LY()}{Name}{symbolTypeStr}";
+        }
+    }
+}

@@ -1,0 +1,420 @@
+using App.Config;
+using App.Factories;
+using Execution;
+using Localization;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using UnityEngine;
+using w = TicketProcessing;
+
+namespace ElvoLia.Interactors.Commands
+{
+    /// <summary>
+    /// Answers a ping. CanProcess always succeeds and echoes the payload after a prefix, or returns
+    /// a fixed reply when the payload is blank.
+    /// </summary>
+    [Serializable]
+    internal sealed class PingCommand : IResultProvider<PingCommandResult>
+    {
+        [JsonProperty("Payload_PC"), SerializeField]
+        internal string Payload;
+
+        [JsonProperty("Result_PC"), SerializeField]
+        internal PingCommandResult Result;
+
+        internal PingCommand(string d)
+        {
+            // A null payload is stored as empty so the blank check in CanProcess covers it.
+            Payload = d ?? string.Empty;
+            Result = null;
+        }
+
+        public bool CanProcess(TicketProcessData d)
+        {
+            // Result is rebuilt on every call, so a repeated ping reflects the current payload.
+            Result = new PingCommandResult
+            {
+                Message = string.IsNullOrWhiteSpace(Payload) ? StringTable.ul() : StringTable.uL() + Payload
+            };
+
+            return true;
+        }
+
+        /// <summary>
+        /// Empty until CanProcess has run, because Result starts as null.
+        /// </summary>
+        public string GetName() => Result?.Message ?? string.Empty;
+
+        public PingCommandResult GetResult() => Result;
+    }
+
+    [Serializable]
+    internal class PrefabsScreenshot : IResultProvider<object>
+    {
+        [JsonProperty("Command_PSc"), SerializeField]
+        internal string Command;
+
+        [JsonProperty("Arguments_PSc"), SerializeField]
+        internal ScreenshotArguments Arguments;
+
+        [JsonProperty("Result_PSc"), SerializeField]
+        internal CaptureResult Result;
+
+        [JsonProperty("ErrorMessage_PSc"), SerializeField]
+        internal string ErrorMessage;
+
+        /// <summary>
+        /// Parsing failures never throw. They leave non-null Arguments and Result, record an error
+        /// message that blocks CanProcess, and log the raw input.
+        /// </summary>
+        internal PrefabsScreenshot(string d)
+        {
+            try
+            {
+                PrefabsScreenshot dd = CommandFactory.CreatePrefabsScreenshot(d);
+
+                Command = dd.Command;
+                // Arguments and Result are wrapped in new instances from the parsed command rather
+                // than shared with it.
+                Arguments = new ScreenshotArguments(dd.Arguments);
+                Result = new CaptureResult(dd.Result);
+                ErrorMessage = dd.ErrorMessage;
+            }
+            catch (JsonSerializationException)
+            {
+                Command = string.Empty;
+                Arguments = new ScreenshotArguments();
+                Result = new CaptureResult();
+                ErrorMessage = StringTable.uM();
+
+                w.Logger.LogNote(ErrorMessage + StringTable.Up() + d);
+            }
+            catch (JsonReaderException)
+            {
+                Command = string.Empty;
+                Arguments = new ScreenshotArguments();
+                Result = new CaptureResult();
+                ErrorMessage = StringTable.um();
+
+                w.Logger.LogNote(ErrorMessage + StringTable.Up() + d);
+            }
+            catch (ArgumentException dd)
+            {
+                Command = string.Empty;
+                Arguments = new ScreenshotArguments();
+                Result = new CaptureResult();
+                ErrorMessage = StringTable.uc() + dd.Message;
+
+                w.Logger.LogNote(ErrorMessage + StringTable.Up() + d);
+            }
+            catch (Exception dd)
+            {
+                Command = string.Empty;
+                Arguments = new ScreenshotArguments();
+                Result = new CaptureResult();
+                ErrorMessage = StringTable.uN();
+
+                w.Logger.LogNote(string.Format(StringTable.Un(), ErrorMessage, dd));
+            }
+        }
+
+        /// <summary>
+        /// A null source yields empty defaults with no error, so the copy can still run. Otherwise
+        /// Arguments and Result are copied into new instances.
+        /// </summary>
+        internal PrefabsScreenshot(PrefabsScreenshot d)
+        {
+            if (d == null)
+            {
+                Command = string.Empty;
+                Arguments = new ScreenshotArguments();
+                Result = new CaptureResult();
+                ErrorMessage = string.Empty;
+                return;
+            }
+
+            Command = d.Command;
+            Arguments = new ScreenshotArguments(d.Arguments);
+            Result = new CaptureResult(d.Result);
+            ErrorMessage = d.ErrorMessage;
+        }
+
+        [JsonConstructor]
+        internal PrefabsScreenshot(
+            [JsonProperty("Command_PSc")] string command,
+            [JsonProperty("Arguments_PSc")] ScreenshotArguments arguments,
+            [JsonProperty("Result_PSc")] CaptureResult result,
+            [JsonProperty("ErrorMessage_PSc")] string errorMessage = null)
+        {
+            Command = command;
+            // Missing JSON members become defaults, so later code can call Result.BuildSummary
+            // without null checks.
+            Arguments = arguments ?? new ScreenshotArguments();
+            Result = result ?? new CaptureResult();
+            ErrorMessage = errorMessage ?? string.Empty;
+        }
+
+        public bool CanProcess(TicketProcessData d)
+        {
+            if (!string.IsNullOrEmpty(ErrorMessage))
+            {
+                return false;
+            }
+
+            return PrefabCapture.CapturePrefabs(this, d.Ticket.registry);
+        }
+
+        public string GetName()
+        {
+            if (!string.IsNullOrEmpty(ErrorMessage))
+            {
+                return ErrorMessage;
+            }
+
+            return Result.BuildSummary();
+        }
+
+        public object GetResult() => Result;
+    }
+
+    [Serializable]
+    internal sealed class SceneHierarchyJsonCommand : IResultProvider<object>, IAsyncResultProvider<object>
+    {
+        private const string CommandName = "scene.hierarchy_json";
+
+        [JsonProperty("Payload_SHJC"), SerializeField]
+        internal string Payload;
+
+        [JsonProperty("MaxCharacters_SHJC"), SerializeField]
+        internal int MaxCharacters;
+
+        [JsonProperty("Result_SHJC"), SerializeField]
+        internal object Result;
+
+        [JsonProperty("ErrorMessage_SHJC"), SerializeField]
+        internal string ErrorMessage;
+
+        internal SceneHierarchyJsonCommand(string d)
+        {
+            Payload = d ?? string.Empty;
+            MaxCharacters = 0;
+            Result = null;
+            ErrorMessage = string.Empty;
+
+            // Parse errors from the payload are stored in ErrorMessage here, so the processing
+            // methods refuse to run later instead of failing midway.
+            ParsePayload();
+        }
+
+        public bool CanProcess(TicketProcessData d)
+        {
+            if (!string.IsNullOrEmpty(ErrorMessage))
+            {
+                return false;
+            }
+
+            try
+            {
+                if (d == null)
+                {
+                    ErrorMessage = "[ERROR] Invalid scene.hierarchy_json command: missing ticket process data.";
+                    return false;
+                }
+
+                // The builder runs on the calling thread in this path; the async path moves it
+                // onto the Unity scheduler instead.
+                JToken dd = SceneHierarchyAndPrefabsJsonBuilder.BuildFilteredJson(d, 300000000);
+
+                if (dd is null)
+                {
+                    ErrorMessage = "[ERROR] Invalid scene.hierarchy_json command: scene hierarchy result was null.";
+                    return false;
+                }
+
+                // Zero or a negative value means no limit. With a limit of 100 and compact JSON of
+                // 250 characters, the result keeps the first 100 characters and reports true with
+                // the limit.
+                if (MaxCharacters > 0)
+                {
+                    string ddd = dd.ToString(Formatting.None);
+
+                    if (ddd.Length > MaxCharacters)
+                    {
+                        // The truncated result is a four-value tuple holding the timestamp, a
+                        // truncated flag, the limit and the cut text, unlike the typed result used
+                        // for the full tree.
+                        Result = new Quadruple<string, bool, int, string>(
+                            DateTime.UtcNow.ToString("o"), true, MaxCharacters, ddd.Substring(0, MaxCharacters));
+                        return true;
+                    }
+                }
+
+                Result = new SceneHierarchyJsonCommandResult
+                {
+                    ExportedAtUtc = DateTime.UtcNow.ToString("o"),
+                    SceneHierarchyJson = dd
+                };
+
+                return true;
+            }
+            catch (Exception exception)
+            {
+                ErrorMessage =
+                    "[ERROR] Invalid scene.hierarchy_json command: failed to build scene hierarchy JSON. " +
+                    exception.Message;
+
+                w.Logger.LogNote($"{ErrorMessage} Exception: {exception}");
+                return false;
+            }
+        }
+
+        public async Task<bool> ProcessAsync(TicketProcessData d)
+        {
+            if (!string.IsNullOrEmpty(ErrorMessage))
+            {
+                return false;
+            }
+
+            try
+            {
+                if (d == null)
+                {
+                    ErrorMessage = "[ERROR] Invalid scene.hierarchy_json command: missing ticket process data.";
+                    return false;
+                }
+
+                // Cancellation is checked before, inside and after the scheduled build, so a
+                // cancel at any stage ends in the cancelled message rather than a partial result.
+                d.CancellationToken.ThrowIfCancellationRequested();
+
+                // The hierarchy is read through the scheduler passed in the ticket data, and only
+                // the resulting token is used afterwards.
+                JToken sceneHierarchyJson =
+                    await w.EditorTaskRunner.RunOnScheduler(
+                        d.UnityScheduler,
+                        () =>
+                        {
+                            d.CancellationToken.ThrowIfCancellationRequested();
+                            return SceneHierarchyAndPrefabsJsonBuilder.BuildFilteredJson(d, 300000000);
+                        },
+                        d.CancellationToken);
+
+                d.CancellationToken.ThrowIfCancellationRequested();
+
+                if (sceneHierarchyJson is null)
+                {
+                    ErrorMessage =
+                        "[ERROR] Invalid scene.hierarchy_json command: scene hierarchy result was null.";
+
+                    return false;
+                }
+
+                // The truncation and result building run as a separate named task after the scene
+                // read, with cancellation checked again.
+                Result = await w.EditorTaskRunner.RunAsync(
+                    CommandName,
+                    cancellationToken =>
+                    {
+                        cancellationToken.ThrowIfCancellationRequested();
+                        return CreateResult(sceneHierarchyJson);
+                    },
+                    d.CancellationToken);
+
+                return true;
+            }
+            catch (OperationCanceledException)
+            {
+                ErrorMessage =
+                    "[ERROR] Invalid scene.hierarchy_json command: cancelled.";
+
+                return false;
+            }
+            catch (Exception exception)
+            {
+                ErrorMessage =
+                    "[ERROR] Invalid scene.hierarchy_json command: failed to build scene hierarchy JSON. " +
+                    exception.Message;
+
+                w.Logger.LogNote($"{ErrorMessage} Exception: {exception}");
+                return false;
+            }
+        }
+
+        public string GetName()
+        {
+            if (!string.IsNullOrEmpty(ErrorMessage))
+            {
+                return ErrorMessage;
+            }
+
+            // Either result shape, tuple or typed object, is serialized with indentation as the
+            // display name.
+            return JsonConvert.SerializeObject(Result, Formatting.Indented);
+        }
+
+        public object GetResult() => Result;
+
+        private void ParsePayload()
+        {
+            try
+            {
+                // A blank payload is valid and leaves MaxCharacters at 0, meaning no truncation.
+                if (string.IsNullOrWhiteSpace(Payload))
+                {
+                    return;
+                }
+
+                SceneHierarchyJsonCommandPayload d =
+                    JsonConvert.DeserializeObject<SceneHierarchyJsonCommandPayload>(Payload);
+
+                // A missing params object or missing limit also falls back to 0.
+                MaxCharacters = d?.Params?.MaxCharacters ?? 0;
+            }
+            catch (JsonReaderException)
+            {
+                ErrorMessage =
+                    "[ERROR] Invalid scene.hierarchy_json command: malformed JSON payload.";
+
+                w.Logger.LogNote(ErrorMessage + " Raw JSON: " + Payload);
+            }
+            catch (Exception exception)
+            {
+                ErrorMessage =
+                    "[ERROR] Invalid scene.hierarchy_json command: could not parse payload. " +
+                    exception.Message;
+
+                w.Logger.LogNote($"{ErrorMessage} Exception: {exception}");
+            }
+        }
+
+        /// <summary>
+        /// Applies the same truncation rule as the synchronous path. Serialization uses no
+        /// formatting, so the limit counts compact JSON characters.
+        /// </summary>
+        private object CreateResult(JToken d)
+        {
+            if (MaxCharacters > 0)
+            {
+                string dd = d.ToString(Formatting.None);
+
+                if (dd.Length > MaxCharacters)
+                {
+                    return new Quadruple<string, bool, int, string>(
+                        DateTime.UtcNow.ToString("o"),
+                        true,
+                        MaxCharacters,
+                        dd.Substring(0, MaxCharacters));
+                }
+            }
+
+            return new SceneHierarchyJsonCommandResult
+            {
+                ExportedAtUtc = DateTime.UtcNow.ToString("o"),
+                SceneHierarchyJson = d
+            };
+        }
+    }
+}

@@ -1,0 +1,99 @@
+using System;
+
+using Newtonsoft.Json;
+
+using Newtonsoft.Json.Linq;
+
+using ElvoLia;
+
+using ElvoLia.Tickets;
+
+using App.AssetPaths;
+
+using Localization;
+
+namespace TicketProcessing;
+
+internal static class ResponseTextExtractor
+{
+	private const string ChangeKey = "change";
+
+	/// <summary>
+	/// Returns cleaned text from a reply that may be a JSON object, a JSON string, other JSON, or
+	/// plain text; unparseable input is treated as plain text. Blank input yields an empty string.
+	/// </summary>
+	internal static string ExtractText(string response)
+	{
+		if (string.IsNullOrWhiteSpace(response))
+		{
+			return string.Empty;
+		}
+		string text = response.Trim();
+		try
+		{
+			JToken token = JToken.Parse(text);
+			if (token.Type == JTokenType.Object)
+			{
+				JObject obj = token as JObject;
+				JToken textToken = obj[StringTable.ResponseTextKey()];
+				// A present but null text field falls through to the whole object being serialized
+				// as the reply.
+				if (textToken != null && textToken.Type != JTokenType.Null)
+				{
+					if (textToken.Type == JTokenType.String)
+					{
+						return TicketTextHelpers.RemoveStructuralKeywords(textToken.Value<string>());
+					}
+					// Non-string text values, such as nested objects or numbers, are serialized
+					// compactly instead of being dropped.
+					return TicketTextHelpers.RemoveStructuralKeywords(textToken.ToString(Formatting.None, Array.Empty<JsonConverter>()));
+				}
+				return TicketTextHelpers.RemoveStructuralKeywords(((JToken)obj).ToString(Formatting.None, Array.Empty<JsonConverter>()));
+			}
+			if (token.Type == JTokenType.String)
+			{
+				return TicketTextHelpers.RemoveStructuralKeywords(token.Value<string>());
+			}
+			return TicketTextHelpers.RemoveStructuralKeywords(token.ToString(Formatting.None, Array.Empty<JsonConverter>()));
+		}
+		catch
+		{
+			return TicketTextHelpers.RemoveStructuralKeywords(text);
+		}
+	}
+
+	/// <summary>
+	/// CREATE needs BUILD mode, the create intent matched case-insensitively, and confidence of at
+	/// least 15; e.g. confidence 14 falls back to CHAT. Anything else is CHAT.
+	/// </summary>
+	internal static TicketprocessingMode ResolveProcessingMode(PromptCategorizationData categorization, TicketprocessingMode mode)
+	{
+		string text = categorization?.Intent?.Trim() ?? string.Empty;
+		int num = categorization?.Confidence ?? 0;
+		if (mode == TicketprocessingMode.BUILD && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase) && num >= 15)
+		{
+			return TicketprocessingMode.CREATE;
+		}
+		return TicketprocessingMode.CHAT;
+	}
+
+	/// <summary>
+	/// Uses the same threshold of 15 as ResolveProcessingMode; the two must stay in step so the
+	/// message matches the chosen mode.
+	/// </summary>
+	internal static string BuildModeMessage(PromptCategorizationData categorization, TicketprocessingMode mode)
+	{
+		string text = categorization?.Intent?.Trim() ?? string.Empty;
+		int num = categorization?.Confidence ?? 0;
+		if (mode == TicketprocessingMode.BUILD && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase) && num >= 15)
+		{
+			return string.Format(StringTable.CreateModeMessageFormat(), (object)num, (object)15);
+		}
+		// Reached only when the intent is create but confidence is below 15.
+		if (mode == TicketprocessingMode.BUILD && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase))
+		{
+			return string.Format(StringTable.LowConfidenceMessageFormat(), (object)num, (object)15);
+		}
+		return string.Format(StringTable.ModeMessageFormat(), (object)mode, (object)text, (object)num);
+	}
+}
