@@ -44,7 +44,7 @@ namespace App.AssetPaths
             var renameRequested = !string.IsNullOrWhiteSpace(exe.ObjectSettings.Name);
             if (renameRequested && targetGameObject.name != exe.ObjectSettings.Name)
             {
-                ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject, StringTable.renameFileMarker);
+                ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject, StringTable.renameFileMarker());
                 targetGameObject.name = exe.ObjectSettings.Name;
                 mutationStarted = true;
             }
@@ -59,17 +59,17 @@ namespace App.AssetPaths
                 {
                     if (EnsureTagExists(normalizedTag))
                     {
-                        Logger.LogFlagged(StringTable.tagCreatedPrefix + normalizedTag + StringTable.tagCreatedInProjectSuffix, false);
+                        Logger.LogFlagged(StringTable.tagCreatedPrefix() + normalizedTag + StringTable.tagCreatedInProjectSuffix(), false);
                     }
                     else
                     {
-                        Logger.LogFlagged(StringTable.tagCreateFailedPrefix + normalizedTag + StringTable.failureMarkerSuffix, false);
+                        Logger.LogFlagged(StringTable.tagCreateFailedPrefix() + normalizedTag + StringTable.failureMarkerSuffix(), false);
                     }
                 }
 
                 if (UnityEditorInternal.InternalEditorUtility.tags.Contains(normalizedTag) && normalizedTag != targetGameObject.tag)
                 {
-                    ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject, StringTable.tagLayerFileMarker);
+                    ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject, StringTable.tagLayerFileMarker());
                     targetGameObject.tag = normalizedTag;
                     mutationStarted = true;
                 }
@@ -99,17 +99,17 @@ namespace App.AssetPaths
                     // unchanged.
                     if (EnsureLayerExists(normalizedLayer, out resolvedLayerIndex))
                     {
-                        Logger.LogFlagged(string.Format(StringTable.layerCreatedFormat, normalizedLayer, resolvedLayerIndex), false);
+                        Logger.LogFlagged(string.Format(StringTable.layerCreatedFormat(), normalizedLayer, resolvedLayerIndex), false);
                     }
                     else
                     {
-                        Logger.LogFlagged(StringTable.layerCreateFailedPrefix + normalizedLayer + StringTable.failureMarkerSuffix, false);
+                        Logger.LogFlagged(StringTable.layerCreateFailedPrefix() + normalizedLayer + StringTable.failureMarkerSuffix(), false);
                     }
                 }
 
                 if (resolvedLayerIndex != -1 && targetGameObject.layer != resolvedLayerIndex)
                 {
-                    ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject, StringTable.layerFileMarker);
+                    ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject, StringTable.layerFileMarker());
                     targetGameObject.layer = resolvedLayerIndex;
                     mutationStarted = true;
                 }
@@ -120,7 +120,7 @@ namespace App.AssetPaths
                 var nextActive = exe.ObjectSettings.Active == BooleanSetState.True;
                 if (targetGameObject.activeSelf != nextActive)
                 {
-                    ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject, StringTable.activeStateFileMarker);
+                    ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject, StringTable.activeStateFileMarker());
                     targetGameObject.SetActive(nextActive);
                     mutationStarted = true;
                 }
@@ -160,8 +160,8 @@ namespace App.AssetPaths
                     var previousLocalRotation = new Quaternion(targetGameObject.transform.localRotation.x, targetGameObject.transform.localRotation.y, targetGameObject.transform.localRotation.z, targetGameObject.transform.localRotation.w);
                     var previousLocalScale = new Vector3(targetGameObject.transform.localScale.x, targetGameObject.transform.localScale.y, targetGameObject.transform.localScale.z);
 
-                    ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject.transform, parentGameObject.transform, StringTable.hierarchyParentFileMarker);
-                    ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject.transform, StringTable.transformFileMarker);
+                    ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject.transform, parentGameObject.transform, StringTable.hierarchyParentFileMarker());
+                    ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject.transform, StringTable.transformFileMarker());
 
                     targetGameObject.transform.localPosition = previousLocalPosition;
                     targetGameObject.transform.localRotation = previousLocalRotation;
@@ -246,7 +246,7 @@ namespace App.AssetPaths
             var prefabAsset = assetPathManager.SavePrefab(exe.ObjectSettings.Name, sourceRoot);
             if (prefabAsset == null)
             {
-                Logger.LogNote(StringTable.prefabCreationFailed);
+                Logger.LogNote(StringTable.prefabCreationFailed());
                 return null;
             }
 
@@ -254,7 +254,7 @@ namespace App.AssetPaths
             var prefabPath = AssetDatabase.GetAssetPath(prefabAsset);
             if (string.IsNullOrEmpty(prefabPath))
             {
-                Logger.LogNote(StringTable.prefabAssetPathMissing);
+                Logger.LogNote(StringTable.prefabAssetPathMissing());
                 return null;
             }
 
@@ -440,7 +440,7 @@ namespace App.AssetPaths
                     continue;
                 }
 
-                ObjectUtility.Deprecated_BeginObjectMutation(root.transform, StringTable.hierarchyRotationFileMarker);
+                ObjectUtility.Deprecated_BeginObjectMutation(root.transform, StringTable.hierarchyRotationFileMarker());
                 // The override is written even when it equals the current rotation, unlike the
                 // preset and look-at paths.
                 root.transform.rotation = Quaternion.Euler(rotationOverride.Value);
@@ -492,7 +492,7 @@ namespace App.AssetPaths
                 return;
             }
 
-            ObjectUtility.Deprecated_BeginObjectMutation(gameObject.transform, StringTable.hierarchyRotationFileMarker);
+            ObjectUtility.Deprecated_BeginObjectMutation(gameObject.transform, StringTable.hierarchyRotationFileMarker());
             gameObject.transform.rotation = targetRotation;
             ObjectUtility.Deprecated_EndObjectMutation(gameObject.transform, false);
         }
@@ -586,7 +586,7 @@ namespace App.AssetPaths
                 return true;
             }
 
-            ObjectUtility.Deprecated_BeginObjectMutation(gameObject.transform, StringTable.hierarchyRotationFileMarker);
+            ObjectUtility.Deprecated_BeginObjectMutation(gameObject.transform, StringTable.hierarchyRotationFileMarker());
             gameObject.transform.rotation = Quaternion.Euler(currentEuler.x, targetYaw, currentEuler.z);
             ObjectUtility.Deprecated_EndObjectMutation(gameObject.transform, false);
             return true;
@@ -596,14 +596,14 @@ namespace App.AssetPaths
         {
             layerIndex = -1;
 
-            var tagManagerAssets = AssetDatabase.LoadAllAssetsAtPath(StringTable.ProjectSettings_TagsAndLayersFileName);
+            var tagManagerAssets = AssetDatabase.LoadAllAssetsAtPath(StringTable.ProjectSettings_TagsAndLayersFileName());
             if (tagManagerAssets == null || tagManagerAssets.Length == 0)
             {
                 return false;
             }
 
             var tagManager = new SerializedObject(tagManagerAssets[0]);
-            var layersProperty = tagManager.FindProperty(StringTable.TagManager_LayersPropertyName);
+            var layersProperty = tagManager.FindProperty(StringTable.TagManager_LayersPropertyName());
             if (layersProperty == null)
             {
                 return false;
@@ -636,14 +636,14 @@ namespace App.AssetPaths
                 return true;
             }
 
-            var tagManagerAssets = AssetDatabase.LoadAllAssetsAtPath(StringTable.ProjectSettings_TagsAndLayersFileName);
+            var tagManagerAssets = AssetDatabase.LoadAllAssetsAtPath(StringTable.ProjectSettings_TagsAndLayersFileName());
             if (tagManagerAssets == null || tagManagerAssets.Length == 0)
             {
                 return false;
             }
 
             var tagManager = new SerializedObject(tagManagerAssets[0]);
-            var tagsProperty = tagManager.FindProperty(StringTable.TagManager_TagsPropertyName);
+            var tagsProperty = tagManager.FindProperty(StringTable.TagManager_TagsPropertyName());
             if (tagsProperty == null)
             {
                 return false;

@@ -91,7 +91,7 @@ namespace App.AssetPaths
                 return targetGameObject;
             }
 
-            ObjectUtility.Deprecated_RenameObject(instance, StringTable.cloneNamePrefix + instance.name + StringTable.cloneHierarchySuffix);
+            ObjectUtility.Deprecated_RenameObject(instance, StringTable.cloneNamePrefix() + instance.name + StringTable.cloneHierarchySuffix());
 
             if (PrefabUtility.IsPartOfPrefabInstance(instance))
             {
