@@ -1,0 +1,95 @@
+// A plain stand-in for the Unity host: dialogs and progress bars answered by the host, dirty flags, selection, clipboard.
+using System;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace UnityEditor
+{
+    public static class EditorUtility
+    {
+        private static readonly ConditionalWeakTable<Object, object> Dirty = new ConditionalWeakTable<Object, object>();
+
+        /// <summary>Host's handle: what every dialog answers (the first button when true).</summary>
+        public static bool DialogAnswer { get; set; } = true;
+
+        /// <summary>Host's view of the progress bar: its title, text and progress while one is shown, else null.</summary>
+        public static (string title, string info, float progress)? Progress { get; private set; }
+
+        public static void SetDirty(Object target)
+        {
+            if (target != null)
+                Dirty.AddOrUpdate(target, null);
+        }
+
+        internal static bool IsDirty(Object target)
+        {
+            return target != null && Dirty.TryGetValue(target, out _);
+        }
+
+        internal static void ClearDirty(Object target)
+        {
+            if (target != null)
+                Dirty.Remove(target);
+        }
+
+        public static bool DisplayDialog(string title, string message, string ok, string cancel = "")
+        {
+            Console.WriteLine("[Dialog] " + title + ": " + message + " -> " + (DialogAnswer ? ok : cancel));
+            return DialogAnswer;
+        }
+
+        public static void DisplayProgressBar(string title, string info, float progress)
+        {
+            if (Progress == null || Progress.Value.title != title || Progress.Value.info != info)
+                Console.WriteLine("[Progress] " + title + ": " + info + " " + (int)(progress * 100) + "%");
+            Progress = (title, info, progress);
+        }
+
+        public static void ClearProgressBar()
+        {
+            Progress = null;
+        }
+
+        public static Object InstanceIDToObject(int instanceID)
+        {
+            foreach (Object candidate in Resources.FindObjectsOfTypeAll<Object>())
+            {
+                if (candidate.GetInstanceID() == instanceID)
+                    return candidate;
+            }
+            return null;
+        }
+    }
+
+    public static class EditorGUIUtility
+    {
+        public static string systemCopyBuffer { get; set; } = string.Empty;
+    }
+
+    public static class Selection
+    {
+        private static Object _active;
+
+        public static Object activeObject
+        {
+            get => _active == null ? null : _active;
+            set => _active = value;
+        }
+
+        public static GameObject activeGameObject
+        {
+            get => activeObject as GameObject ?? (activeObject as Component)?.gameObject;
+            set => _active = value;
+        }
+    }
+}
+
+namespace UnityEditorInternal
+{
+    public static class InternalEditorUtility
+    {
+        /// <summary>The project's tags: Unity's built-in ones.</summary>
+        public static string[] tags => new[] { "Untagged", "Respawn", "Finish", "EditorOnly", "MainCamera", "Player", "GameController" };
+    }
+}
