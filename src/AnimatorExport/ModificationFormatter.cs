@@ -54,7 +54,7 @@ namespace AnimatorExport
             if (!string.IsNullOrEmpty(layerNameText))
                 builder.AppendLine(innerIndent + StringTable.Yd() + layerNameText);
 
-            var deleteText = modification.deleteThisLayer?.A(colors);
+            var deleteText = modification.deleteThisLayer?.ToString(colors);
             if (!string.IsNullOrEmpty(deleteText))
                 builder.AppendLine(innerIndent + StringTable.YE() + deleteText);
 
@@ -85,7 +85,7 @@ namespace AnimatorExport
 
             builder.AppendLine(outerIndent + StringTable.YG());
 
-            var deleteText = modification.deleteThisState?.A(colors);
+            var deleteText = modification.deleteThisState?.ToString(colors);
             if (!string.IsNullOrEmpty(deleteText))
                 builder.AppendLine(innerIndent + StringTable.Yg() + deleteText);
 
@@ -119,7 +119,7 @@ namespace AnimatorExport
             // them rather than throwing.
             builder.AppendLine(innerIndent + StringTable.Yj() + modification.id + StringTable.hc());
 
-            var deleteText = modification.deleteThisTransition?.A(colors);
+            var deleteText = modification.deleteThisTransition?.ToString(colors);
             if (!string.IsNullOrEmpty(deleteText))
                 builder.AppendLine(innerIndent + StringTable.YK() + deleteText);
 
@@ -127,7 +127,7 @@ namespace AnimatorExport
             if (!string.IsNullOrEmpty(displayNameText))
                 builder.AppendLine(innerIndent + StringTable.Yk() + displayNameText);
 
-            var hasExitTimeText = modification.hasExitTime?.A(colors);
+            var hasExitTimeText = modification.hasExitTime?.ToString(colors);
             if (!string.IsNullOrEmpty(hasExitTimeText))
                 builder.AppendLine(innerIndent + StringTable.YL() + hasExitTimeText);
 
@@ -135,7 +135,7 @@ namespace AnimatorExport
             if (!string.IsNullOrEmpty(exitTimeText))
                 builder.AppendLine(innerIndent + StringTable.Yl() + exitTimeText);
 
-            var hasFixedDurationText = modification.hasFixedDuration?.A(colors);
+            var hasFixedDurationText = modification.hasFixedDuration?.ToString(colors);
             if (!string.IsNullOrEmpty(hasFixedDurationText))
                 builder.AppendLine(innerIndent + StringTable.YM() + hasFixedDurationText);
 
@@ -147,7 +147,7 @@ namespace AnimatorExport
             if (!string.IsNullOrEmpty(offsetText))
                 builder.AppendLine(innerIndent + StringTable.YN() + offsetText);
 
-            var canTransitionToSelfText = modification.canTransitionToSelf?.A(colors);
+            var canTransitionToSelfText = modification.canTransitionToSelf?.ToString(colors);
             if (!string.IsNullOrEmpty(canTransitionToSelfText))
                 builder.AppendLine(innerIndent + StringTable.Yn() + canTransitionToSelfText);
 
@@ -177,7 +177,7 @@ namespace AnimatorExport
 
             builder.AppendLine(outerIndent + StringTable.Yp());
 
-            var deleteText = modification.deleteThisParam?.A(colors);
+            var deleteText = modification.deleteThisParam?.ToString(colors);
             if (!string.IsNullOrEmpty(deleteText))
                 builder.AppendLine(innerIndent + StringTable.YQ() + deleteText);
 
@@ -185,7 +185,7 @@ namespace AnimatorExport
             if (!string.IsNullOrEmpty(nameText))
                 builder.AppendLine(innerIndent + StringTable.Yq() + nameText);
 
-            var typeText = modification.type?.A(colors);
+            var typeText = modification.type?.ToString(colors);
             if (!string.IsNullOrEmpty(typeText))
                 builder.AppendLine(innerIndent + StringTable.YR() + typeText);
 
@@ -203,7 +203,7 @@ namespace AnimatorExport
             // ids read the same way.
             builder.AppendLine(innerIndent + StringTable.Yj() + modification.id + StringTable.hc());
 
-            var deleteText = modification.deleteThisCondition?.A(colors);
+            var deleteText = modification.deleteThisCondition?.ToString(colors);
             if (!string.IsNullOrEmpty(deleteText))
                 builder.AppendLine(innerIndent + StringTable.YS() + deleteText);
 
@@ -211,7 +211,7 @@ namespace AnimatorExport
             if (!string.IsNullOrEmpty(parameterText))
                 builder.AppendLine(innerIndent + StringTable.Ys() + parameterText);
 
-            var modeText = modification.mode?.A(colors);
+            var modeText = modification.mode?.ToString(colors);
             if (!string.IsNullOrEmpty(modeText))
                 builder.AppendLine(innerIndent + StringTable.YT() + modeText);
 

@@ -1,0 +1,60 @@
+using Newtonsoft.Json;
+using UnityEngine;
+
+namespace ElvoLia
+{
+    /// <summary>
+    /// Pairs a float value with an on/off flag, saved under type-specific JSON keys.
+    /// </summary>
+    [System.Serializable]
+    internal class FloatC
+    {
+        [JsonProperty("Enabled_FloatC")]
+        [SerializeField]
+        internal bool Enabled;
+
+        [JsonProperty("Value_FloatC")]
+        [SerializeField]
+        internal float Value;
+
+        internal FloatC(FloatC other)
+        {
+            Enabled = other.Enabled;
+            Value = other.Value;
+        }
+
+        /// <summary>
+        /// Parameter JsonProperty names must equal the field keys or Json.NET passes default
+        /// values.
+        /// </summary>
+        [JsonConstructor]
+        internal FloatC([JsonProperty("Enabled_FloatC")] bool enabled, [JsonProperty("Value_FloatC")] float value)
+        {
+            Enabled = enabled;
+            Value = value;
+        }
+
+        public override string ToString()
+        {
+            return ToString(false);
+        }
+
+        internal string ToString(bool printNotEnabled)
+        {
+            // Without printNotEnabled a disabled value prints as an empty string; with it, as
+            // "(disabled) " plus the value.
+            if (!Enabled && !printNotEnabled)
+            {
+                return string.Empty;
+            }
+            else if (!Enabled)
+            {
+                return $"(disabled) {Value}";
+            }
+            else
+            {
+                return Value.ToString();
+            }
+        }
+    }
+}

@@ -1,0 +1,61 @@
+using UnityEngine;
+using UnityEngine.Rendering;
+using Newtonsoft.Json;
+
+namespace ElvoLia.ParticleSystems
+{
+    /// <summary>
+    /// Pairs a UVChannelFlags value with an on/off flag, saved under type-specific JSON keys.
+    /// </summary>
+    [System.Serializable]
+    internal class UVChannelFlagsC
+    {
+        [JsonProperty("Enabled_UVChannelFlagsC")]
+        [SerializeField]
+        internal bool Enabled;
+
+        [JsonProperty("Value_UVChannelFlagsC")]
+        [SerializeField]
+        internal UVChannelFlags Value;
+
+        internal UVChannelFlagsC(UVChannelFlagsC other)
+        {
+            Enabled = other.Enabled;
+            Value = other.Value;
+        }
+
+        /// <summary>
+        /// Parameter JsonProperty names must equal the field keys or Json.NET passes default
+        /// values.
+        /// </summary>
+        [JsonConstructor]
+        internal UVChannelFlagsC([JsonProperty("Enabled_UVChannelFlagsC")] bool enabled, [JsonProperty("Value_UVChannelFlagsC")] UVChannelFlags value)
+        {
+            Enabled = enabled;
+            Value = value;
+        }
+
+        public override string ToString()
+        {
+            return ToString(false);
+        }
+
+        internal string ToString(bool printNotEnabled)
+        {
+            // Without printNotEnabled a disabled value prints as an empty string; with it, as
+            // "(disabled) " plus the value.
+            if (!Enabled && !printNotEnabled)
+            {
+                return string.Empty;
+            }
+            else if (!Enabled)
+            {
+                return $"(disabled) {Value}";
+            }
+            else
+            {
+                return Value.ToString();
+            }
+        }
+    }
+}
