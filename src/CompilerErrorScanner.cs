@@ -43,7 +43,7 @@ public static class CompilerErrorScanner
 
                 foreach (var carpeta in WatchedFolders)
                 {
-                    string rutaCompletaCarpeta = Path.Combine(App.Config.PathProvider.A(), carpeta);
+                    string rutaCompletaCarpeta = Path.Combine(App.Config.PathProvider.GetRootPath(), carpeta);
 
                     // Both paths are cut to start at the same segment before comparing, so
                     // absolute path prefixes that differ do not block the match.

@@ -404,7 +404,7 @@ namespace ElvoLia
             Images = new List<ImageData>();
             PlannedMeshes = new List<PlannedMesh>();
             PlannedAudioClips = new List<PlannedAudioClip>();
-            fileUtils = new AssetPathManager(PathProvider.GetSearchIgnoreExtensions());
+            fileUtils = new AssetPathManager(PathProvider.GetRootPath());
             HasGeneratedActions = false;
             GenerativeService = generativeService;
         }

@@ -549,7 +549,7 @@ namespace TicketProcessing
             // Lookup order: Resources by name, then the project asset path with the icon suffix,
             // then the fallback assistant icon. The result can still be null if all three fail.
             return Resources.Load<Sprite>(name)
-                   ?? new AssetPathManager(PathProvider.GetBasePath()).LoadSprite(name + StringTable.IconSaveAlias())
+                   ?? new AssetPathManager(PathProvider.GetRootPath()).LoadSprite(name + StringTable.IconSaveAlias())
                    ?? Resources.Load<Sprite>(StringTable.AssistantIconRecovery()); // FIX FOR A MISSING ICON
         }
 

@@ -202,7 +202,7 @@ namespace App.AssetPaths
                 
                 // The tracker for execution uses a fresh path manager built from the base path,
                 // not the context passed to Bind.
-                AssetPathManager pathManager = new AssetPathManager(PathProvider.GetBasePath());
+                AssetPathManager pathManager = new AssetPathManager(PathProvider.GetRootPath());
                 
                 // The checkpoint is taken before the evaluation that changes the scene.
                 SceneContext2.SafeCheckpoint();

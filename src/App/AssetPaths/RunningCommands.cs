@@ -60,7 +60,7 @@ namespace App.AssetPaths
             // ColliderType member, which aborts before any asset is saved.
             tileCopy.colliderType = (Tile.ColliderType)Enum.Parse(typeof(Tile.ColliderType), tileData.ColliderType);
 
-            AssetPathManager outPathGen = new AssetPathManager(PathProvider.A());
+            AssetPathManager outPathGen = new AssetPathManager(PathProvider.GetRootPath());
             // The asset is reloaded from the path SaveTileAsset returns, so selection and
             // validation act on the saved asset rather than the in-memory copy.
             Tile newTile = AssetDatabase.LoadAssetAtPath<UnityEngine.Tilemaps.Tile>(outPathGen.SaveTileAsset(tileCopy));

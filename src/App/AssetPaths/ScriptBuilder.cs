@@ -77,7 +77,7 @@ internal static class ScriptBuilder
         if (contextData?.SourceView == null)
             return modificationList;
 
-        var dataIO = new AssetPathManager(PathProvider.A());
+        var dataIO = new AssetPathManager(PathProvider.GetRootPath());
         // Keys compare case-insensitively, so the same file named in different casing is read only
         // once.
         var processedFileKeys = new HashSet<string>(System.StringComparer.OrdinalIgnoreCase);

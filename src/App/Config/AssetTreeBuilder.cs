@@ -65,7 +65,7 @@ namespace App.Config
         internal static string GetRootPrefix()
         {
             string projectRoot = NormalizeFolderPath(Application.dataPath);
-            string skillFolder = NormalizeFolderPath(PathProvider.A());
+            string skillFolder = NormalizeFolderPath(PathProvider.GetRootPath());
             if (!string.IsNullOrEmpty(projectRoot)
                 && !string.IsNullOrEmpty(skillFolder)
                 && skillFolder.StartsWith(

@@ -50,7 +50,7 @@ namespace App.Factories
             string rootPath = NormalizePath(unityAssetsPath);
             // Everything under the add-on's own asset root, including the root itself, is excluded
             // from the scan.
-            string elvoliaRootPath = NormalizePath(PathProvider.GetAssetRoot());
+            string elvoliaRootPath = NormalizePath(PathProvider.GetRootPath());
 
             // An explicit stack, not recursion, so deep folder trees cannot overflow the call
             // stack. The order of visits is not alphabetical.

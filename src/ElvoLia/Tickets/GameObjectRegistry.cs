@@ -75,7 +75,7 @@ namespace ElvoLia.Tickets
             PrefabDatas = new List<PrefabObjectData>();
             CreatedPrefabDatas = new List<PrefabObjectData>();
 
-            _fileUtils = new AssetPathManager(PathProvider.DummySceneName());
+            _fileUtils = new AssetPathManager(PathProvider.GetRootPath());
             _cache = new GameObjectRegistryCache();
             // Pads the object lists and builds the cache so that lookups work straight after
             // construction.
@@ -95,7 +95,7 @@ namespace ElvoLia.Tickets
             PrefabDatas = other.PrefabDatas.Select(x => new PrefabObjectData(x)).ToList();
             CreatedPrefabDatas = other.CreatedPrefabDatas.Select(x => new PrefabObjectData(x)).ToList();
 
-            _fileUtils = new AssetPathManager(PathProvider.DummySceneName());
+            _fileUtils = new AssetPathManager(PathProvider.GetRootPath());
             _cache = new GameObjectRegistryCache();
             EnsureRuntimeCollections();
         }
@@ -120,7 +120,7 @@ namespace ElvoLia.Tickets
             PrefabDatas = prefabDatas ?? new List<PrefabObjectData>();
             CreatedPrefabDatas = createdPrefabDatas ?? new List<PrefabObjectData>();
 
-            _fileUtils = new AssetPathManager(PathProvider.DummySceneName());
+            _fileUtils = new AssetPathManager(PathProvider.GetRootPath());
             _cache = new GameObjectRegistryCache();
             EnsureRuntimeCollections();
         }

@@ -385,7 +385,7 @@ namespace ElvoLia.UI
             // A null entry counts as downloaded.
             if (asset == null) return true;
             
-            var buildFolder = new AssetPathManager(PathProvider.GetBasePath());
+            var buildFolder = new AssetPathManager(PathProvider.GetRootPath());
             var path = AssetPathManager.ToAssetPath(AssetPathManager.NormalizeSlashes(Path.Combine(buildFolder.GetImportFolder(), asset.Id)));
 
             // The folder must exist and hold at least one .foxasset file at its top level; an

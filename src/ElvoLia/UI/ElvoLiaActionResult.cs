@@ -559,7 +559,7 @@ namespace ElvoLia.UI
         /// </summary>
         bool ShowActionOneOffContainer()
         {
-            AssetPathManager pathManager = _llmTicketHandler ?? new AssetPathManager(PathProvider.GetBasePath());
+            AssetPathManager pathManager = _llmTicketHandler ?? new AssetPathManager(PathProvider.GetRootPath());
 
             if (!_repo.GetTicketIdsFiltered(pathManager).Contains(_ticket.ID))
             {

@@ -471,7 +471,7 @@ namespace ElvoLia.UI {
                 Logger.LogUnityError(StringTable.nD() + GlobalState.Text08 + StringTable.nd());
             }
 
-            _fileUtils = new AssetPathManager(PathProvider.A());
+            _fileUtils = new AssetPathManager(PathProvider.GetRootPath());
             _database = ProjectDatabase.ClearState();
             // A fresh UIStateData is used when nothing was stored, so later reads of ChatMode and
             // ScrollPosition never see null.
@@ -630,7 +630,7 @@ namespace ElvoLia.UI {
 
         internal void ReinitializeConfigBoundServices() {
             _ticketProcessingService.Reset();
-            _fileUtils = new AssetPathManager(PathProvider.A());
+            _fileUtils = new AssetPathManager(PathProvider.GetRootPath());
             SetUpGenerativeServices(_fileUtils);
         }
 

@@ -243,7 +243,7 @@ namespace ElvoLia.UI
             _stylesInitialized = true;
             try
             {
-                var path = Path.Combine(PathProvider.GetBasePath(), GlobalState.Text38, StringTable.LoginStyles());
+                var path = Path.Combine(PathProvider.GetRootPath(), GlobalState.Text38, StringTable.LoginStyles());
                 var sheet = AssetDatabase.LoadAssetAtPath<StyleSheet>(AssetPathManager.ToAssetPath(path));
                 if (sheet != null)
                 {

@@ -30,7 +30,7 @@ namespace ElvoLia.UI
         public NimbleVisualElement(ElvoLiaEditor elvoLiaEditor)
         {
             VisualTreeAsset visualTree = LoadVisualTree(AssetPathManager.ToAssetPath(System.IO.Path.Combine(
-                PathProvider.ReferenceFile(),
+                PathProvider.GetRootPath(),
                 GlobalState.Text37,
                 UXML_FILE_PATH)));
 
