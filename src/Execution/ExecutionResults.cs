@@ -93,7 +93,7 @@ namespace Execution
                 if (objectExe != null &&
                     string.Equals(objectExe.TargetObjectId, targetId, System.StringComparison.Ordinal) &&
                     objectExe.OperationType != ElvoLia.OperationType.DELETE &&
-                    !action.A(Capabilities.Embed))
+                    !action.HasCompletedPhase(Capabilities.Embed))
                 {
                     return true;
                 }
@@ -115,7 +115,7 @@ namespace Execution
             if (string.IsNullOrEmpty(targetId))
                 return;
 
-            var isEmbedded = action.A(Capabilities.Embed);
+            var isEmbedded = action.HasCompletedPhase(Capabilities.Embed);
             if (isEmbedded)
                 return;
 

@@ -66,6 +66,7 @@ namespace ElvoLia.Tickets
         [SerializeField]
         internal List<string> CreatedSceneObjectIds;
 
+        [JsonConstructor]
         internal BindingSnapshot()
         {
             this.TargetId = string.Empty;

@@ -64,6 +64,7 @@ namespace ElvoLia.Tickets
         [NonSerialized, JsonIgnore]
         internal bool generationFailed;
 
+        [JsonConstructor]
         internal NimbleUserInputRequest()
         {
             userInputRequestId = Guid.NewGuid().ToString();
