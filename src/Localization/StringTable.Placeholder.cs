@@ -3,7 +3,7 @@ namespace Localization {
         /// <summary>
         /// One slot for every accessor index, 0 to 5031.
         /// </summary>
-        internal static readonly string[] CachedStrings = new string[5032];
+        internal static readonly string[] CachedStrings = new string[5033];
 
         /// <summary>
         /// The encoded text is not part of this checkout, and the hidden strings stay hidden: this
