@@ -221,7 +221,7 @@ namespace AnimatorExport
 		{
 			// Returns true when both settings checks pass; otherwise falls back to the flag set
 			// through SetDirty.
-			if (GlobalState.Settings().DataFolder() && GlobalState.Settings().IsReady())
+			if (GlobalState.Settings.DevMode && GlobalState.Settings.ForceFullMode)
 			{
 				return true;
 			}
@@ -406,7 +406,7 @@ namespace AnimatorExport
 				bool shouldAdd = false;
 				foreach (NimbleAction action in ticket.Actions)
 				{
-					if (action?.Exe == null || !action.Exe.InspectTicket(pov))
+					if (action?.Exe == null || !action.Exe.IsAvailable(pov))
 						continue;
 
 					shouldAdd = true;

@@ -62,7 +62,7 @@ namespace ElvoLia.Database
 					{
 						if (ticket.ID == ticketSceneState.ticketId)
 						{
-							ticket.registry.GameObjectRegistry.Load(ticketSceneState.sceneGameObjects);
+							ticket.registry.GameObjectRegistry.SetExistingGameObjects(ticketSceneState.sceneGameObjects);
 						}
 					}
 				}

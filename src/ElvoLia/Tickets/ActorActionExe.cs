@@ -96,7 +96,7 @@ namespace ElvoLia.Tickets
 
         internal void RefreshRegistry(Ticket ticket)
         {
-            ticket.registry.Refresh();
+            ticket.registry.RefreshGameObjects();
         }
     }
 }

@@ -819,8 +819,8 @@ namespace ElvoLia.Tickets
 
         internal void ReleasePrefabs()
         {
-            PrefabHelpers.CollectComponentTypeNames(PrefabDatas);
-            PrefabHelpers.CollectComponentTypeNames(CreatedPrefabDatas);
+            PrefabHelpers.UnloadAll(PrefabDatas);
+            PrefabHelpers.UnloadAll(CreatedPrefabDatas);
         }
         
         internal void ClearExistingObjects()
