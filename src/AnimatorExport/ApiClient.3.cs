@@ -152,10 +152,10 @@ namespace AnimatorExport
             var tempData = new UserSubscriptionData
                 (
                     email: email,
-                    subscriptionLevel: plan,
-                    tokensRemaining: tokenAmount,
+                    subscription: plan,
+                    tokensLeft: tokenAmount,
                     maxTokens: maxTokens,
-                    tokensRenewalDate: tokenRenewalData
+                    tokensResetDateTicks: tokenRenewalData
                 );
 
             return tempData;
@@ -260,7 +260,7 @@ namespace AnimatorExport
             return cresult;
         }
 
-        public async Task<ElvoLia.WebDataTypes.PromptEvaluation> ExecuteTicketStep(TicketProcessData ticketData, string cprompt, ChatHistory history)
+        public async Task<ElvoLia.WebDataTypes.PromptEvaluation> EvaluatePrompt(TicketProcessData ticketData, string cprompt, ChatHistory history)
         {
             var cresponse = await ProcessChatWithTicketDataAsync(StringTable.aDq(), ticketData, cprompt, history);
             // This returns the deserialized evaluation as-is, with no ParseQueryResult step, so

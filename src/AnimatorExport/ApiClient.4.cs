@@ -33,8 +33,8 @@ namespace AnimatorExport
                     // 1 goes direct only when the settings report both enabled and ready. State 1
                     // always resumes the HTTP fallback path, even if the settings have changed
                     // during the await.
-                    if (num == 0 || (num != 1 && global::TicketProcessing.GlobalState.Settings().IsEnabled()
-                                                && global::TicketProcessing.GlobalState.Settings().IsReady()))
+                    if (num == 0 || (num != 1 && global::TicketProcessing.GlobalState.Settings.UseMockNewModelGen
+                                                && global::TicketProcessing.GlobalState.Settings.DevMode))
                     {
                         TaskAwaiter<GeneratedMeshResponse> awaiter;
                         if (num != 0)
@@ -104,9 +104,9 @@ namespace AnimatorExport
                         catch
                         {
                         }
-                        // Only a JsonException is turned into a null result, so callers must
-                        // handle null for a malformed reply. Any other exception reaches the outer
-                        // catch and faults the task.
+                        // Only a JsonException is turned into an empty result, whose URLs callers
+                        // test for blanks. Any other exception reaches the outer catch and faults
+                        // the task.
                         try
                         {
                             result = JsonConvert.DeserializeObject<GeneratedMeshResponse>(result2);
@@ -114,7 +114,7 @@ namespace AnimatorExport
                         catch (JsonException ex)
                         {
                             global::TicketProcessing.Logger.LogDetail(string.Concat(global::Localization.StringTable.GetString3054(), ex.Message));
-                            result = null;
+                            result = default(GeneratedMeshResponse);
                         }
                     }
                 }
@@ -875,8 +875,8 @@ namespace AnimatorExport
                     if (num != 0)
                     {
                         string text = ApiClient.baseUrl + global::Localization.StringTable.GetString3070();
-                        awaiter = client
-                            .TryMarkSeen(text, Ticket.ID, Ticket.SessionID, Token).GetAwaiter();
+                        awaiter = ApiClient
+                            .ProcessMessagesAsync(text, Ticket.ID, Ticket.SessionID, Token).GetAwaiter();
                         if (!awaiter.IsCompleted)
                         {
                             num = (State = 0);
@@ -994,6 +994,7 @@ namespace AnimatorExport
             }
         }
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses GetPlanSummary in ApiClient.5.cs
         private partial struct GetPlanSummaryState : IAsyncStateMachine
         {
             public int State;
@@ -1008,5 +1009,6 @@ namespace AnimatorExport
 
             private TaskAwaiter<string> PendingAwaiter;
         }
+#endif
     }
 }

@@ -12,12 +12,12 @@ using ElvoLia.WebDataTypes;
 namespace AnimatorExport {
     internal partial class ApiClient : TicketProcessing.IProcessingClient {
         /// <summary>
-        /// The ticket ID and session ID are sent through TryMarkSeen, and the raw JSON is parsed
+        /// The ticket ID and session ID are sent through ProcessMessagesAsync, and the raw JSON is parsed
         /// into the summary.
         /// </summary>
         public async Task<UnifiedPlanSummaryResponsePayload> GetPlanSummary(Ticket ticket, string key) {
             var endpoint = ApiClient.baseUrl + Localization.StringTable.GetString3072();
-            var json = await TryMarkSeen(endpoint, ticket.ID, ticket.SessionID, key);
+            var json = await ProcessMessagesAsync(endpoint, ticket.ID, ticket.SessionID, key);
             // A body of literal "null" deserializes to null; an empty payload is returned instead,
             // so callers never get null.
             var resultObj = JsonConvert.DeserializeObject<UnifiedPlanSummaryResponsePayload>(json) ?? new UnifiedPlanSummaryResponsePayload();
@@ -29,7 +29,7 @@ namespace AnimatorExport {
         /// Returns the raw response text unparsed; the whole body is also written to the status
         /// log.
         /// </summary>
-        public static async Task<string> GetUserSubscriptionAsync() {
+        public static async Task<string> RequestAsync() {
             var json = await ApiClient.UnwrapTextAsync(Localization.StringTable.GetString3073());
             TicketProcessing.Logger.LogStatus(Localization.StringTable.GetString3074() + json, 1);
             return json;

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -17,7 +18,6 @@ using ElvoLia.Assets;
 using ElvoLia.Database.Data;
 using ElvoLia.Tickets;
 using ElvoLia.WebDataTypes;
-using ElvoLia.WebDataTypes.Json;
 using TicketProcessing;
 using UnityEngine;
 
@@ -30,6 +30,7 @@ internal partial class ApiClient : IProcessingClient
     private const int MaxRecentKeys = 256;
     private static string baseUrl;
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.2.cs
     /// <summary>
     /// Ensures the session before building the URL. The URL has any trailing '?' or '&amp;' removed
     /// so the query from QueryBuilder can be appended without a doubled separator.
@@ -60,6 +61,7 @@ internal partial class ApiClient : IProcessingClient
         // empty strings.
         return CreateMeshResponse(parsed?.SignedAssetUrl, parsed?.SignedThumbnailUrl);
     }
+#endif
 
     /// <summary>
     /// Never returns null and never leaves a URL null; callers test for an empty string.
@@ -73,6 +75,7 @@ internal partial class ApiClient : IProcessingClient
         };
     }
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.3.cs
     /// <summary>
     /// Builds one result per request type and pushes it back with retries fixed at 0. Any exception
     /// thrown here, including cancellation during the delay, is turned into a de-duplicated error
@@ -115,6 +118,7 @@ internal partial class ApiClient : IProcessingClient
             await ProcessTicketWithInputAsync(processData, e.Message, token);
         }
     }
+#endif
 
     /// <summary>
     /// A null result becomes an empty JSON object, so the pushed payload always has a Result.
@@ -139,6 +143,7 @@ internal partial class ApiClient : IProcessingClient
         };
     }
 
+#if ELVOLIA_SECOND_COPY // helper of the second copy of StopTicketProcessing above
     /// <summary>
     /// Reports a failure for a ticket at most once per signature. Every exception, including one
     /// thrown while posting, is caught here and only logged, so a failed report never reaches the
@@ -181,6 +186,7 @@ internal partial class ApiClient : IProcessingClient
             Debug.LogError(StringTable.XD());
         }
     }
+#endif
 
     internal static Task PostTicketEventAsync(Ticket ticket, long retries, string data, string error, CancellationToken token = default)
     {
@@ -200,11 +206,11 @@ internal partial class ApiClient : IProcessingClient
         bool includeProcessData,
         CancellationToken token)
     {
-        var url = $"{ServiceContext.ServerUrl.TrimEnd('?', '&')}";
+        var url = $"{baseUrl.TrimEnd('?', '&')}";
 
         var query = new Dictionary<string, string?>()
         {
-            ["ticketID"] = string.IsNullOrWhiteSpace(ticket.ID) ? processData?.Payload?.TI : ticket.ID,
+            ["ticketID"] = string.IsNullOrWhiteSpace(ticket.ID) ? processData?.Ticket?.ID : ticket.ID,
             ["retries"] = retries.ToString(),
             ["data"] = data,
             ["error"] = error
@@ -214,10 +220,10 @@ internal partial class ApiClient : IProcessingClient
 
         if (includeProcessData && processData is not null)
         {
-            content = JsonHandler.Serialize(processData, ServiceContext.Config.JsonSetting.Unwrap() as JsonSerializerSettings);
+            content = JsonHandler.Serialize(processData, JsonEncryption.GetJsonSettings());
         }
 
-        await PostAsync(url, QueryBuilder.Build(query), ServiceContext.ApiKey, content, token);
+        await PostAsync(url, QueryBuilder.Build(query), ticket.ID, content, token);
     }
 
     /// <summary>
@@ -276,6 +282,7 @@ internal partial class ApiClient : IProcessingClient
     }
 
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.5.cs
     /// <summary>
     /// Serializes the payload with the database JSON settings; when Database or its settings are
     /// null the settings argument becomes null.
@@ -294,6 +301,7 @@ internal partial class ApiClient : IProcessingClient
         return await PostAsync(string.Format(StringTable.ME(), ServiceContext.Resolve(StringTable.MF()), ServiceContext.GetRoute(), ServiceContext.ApiKey), QueryBuilder.Build(query),
             ServiceContext.ApiKey, content, token);
     }
+#endif
 
     Task<ScreenshotUploadResponsePayload> IProcessingClient.UploadScreenshot(Ticket? ticket, byte[] imageBytes,
         string contentType, string fileName, CancellationToken token)
@@ -307,7 +315,7 @@ internal partial class ApiClient : IProcessingClient
     internal static async Task<ScreenshotUploadResponsePayload> UploadScreenshotPayloadAsync(string ticketId, byte[] imageBytes, string contentType, string fileName,
         CancellationToken token = default)
     {
-        var url = $"{ServiceContext.ServerUrl}?group=screenshot{StringTable.Sd(ServiceContext.ServerUrl)}ticketID={ticketId}";
+        var url = $"{baseUrl}?group=screenshot{StringTable.Sd()}ticketID={ticketId}";
 
         // Disposing the form also disposes the byte content added to it, so it is not disposed on
         // its own.
@@ -330,7 +338,7 @@ internal partial class ApiClient : IProcessingClient
     internal ApiClient(string sessionId, string clientId)
     {
         SetSessionHeader(sessionId);
-        GetUserSubscription(clientId);
+        SetClientIdHeader(clientId);
         SetClientHeader(StringTable.aAH());
 
         ResetProcessing();
@@ -338,14 +346,14 @@ internal partial class ApiClient : IProcessingClient
 
     internal static void ResetProcessing()
     {
-        ApiClient.baseUrl = GlobalState.Text01;
+        ApiClient.baseUrl = Environment.GetEnvironmentVariable("ELVOLIA_API_URL") ?? GlobalState.Text01;
     }
 
     /// <summary>
-    /// Despite the name this only replaces a default header. Remove before Add keeps a single
-    /// value, since Add would otherwise append a second value under the same name.
+    /// Replaces the client id default header. Remove before Add keeps a single value, since Add
+    /// would otherwise append a second value under the same name.
     /// </summary>
-    internal static void GetUserSubscription(string value)
+    internal static void SetClientIdHeader(string value)
     {
         httpClient.DefaultRequestHeaders.Remove(StringTable.aAh());
         httpClient.DefaultRequestHeaders.Add(StringTable.aAh(), value);
@@ -378,6 +386,7 @@ internal partial class ApiClient : IProcessingClient
         }
     }
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.2.cs
     internal static async Task<UserSubscriptionData?> GetUserSubscriptionAsync()
     {
         string jsonResponse;
@@ -403,28 +412,34 @@ internal partial class ApiClient : IProcessingClient
 
         return JsonHandler.Deserialize<UserSubscriptionData>(jsonResponse);
     }
+#endif
 
     async Task<string> IProcessingClient.ResetProcessing()
     {
-        return await RequestAsync(false);
+        return await RequestAsync();
     }
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.2.cs
     internal static async Task<VersionResponse?> GetVersionAsync()
     {
         return JsonHandler.Deserialize<VersionResponse>(await RequestAsync(false));
     }
+#endif
 
     internal static async Task SendLikeDislikeAsync(string ticketId, TicketLikeDislike reaction)
     {
-        await ComposeMessageAsync(string.Format(StringTable.cg(), ServiceContext.ServerUrl, ticketId),
-            JsonHandler.Serialize(reaction, ServiceContext.Config.JsonSetting.Unwrap() as JsonSerializerSettings));
+        await ComposeMessageAsync(string.Format(StringTable.cg(), baseUrl, ticketId),
+            JsonHandler.Serialize(reaction, JsonEncryption.GetJsonSettings()));
     }
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.2.cs
     async Task IProcessingClient.CloseSession(string apiKey)
     {
         await EndSessionAsync(apiKey);
     }
+#endif
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.3.cs
     async Task<UserSubscriptionData?> IProcessingClient.GetUserSubscription(string apiKey)
     {
         var jsonResponse = await SendAsync(StringTable.aAD(),
@@ -433,6 +448,7 @@ internal partial class ApiClient : IProcessingClient
 
         return JsonHandler.Deserialize<UserSubscriptionData>(jsonResponse);
     }
+#endif
 
     private async Task<string> ProcessChatAsync(string path, ElvoLia.Tickets.Ticket ticket, string apiKey, string prompt,
         ElvoLia.Tickets.ChatHistory? history = null)
@@ -440,29 +456,21 @@ internal partial class ApiClient : IProcessingClient
         return await ProcessChatWithHistoryAsync(path, ticket, apiKey, prompt, history);
     }
 
+    /// <summary>
+    /// Posts the ticket's prompt (PromptBuilder.SerializePrompt) to one of the ticket-data routes,
+    /// with apiKey as the step label.
+    /// </summary>
     private async Task<string> ProcessChatWithTicketDataAsync(string path, TicketProcessData processData, string apiKey,
         ElvoLia.Tickets.ChatHistory? history = null)
     {
-        if (processData.Payload is not null)
-        {
-            // Non-string crawler entries are turned to text and null ones are dropped; a missing
-            // crawlers field gives an empty array.
-            return await ProcessCrawlersAsync(path, processData.Payload.TI, processData.Ticket?.ID, processData.Type, processData.Payload.Data?["crawlers"]?
-                .Select(crawler => crawler?.ToString())
-                .Where(crawler => crawler is not null)
-                .Cast<string>()
-                .ToArray() ?? Array.Empty<string>(), processData.Payload.M, processData.Payload.KP, apiKey, history);
-        }
-
-        // Without a payload there is no ticket ID to send, so the request fails before any network
-        // call.
-        throw new UserErrorException(StringTable.aAg());
+        return await SendPromptAsync(processData.Ticket, baseUrl + path, apiKey, PromptBuilder.SerializePrompt(processData, history),
+            false, default);
     }
 
     private async Task<string> ProcessChatWithHistoryAsync(string path, ElvoLia.Tickets.Ticket ticket, string apiKey, string prompt,
         ElvoLia.Tickets.ChatHistory? history)
     {
-        var content = JsonHandler.Serialize(history, ServiceContext.JsonSettings);
+        var content = JsonHandler.Serialize(history, JsonEncryption.GetJsonSettings());
         var query = new Dictionary<string, string?>
         {
             ["ticketID"] = ticket.ID,
@@ -471,35 +479,31 @@ internal partial class ApiClient : IProcessingClient
             ["chatModel"] = prompt
         };
 
-        // A0 is added only when non-empty, so the server never receives an empty A0 parameter.
-        if (ticket.A0.Count > 0)
-        {
-            query["A0"] = string.Join(",", ticket.A0);
-        }
-
-        return await PostAsync(string.Format(StringTable.ME(), ServiceContext.Resolve(StringTable.MF()),
-                ServiceContext.Resolve(StringTable.MH()), ServiceContext.GetRoute()),
-            QueryBuilder.Build(query), ServiceContext.ApiKey, content);
+        return await PostAsync(baseUrl + path, QueryBuilder.Build(query), ticket.ID, content);
     }
 
-    async Task<string> IProcessingClient.SendRequest(Ticket ticket, LabelInfo query, string key)
+    Task<string> IProcessingClient.SendRequest(Ticket ticket, LabelInfo query, string key)
     {
-        return (await ProcessChatAsync(query.MH.Unwrap(), ticket,
-            key, ServiceContext.Options.Chat.ToString(), query.MS?.Unwrap() as ElvoLia.Tickets.ChatHistory)).RemoveThinkSafely()!;
+        var machine = new GenerateFromCQState { Builder = AsyncTaskMethodBuilder<string>.Create(), State = -1, Query = query, CacheKey = key };
+        machine.Builder.Start(ref machine);
+        return machine.Builder.Task;
     }
 
-    async Task<string> IProcessingClient.SendMessage(Ticket ticket, RevisionedKey message, string key)
+    Task<string> IProcessingClient.SendMessage(Ticket ticket, RevisionedKey message, string key)
     {
-        return (await ProcessChatAsync(message.Key(), ticket,
-            key, string.Empty, message.Mj.Unwrap() as ElvoLia.Tickets.ChatHistory)).RemoveThinkSafely()!;
+        var machine = new GenerateFromCRState { Builder = AsyncTaskMethodBuilder<string>.Create(), State = -1, Query = message, CacheKey = key };
+        machine.Builder.Start(ref machine);
+        return machine.Builder.Task;
     }
 
-    async Task<string> IProcessingClient.ContinueChat(Ticket ticket, string role, string sessionKey, ElvoLia.Tickets.ChatHistory? history)
+    Task<string> IProcessingClient.ContinueChat(Ticket ticket, string role, string sessionKey, ElvoLia.Tickets.ChatHistory? history)
     {
-        return (await ProcessChatAsync(role, ticket, string.Empty, sessionKey, history))
-               .RemoveThinkSafely()!;
+        var machine = new ChatRequestStateMachine { Builder = AsyncTaskMethodBuilder<string>.Create(), State = -1, Owner = this, Ticket = ticket, Role = role, SessionKey = sessionKey, History = history };
+        machine.Builder.Start(ref machine);
+        return machine.Builder.Task;
     }
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.3.cs
     async Task<string> IProcessingClient.CrawlPages(Ticket ticket, string prompt, string channel, int limit, List<CrawlerMessageData> messages)
     {
         return (await SendTypedAsync(new
@@ -508,49 +512,62 @@ internal partial class ApiClient : IProcessingClient
         }, MessageType.NotifyCrawler, prompt, channel))
             .RemoveThinkSafely()!;
     }
+#endif
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.3.cs
     async Task<string> IProcessingClient.ProcessTicket(TicketProcessData processData, string message, ElvoLia.Tickets.ChatHistory? history)
     {
         return (await ProcessChatRequestAsync(processData, message, history))
             .RemoveThinkSafely()!;
     }
+#endif
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.3.cs
     async Task<string> IProcessingClient.RunTicketWorkflow(TicketProcessData processData, string message, ElvoLia.Tickets.ChatHistory? history)
     {
         return await ProcessChatRequestAsync(processData, message, history);
     }
+#endif
 
-    async Task<string> IProcessingClient.ExecuteTicketStep(TicketProcessData processData, string message, ElvoLia.Tickets.ChatHistory? history)
+    Task<string> IProcessingClient.ExecuteTicketStep(TicketProcessData processData, string message, ElvoLia.Tickets.ChatHistory? history)
     {
-        return await ProcessChatRequestAsync(processData, message, history);
+        var machine = new ClassifyTicketState { Builder = AsyncTaskMethodBuilder<string>.Create(), State = -1, Owner = this, ProcessData = processData, ProcessKey = message, History = history };
+        machine.Builder.Start(ref machine);
+        return machine.Builder.Task;
     }
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.3.cs
     async Task<string> IProcessingClient.ApplyTicketChanges(TicketProcessData processData, string message, ElvoLia.Tickets.ChatHistory? history)
     {
         var result = await ProcessChatRequestAsync(processData, message, history);
         return result
             .RemoveThinkSafely()!;
     }
+#endif
 
-    async Task<string> IProcessingClient.ValidateTicket(TicketProcessData processData, string message, ElvoLia.Tickets.ChatHistory? history)
+    Task<string> IProcessingClient.ValidateTicket(TicketProcessData processData, string message, ElvoLia.Tickets.ChatHistory? history)
     {
-        var result = await ProcessChatRequestAsync(processData, message, history);
-        return result
-            .RemoveThinkSafely()!;
+        var machine = new ProcessInputState { Builder = AsyncTaskMethodBuilder<string>.Create(), State = -1, Owner = this, ProcessData = processData, RequestKey = message, History = history };
+        machine.Builder.Start(ref machine);
+        return machine.Builder.Task;
     }
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.3.cs
     async Task<PromptEvaluation> IProcessingClient.EvaluatePrompt(TicketProcessData processData, string message, ElvoLia.Tickets.ChatHistory? history)
     {
         var result = await ProcessChatRequestAsync(processData, message, history);
         return JsonHandler.Deserialize<PromptEvaluation>(result);
     }
+#endif
 
-    async Task<string> IProcessingClient.SummarizeTicket(TicketProcessData processData, string message, ElvoLia.Tickets.ChatHistory? history)
+    Task<string> IProcessingClient.SummarizeTicket(TicketProcessData processData, string message, ElvoLia.Tickets.ChatHistory? history)
     {
-        return (await ProcessChatRequestAsync(processData, message, history))
-            .RemoveThinkSafely()!;
+        var machine = new FormatRequestStateMachine { Builder = AsyncTaskMethodBuilder<string>.Create(), State = -1, Owner = this, ProcessData = processData, Identifier = message, History = history };
+        machine.Builder.Start(ref machine);
+        return machine.Builder.Task;
     }
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.3.cs
     async Task<AssetAnalysisBatchResponseDto?> IProcessingClient.AnalyzeAssetBatch(Ticket ticket,
         IReadOnlyList<AssetRawData> assets, string key,
         CancellationToken token)
@@ -562,7 +579,9 @@ internal partial class ApiClient : IProcessingClient
             : JsonHandler.Deserialize<AssetAnalysisBatchResponseDto>(await SendAnalysisAsync(AnalysisEndpoints.Uploader, assets,
                 ServiceContext.Options.Models.Analyse, key, StringTable.aAD(), true, token));
     }
+#endif
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.3.cs
     async Task<AssetAnalysisCheckResponseDto?> IProcessingClient.CheckAssetAnalysis(AssetAnalysisCheckRequestDto request,
         string key, CancellationToken token)
     {
@@ -573,23 +592,39 @@ internal partial class ApiClient : IProcessingClient
                     ServiceContext.Options),
                 AssetServices.Current.CheckerModel, key, StringTable.aAD(), true, token));
     }
+#endif
 
-    async Task<GeneratedMeshResponse?> IProcessingClient.GenerateMesh(Ticket ticket, MeshRequest request, string queryId)
+    Task<GeneratedMeshResponse> IProcessingClient.GenerateMesh(Ticket ticket, MeshRequest request, string queryId)
     {
-        return await GenerateMesh(ticket, request, queryId);
+        var machine = new GenerateMeshForTicketState { Builder = AsyncTaskMethodBuilder<GeneratedMeshResponse>.Create(), State = -1, Owner = this, Ticket = ticket, Request = request, AssetId = queryId };
+        machine.Builder.Start(ref machine);
+        return machine.Builder.Task;
     }
 
-    async Task<UnifiedDownloadPayload> IProcessingClient.DownloadUnifiedPayload(Ticket ticket, string prompt)
+    /// <summary>
+    /// The fields of the mesh request's state machine, whose steps stand in ApiClient.4.cs.
+    /// </summary>
+    private partial struct GenerateMeshForTicketState
     {
-        var result = await SendTypedAsync(new
-        {
-            ticketID = ticket.ID,
-            userPrompt = prompt
-        }, MessageType.Download);
-
-        return JsonHandler.Deserialize<UnifiedDownloadPayload>(result);
+        public int State;
+        public AsyncTaskMethodBuilder<GeneratedMeshResponse> Builder;
+        public ApiClient Owner;
+        public Ticket Ticket;
+        public MeshRequest Request;
+        public string AssetId;
+        private TaskAwaiter<GeneratedMeshResponse> meshAwaiter;
+        private TaskAwaiter<string> textAwaiter;
+        private string label;
     }
 
+    Task<UnifiedDownloadPayload> IProcessingClient.DownloadUnifiedPayload(Ticket ticket, string prompt)
+    {
+        var machine = new DownloadPayloadStateMachine { Builder = AsyncTaskMethodBuilder<UnifiedDownloadPayload>.Create(), State = -1, Owner = this, Ticket = ticket, Token = prompt };
+        machine.Builder.Start(ref machine);
+        return machine.Builder.Task;
+    }
+
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.5.cs
     async Task<UnifiedPlanSummaryResponsePayload> IProcessingClient.GetPlanSummary(Ticket ticket, string prompt)
     {
         var result = await SendTypedAsync(new
@@ -600,31 +635,39 @@ internal partial class ApiClient : IProcessingClient
 
         return JsonHandler.Deserialize<UnifiedPlanSummaryResponsePayload>(result);
     }
+#endif
 
-    async Task<string> IProcessingClient.RefineTicket(TicketProcessData processData, string message, ElvoLia.Tickets.ChatHistory? history)
+    Task<string> IProcessingClient.RefineTicket(TicketProcessData processData, string message, ElvoLia.Tickets.ChatHistory? history)
     {
-        return (await ProcessChatRequestAsync(processData, message, history))
-            .RemoveThinkSafely()!;
+        var machine = new LogResultStateMachine { Builder = AsyncTaskMethodBuilder<string>.Create(), State = -1, Owner = this, ProcessData = processData, Identifier = message, History = history };
+        machine.Builder.Start(ref machine);
+        return machine.Builder.Task;
     }
 
-    async Task<string> IProcessingClient.EvaluateUnifiedInput(Ticket ticket, UnifiedEvaluatorInputDto input, string key,
+    Task<string> IProcessingClient.EvaluateUnifiedInput(Ticket ticket, UnifiedEvaluatorInputDto input, string key,
         CancellationToken token)
     {
-        return await SendPromptAsync(ticket, key, StringTable.Sj(), input, true, token);
+        var machine = new EvaluatePromptStateMachine { Builder = AsyncTaskMethodBuilder<string>.Create(), State = -1, InputData = input, Ticket = ticket, Key = key, Cancellation = token };
+        machine.Builder.Start(ref machine);
+        return machine.Builder.Task;
     }
 
-    async Task<string> IProcessingClient.FinalizeTicket(TicketProcessData processData, string message,
+    Task<string> IProcessingClient.FinalizeTicket(TicketProcessData processData, string message,
         ElvoLia.Tickets.ChatHistory? history)
     {
-        return (await ProcessChatRequestAsync(processData, message, history))
-            .RemoveThinkSafely()!;
+        var machine = new ExplainState { Builder = AsyncTaskMethodBuilder<string>.Create(), State = -1, Owner = this, ProcessData = processData, RequestKey = message, History = history };
+        machine.Builder.Start(ref machine);
+        return machine.Builder.Task;
     }
 
-    async Task<string> IProcessingClient.QueryTicketResult(Ticket ticket, string prompt, string view, string context)
+    Task<string> IProcessingClient.QueryTicketResult(Ticket ticket, string prompt, string view, string context)
     {
-        return await ProcessMessagesAsync(AssetServices.Current.TexturePath, prompt, view, context);
+        var machine = new GenerateTextureStateMachine { Builder = AsyncTaskMethodBuilder<string>.Create(), State = -1, Description = prompt, View = view, Ticket = ticket, Context = context };
+        machine.Builder.Start(ref machine);
+        return machine.Builder.Task;
     }
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.5.cs
     private static async Task<string> ComposeMessageAsync(string url, object body)
     {
         return await PostContentAsync(url,
@@ -632,7 +675,9 @@ internal partial class ApiClient : IProcessingClient
                     ServiceContext.Config.JsonSetting?.Unwrap() as JsonSerializerSettings),
                 Encoding.UTF8, StringTable.yA()));
     }
+#endif
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.5.cs
     private static async Task<string> ComposeMessageWithRetryAsync(string url, object body, int attempt)
     {
         return await PostContentAsync(url,
@@ -641,7 +686,9 @@ internal partial class ApiClient : IProcessingClient
                 Encoding.UTF8, StringTable.yA()),
             attempt);
     }
+#endif
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.5.cs
     private static async Task<string> PostMultipartAsync(string url, MultipartFormDataContent content,
         CancellationToken token = default)
     {
@@ -650,6 +697,7 @@ internal partial class ApiClient : IProcessingClient
         var response = await httpClient.PostAsync($"{url}&{ServiceContext.Config.AppFlag}", content, token);
         return await ReadResponseAsync(response);
     }
+#endif
 
     /// <summary>
     /// Copies the shared client's default headers at creation time; headers changed later on the
@@ -688,6 +736,7 @@ internal partial class ApiClient : IProcessingClient
         return httpClient;
     }
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.2.cs
     private static async Task<string> UnwrapTextAsync(string url)
     {
         // Headers are read first and the body is read after; both the client and the response are
@@ -700,7 +749,9 @@ internal partial class ApiClient : IProcessingClient
             }
         }
     }
+#endif
 
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.2.cs
     private async Task<string> ProcessMessagesAsync(string filePath, string prompt, string ticketId, string model)
     {
         // Reads the whole file into memory; a missing path throws before anything is sent.
@@ -734,6 +785,7 @@ internal partial class ApiClient : IProcessingClient
         return await PostMultipartAsync($"{ServiceContext.Config?.Web?.Unwrap()}{StringTable.aAw()}{ServiceContext.Config.AppFlag}",
             content);
     }
+#endif
 
     /// <summary>
     /// Tries the parsed URI path first so a query string is not taken as the extension. A relative

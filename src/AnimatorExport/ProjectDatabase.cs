@@ -221,7 +221,7 @@ namespace AnimatorExport
 		{
 			// Returns true when both settings checks pass; otherwise falls back to the flag set
 			// through SetDirty.
-			if (GlobalState.Settings().DataFolder() && GlobalState.Settings().IsReady())
+			if (GlobalState.Settings.InspectDatabaseMode && GlobalState.Settings.DevMode)
 			{
 				return true;
 			}

@@ -22,7 +22,7 @@ using Localization;
 
 namespace AnimatorExport;
 
-internal class TicketProcessor : ITicketListener
+internal class PlanningTicketProcessor : ITicketListener
 {
 	private readonly IProcessingClient processingClient;
 
@@ -32,7 +32,7 @@ internal class TicketProcessor : ITicketListener
 
 	private readonly CancellationRegistry cancellationRegistry;
 
-	internal TicketProcessor(IProcessingClient client, IProjectSession session, CancellationRegistry registry)
+	internal PlanningTicketProcessor(IProcessingClient client, IProjectSession session, CancellationRegistry registry)
 	{
 		processingClient = client;
 		projectSession = session;

@@ -71,7 +71,7 @@ namespace AnimatorExport
             errorHandler = new TicketErrorHandler(projectSession);
         }
         /// <summary>
-        /// Only AWAITING and IN_EVALUATION tickets start work; every other status, UNFINISHED
+        /// Only IN_PROGRESS and IN_EVALUATION tickets start work; every other status, UNFINISHED
         /// included, is ignored.
         /// </summary>
         void ITicketListener.OnTicketUpdated(Ticket ticket)
@@ -80,7 +80,7 @@ namespace AnimatorExport
             {
                 return;
             }
-            if (ticket.Status != TicketStatus.AWAITING && ticket.Status != TicketStatus.IN_EVALUATION)
+            if (ticket.Status != TicketStatus.IN_PROGRESS && ticket.Status != TicketStatus.IN_EVALUATION)
             {
                 return;
             }

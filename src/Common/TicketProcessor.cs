@@ -55,7 +55,7 @@ namespace Common
                     // evaluation, and nothing is restarted for them.
                     ticketItemProvider.OnTicketUpdated(ticket);
                 }
-                else if (ticket.Status == TicketStatus.None)
+                else if (ticket.Status == TicketStatus.IN_PROGRESS)
                 {
                     // Canceled tickets are skipped before their context is inspected, so they
                     // never get an indexing task and the listener is not notified.

@@ -197,4 +197,20 @@ namespace ElvoLia
         [SerializeField]
         public JToken Data;
     }
+
+    [Serializable]
+    public class UnifiedBuilderFileContextGroupDto
+    {
+        [JsonProperty("id")]
+        [SerializeField]
+        public string Id;
+
+        [JsonProperty("name")]
+        [SerializeField]
+        public string Name;
+
+        [JsonProperty("data")]
+        [SerializeField]
+        public string Data;
+    }
 }

@@ -50,7 +50,7 @@ namespace TicketProcessing
 		/// </summary>
 		private static bool IsPartOfHistory(Ticket ticket)
 		{
-			if (ticket.Status == TicketStatus.SENT)
+			if (ticket.Status == TicketStatus.IN_PROGRESS)
 			{
 				return false;
 			}
@@ -59,9 +59,9 @@ namespace TicketProcessing
 				return true;
 			}
 			TicketMessageSourceData ticketSourceData = ticket.ticketSourceData;
-			// A ticket without source data counts as remote here and is excluded, but
+			// A ticket without source data counts as undefined here and is excluded, but
 			// ToQuestionAndAnswer treats the same case as a user message.
-			TicketMessageSource ticketMessageSource = ((ticketSourceData != null) ? ticketSourceData.messageSource : TicketMessageSource.Remote);
+			TicketMessageSource ticketMessageSource = ((ticketSourceData != null) ? ticketSourceData.messageSource : TicketMessageSource.Undefined);
 			return ticketMessageSource == TicketMessageSource.User || ticketMessageSource == TicketMessageSource.Assistant;
 		}
 

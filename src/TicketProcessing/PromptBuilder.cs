@@ -47,8 +47,8 @@ namespace TicketProcessing
                 : promptEvaluationRaw.Trim();
             // Settings are read twice, so the flag and the log line could disagree if the setting
             // changes between the two reads.
-            var forceExecutionMode = GlobalState.Settings().IsModActive() ? WebDtoNames.ForceExecutionMode : null;
-            if(GlobalState.Settings().IsModActive()) Logger.LogDetail(WebDtoNames.RequestedToForceExecutionModeOnCore);
+            var forceExecutionMode = GlobalState.Settings.ForceFullMode ? WebDtoNames.ForceExecutionMode : null;
+            if(GlobalState.Settings.ForceFullMode) Logger.LogDetail(WebDtoNames.RequestedToForceExecutionModeOnCore);
          
             return new UnifiedBuilderInputDto
             {

@@ -63,14 +63,14 @@ internal static class ResponseTextExtractor
 	}
 
 	/// <summary>
-	/// CREATE needs BUILD mode, the create intent matched case-insensitively, and confidence of at
+	/// CREATE needs CREATE mode, the create intent matched case-insensitively, and confidence of at
 	/// least 15; e.g. confidence 14 falls back to CHAT. Anything else is CHAT.
 	/// </summary>
 	internal static TicketprocessingMode ResolveProcessingMode(PromptCategorizationData categorization, TicketprocessingMode mode)
 	{
 		string text = categorization?.Intent?.Trim() ?? string.Empty;
 		int num = categorization?.Confidence ?? 0;
-		if (mode == TicketprocessingMode.BUILD && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase) && num >= 15)
+		if (mode == TicketprocessingMode.CREATE && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase) && num >= 15)
 		{
 			return TicketprocessingMode.CREATE;
 		}
@@ -85,12 +85,12 @@ internal static class ResponseTextExtractor
 	{
 		string text = categorization?.Intent?.Trim() ?? string.Empty;
 		int num = categorization?.Confidence ?? 0;
-		if (mode == TicketprocessingMode.BUILD && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase) && num >= 15)
+		if (mode == TicketprocessingMode.CREATE && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase) && num >= 15)
 		{
 			return string.Format(StringTable.CreateModeMessageFormat(), (object)num, (object)15);
 		}
 		// Reached only when the intent is create but confidence is below 15.
-		if (mode == TicketprocessingMode.BUILD && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase))
+		if (mode == TicketprocessingMode.CREATE && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase))
 		{
 			return string.Format(StringTable.LowConfidenceMessageFormat(), (object)num, (object)15);
 		}

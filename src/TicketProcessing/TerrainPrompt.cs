@@ -9,8 +9,8 @@ namespace TicketProcessing
 
         internal static string BuildTerrainPrompt(string prompt)
         {
-            // With setting A off, the prompt passes through unchanged.
-            if (!GlobalState.Settings().A())
+            // Outside dev mode the prompt passes through unchanged.
+            if (!GlobalState.Settings.DevMode)
             {
                 return prompt;
             }
@@ -29,7 +29,7 @@ namespace TicketProcessing
 
         internal static string FallbackTerrainPrompt(string prompt)
         {
-            if (!GlobalState.Settings().A())
+            if (!GlobalState.Settings.DevMode)
             {
                 return prompt;
             }

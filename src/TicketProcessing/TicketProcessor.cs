@@ -169,15 +169,15 @@ namespace TicketProcessing
 					// local ticket when the session has none.
 					var latest = _projectSession.FindTicket(ticketProcessData.Ticket.ID) ?? ticketProcessData.Ticket;
 
-					if (latest.Status == TicketStatus.PENDING || latest.TicketDisplayData?.WasCanceled == true)
+					if (latest.Status == TicketStatus.IN_PROGRESS || latest.TicketDisplayData?.WasCanceled == true)
 					{
 						latest.TicketDisplayData ??= new TicketDisplayData();
 						latest.TicketDisplayData.WasCanceled = true;
 						latest.UserInputRequestsLocked = true;
 
-						// Only a PENDING ticket is moved to DONE; any other status is left as it
+						// Only an IN_PROGRESS ticket is moved to DONE; any other status is left as it
 						// stands.
-						if (latest.Status == TicketStatus.PENDING)
+						if (latest.Status == TicketStatus.IN_PROGRESS)
 							latest.Status = TicketStatus.DONE;
 
 						_projectSession.AddTicket(latest);

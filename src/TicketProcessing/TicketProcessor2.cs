@@ -162,10 +162,10 @@ namespace TicketProcessing
                 #region finish parsing
 
                             await BuildActionsAsync(ticketProcessData);
-                            // Only a ticket still in PROCESSING is moved on. If it has no actions
+                            // Only a ticket still IN_PROGRESS is moved on. If it has no actions
                             // it becomes DONE, otherwise UNFINISHED, which marks it as having
                             // actions left to run.
-                            if (ticket.Status == ElvoLia.Tickets.TicketStatus.PROCESSING)
+                            if (ticket.Status == ElvoLia.Tickets.TicketStatus.IN_PROGRESS)
                             {
                                 await TicketProcessor4.ProcessAsync(
                                     Task.CompletedTask,
@@ -220,7 +220,7 @@ namespace TicketProcessing
                     session.SetSubscription(subscription);
 
                     // Auto-run needs both the global setting and the session setting to be on.
-                    bool autoRun = GlobalState.Settings().F()
+                    bool autoRun = GlobalState.Settings.IncludeEvaluationAndAutorun
                                    && session.GetSettings().AutomaticRun;
 
                     // Without auto-run an UNFINISHED ticket is marked done here, so no ticket is

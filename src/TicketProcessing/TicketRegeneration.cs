@@ -23,7 +23,7 @@ namespace TicketProcessing
         internal static void RegenerateTicket()
         {
             // RegenerateAll leaves the stored state untouched.
-            TicketRegenerationMode mode = GlobalState.Settings().B();
+            TicketRegenerationMode mode = GlobalState.Settings.RegenerationMode;
             if (mode == TicketRegenerationMode.RegenerateAll)
             {
                 return;

@@ -489,7 +489,7 @@ namespace TicketProcessing
                         var resolvedSettings = new ObjectSettings
                         {
                             Name = resolvedGameObject.name,
-                            Active = resolvedGameObject.activeSelf ? BooleanSetState.ON : BooleanSetState.OFF
+                            Active = resolvedGameObject.activeSelf ? BooleanSetState.True : BooleanSetState.False
                         };
 
                         resolvedTargetAction = new ObjectModificationExe(

@@ -238,8 +238,8 @@ namespace ElvoLia.UI {
             _lastTime = EditorApplication.timeSinceStartup;
             EditorApplication.update += OnEditorUpdate;
 
-            if(GlobalState.IsReady()){
-                Logger.LogDetail(StringTable.Ny() + GlobalState.StatusMessage());
+            if(GlobalState.IsReady){
+                Logger.LogDetail(StringTable.Ny() + GlobalState.StatusMessage);
             }
         }
 
@@ -467,7 +467,7 @@ namespace ElvoLia.UI {
             // Clears every handler first, so recreating the GUI does not leave duplicate
             // subscriptions from an earlier instance.
             TicketEvents.ClearAllHandlers();
-            if(GlobalState.Settings().A()){
+            if(GlobalState.Settings.DevMode){
                 Logger.LogUnityError(StringTable.nD() + GlobalState.Text08 + StringTable.nd());
             }
 
@@ -502,7 +502,7 @@ namespace ElvoLia.UI {
             LoadState();
 
             // just open profile popup if there's no credentials
-            if (string.IsNullOrEmpty(_database.GetLocale()) && (!GlobalState.Settings().D() || !GlobalState.Settings().A())) {
+            if (string.IsNullOrEmpty(_database.GetLocale()) && (!GlobalState.Settings.NoAuthenticationMode || !GlobalState.Settings.DevMode)) {
                 OpenProfilePopup();
             }
 
@@ -514,7 +514,7 @@ namespace ElvoLia.UI {
                 return;
             }
 
-            if (GlobalState.Settings().D() && GlobalState.Settings().A()) {
+            if (GlobalState.Settings.NoAuthenticationMode && GlobalState.Settings.DevMode) {
                 return;
             }
 
@@ -625,7 +625,7 @@ namespace ElvoLia.UI {
         private void SetUpGenerativeServices(AssetPathManager fileUtils) {
             _generativeService = CreateGenerativeService(_database, fileUtils);
             _UISynchronizer = new ApiKeySynchronizer(_database);
-            _ticketProcessingService = new TicketProcessor2(_generativeService, _database, this);
+            _ticketProcessingService = new AnimatorExport.TicketProcessor2(_generativeService, _database, this);
         }
 
         internal void ReinitializeConfigBoundServices() {
@@ -655,7 +655,7 @@ namespace ElvoLia.UI {
 
             // Stored tickets are handed to processing after they are displayed, so any status
             // updates find their elements already in the log.
-            TicketProcessor.ProcessTickets(tickets, _ticketProcessingService);
+            Common.TicketProcessor.ProcessTickets(tickets, _ticketProcessingService);
         }
 
         /// <summary>
@@ -709,8 +709,8 @@ namespace ElvoLia.UI {
             TicketprocessingMode processingMode =
                 processingModeOverride
                 ?? (mode == NimbleEditorMode.ChatMode
-                    ? TicketprocessingMode.Fast
-                    : TicketprocessingMode.Pro);
+                    ? TicketprocessingMode.CHAT
+                    : TicketprocessingMode.CREATE);
             Ticket ticket = SubmitTicket(rawPrompt, processingMode, TicketMessageSource.User, ticketReferences, clearReferences);
             Logger.ResetLog();
 

@@ -399,8 +399,8 @@ namespace ElvoLia.UI
 
         private void UpdateStreamedText(float deltaTime)
         {
-            // The timer text is rewritten every frame only while the ticket is NOT_STARTED.
-            if (_ticket.Status == TicketStatus.NOT_STARTED)
+            // The timer text is rewritten every frame only while the ticket is IN_PROGRESS.
+            if (_ticket.Status == TicketStatus.IN_PROGRESS)
             {
                 _workStatusStatement.text = string.Format(StringTable.WorkingStatusFormat(), (int)_totalWorkingTime);
             }
@@ -525,7 +525,7 @@ namespace ElvoLia.UI
 
         private bool IsDraftCollectionTicket()
         {
-            if (_ticket.processingMode != TicketprocessingMode.DEFAULT)
+            if (_ticket.processingMode != TicketprocessingMode.CREATE)
             {
                 return false;
             }

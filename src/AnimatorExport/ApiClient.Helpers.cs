@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using ElvoLia;
+using ElvoLia.Tickets;
+using Localization;
+using Newtonsoft.Json;
+
+namespace AnimatorExport
+{
+    /// <summary>
+    /// The request helpers that the other parts of ApiClient call.
+    /// </summary>
+    internal partial class ApiClient
+    {
+        /// <summary>
+        /// POSTs a step's body to url: a string body is sent as it is (already JSON), anything else
+        /// is serialized. The headers are those of the signed POST: the ticket ID, the session ID
+        /// when there is one, the step label in key, and the HMAC over the exact body sent. A
+        /// long-running request goes through a client with no timeout.
+        /// </summary>
+        private static async Task<string> SendPromptAsync(Ticket ticket, string url, string key, object body, bool longRunning,
+            CancellationToken cancellationToken)
+        {
+            var json = body as string ?? JsonConvert.SerializeObject(body, JsonEncryption.GetJsonSettings());
+            using var request = new HttpRequestMessage
+            {
+                RequestUri = new Uri(url),
+                Method = HttpMethod.Post,
+                Content = new StringContent(json, Encoding.UTF8, StringTable.GetString3075()),
+            };
+            request.Headers.Add(StringTable.GetApiKeyHeaderName(), ticket.ID);
+            if (!string.IsNullOrWhiteSpace(ticket.SessionID))
+            {
+                request.Headers.Add(StringTable.GetSessionHeaderName(), ticket.SessionID);
+            }
+            request.Headers.Add(StringTable.GetClientVersionHeaderName(), key);
+            request.Headers.Add(StringTable.GetSignatureHeaderName(), ComputeHmacSignature(json, TicketProcessing.GlobalState.Text09));
+            using var client = longRunning ? CreateDefaultHttpClient() : null;
+            using var response = await (client ?? httpClient).SendAsync(request, cancellationToken);
+            return await ReadResponseAsync(response);
+        }
+
+        /// <summary>
+        /// POSTs a JSON text to url with the query appended, the ticket ID header carrying id.
+        /// </summary>
+        private static async Task<string> PostAsync(string url, string query, string id, string content,
+            CancellationToken cancellationToken = default)
+        {
+            using var request = new HttpRequestMessage
+            {
+                RequestUri = new Uri(url + query),
+                Method = HttpMethod.Post,
+                Content = new StringContent(content ?? string.Empty, Encoding.UTF8, StringTable.GetString3075()),
+            };
+            if (!string.IsNullOrWhiteSpace(id))
+            {
+                request.Headers.Add(StringTable.GetApiKeyHeaderName(), id);
+            }
+            using var response = await httpClient.SendAsync(request, cancellationToken);
+            return await ReadResponseAsync(response);
+        }
+
+        /// <summary>
+        /// The body of a successful response; a failure maps to the typed exceptions as in the
+        /// other requests: 403 with the version marker, 403, 400, 402, and any other status.
+        /// </summary>
+        private static async Task<string> ReadResponseAsync(HttpResponseMessage response)
+        {
+            var body = await response.Content.ReadAsStringAsync();
+            if (response.IsSuccessStatusCode)
+            {
+                return body;
+            }
+            var message = string.Format(StringTable.GetHttpErrorFormat(), response.StatusCode, body);
+            switch (response.StatusCode)
+            {
+                case HttpStatusCode.Forbidden when body.Contains(StringTable.GetVersionErrorMarker()):
+                    throw new InvalidVersionException(message);
+                case HttpStatusCode.Forbidden:
+                    throw new InvalidAPIKeyException(message);
+                case HttpStatusCode.BadRequest:
+                    throw new BadRequestException(message);
+                case HttpStatusCode.PaymentRequired:
+                    throw new PaymentRequiredException(message);
+                default:
+                    throw new Exception(message);
+            }
+        }
+    }
+
+    /// <summary>
+    /// JSON in and out for the client, with the given settings.
+    /// </summary>
+    internal static class JsonHandler
+    {
+        internal static string Serialize(object value, JsonSerializerSettings settings)
+        {
+            return JsonConvert.SerializeObject(value, settings);
+        }
+
+        internal static T Deserialize<T>(string json)
+        {
+            return JsonConvert.DeserializeObject<T>(json);
+        }
+    }
+
+    /// <summary>
+    /// Builds a URL query string ("?a=1&amp;b=2") from the pairs whose value is not null.
+    /// </summary>
+    internal static class QueryBuilder
+    {
+        internal static string Build(Dictionary<string, string> query)
+        {
+            var pairs = query.Where(pair => pair.Value != null)
+                .Select(pair => Uri.EscapeDataString(pair.Key) + "=" + Uri.EscapeDataString(pair.Value));
+            return "?" + string.Join("&", pairs);
+        }
+    }
+}
