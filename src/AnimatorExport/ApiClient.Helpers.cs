@@ -6,10 +6,13 @@ using System.Net.Http;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using App.Config;
 using ElvoLia;
+using ElvoLia.Interactors.Commands;
 using ElvoLia.Tickets;
 using Localization;
 using Newtonsoft.Json;
+using TicketProcessing;
 
 namespace AnimatorExport
 {
@@ -44,6 +47,49 @@ namespace AnimatorExport
             using var client = longRunning ? CreateDefaultHttpClient() : null;
             using var response = await (client ?? httpClient).SendAsync(request, cancellationToken);
             return await ReadResponseAsync(response);
+        }
+
+        /// <summary>
+        /// Handles the events of a ticket's pushed-command stream: each event's data is a command
+        /// envelope; the command is built by PushedCommandFactory, run against the ticket, and its
+        /// result (or, when it could not run, its error) is posted back under the command's index.
+        /// A failure is logged and the stream goes on with the next event.
+        /// </summary>
+        private sealed class FetchContext
+        {
+            internal TicketProcessData TicketData;
+
+            internal async Task ProcessTicket(ServerEventReader.ServerEvent serverEvent, CancellationToken cancellationToken)
+            {
+                try
+                {
+                    var envelope = JsonConvert.DeserializeObject<PushedCommandEnvelope>(serverEvent.GetData());
+                    var command = PushedCommandFactory.CreateFromType(envelope.Type, envelope.Payload?.ToString(Formatting.None), envelope.Index);
+                    var processed = command is IAsyncResultProvider<object> asyncCommand
+                        ? await asyncCommand.ProcessAsync(TicketData)
+                        : command.CanProcess(TicketData);
+                    var payload = processed ? CreateResultPayload(command.GetResult()) : CreateErrorPayload(command.GetName());
+                    await SendGenericRequestAsync(TicketData.Ticket.ID, TicketData.Ticket.SessionID, envelope.Index, payload, cancellationToken);
+                }
+                catch (Exception exception) when (!(exception is OperationCanceledException))
+                {
+                    Logger.LogDetail(StringTable.aDj() + exception.Message);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The login poll: waits, through the GET that retries while the backend answers 429, for
+        /// the API key issued to the login session; the session id goes into the query and the
+        /// ticket-id header.
+        /// </summary>
+        internal static Task<string> QueryAsync(string sessionId)
+        {
+            if (string.IsNullOrWhiteSpace(baseUrl))
+            {
+                ResetProcessing();
+            }
+            return ProcessMessagesAsync(baseUrl + StringTable.LoginSessionQuery() + sessionId, sessionId, null, StringTable.aDI());
         }
 
         /// <summary>

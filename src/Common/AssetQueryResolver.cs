@@ -28,7 +28,7 @@ internal static class AssetQueryResolver
 
         var searchText = new LabelInfo(ass.QueryDescription, ass.AssetType, ass.IsCharacter, 1);
         // A fresh GUID per request keeps each search identifier distinct.
-        var s = await data.GenerativeService.SearchModels(data.Ticket, searchText,
+        var s = await data.GenerativeService.SendRequest(data.Ticket, searchText,
             string.Format(StringTable.aAv(), Guid.NewGuid()));
 
         var assets = AssetSearchParser.ParseAssetSearch(s);
@@ -71,7 +71,7 @@ internal static class AssetQueryResolver
 
         var searchType = ass.RequestedTextureSearchType;
         var st = new RevisionedKey(ass.QueryDescription, searchType, 1);
-        var s = await data.GenerativeService.SearchTextures(data.Ticket, st,
+        var s = await data.GenerativeService.SendMessage(data.Ticket, st,
             string.Format(StringTable.aAx(), Guid.NewGuid()));
         
         // Checked after the search so a cancelled ticket leaves the asset untouched.

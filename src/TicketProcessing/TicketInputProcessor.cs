@@ -125,7 +125,7 @@ namespace TicketProcessing
 					continue;
 				}
 				LabelInfo asset = new LabelInfo(request.targetDescription, StringTable.ca(), request.targetIsCharacter, 4);
-				string rawResponse = await data.GenerativeService.A(data.Ticket, asset, string.Format(StringTable.aAa(), i));
+				string rawResponse = await data.GenerativeService.SendRequest(data.Ticket, asset, string.Format(StringTable.aAa(), i));
 				// At most four candidates are kept per request, matching the 4 passed to
 				// LabelInfo.
 				request.optionReferenceURLs = AssetSearchParser.ParseAssetSearch(rawResponse).Take(4).ToList();

@@ -222,7 +222,7 @@ namespace ElvoLia.Assets
                 var generationNonce = string.Format("BP001-{0}", Guid.NewGuid());
 
                 var generatedAsset =
-                    await data.GenerativeService.GenerateRequired(data.Ticket, this, generationNonce);
+                    await data.GenerativeService.FetchAssetData(data.Ticket, this, generationNonce);
                 // Assigned before the byte check, so a failed generation still replaces any
                 // earlier raw data with the empty result.
                 AssetRawData = generatedAsset;
