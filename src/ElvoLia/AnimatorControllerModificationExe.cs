@@ -347,7 +347,7 @@ namespace ElvoLia
             // step at once. For example, indices {12, 15} undo back to 12.
             if (UndoGroupIndices is { Count: > 0 })
             {
-                ObjectUtility.UndoRecordings(UndoGroupIndices.Min());
+                ObjectUtility.RevokeUndo(UndoGroupIndices.Min());
             }
             
             // The indices are cleared after undoing, so a second call does nothing.

@@ -13,6 +13,17 @@ namespace Execution
     internal static class GameObjectLocator
     {
         /// <summary>
+        /// Raised when a modification recorded or reverted undo groups, so the views of the
+        /// actions refresh.
+        /// </summary>
+        internal static event Action RecordedUndoGroupsChanged;
+
+        internal static void RaiseRecordedUndoGroupsChanged()
+        {
+            RecordedUndoGroupsChanged?.Invoke();
+        }
+
+        /// <summary>
         /// The object at the id's index, or null when the id is missing, the slot is absent or the
         /// object was destroyed. With latestWins the last occurrence of the id counts (the existing
         /// list, where a later registration replaces an earlier one), otherwise the first.

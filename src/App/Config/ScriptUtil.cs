@@ -315,7 +315,7 @@ namespace App.Config
                 {
                     if (isDirty)
                     {
-                        ObjectUtility.SetDirty(script, false);
+                        ObjectUtility.MarkDirty(script, false);
                     }
 
                     return isDirty;
@@ -330,7 +330,7 @@ namespace App.Config
                      
                         if (wasDirty)
                         {
-                            ObjectUtility.SetDirty(script, false);
+                            ObjectUtility.MarkDirty(script, false);
                         }
 
                         return wasDirty;
@@ -349,21 +349,21 @@ namespace App.Config
                     case ResolveMode.ObjectReference:
                         if((isDirty = SetAssetMember(ticket, memberContext, setup.scriptName, setup.memberPath, setup.memberValue)))
                         {
-                            ObjectUtility.SetDirty(script, false);
+                            ObjectUtility.MarkDirty(script, false);
                         }
                         break;
 
                     case ResolveMode.PlainValue:
                         if ((isDirty = SetLiteralMember(memberContext, setup.scriptName, setup.memberPath, setup.memberValue)))
                         {
-                            ObjectUtility.SetDirty(script, false);
+                            ObjectUtility.MarkDirty(script, false);
                         }
                         break;
 
                     case ResolveMode.ComponentValue:
                         if ((isDirty = SetGameObjectOrComponent(ticket, gameObject, memberContext, setup.scriptName, setup.memberPath, setup.memberValue)))
                         {
-                            ObjectUtility.SetDirty(script, false);
+                            ObjectUtility.MarkDirty(script, false);
                         }
                         break;
 
@@ -372,7 +372,7 @@ namespace App.Config
 
                         if (isDirty)
                         {
-                            ObjectUtility.SetDirty(script, false);
+                            ObjectUtility.MarkDirty(script, false);
                         }
                         break;
                     

@@ -136,6 +136,11 @@ namespace UnityEditor
             return path.EndsWith(".prefab", System.StringComparison.OrdinalIgnoreCase) ? PrefabAssetType.Regular : PrefabAssetType.NotAPrefab;
         }
 
+        /// <summary>Unity keeps the instance's changed values as overrides; the stand-in's instances hold their values themselves.</summary>
+        public static void RecordPrefabInstancePropertyModifications(Object targetObject)
+        {
+        }
+
         public static bool IsAddedComponentOverride(Object component)
         {
             return component is Component c && IsPartOfPrefabInstance(c) && !FromPrefab.TryGetValue(c, out _);
