@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using System.Linq;
+using App.AssetPaths;
+using App.Config;
+using ElvoLia.Interactors.Commands;
+using ElvoLia.Tickets;
+using UnityEditor;
+using UnityEngine;
+using Xunit;
+
+namespace ElvoLia.Tests
+{
+    /// <summary>
+    /// A ticket's answers, the object registry's bindings and the file undo that restores them,
+    /// run on the editor stand-in with a fresh project folder.
+    /// </summary>
+    [Collection("Unity editor")]
+    public class TicketStoreTests
+    {
+        private static readonly string Project = Path.Combine(Path.GetTempPath(), "elvolia-store-" + Guid.NewGuid().ToString("N"));
+
+        static TicketStoreTests()
+        {
+            string plugin = Path.Combine(Project, "Plugin");
+            Directory.CreateDirectory(plugin);
+            EditorApplication.StartEditor(Project, plugin, "com.example.plugin");
+        }
+
+        private static Ticket NewTicket(string name)
+        {
+            var ticket = new Ticket(string.Empty, "prompt", new ObjectContextGroup(), new ObjectContextGroup(), new FileContextGroup(), string.Empty, null, null, new NimbleRegistry());
+            ticket.Name = name;
+            return ticket;
+        }
+
+        [Fact]
+        public void AnswersReplaceTheirKindAndTicketCopiesKeepTheirOwn()
+        {
+            Ticket ticket = NewTicket("answers");
+
+            Assert.True(ticket.AddResponse("plan", TextResponseType.PRELIMINARY, "plan mode"));
+            Assert.False(ticket.AddResponse("plan", TextResponseType.PRELIMINARY, "plan mode"));
+            Assert.True(ticket.AddResponse("better plan", TextResponseType.PRELIMINARY, "plan mode"));
+            Assert.True(ticket.AddResponse("done", TextResponseType.FINAL));
+
+            Assert.Equal(new[] { "better plan", "done" }, ticket.NonEmptyAnswers.Select(a => a.Content));
+            Assert.Equal("done", ticket.LatestAnswerContent);
+
+            Ticket copy = new Ticket(ticket);
+            copy.AddResponse("more", TextResponseType.CHAT);
+            Assert.Equal(2, ticket.NonEmptyAnswers.Count);
+            Assert.Equal(3, copy.NonEmptyAnswers.Count);
+        }
+
+        [Fact]
+        public void FileUndoDeletesCreatedPrefabsAndRestoresTheEarliestBinding()
+        {
+            var registry = new NimbleRegistry();
+            var crate = new GameObject("Crate");
+            var other = new GameObject("Other");
+            string id = registry.GameObjectRegistry.RegisterExistingObject(crate);
+            var undo = new FileUndoManager();
+
+            undo.RegisterTarget(id, registry.GameObjectRegistry);
+            registry.GameObjectRegistry.RemoveBindingsById(id);
+            registry.GameObjectRegistry.RegisterExistingObject(other, id);
+            undo.RegisterTarget(id, registry.GameObjectRegistry);
+
+            const string prefabPath = "Assets/Crate.prefab";
+            PrefabUtility.SaveAsPrefabAsset(crate, prefabPath);
+            undo.AddCreatedAssetPath(id, prefabPath);
+
+            undo.Revert(registry, new AssetPathManager(PathProvider.GetRootPath()));
+
+            Assert.Null(AssetDatabase.LoadAssetAtPath<GameObject>(prefabPath));
+            Assert.False(File.Exists(Path.Combine(Project, prefabPath)));
+            Assert.Same(crate, registry.GameObjectRegistry.FindObjectById(id));
+        }
+    }
+}
