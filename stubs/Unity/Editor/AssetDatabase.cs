@@ -147,9 +147,10 @@ namespace UnityEditor
                 Assets.Remove(path);
             }
             string full = FullPath(path);
-            if (!File.Exists(full))
-                return null;
-            Object main = ReadFile(full);
+            // A folder loads as a plain object, as Unity's folder assets do.
+            Object main = Directory.Exists(full) ? new FileAsset(string.Empty, new byte[0]) { name = Path.GetFileName(full) }
+                : File.Exists(full) ? ReadFile(full)
+                : null;
             if (main == null)
                 return null;
             Keep(path, main);
@@ -628,7 +629,17 @@ namespace UnityEditor
                 .Where(m => m != null && m.GetParameters().Length == 4)
                 .ToList();
             foreach (MethodInfo method in _postprocessors)
-                method.Invoke(null, new object[] { imported, deleted, moved, movedFrom });
+            {
+                // Unity logs a postprocessor's exception and goes on.
+                try
+                {
+                    method.Invoke(null, new object[] { imported, deleted, moved, movedFrom });
+                }
+                catch (TargetInvocationException e)
+                {
+                    Console.WriteLine(e.InnerException);
+                }
+            }
         }
     }
 }
