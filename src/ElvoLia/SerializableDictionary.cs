@@ -7,6 +7,14 @@ using UnityEngine;
 namespace ElvoLia
 {
     /// <summary>
+    /// The non-generic base of every SerializableDictionary, one type that an editor drawer can target for all of them.
+    /// </summary>
+    [Serializable]
+    public abstract class SerializableDictionary
+    {
+    }
+
+    /// <summary>
     /// 
     /// Serializable dictionary for Unity and Json. (Unofficial Newtonsoft.Json.Dictionary Wrapper.)
     /// 
