@@ -35,6 +35,13 @@ namespace UnityEditor
 
         internal static string ProjectFolder = Directory.GetCurrentDirectory();
 
+        /// <summary>Opens the project folder: Refresh reports what changes from here on.</summary>
+        internal static void Open(string projectFolder)
+        {
+            ProjectFolder = projectFolder;
+            _knownFiles = ScanFiles();
+        }
+
         private static readonly StringComparer PathComparer = StringComparer.OrdinalIgnoreCase;
         // Objects at each asset path (main asset first), those created in the run and those loaded from files.
         private static readonly Dictionary<string, List<Object>> Assets = new Dictionary<string, List<Object>>(PathComparer);
@@ -237,6 +244,7 @@ namespace UnityEditor
             string full = FullPath(path);
             Directory.CreateDirectory(Path.GetDirectoryName(full));
             File.WriteAllText(full, CreatedMark + obj.GetType().FullName + "\n");
+            Snapshot()[path] = File.GetLastWriteTimeUtc(full);
         }
 
         public static void CreateAsset(Object asset, string path)

@@ -63,12 +63,12 @@ namespace UnityEditor
             string project = Path.GetFullPath(projectFolder);
             Directory.CreateDirectory(Path.Combine(project, "Assets"));
             UnityEngine.Application.dataPath = Path.Combine(project, "Assets").Replace('\\', '/');
-            AssetDatabase.ProjectFolder = project;
             if (pluginFolder != null)
             {
                 string plugin = Path.GetFullPath(pluginFolder);
                 PackageManager.PackageInfo.Register(packageName ?? Path.GetFileName(plugin.TrimEnd('/', '\\')), plugin);
             }
+            AssetDatabase.Open(project);
 
             foreach (Type type in LoadedTypes())
             {

@@ -139,7 +139,7 @@ namespace UnityEditor
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized)
+                    if (f.GetCustomAttribute<NonSerializedAttribute>() != null)
                         continue;
                     if (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null || f.GetCustomAttribute<SerializeReference>() != null)
                         yield return f;
