@@ -213,7 +213,7 @@ namespace ElvoLia
             }
 
             var resultIndex =
-                ObjectUtility.RecordModificationStep(
+                ObjectUtility.BeginUndoGroup(
                     $"{StringTable.WriteToAnimatorControllerUndoLabel()}{ExeId}", 
                     targetAsset);
 

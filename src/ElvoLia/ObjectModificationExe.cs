@@ -614,7 +614,7 @@ namespace ElvoLia
             if (foundGameObject != null)
             {
                 
-                hiveMind.GetTicket().FileUndoManager.RecordObjectModificationPreUndo(ObjectSettings.ParentID, foundGameObject,
+                hiveMind.GetTicket().FileUndoManager.RecordPrefabContentFromObject(ObjectSettings.ParentID, foundGameObject,
                     hiveMind.GetTicket().registry.GameObjectRegistry, hiveMind.GetRegistry());
             }
             
@@ -646,7 +646,7 @@ namespace ElvoLia
             // run without their own group and rely on the parent's.
             var operationsGroup = trackUndo ? ObjectUtility.BeginUndoGroup($"SCO-DoPhysicalModifications-{ExeId}", targetGameObject) : -1;
 
-            hiveMind.GetTicket().FileUndoManager.RecordObjectModificationPreUndo(TargetObjectId, targetGameObject,
+            hiveMind.GetTicket().FileUndoManager.RecordPrefabContentFromObject(TargetObjectId, targetGameObject,
                 hiveMind.GetTicket().registry.GameObjectRegistry, hiveMind.GetRegistry());
 
             // Children are processed before the target check, so they run even when this object
@@ -698,7 +698,7 @@ namespace ElvoLia
                     $"SCO-DoPhysicalModifications-{ExeId}-Post", targetGameObject)
                 : -1;
 
-            hiveMind.GetTicket().FileUndoManager.RecordObjectModificationPreUndo(TargetObjectId, targetGameObject,
+            hiveMind.GetTicket().FileUndoManager.RecordPrefabContentFromObject(TargetObjectId, targetGameObject,
                 hiveMind.GetTicket().registry.GameObjectRegistry, hiveMind.GetRegistry());
 
             if (_objectModChildren != null)
@@ -762,7 +762,7 @@ namespace ElvoLia
             }
 
             var operationsGroup = ObjectUtility.BeginUndoGroup($"{GlobalState.Text08}SCO-{ExeId}-DoPrefabConversion", null);
-            hiveMind.GetTicket().FileUndoManager.RecordObjectModificationPreUndo(TargetObjectId, targetGameObject,
+            hiveMind.GetTicket().FileUndoManager.RecordPrefabContentFromObject(TargetObjectId, targetGameObject,
                 hiveMind.GetTicket().registry.GameObjectRegistry, hiveMind.GetRegistry());
 
             // Conversion may replace the object. The returned instance is re-cached below so that
@@ -908,7 +908,7 @@ namespace ElvoLia
                     undoId = b ? ObjectUtility.BeginUndoGroup($"{GlobalState.Text08}SCO-{ExeId}-DoPostPrefabCreationModifications-Destroy",fileGo) : -1;
                     if (fileGo != null)
                     {
-                        hiveMind.GetTicket().FileUndoManager.RecordObjectModificationPreUndo(TargetObjectId, fileGo,
+                        hiveMind.GetTicket().FileUndoManager.RecordPrefabContentFromObject(TargetObjectId, fileGo,
                             hiveMind.GetTicket().registry.GameObjectRegistry, hiveMind.GetRegistry());
 
                         ObjectUtility.DestroyGameObject(fileGo);
@@ -1173,7 +1173,7 @@ namespace ElvoLia
 
             if (created != null)
             {
-                ctx.ExecutionContext.GetTicket().FileUndoManager.RecordObjectModificationPreUndo(fileExe.TargetObjectId, created,
+                ctx.ExecutionContext.GetTicket().FileUndoManager.RecordPrefabContentFromObject(fileExe.TargetObjectId, created,
                     ctx.ExecutionContext.GetTicket().registry.GameObjectRegistry, ctx.ExecutionContext.GetRegistry());
             }
 

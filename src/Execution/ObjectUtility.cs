@@ -13,10 +13,10 @@ namespace Execution
     internal static class ObjectUtility
     {
         /// <summary>
-        /// Opens a new named undo group, records the target (when given) into it and returns the
-        /// group's index.
+        /// Opens a new named undo group, records the target (when given; a GameObject with its
+        /// transform) into it and returns the group's index.
         /// </summary>
-        internal static int BeginUndoGroup(string name, GameObject target)
+        internal static int BeginUndoGroup(string name, Object target)
         {
             Undo.IncrementCurrentGroup();
             Undo.SetCurrentGroupName(name);
@@ -24,7 +24,10 @@ namespace Execution
             if (target != null)
             {
                 Undo.RegisterCompleteObjectUndo(target, name);
-                Undo.RecordObject(target.transform, name);
+                if (target is GameObject gameObject)
+                {
+                    Undo.RecordObject(gameObject.transform, name);
+                }
             }
 
             return group;
