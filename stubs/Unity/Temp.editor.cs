@@ -59,6 +59,8 @@ namespace UnityEngine
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) { this.name = name; var t = new Transform(); t.gameObject = this; components.Add(t); }
         public Transform transform => (Transform)components[0];
+        internal static Func<GameObject, bool> isInOpenScene;
+        internal static List<GameObject> RootObjects() => Live.FindAll(o => o is GameObject g && g.transform.parent == null).ConvertAll(o => (GameObject)o);
         public bool activeSelf { get; private set; } = true;
         public void SetActive(bool v) => activeSelf = v;
         public Component AddComponent(Type t) { var c = (Component)Activator.CreateInstance(t); c.gameObject = this; components.Add(c); return c; }
@@ -104,7 +106,7 @@ namespace UnityEngine
         public static string dataPath { get; set; } = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "Assets");
     }
 
-    public static partial class Resources
+    public partial class Resources
     {
         public static T[] FindObjectsOfTypeAll<T>() where T : Object { var r = new List<T>(); foreach (var o in Object.Live) if (o is T t) r.Add(t); return r.ToArray(); }
     }

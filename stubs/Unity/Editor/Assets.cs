@@ -32,7 +32,7 @@ namespace UnityEditor
 
 namespace UnityEngine
 {
-    public static partial class Resources
+    public partial class Resources
     {
         /// <summary>An asset under any Resources folder of the project or of the plug-in's package, by its path there without extension.</summary>
         public static T Load<T>(string path) where T : Object

@@ -5,6 +5,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace UnityEditor
 {
@@ -69,6 +71,7 @@ namespace UnityEditor
                 PackageManager.PackageInfo.Register(packageName ?? Path.GetFileName(plugin.TrimEnd('/', '\\')), plugin);
             }
             AssetDatabase.Open(project);
+            GameObject.isInOpenScene = root => SceneManager.GetActiveScene() == root.scene;
 
             foreach (Type type in LoadedTypes())
             {

@@ -38,8 +38,8 @@ namespace UnityEngine.SceneManagement
         private List<GameObject> Roots()
         {
             int own = handle;
-            return Resources.FindObjectsOfTypeAll<GameObject>()
-                .Where(go => go.transform.parent == null && SceneManager.SceneOf(go).handle == own && own != 0)
+            return GameObject.RootObjects()
+                .Where(go => own != 0 && SceneManager.SceneOf(go).handle == own)
                 .ToList();
         }
 
