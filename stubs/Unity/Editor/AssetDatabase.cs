@@ -250,6 +250,8 @@ namespace UnityEditor
         public static void CreateAsset(Object asset, string path)
         {
             path = Normalize(path);
+            if (Path.GetFileNameWithoutExtension(path).Length == 0 || Path.GetExtension(path).Length == 0)
+                throw new ArgumentException("Creating asset at path '" + path + "' failed: the path names no file with an extension.");
             string parent = Path.GetDirectoryName(FullPath(path));
             if (!Directory.Exists(parent))
                 throw new DirectoryNotFoundException("Parent directory must exist before creating asset at " + path + ".");
