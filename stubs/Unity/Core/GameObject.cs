@@ -18,18 +18,17 @@ namespace UnityEngine
 
         private readonly Transform m_Transform;
         internal readonly List<Component> m_Components = new List<Component>();
-        internal string m_Name = "";
         private bool m_ActiveSelf = true;
         private string m_Tag = "Untagged";
 
         public GameObject()
-            : this("")
+            : this("New Game Object")
         {
         }
 
         public GameObject(string name)
         {
-            m_Name = name ?? "";
+            this.name = name;
             m_Transform = new Transform();
             m_Transform.m_GameObject = this;
             m_Components.Add(m_Transform);

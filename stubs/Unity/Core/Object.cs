@@ -70,12 +70,12 @@ namespace UnityEngine
         {
             get
             {
-                if (this is Component component && (object)component.m_GameObject != null) return component.m_GameObject.m_Name;
+                if (this is Component component && (object)component.m_GameObject != null) return component.m_GameObject.name;
                 return m_Name;
             }
             set
             {
-                if (this is Component component && (object)component.m_GameObject != null) component.m_GameObject.m_Name = value ?? "";
+                if (this is Component component && (object)component.m_GameObject != null) component.m_GameObject.name = value;
                 else m_Name = value ?? "";
             }
         }
@@ -120,11 +120,6 @@ namespace UnityEngine
         }
 
         public static void Destroy(Object obj)
-        {
-            DestroyImmediate(obj);
-        }
-
-        public static void Destroy(Object obj, float t)
         {
             DestroyImmediate(obj);
         }

@@ -160,7 +160,7 @@ namespace UnityEngine
         /// <summary>Classes whose contents a copy duplicates: serializable data and collections.</summary>
         private static bool IsCopiedClass(Type type)
         {
-            if (type.IsSerializable) return true;
+            if ((type.Attributes & TypeAttributes.Serializable) != 0) return true;
             string ns = type.Namespace ?? "";
             return ns.StartsWith("System.Collections", StringComparison.Ordinal) || type.Assembly == typeof(Object).Assembly;
         }
