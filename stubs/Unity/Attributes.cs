@@ -33,6 +33,33 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class HideInCallstackAttribute : Attribute { }
 
+    /// <summary>Names up to three components that a component needs; AddComponent adds the missing ones first.</summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public Type m_Type0;
+        public Type m_Type1;
+        public Type m_Type2;
+
+        public RequireComponent(Type requiredComponent)
+        {
+            m_Type0 = requiredComponent;
+        }
+
+        public RequireComponent(Type requiredComponent, Type requiredComponent2)
+        {
+            m_Type0 = requiredComponent;
+            m_Type1 = requiredComponent2;
+        }
+
+        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
+        {
+            m_Type0 = requiredComponent;
+            m_Type1 = requiredComponent2;
+            m_Type2 = requiredComponent3;
+        }
+    }
+
     public interface ISerializationCallbackReceiver
     {
         void OnBeforeSerialize();

@@ -15,7 +15,6 @@ using System.Linq;
 using ElvoLia.Indexing;
 using Newtonsoft.Json;
 using Microsoft.CodeAnalysis.CSharp;
-using UnityEngine.Events;
 
 namespace ElvoLia.Indexing
 {

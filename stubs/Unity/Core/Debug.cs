@@ -3,6 +3,15 @@ using System;
 
 namespace UnityEngine
 {
+    public enum LogType
+    {
+        Error = 0,
+        Assert = 1,
+        Warning = 2,
+        Log = 3,
+        Exception = 4
+    }
+
     public static class Debug
     {
         public static void Log(object message) => Write("", message);

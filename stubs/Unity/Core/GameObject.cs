@@ -102,6 +102,13 @@ namespace UnityEngine
             {
                 return null;
             }
+            foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                {
+                    if (required != null && GetComponent(required) == null) AddComponent(required);
+                }
+            }
             Component component = (Component)Activator.CreateInstance(componentType, true);
             component.m_GameObject = this;
             m_Components.Add(component);
