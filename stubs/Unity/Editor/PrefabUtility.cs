@@ -173,3 +173,15 @@ namespace UnityEditor
         }
     }
 }
+
+namespace UnityEditor
+{
+    public static class GameObjectUtility
+    {
+        /// <summary>Drops the component slots whose script is gone (in the stand-in: destroyed components still listed); returns how many.</summary>
+        public static int RemoveMonoBehavioursWithMissingScript(UnityEngine.GameObject go)
+        {
+            return go.m_Components.RemoveAll(c => c == null);
+        }
+    }
+}
