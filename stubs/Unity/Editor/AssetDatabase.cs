@@ -16,10 +16,7 @@ namespace UnityEditor
     {
         Default = 0,
         ForceUpdate = 1,
-        ForceSynchronousImport = 8,
-        ImportRecursive = 256,
-        DontDownloadFromCacheServer = 8192,
-        ForceUncompressedImport = 16384
+        ForceSynchronousImport = 8
     }
 
     /// <summary>Subclasses' static OnPostprocessAllAssets(imported, deleted, moved, movedFrom) run after imports, deletes and moves.</summary>

@@ -6,16 +6,13 @@ namespace UnityEditor.Compilation
     public enum CompilerMessageType
     {
         Error,
-        Warning,
-        Info
+        Warning
     }
 
     public struct CompilerMessage
     {
         public string message;
         public string file;
-        public int line;
-        public int column;
         public CompilerMessageType type;
     }
 

@@ -24,7 +24,7 @@ namespace UnityEditor
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class MenuItem : Attribute
     {
-        public readonly string menuItem;
+        internal readonly string menuItem;
 
         public MenuItem(string itemName)
         {

@@ -10,10 +10,6 @@ namespace UnityEngine
     {
         public string text;
 
-        public GUIContent()
-        {
-        }
-
         public GUIContent(string text)
         {
             this.text = text;
@@ -27,7 +23,7 @@ namespace UnityEditor
     {
         private static readonly List<EditorWindow> Open = new List<EditorWindow>();
 
-        public GUIContent titleContent { get; set; } = new GUIContent();
+        public GUIContent titleContent { get; set; }
 
         public UnityEngine.UIElements.VisualElement rootVisualElement { get; } = new UnityEngine.UIElements.VisualElement();
 
@@ -46,9 +42,6 @@ namespace UnityEditor
             created.Call("CreateGUI");
             return created;
         }
-
-        /// <summary>The windows open now (host's view).</summary>
-        public static EditorWindow[] OpenWindows => Open.ToArray();
 
         public void Close()
         {

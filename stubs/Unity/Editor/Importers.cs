@@ -5,13 +5,13 @@ using System.IO;
 
 namespace UnityEditor
 {
-    public enum ModelImporterMaterialName { BasedOnTextureName, BasedOnMaterialName, BasedOnModelNameAndMaterialName }
-    public enum ModelImporterMaterialSearch { Local, RecursiveUp, Everywhere }
-    public enum ModelImporterMaterialImportMode { None, ImportStandard, ImportViaMaterialDescription }
+    public enum ModelImporterMaterialName { BasedOnTextureName, BasedOnModelNameAndMaterialName }
+    public enum ModelImporterMaterialSearch { Local }
+    public enum ModelImporterMaterialImportMode { ImportStandard, ImportViaMaterialDescription }
     public enum ModelImporterMaterialLocation { External, InPrefab }
-    public enum ModelImporterAnimationType { None, Legacy, Generic, Human }
-    public enum ModelImporterAvatarSetup { NoAvatar, CreateFromThisModel, CopyFromOther }
-    public enum TextureImporterType { Default, NormalMap, GUI, Sprite, Cursor, Cookie, Lightmap, SingleChannel }
+    public enum ModelImporterAnimationType { Generic, Human }
+    public enum ModelImporterAvatarSetup { NoAvatar, CreateFromThisModel }
+    public enum TextureImporterType { Default, NormalMap }
 
     public class AssetImporter
     {
