@@ -53,7 +53,7 @@ namespace App.Config {
             // slice with no match keeps its own span and is still applied later.
             if(destination != null && destination.ExposedSlices.Count > 0) {
                 foreach(Slice slice in source.ExposedSlices) {
-                    Slice match = destination.ExposedSlices.FirstOrDefault(candidate => candidate.SymbolID.A(slice.SymbolID));
+                    Slice match = destination.ExposedSlices.FirstOrDefault(candidate => candidate.SymbolID.IsSameAs(slice.SymbolID));
 
                     if(match != null) {
                         slice.SliceSpan = match.SliceSpan;
