@@ -364,7 +364,7 @@ namespace ElvoLia
             }
             if (gameObject == null && fromFileExe)
             {
-                gameObject = hiveMind.GetTicket().registry.GetGameObject(exe.TargetObjectId,needLevel);
+                gameObject = hiveMind.GetTicket().registry.FindGameObject(exe.TargetObjectId,needLevel);
             }
             // Whatever is found is written back both to the cache and to the tracker map, keyed by
             // ExeId, so later phases and other exes see the same object.
@@ -588,7 +588,7 @@ namespace ElvoLia
 
             if (hasTarget && !string.IsNullOrWhiteSpace(ObjectSettings.ParentID))
             {
-                hasParent = hiveMind.GetTicket().registry.GetGameObject(ObjectSettings.ParentID,Direction.Neutral) != null;
+                hasParent = hiveMind.GetTicket().registry.FindGameObject(ObjectSettings.ParentID, Direction.Neutral) != null;
             }
 
             
@@ -609,7 +609,7 @@ namespace ElvoLia
 
             // The parent's state is recorded for undo before the reparenting happens, so that the
             // file undo can restore it.
-            var foundGameObject = hiveMind.GetTicket().registry.GetGameObject(ObjectSettings.ParentID,Direction.Forward);
+            var foundGameObject = hiveMind.GetTicket().registry.FindGameObject(ObjectSettings.ParentID, Direction.Forward);
 
             if (foundGameObject != null)
             {
@@ -804,7 +804,7 @@ namespace ElvoLia
             // Settings are applied children-first. The registry is then pruned while the undo
             // group is still open.
             CreateChildrenDfs(this, ref ctx);
-            ctx.ExecutionContext.GetTicket().registry.PruneUnwrappedGameObjects();
+            ctx.ExecutionContext.GetTicket().registry.ReloadGameObjects();
             EndUndoGroup(operationsGroup);
             HandleCommand(Capabilities.Code);
             return OperationResult.Succeeded;
@@ -918,8 +918,8 @@ namespace ElvoLia
                         // DELETE only destroys the object.
                         if (this.OperationType == OperationType.DELETE_AFTER_CUT)
                         {
-                            hiveMind.GetTicket().registry.GameObjectRegistry.BreakObject(TargetObjectId);
-                            hiveMind.GetTicket().registry.GameObjectRegistry.RemoveObject(TargetObjectId);
+                            hiveMind.GetTicket().registry.GameObjectRegistry.RemoveBindingsById(TargetObjectId);
+                            hiveMind.GetTicket().registry.GameObjectRegistry.RemoveBindingsById(TargetObjectId);
                         }
 
                         if (hiveMind.GetGameObjects().ContainsKey(ExeId))
@@ -949,7 +949,7 @@ namespace ElvoLia
             _cachedCreatedObjects ??= new List<GameObject>();
             _cachedCreatedObjects.Clear();
             // Clear information on the hive mind that doesn't to be retained
-            hiveMind.GetTicket().registry.PruneUnwrappedGameObjects();
+            hiveMind.GetTicket().registry.ReloadGameObjects();
         }
         
         #endregion
@@ -969,7 +969,7 @@ namespace ElvoLia
 
         int IObjectLocator.GetEntryCount(TicketTracker hiveMind)
         {
-            var iModificationInfo = new ExecutionContext(hiveMind.GetTicket().registry.GetGameObject(TargetObjectId,Direction.Neutral),this, hiveMind.GetRegistry(), hiveMind.GetTicket());
+            var iModificationInfo = new ExecutionContext(hiveMind.GetTicket().registry.FindGameObject(TargetObjectId, Direction.Neutral),this, hiveMind.GetRegistry(), hiveMind.GetTicket());
                 
             var labelGameObjectModded = false;
             // A child that reports 2002 marks this exe as modified as well.
@@ -1023,7 +1023,7 @@ namespace ElvoLia
             // against the current or cached object.
             if (!didRevertUndos)
             {
-                var information = new ExecutionContext(hiveMind.GetTicket().registry.GetGameObject(TargetObjectId,Direction.Neutral) ?? _cachedTargetObject,this, hiveMind.GetRegistry(), hiveMind.GetTicket());
+                var information = new ExecutionContext(hiveMind.GetTicket().registry.FindGameObject(TargetObjectId, Direction.Neutral) ?? _cachedTargetObject,this, hiveMind.GetRegistry(), hiveMind.GetTicket());
                 foreach (var nas in NimbleAssignments)
                 {
                     nas.Execute(information);
@@ -1083,7 +1083,7 @@ namespace ElvoLia
             // object.
             if (!IsCreateLikeOperation)
             {
-                gameObject = hiveMind.GetTicket().registry.GetGameObject(TargetObjectId,Direction.Neutral);
+                gameObject = hiveMind.GetTicket().registry.FindGameObject(TargetObjectId, Direction.Neutral);
                 if (gameObject == null)
                 {
                     return false;
@@ -1129,7 +1129,7 @@ namespace ElvoLia
 
         string IObjectLocator.GetEntryDescription(TicketTracker hiveMind)
         {
-            var gameObject = hiveMind.GetTicket().registry.GetGameObject(TargetObjectId,Direction.Neutral);
+            var gameObject = hiveMind.GetTicket().registry.FindGameObject(TargetObjectId, Direction.Neutral);
             if (gameObject != null) 
             {
                 var _ = gameObject.name;
@@ -1189,7 +1189,7 @@ namespace ElvoLia
         /// </summary>
         internal static string BuildTreeDescription(ObjectModificationExe fileExe, ElvoLia.Tickets.Ticket hive, int depth)
         {
-            var go = hive.registry.GetGameObject(fileExe.TargetObjectId,Direction.Neutral);
+            var go = hive.registry.FindGameObject(fileExe.TargetObjectId, Direction.Neutral);
             var name = go != null ? go.name : "NULL";
 
             var line = string.Format("{0}{1} ({2})",
