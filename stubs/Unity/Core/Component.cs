@@ -1,6 +1,7 @@
 // A plain stand-in for the Unity host: components, behaviours, MonoBehaviour and ScriptableObject.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -55,7 +56,14 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        public bool enabled { get; set; } = true;
+        // Kept beside the object, not in a field, as the host keeps it natively (the plug-in lists fields by reflection).
+        private static readonly ConditionalWeakTable<Behaviour, StrongBox<bool>> s_Disabled = new ConditionalWeakTable<Behaviour, StrongBox<bool>>();
+
+        public bool enabled
+        {
+            get => !s_Disabled.TryGetValue(this, out StrongBox<bool> disabled) || !disabled.Value;
+            set => s_Disabled.AddOrUpdate(this, new StrongBox<bool>(!value));
+        }
 
         public bool isActiveAndEnabled => enabled && (object)gameObject != null && gameObject.activeInHierarchy;
     }

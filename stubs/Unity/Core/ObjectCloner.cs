@@ -81,6 +81,7 @@ namespace UnityEngine
                 Component c = NewInstance<Component>(component.GetType());
                 c.m_GameObject = copy;
                 c.hideFlags = component.hideFlags;
+                if (component is Behaviour behaviour) ((Behaviour)c).enabled = behaviour.enabled;
                 copy.m_Components.Add(c);
                 m_Map[component] = c;
                 pairs.Add(new KeyValuePair<Component, Component>(component, c));

@@ -2,16 +2,54 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
     public partial class Transform : Component, IEnumerable
     {
-        internal Transform m_Parent;
-        internal readonly List<Transform> m_Children = new List<Transform>();
-        private Vector3 m_LocalPosition = Vector3.zero;
-        private Quaternion m_LocalRotation = Quaternion.identity;
-        private Vector3 m_LocalScale = Vector3.one;
+        /// <summary>
+        /// The host keeps a transform's state natively, so none of it shows as a managed field when
+        /// the plug-in lists a component's fields by reflection: it lives in this side table.
+        /// </summary>
+        private sealed class State
+        {
+            internal Transform parent;
+            internal readonly List<Transform> children = new List<Transform>();
+            internal Vector3 localPosition = Vector3.zero;
+            internal Quaternion localRotation = Quaternion.identity;
+            internal Vector3 localScale = Vector3.one;
+        }
+
+        private static readonly ConditionalWeakTable<Transform, State> s_State = new ConditionalWeakTable<Transform, State>();
+
+        private State state => s_State.GetValue(this, _ => new State());
+
+        internal Transform m_Parent
+        {
+            get => state.parent;
+            private set => state.parent = value;
+        }
+
+        internal List<Transform> m_Children => state.children;
+
+        private Vector3 m_LocalPosition
+        {
+            get => state.localPosition;
+            set => state.localPosition = value;
+        }
+
+        private Quaternion m_LocalRotation
+        {
+            get => state.localRotation;
+            set => state.localRotation = value;
+        }
+
+        private Vector3 m_LocalScale
+        {
+            get => state.localScale;
+            set => state.localScale = value;
+        }
 
         internal Transform()
         {
