@@ -266,8 +266,8 @@ namespace App.Config {
                 return false;
             }
 
-            T main = hasSource == false ? default(T) : groups.Find(group => group.Key() == sourceName);
-            List<T> subjects = hasSubjects == true ? groups.FindAll(group => subjectNames.Contains(group.Key())) : new List<T>();
+            T main = hasSource == false ? default(T) : groups.Find(group => group.Key == sourceName);
+            List<T> subjects = hasSubjects == true ? groups.FindAll(group => subjectNames.Contains(group.Key)) : new List<T>();
 
             if(main == null) {
                 message = "Main target '" + sourceName + "' not found.";
