@@ -37,7 +37,7 @@ namespace ElvoLia.Interactors.Commands
             };
         }
 
-        internal static void AddKnownValue(JObject json, string key, IntOverride value)
+        internal static void AddKnownValue(JObject json, string key, IntValue value)
         {
             if (value == null || !value.Enabled)
                 return;

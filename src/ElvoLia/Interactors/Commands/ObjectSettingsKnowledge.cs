@@ -16,7 +16,7 @@ namespace ElvoLia.Interactors.Commands
     {
 
         [JsonProperty("Kind_OSK")]
-        [SerializeField] internal IntOverride Kind;
+        [SerializeField] internal IntValue Kind;
 
         [JsonProperty("Tag_OSK")]
         [SerializeField] internal StringC Tag;
@@ -28,20 +28,20 @@ namespace ElvoLia.Interactors.Commands
         [SerializeField] internal BoolC IsFocused;
 
         [JsonProperty("ObjectType_OSK")]
-        [SerializeField] internal IntOverride ObjectType;
+        [SerializeField] internal IntValue ObjectType;
 
         [JsonProperty("IsStatic_OSK")]
         [SerializeField] internal BoolC IsStatic;
 
         internal ObjectSettingsKnowledge()
         {
-            Kind = new IntOverride(false, 0);
+            Kind = new IntValue(false, 0);
             Tag = new StringC(false, string.Empty);
             Layer = new StringC(false, string.Empty);
             IsFocused = new BoolC(false, false);
             // ObjectType defaults to 6, while Kind defaults to 0; the defaults here, in the copy
             // constructor and in NormalizeInbound must stay in step.
-            ObjectType = new IntOverride(false, 6);
+            ObjectType = new IntValue(false, 6);
             IsStatic = new BoolC(false, false);
         }
 
@@ -49,31 +49,31 @@ namespace ElvoLia.Interactors.Commands
         {
             if (other == null)
             {
-                Kind = new IntOverride(false, 0);
+                Kind = new IntValue(false, 0);
                 Tag = new StringC(false, string.Empty);
                 Layer = new StringC(false, string.Empty);
                 IsFocused = new BoolC(false, false);
-                ObjectType = new IntOverride(false, 6);
+                ObjectType = new IntValue(false, 6);
                 IsStatic = new BoolC(false, false);
                 return;
             }
 
-            Kind = other.Kind == null ? new IntOverride(false, 0) : new IntOverride(other.Kind);
+            Kind = other.Kind == null ? new IntValue(false, 0) : new IntValue(other.Kind);
             Tag = other.Tag == null ? new StringC(false, string.Empty) : new StringC(other.Tag);
             Layer = other.Layer == null ? new StringC(false, string.Empty) : new StringC(other.Layer);
             IsFocused = other.IsFocused == null ? new BoolC(false, false) : new BoolC(other.IsFocused);
-            ObjectType = other.ObjectType == null ? new IntOverride(false, 6) : new IntOverride(other.ObjectType);
+            ObjectType = other.ObjectType == null ? new IntValue(false, 6) : new IntValue(other.ObjectType);
             IsStatic = other.IsStatic == null ? new BoolC(false, false) : new BoolC(other.IsStatic);
             NormalizeInbound();
         }
 
         [JsonConstructor]
         internal ObjectSettingsKnowledge(
-            [JsonProperty("Kind_OSK")] IntOverride kind,
+            [JsonProperty("Kind_OSK")] IntValue kind,
             [JsonProperty("Tag_OSK")] StringC tag,
             [JsonProperty("Layer_OSK")] StringC layer,
             [JsonProperty("IsFocused_OSK")] BoolC isFocused,
-            [JsonProperty("ObjectType_OSK")] IntOverride objectType,
+            [JsonProperty("ObjectType_OSK")] IntValue objectType,
             [JsonProperty("IsStatic_OSK")] BoolC isStatic)
         {
             Kind = kind;
@@ -89,7 +89,7 @@ namespace ElvoLia.Interactors.Commands
         {
             if (Kind == null)
             {
-                Kind = new IntOverride(false, 0);
+                Kind = new IntValue(false, 0);
             }
             if (Tag == null)
             {
@@ -105,7 +105,7 @@ namespace ElvoLia.Interactors.Commands
             }
             if (ObjectType == null)
             {
-                ObjectType = new IntOverride(false, 6);
+                ObjectType = new IntValue(false, 6);
             }
             if (IsStatic == null)
             {
