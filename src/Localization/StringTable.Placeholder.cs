@@ -1,7 +1,7 @@
 namespace Localization {
     internal partial class StringTable {
         /// <summary>
-        /// One slot for every accessor index, 0 to 5031.
+        /// One slot for every accessor index, 0 to 5032.
         /// </summary>
         internal static readonly string[] CachedStrings = new string[5033];
 
