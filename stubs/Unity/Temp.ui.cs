@@ -53,3 +53,22 @@ namespace UnityEngine
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
     }
 }
+
+namespace UnityEditor
+{
+    // Editor drag-and-drop state, read by the plug-in's drop area (owner: editor).
+    public enum DragAndDropVisualMode
+    {
+        None = 0,
+        Copy = 1,
+        Rejected = 32
+    }
+
+    public static class DragAndDrop
+    {
+        public static UnityEngine.Object[] objectReferences { get; set; } = new UnityEngine.Object[0];
+        public static string[] paths { get; set; } = new string[0];
+        public static DragAndDropVisualMode visualMode { get; set; }
+        public static void AcceptDrag() { }
+    }
+}

@@ -64,7 +64,7 @@ namespace App.AssetPaths
             // click would then run the action more than once.
             this.TargetIndicatorBtn.text = PageNavigator.BuildActionLabel(cAction, ticket);
             this.ObjectLabel.text = cAction.label.actionVerb;
-            PageNavigator.ApplyIcon(this.IconDepiction, cAction.label.outputIcon);
+            PageNavigator.SetIcon(this.IconDepiction, cAction.label.outputIcon);
             
             // An action that has already run stays visible but is drawn at half opacity.
             this.ActionContainer.style.opacity = this.Action.HasExecuted ? 0.5f : 1.0f;
@@ -269,7 +269,7 @@ namespace ElvoLia.UI
             this.actionHolder = action;
             
             this.ObjectLabel.text = action.label.actionVerb;
-            PageNavigator.ApplyIcon(this.IconDepiction, action.label.outputIcon);
+            PageNavigator.SetIcon(this.IconDepiction, action.label.outputIcon);
             this.TargetIndicatorBtn.text = action.label.targetName;
             
             // The highlight is set at construction so that an action already marked as executed

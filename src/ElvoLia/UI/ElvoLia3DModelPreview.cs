@@ -129,7 +129,7 @@ namespace ElvoLia.UI
             image.style.flexGrow = 1;
             container.Add(image);
             
-            _elvoLiaEditor._popupWrapper.ShowPopup(container, PathUtils.VisualElementName, PathUtils.P3DModelPreviewName);
+            _elvoLiaEditor._popupWrapper.Display(container, PathUtils.VisualElementName, PathUtils.P3DModelPreviewName);
         }
 
         /// <summary>

@@ -292,12 +292,12 @@ namespace ElvoLia.UI {
         }
 
         private void OpenProfilePopup() {
-            _popupWrapper.A(new ElvoLiaLoginPopupContent(this), StringTable.na(), StringTable.nB());
+            _popupWrapper.Display(new ElvoLiaLoginPopupContent(this), StringTable.na(), StringTable.nB());
         }
 
         private void OpenSettingsPopup()
         {
-            _popupWrapper.A(new ElvoLiaSettingsPopupContent(this), StringTable.nb(), StringTable.nC());
+            _popupWrapper.Display(new ElvoLiaSettingsPopupContent(this), StringTable.nb(), StringTable.nC());
         }
 
         internal void MarkNimbleResponseAsCompleted() {
@@ -551,7 +551,7 @@ namespace ElvoLia.UI {
         private void AttachUIHooks() {
             _stopButton.clicked += CancelCurrentTask;
             _profileButton.clicked += OpenProfilePopup;
-            _discordButton.clicked += PageNavigator.B;
+            _discordButton.clicked += PageNavigator.OpenDiscordPage;
             _discordButton.tooltip = GlobalState.Text33;
             _settingsButton2.clicked += OpenSettingsPopup;
             
@@ -573,7 +573,7 @@ namespace ElvoLia.UI {
 
             _assetLibraryContainer.RefreshLibrary();
             _assetLibraryContainer.style.flexGrow = 1f;
-            _popupWrapper.A(
+            _popupWrapper.Display(
                 _assetLibraryContainer,
                 StringTable.nk(),
                 StringTable.nL(),

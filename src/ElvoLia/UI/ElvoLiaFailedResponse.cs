@@ -63,7 +63,7 @@ namespace ElvoLia.UI
         
         private void _labelClicked()
         {
-            PageNavigator.ShowPage(GlobalState.Text03);
+            PageNavigator.OpenUrl(GlobalState.Text03);
         }
         
         private void _discordClicked()
@@ -74,7 +74,7 @@ namespace ElvoLia.UI
 
         private void _buildPaymentClicked()
         {
-            PageNavigator.ShowPage(GlobalState.Text03);
+            PageNavigator.OpenUrl(GlobalState.Text03);
         }
 
         public void Dispose()

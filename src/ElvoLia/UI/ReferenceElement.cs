@@ -28,7 +28,7 @@ namespace ElvoLia.UI
         internal void Setup(string refText, string imagePath, Action onConfirmReference, Action onSelectReference)
         {
             ElementText.text = refText;
-            PageNavigator.SetImage(ElementImage, imagePath);
+            PageNavigator.SetIcon(ElementImage, imagePath);
             ReferenceButton.clicked += onSelectReference;
             ConfirmButton.clicked += onConfirmReference;
         }
