@@ -482,7 +482,7 @@ namespace TicketProcessing
                 // The session is updated before the synchronizer, so a throw in the synchronizer
                 // still leaves the new subscription stored.
                 session.SetSubscription(subscription);
-                apiKeySynchronizer.A(subscription);
+                apiKeySynchronizer.ApplySubscription(subscription);
             }
             catch
             {

@@ -523,7 +523,7 @@ namespace ElvoLia.UI {
                 return;
             }
 
-            _UISynchronizer.A(userGuid, false, null);
+            _UISynchronizer.RefreshTokenUsageForSettings(userGuid, false, null);
         }
 
         #region GUI Helpers
@@ -782,7 +782,7 @@ namespace ElvoLia.UI {
             _ticketProcessingService.OnTicketUpdated(ticket);
 
             _database.AddTicket(ticket);
-            _UISynchronizer.C();
+            _UISynchronizer.RefreshTokenUsage();
 
             // References are cleared only after a ticket was created, so a refused submission
             // keeps the dragged references.
