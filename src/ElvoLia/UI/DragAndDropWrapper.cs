@@ -8,7 +8,6 @@ using TicketProcessing;
 using UnityEditor;
 using UnityEngine;
 using UnityEngine.UIElements;
-using UnityEngine.UIElements.Experimental;
 using Button = UnityEngine.UIElements.Button;
 
 namespace ElvoLia.UI

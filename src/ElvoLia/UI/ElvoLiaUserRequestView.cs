@@ -126,7 +126,7 @@ namespace ElvoLia.UI
         {
             bool access = ProfileSupportsGeneration();
 
-            if (Generated3DModelPreview != null && string.IsNullOrEmpty(Generated3DModelPreview.CurrentModelId()) && access)
+            if (Generated3DModelPreview != null && string.IsNullOrEmpty(Generated3DModelPreview.CurrentModelId) && access)
             {
                 access = UserCanGenerateOrDownload();
             }
@@ -321,7 +321,7 @@ namespace ElvoLia.UI
             if (!string.IsNullOrEmpty(currentChoice))
             {
                 if (_3dModelPreviewDictionary.ContainsKey(currentChoice)) _3dModelPreviewDictionary[currentChoice].SetSelected(true);
-                else if (Generated3DModelPreview != null && Generated3DModelPreview.CurrentModelId() == currentChoice) Generated3DModelPreview.SetSpinning(true);
+                else if (Generated3DModelPreview != null && Generated3DModelPreview.CurrentModelId == currentChoice) Generated3DModelPreview.SetSpinning(true);
             }
 
             // After ForceHide the button's enabled state is left alone.
@@ -346,13 +346,13 @@ namespace ElvoLia.UI
 
                 if (Generated3DModelPreview != null)
                 {
-                    if (isLocked || Generated3DModelPreview.CurrentModelId() != currentChoice)
+                    if (isLocked || Generated3DModelPreview.CurrentModelId != currentChoice)
                     {
                         Generated3DModelPreview.SetEnabled(false);
                     }
                     else
                     {
-                        Generated3DModelPreview.ClickArea().RemoveFromClassList(StringTable.SelectedOptionClass());
+                        Generated3DModelPreview.ClickArea.RemoveFromClassList(StringTable.SelectedOptionClass());
                         Generated3DModelPreview.UnbindClick();
                     }
                 }

@@ -420,3 +420,11 @@ namespace UnityEditor.UIElements
         public void SetValueWithoutNotify(string newValue) => _value = newValue ?? string.Empty;
     }
 }
+
+namespace UnityEngine.UIElements
+{
+    public class Image : VisualElement
+    {
+        public Texture image { get; set; }
+    }
+}
