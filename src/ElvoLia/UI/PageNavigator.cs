@@ -21,7 +21,7 @@ namespace ElvoLia.UI
             if (element == null)
                 return;
 
-            Texture2D icon = string.IsNullOrEmpty(iconPath) ? null : new AssetPathManager(PathProvider.GetBasePath()).LoadTexture(iconPath);
+            Texture2D icon = string.IsNullOrEmpty(iconPath) ? null : new AssetPathManager(PathProvider.GetRootPath()).LoadTexture(iconPath);
             element.style.backgroundImage = icon;
         }
 
