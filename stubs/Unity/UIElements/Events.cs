@@ -219,6 +219,7 @@ namespace UnityEngine.UIElements
         {
             internal Type EventType;
             internal Delegate Callback;
+            internal Action<EventBase> Invoker;
             internal TrickleDown Phase;
         }
 
@@ -234,7 +235,7 @@ namespace UnityEngine.UIElements
                 if (e.EventType == typeof(TEventType) && e.Phase == useTrickleDown && Equals(e.Callback, callback))
                     return;
             }
-            _callbacks.Add(new Entry { EventType = typeof(TEventType), Callback = callback, Phase = useTrickleDown });
+            _callbacks.Add(new Entry { EventType = typeof(TEventType), Callback = callback, Invoker = e => callback((TEventType)e), Phase = useTrickleDown });
         }
 
         public void UnregisterCallback<TEventType>(EventCallback<TEventType> callback, TrickleDown useTrickleDown = TrickleDown.NoTrickleDown)
@@ -260,7 +261,15 @@ namespace UnityEngine.UIElements
                     continue;
                 if (!_callbacks.Contains(e))
                     continue;
-                e.Callback.DynamicInvoke(evt);
+                // As in the editor, a failing callback is logged and the others still run.
+                try
+                {
+                    e.Invoker(evt);
+                }
+                catch (Exception ex)
+                {
+                    UiLog.Exception(ex);
+                }
             }
         }
 

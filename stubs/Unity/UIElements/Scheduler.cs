@@ -158,7 +158,14 @@ namespace UnityEngine.UIElements
                 Pause();
                 return;
             }
-            _action(new TimerState { start = _lastRun, now = now });
+            try
+            {
+                _action(new TimerState { start = _lastRun, now = now });
+            }
+            catch (Exception ex)
+            {
+                UiLog.Exception(ex);
+            }
             _lastRun = now;
             bool expired = _duration >= 0 && now - _startTime >= _duration;
             if (_interval < 0 || expired)

@@ -284,8 +284,8 @@ namespace UnityEngine.UIElements
             if (_panel != null)
             {
                 SendEvent(AttachToPanelEvent.GetPooled());
-                if (HasCallbacks(typeof(GeometryChangedEvent)))
-                    _panel.PendingGeometry.Add(this);
+                // The first layout follows on the next step.
+                _panel.PendingGeometry.Add(this);
             }
             foreach (VisualElement child in _children.ToArray())
                 child.SetPanel(newPanel);
@@ -307,7 +307,7 @@ namespace UnityEngine.UIElements
                 p.PendingGeometry.Clear();
                 foreach (VisualElement e in pending)
                 {
-                    if (e._panel == p)
+                    if (e._panel == p && e.HasCallbacks(typeof(GeometryChangedEvent)))
                         e.SendEvent(GeometryChangedEvent.GetPooled());
                 }
             }
