@@ -25,6 +25,11 @@ namespace UnityEngine.UIElements
     {
         internal readonly List<VisualElement> PendingGeometry = new List<VisualElement>();
 
+        /// <summary>A panel with a new root element (a window's rootVisualElement).</summary>
+        public Panel() : this(new VisualElement())
+        {
+        }
+
         public Panel(VisualElement root)
         {
             visualTree = root;
