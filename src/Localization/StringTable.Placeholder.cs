@@ -1,9 +1,9 @@
 namespace Localization {
     internal partial class StringTable {
         /// <summary>
-        /// One slot for every accessor index, 0 to 5129.
+        /// One slot for every accessor index, 0 to 5130.
         /// </summary>
-        internal static readonly string[] CachedStrings = new string[5130];
+        internal static readonly string[] CachedStrings = new string[5131];
 
         /// <summary>
         /// The encoded text is not part of this checkout, and the hidden strings stay hidden: this
