@@ -5,7 +5,6 @@ namespace Execution
   using UnityEngine;
   using UnityEngine.Networking;
   using UnityEngine.UIElements;
-  using UnityEngine.Events;
   using System.Linq;
 
   using UnityEditor;
