@@ -1,9 +1,9 @@
 namespace Localization {
     internal partial class StringTable {
         /// <summary>
-        /// One slot for every accessor index, 0 to 5130.
+        /// One slot for every accessor index, 0 to 5131.
         /// </summary>
-        internal static readonly string[] CachedStrings = new string[5131];
+        internal static readonly string[] CachedStrings = new string[5132];
 
         /// <summary>
         /// The encoded text is not part of this checkout, and the hidden strings stay hidden: this

@@ -306,7 +306,7 @@ namespace ElvoLia.UI
             bool actionsCanStillBeExecuted = _repo.GetTicketIdsFiltered(_llmTicketHandler).Contains(_ticket.ID);
             bool actionsCanBeUndone = _repo.GetTicketIds().Contains(_ticket.ID);
             
-            bool showUndoElement = !_ticket.ActionsWiped && (_ticket.Status != TicketStatus.IN_PROGRESS && (actionsCanBeUndone || actionsCanStillBeExecuted));
+            bool showUndoElement = !_ticket.ActionsWiped && (_ticket.Status != ElvoLia.Tickets.TicketStatus.IN_PROGRESS && (actionsCanBeUndone || actionsCanStillBeExecuted));
 
             _undoContainer.SetEnabled(showUndoElement);
         }
@@ -367,7 +367,7 @@ namespace ElvoLia.UI
 
             bool hasActions = _ticket.Actions != null && _ticket.Actions.Count > 0;
             
-            if (_ticket.Status == TicketStatus.IN_PROGRESS && !hasActions)
+            if (_ticket.Status == ElvoLia.Tickets.TicketStatus.IN_PROGRESS && !hasActions)
             {
                 _thinkingContainer.style.display = DisplayStyle.Flex;
                 

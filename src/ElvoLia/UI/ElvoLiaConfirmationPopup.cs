@@ -1,4 +1,5 @@
 using System;
+using Localization;
 using UnityEngine;
 using UnityEngine.UIElements;
 
@@ -10,6 +11,8 @@ namespace ElvoLia.UI
     /// </summary>
     public class ElvoLiaConfirmationPopup
     {
+        internal static readonly string noTicketsTooltip = StringTable.NoTicketsTooltip();
+
         private VisualElement _visualElementRoot;
         
         private Label _label => _visualElementRoot.Q<Label>("Confirmation-Label");
