@@ -268,7 +268,7 @@ namespace UnityEngine.UIElements
                 }
                 catch (Exception ex)
                 {
-                    UiLog.Exception(ex);
+                    Debug.LogException(ex);
                 }
             }
         }

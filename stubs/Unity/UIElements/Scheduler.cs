@@ -164,7 +164,7 @@ namespace UnityEngine.UIElements
             }
             catch (Exception ex)
             {
-                UiLog.Exception(ex);
+                Debug.LogException(ex);
             }
             _lastRun = now;
             bool expired = _duration >= 0 && now - _startTime >= _duration;
