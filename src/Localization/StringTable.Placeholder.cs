@@ -1,9 +1,15 @@
 namespace Localization {
     internal partial class StringTable {
         /// <summary>
+<<<<<<< HEAD
         /// One slot for every accessor index, 0 to 5032.
         /// </summary>
         internal static readonly string[] CachedStrings = new string[5033];
+=======
+        /// One slot for every accessor index, 0 to 5131.
+        /// </summary>
+        internal static readonly string[] CachedStrings = new string[5132];
+>>>>>>> ui
 
         /// <summary>
         /// The encoded text is not part of this checkout, and the hidden strings stay hidden: this
