@@ -1,0 +1,104 @@
+// Stand-in for the Unity host: cameras with real projection math; a render only clears the target.
+using System;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+    [Flags]
+    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+
+    public class Camera : Behaviour
+    {
+        private float? _aspect;
+
+        // The enabled camera tagged MainCamera, or null.
+        public static Camera main => allCameras.FirstOrDefault(c => c.gameObject.tag == "MainCamera");
+
+        public static Camera[] allCameras => FindObjectsByType<Camera>(FindObjectsSortMode.None)
+            .Where(c => c.enabled && c.gameObject.activeInHierarchy).ToArray();
+
+        public static int allCamerasCount => allCameras.Length;
+
+        public bool orthographic { get; set; }
+        public float orthographicSize { get; set; } = 5f;
+        public float fieldOfView { get; set; } = 60f;
+        public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000f;
+        public float depth { get; set; }
+        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
+        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+        public int cullingMask { get; set; } = -1;
+        public RenderTexture targetTexture { get; set; }
+        public DepthTextureMode depthTextureMode { get; set; }
+        public bool allowHDR { get; set; } = true;
+        public bool allowMSAA { get; set; } = true;
+
+        // Without a target texture the stand-in's screen is 1920x1080.
+        public int pixelWidth => targetTexture != null ? targetTexture.width : 1920;
+        public int pixelHeight => targetTexture != null ? targetTexture.height : 1080;
+
+        public float aspect { get => _aspect ?? (float)pixelWidth / Math.Max(1, pixelHeight); set => _aspect = value; }
+        public void ResetAspect() => _aspect = null;
+
+        // World to view space: right-handed, the camera looking down negative z.
+        public Matrix4x4 worldToCameraMatrix =>
+            Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.Rotate(Quaternion.Inverse(transform.rotation)) * Matrix4x4.Translate(-transform.position);
+
+        // The target is cleared to the background colour; scene objects are not drawn.
+        public void Render()
+        {
+            if (targetTexture == null) return;
+            targetTexture.Fill(backgroundColor);
+        }
+
+        // Point in camera space with z forward (distance in front of the camera).
+        private Vector3 ToLocal(Vector3 world) => Quaternion.Inverse(transform.rotation) * (world - transform.position);
+        private Vector3 ToWorld(Vector3 local) => transform.position + transform.rotation * local;
+
+        private void HalfSize(float distance, out float halfWidth, out float halfHeight)
+        {
+            halfHeight = orthographic ? orthographicSize : distance * Mathf.Tan(fieldOfView * Mathf.Deg2Rad * 0.5f);
+            halfWidth = halfHeight * aspect;
+        }
+
+        public Vector3 WorldToViewportPoint(Vector3 position)
+        {
+            Vector3 local = ToLocal(position);
+            HalfSize(local.z, out float halfWidth, out float halfHeight);
+            if (!orthographic && local.z == 0f) return new Vector3(0.5f, 0.5f, 0f);
+            if (!orthographic && local.z < 0f) { halfWidth = -halfWidth; halfHeight = -halfHeight; }
+            return new Vector3(0.5f + local.x / (2f * halfWidth), 0.5f + local.y / (2f * halfHeight), local.z);
+        }
+
+        public Vector3 ViewportToWorldPoint(Vector3 position)
+        {
+            HalfSize(position.z, out float halfWidth, out float halfHeight);
+            return ToWorld(new Vector3((position.x * 2f - 1f) * halfWidth, (position.y * 2f - 1f) * halfHeight, position.z));
+        }
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 v = WorldToViewportPoint(position);
+            return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
+        }
+
+        public Vector3 ScreenToWorldPoint(Vector3 position) =>
+            ViewportToWorldPoint(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
+
+        public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
+        public Vector3 ViewportToScreenPoint(Vector3 position) => new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
+
+        // The ray starts on the near plane; perspective rays leave the camera position.
+        public Ray ViewportPointToRay(Vector3 position)
+        {
+            Vector3 origin = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+            Vector3 direction = orthographic ? transform.rotation * Vector3.forward : origin - transform.position;
+            return new Ray(origin, direction);
+        }
+
+        public Ray ScreenPointToRay(Vector3 position) =>
+            ViewportPointToRay(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
+    }
+}

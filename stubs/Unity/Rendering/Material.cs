@@ -1,0 +1,90 @@
+// Stand-in for the Unity host: materials as a shader name with named property values.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Shader : Object
+    {
+        private static readonly Dictionary<string, Shader> _byName = new Dictionary<string, Shader>();
+
+        private Shader(string name) { this.name = name; }
+
+        // Every shader name is known to the stand-in: the same name gives the same shader.
+        public static Shader Find(string name)
+        {
+            if (string.IsNullOrEmpty(name)) return null;
+            if (!_byName.TryGetValue(name, out var shader) || shader == null) _byName[name] = shader = new Shader(name);
+            return shader;
+        }
+
+        public static int PropertyToID(string name) => name == null ? 0 : name.GetHashCode();
+        public bool isSupported => true;
+    }
+
+    public class Material : Object
+    {
+        private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+        private readonly HashSet<string> _keywords = new HashSet<string>();
+        private int _renderQueue = -1;
+
+        public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : string.Empty; }
+
+        public Material(Material source)
+        {
+            shader = source.shader;
+            name = source.name;
+            _values = new Dictionary<string, object>(source._values);
+            _keywords = new HashSet<string>(source._keywords);
+            _renderQueue = source._renderQueue;
+            enableInstancing = source.enableInstancing;
+        }
+
+        public Shader shader { get; set; }
+        public bool enableInstancing { get; set; }
+        public int renderQueue { get => _renderQueue; set => _renderQueue = value; }
+        public string[] shaderKeywords { get => _keywords.ToArray(); set { _keywords.Clear(); foreach (var k in value ?? new string[0]) _keywords.Add(k); } }
+
+        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
+        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
+
+        // A property exists once it has been set on the material.
+        public bool HasProperty(string name) => name != null && _values.ContainsKey(name);
+        public bool HasColor(string name) => _values.TryGetValue(name, out var v) && v is Color;
+        public bool HasFloat(string name) => _values.TryGetValue(name, out var v) && v is float;
+        public bool HasTexture(string name) => _values.TryGetValue(name, out var v) && (v == null || v is Texture);
+
+        private T Get<T>(string name, T fallback) => name != null && _values.TryGetValue(name, out var v) && v is T t ? t : fallback;
+
+        public Color GetColor(string name) => Get(name, Color.white);
+        public void SetColor(string name, Color value) => _values[name] = value;
+        public float GetFloat(string name) => Get(name, 0f);
+        public void SetFloat(string name, float value) => _values[name] = value;
+        public int GetInt(string name) => (int)Get(name, 0f);
+        public void SetInt(string name, int value) => _values[name] = (float)value;
+        public int GetInteger(string name) => (int)Get(name, 0f);
+        public void SetInteger(string name, int value) => _values[name] = (float)value;
+        public Vector4 GetVector(string name) => Get(name, default(Vector4));
+        public void SetVector(string name, Vector4 value) => _values[name] = value;
+        public Texture GetTexture(string name) => Get<Texture>(name, null);
+        public void SetTexture(string name, Texture value) => _values[name] = value;
+        public Vector2 GetTextureScale(string name) => Get(name + "_ST.scale", new Vector2(1f, 1f));
+        public void SetTextureScale(string name, Vector2 value) => _values[name + "_ST.scale"] = value;
+        public Vector2 GetTextureOffset(string name) => Get(name + "_ST.offset", default(Vector2));
+        public void SetTextureOffset(string name, Vector2 value) => _values[name + "_ST.offset"] = value;
+        public string[] GetTexturePropertyNames() => _values.Where(kv => kv.Value == null || kv.Value is Texture).Select(kv => kv.Key).ToArray();
+
+        public void EnableKeyword(string keyword) => _keywords.Add(keyword);
+        public void DisableKeyword(string keyword) => _keywords.Remove(keyword);
+        public bool IsKeywordEnabled(string keyword) => _keywords.Contains(keyword);
+
+        public void CopyPropertiesFromMaterial(Material source)
+        {
+            foreach (var kv in source._values) _values[kv.Key] = kv.Value;
+            foreach (var k in source._keywords) _keywords.Add(k);
+        }
+    }
+}

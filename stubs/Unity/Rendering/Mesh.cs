@@ -1,0 +1,112 @@
+// Stand-in for the Unity host: meshes as plain vertex and index arrays.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed class Mesh : Object
+    {
+        private Vector3[] _vertices = new Vector3[0];
+        private Vector3[] _normals = new Vector3[0];
+        private Vector2[] _uv = new Vector2[0];
+        private List<int[]> _subMeshes = new List<int[]> { new int[0] };
+
+        public Mesh() { }
+
+        public Vector3[] vertices { get => (Vector3[])_vertices.Clone(); set => _vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone(); }
+        public Vector3[] normals { get => (Vector3[])_normals.Clone(); set => _normals = value == null ? new Vector3[0] : (Vector3[])value.Clone(); }
+        public Vector2[] uv { get => (Vector2[])_uv.Clone(); set => _uv = value == null ? new Vector2[0] : (Vector2[])value.Clone(); }
+        public int vertexCount => _vertices.Length;
+        public Bounds bounds { get; set; }
+        public bool isReadable => true;
+
+        public int subMeshCount
+        {
+            get => _subMeshes.Count;
+            set
+            {
+                while (_subMeshes.Count < value) _subMeshes.Add(new int[0]);
+                if (value >= 0 && _subMeshes.Count > value) _subMeshes.RemoveRange(value, _subMeshes.Count - value);
+            }
+        }
+
+        // All sub-meshes' indices one after another, as Unity gives them.
+        public int[] triangles
+        {
+            get => _subMeshes.SelectMany(s => s).ToArray();
+            set { _subMeshes = new List<int[]> { value == null ? new int[0] : (int[])value.Clone() }; }
+        }
+
+        public int[] GetTriangles(int submesh) => (int[])_subMeshes[submesh].Clone();
+        public void SetTriangles(int[] triangles, int submesh) => _subMeshes[submesh] = (int[])triangles.Clone();
+        public void SetTriangles(List<int> triangles, int submesh) => _subMeshes[submesh] = triangles.ToArray();
+        public void SetVertices(List<Vector3> inVertices) => _vertices = inVertices.ToArray();
+        public void SetNormals(List<Vector3> inNormals) => _normals = inNormals.ToArray();
+        public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) _uv = uvs.ToArray(); }
+
+        public void Clear()
+        {
+            _vertices = new Vector3[0];
+            _normals = new Vector3[0];
+            _uv = new Vector2[0];
+            _subMeshes = new List<int[]> { new int[0] };
+            bounds = default;
+        }
+
+        public void RecalculateBounds()
+        {
+            if (_vertices.Length == 0) { bounds = default; return; }
+            var b = new Bounds(_vertices[0], Vector3.zero);
+            for (int i = 1; i < _vertices.Length; i++) b.Encapsulate(_vertices[i]);
+            bounds = b;
+        }
+
+        // Area-weighted face normals summed per vertex.
+        public void RecalculateNormals()
+        {
+            var n = new Vector3[_vertices.Length];
+            foreach (var tris in _subMeshes)
+            {
+                for (int i = 0; i + 2 < tris.Length; i += 3)
+                {
+                    Vector3 a = _vertices[tris[i]], b = _vertices[tris[i + 1]], c = _vertices[tris[i + 2]];
+                    Vector3 f = Vector3.Cross(b - a, c - a);
+                    n[tris[i]] += f; n[tris[i + 1]] += f; n[tris[i + 2]] += f;
+                }
+            }
+            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
+            _normals = n;
+        }
+
+        public void RecalculateTangents() { }
+        public void Optimize() { }
+        public void UploadMeshData(bool markNoLongerReadable) { }
+
+        internal Mesh Copy()
+        {
+            var m = new Mesh { name = name, _vertices = _vertices, _normals = _normals, _uv = _uv, bounds = bounds };
+            m._subMeshes = _subMeshes.Select(s => (int[])s.Clone()).ToList();
+            return m;
+        }
+    }
+
+    public sealed class MeshFilter : Component
+    {
+        private Mesh _mesh;
+        private bool _instanced;
+
+        public Mesh sharedMesh { get => _mesh; set { _mesh = value; _instanced = false; } }
+
+        // Like Unity: reading mesh gives this filter its own copy of the shared mesh.
+        public Mesh mesh
+        {
+            get
+            {
+                if (_mesh != null && !_instanced) { _mesh = _mesh.Copy(); _instanced = true; }
+                return _mesh;
+            }
+            set => sharedMesh = value;
+        }
+    }
+}
