@@ -21,6 +21,12 @@ namespace UnityEngine
 
         public static int PropertyToID(string name) => name == null ? 0 : name.GetHashCode();
         public bool isSupported => true;
+
+        // The stand-in's shaders all declare the common colour and texture slots.
+        internal static readonly HashSet<string> CommonProperties = new HashSet<string>
+        {
+            "_Color", "_MainTex", "_BaseMap", "_BumpMap", "_MetallicGlossMap", "_EmissionMap", "_EmissionColor"
+        };
     }
 
     public class Material : Object
@@ -51,8 +57,8 @@ namespace UnityEngine
         public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
         public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
 
-        // A property exists once it has been set on the material.
-        public bool HasProperty(string name) => name != null && _values.ContainsKey(name);
+        // A property exists when the shader declares it or once it has been set on the material.
+        public bool HasProperty(string name) => name != null && ((shader != null && Shader.CommonProperties.Contains(name)) || _values.ContainsKey(name));
         public bool HasColor(string name) => _values.TryGetValue(name, out var v) && v is Color;
         public bool HasFloat(string name) => _values.TryGetValue(name, out var v) && v is float;
         public bool HasTexture(string name) => _values.TryGetValue(name, out var v) && (v == null || v is Texture);
@@ -75,7 +81,9 @@ namespace UnityEngine
         public void SetTextureScale(string name, Vector2 value) => _values[name + "_ST.scale"] = value;
         public Vector2 GetTextureOffset(string name) => Get(name + "_ST.offset", default(Vector2));
         public void SetTextureOffset(string name, Vector2 value) => _values[name + "_ST.offset"] = value;
-        public string[] GetTexturePropertyNames() => _values.Where(kv => kv.Value == null || kv.Value is Texture).Select(kv => kv.Key).ToArray();
+        public string[] GetTexturePropertyNames() =>
+            new[] { "_MainTex", "_BaseMap", "_BumpMap", "_MetallicGlossMap", "_EmissionMap" }.Where(n => shader != null)
+                .Concat(_values.Where(kv => kv.Value is Texture).Select(kv => kv.Key)).Distinct().ToArray();
 
         public void EnableKeyword(string keyword) => _keywords.Add(keyword);
         public void DisableKeyword(string keyword) => _keywords.Remove(keyword);

@@ -18,6 +18,7 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody => GetComponent<Rigidbody>();
+        public PhysicsMaterial sharedMaterial { get; set; }
 
         // The world-space box around the collider's shape.
         public Bounds bounds => Renderer.ToWorld(transform, LocalBounds());
@@ -72,6 +73,13 @@ namespace UnityEngine
         public Mesh sharedMesh { get; set; }
         public bool convex { get; set; }
         internal override Bounds LocalBounds() => sharedMesh != null ? sharedMesh.bounds : default;
+    }
+
+    public class PhysicsMaterial : Object
+    {
+        public float dynamicFriction { get; set; } = 0.6f;
+        public float staticFriction { get; set; } = 0.6f;
+        public float bounciness { get; set; }
     }
 
     public class Rigidbody : Component
