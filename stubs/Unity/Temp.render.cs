@@ -62,7 +62,8 @@ namespace UnityEngine
         internal readonly List<Transform> _children = new List<Transform>();
         public Vector3 position { get; set; }
         public Quaternion rotation { get; set; } = Quaternion.identity;
-        public Vector3 lossyScale { get; set; } = Vector3.one;
+        public Vector3 localScale { get; set; } = Vector3.one;
+        public Vector3 lossyScale => localScale;
         public Vector3 forward => rotation * Vector3.forward;
         public Matrix4x4 localToWorldMatrix => Matrix4x4.Translate(position) * Matrix4x4.Rotate(rotation) * Matrix4x4.Scale(lossyScale);
         public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
