@@ -63,12 +63,12 @@ namespace UnityEngine
             halfWidth = halfHeight * aspect;
         }
 
+        // Perspective points behind the camera come out mirrored, as a projective divide gives them.
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 local = ToLocal(position);
             HalfSize(local.z, out float halfWidth, out float halfHeight);
             if (!orthographic && local.z == 0f) return new Vector3(0.5f, 0.5f, 0f);
-            if (!orthographic && local.z < 0f) { halfWidth = -halfWidth; halfHeight = -halfHeight; }
             return new Vector3(0.5f + local.x / (2f * halfWidth), 0.5f + local.y / (2f * halfHeight), local.z);
         }
 
