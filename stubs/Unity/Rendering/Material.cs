@@ -35,6 +35,9 @@ namespace UnityEngine
         private readonly HashSet<string> _keywords = new HashSet<string>();
         private int _renderQueue = -1;
 
+        // The renderer that made this copy for itself through Renderer.material(s).
+        internal Renderer _owner;
+
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : string.Empty; }
 
         public Material(Material source)

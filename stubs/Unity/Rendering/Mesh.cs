@@ -12,6 +12,9 @@ namespace UnityEngine
         private Vector2[] _uv = new Vector2[0];
         private List<int[]> _subMeshes = new List<int[]> { new int[0] };
 
+        // The filter that made this copy for itself through MeshFilter.mesh.
+        internal MeshFilter _owner;
+
         public Mesh() { }
 
         public Vector3[] vertices { get => (Vector3[])_vertices.Clone(); set => _vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone(); }
@@ -85,7 +88,7 @@ namespace UnityEngine
 
         internal Mesh Copy()
         {
-            var m = new Mesh { name = name, _vertices = _vertices, _normals = _normals, _uv = _uv, bounds = bounds };
+            var m = new Mesh { name = name + " Instance", _vertices = _vertices, _normals = _normals, _uv = _uv, bounds = bounds };
             m._subMeshes = _subMeshes.Select(s => (int[])s.Clone()).ToList();
             return m;
         }
@@ -94,16 +97,15 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         private Mesh _mesh;
-        private bool _instanced;
 
-        public Mesh sharedMesh { get => _mesh; set { _mesh = value; _instanced = false; } }
+        public Mesh sharedMesh { get => _mesh; set => _mesh = value; }
 
         // Like Unity: reading mesh gives this filter its own copy of the shared mesh.
         public Mesh mesh
         {
             get
             {
-                if (_mesh != null && !_instanced) { _mesh = _mesh.Copy(); _instanced = true; }
+                if (_mesh != null && !ReferenceEquals(_mesh._owner, this)) { _mesh = _mesh.Copy(); _mesh._owner = this; }
                 return _mesh;
             }
             set => sharedMesh = value;

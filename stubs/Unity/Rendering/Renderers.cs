@@ -38,13 +38,10 @@ namespace UnityEngine
             set => sharedMaterials = value;
         }
 
-        private readonly System.Collections.Generic.HashSet<Material> _own = new System.Collections.Generic.HashSet<Material>();
-
         private void Own(int i)
         {
-            if (i >= _materials.Length || _materials[i] == null || _own.Contains(_materials[i])) return;
-            _materials[i] = new Material(_materials[i]);
-            _own.Add(_materials[i]);
+            if (i >= _materials.Length || _materials[i] == null || ReferenceEquals(_materials[i]._owner, this)) return;
+            _materials[i] = new Material(_materials[i]) { _owner = this };
         }
 
         // Bounds in the renderer's own space: from its mesh, unless set.
