@@ -5,11 +5,11 @@ using UnityEngine;
 namespace Execution
 {
     /// <summary>
-    /// Mesh building and clipping for MeshFitting and the block meshes. Clipping cuts triangles
+    /// Mesh building and clipping for MeshFitting and the block meshes (this part). Clipping cuts triangles
     /// with planes and interpolates position, normal and UV at every cut, so the kept surface
     /// matches the source exactly. Every result is a new mesh; the source is never edited.
     /// </summary>
-    internal static class MeshUtility
+    internal static partial class MeshUtility
     {
         private struct Corner
         {
@@ -85,35 +85,6 @@ namespace Execution
             mesh.SetTriangles(triangles, 0);
             mesh.RecalculateBounds();
             return mesh;
-        }
-
-        internal static bool TryParsePrimitive(string name, out PrimitiveType primitive)
-        {
-            primitive = PrimitiveType.Cube;
-            return !string.IsNullOrWhiteSpace(name)
-                && Enum.TryParse(name.Trim(), true, out primitive)
-                && Enum.IsDefined(typeof(PrimitiveType), primitive);
-        }
-
-        /// <summary>
-        /// The mesh of a built-in primitive named like PrimitiveType (any case), or null.
-        /// </summary>
-        internal static Mesh CreateNamedPrimitiveMesh(string name)
-        {
-            if (!TryParsePrimitive(name, out PrimitiveType primitive))
-            {
-                return null;
-            }
-
-            GameObject temporary = GameObject.CreatePrimitive(primitive);
-            try
-            {
-                return temporary.GetComponent<MeshFilter>().sharedMesh;
-            }
-            finally
-            {
-                UnityEngine.Object.DestroyImmediate(temporary);
-            }
         }
 
         /// <summary>
