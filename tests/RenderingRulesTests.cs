@@ -4,7 +4,7 @@ using Xunit;
 
 namespace ElvoLia.Tests
 {
-    public class RenderingRulesTests
+    public partial class RenderingRulesTests
     {
         private static void AssertVector(Vector3 expected, Vector3 actual)
         {
