@@ -5,42 +5,10 @@ namespace UnityEngine
 {
     public sealed class AudioClip : Object
     {
-        private float[] _data = new float[0];
-
-        public int samples { get; private set; }
-        public int channels { get; private set; } = 1;
-        public int frequency { get; private set; } = 44100;
+        public int samples { get; internal set; }
+        public int channels { get; internal set; } = 1;
+        public int frequency { get; internal set; } = 44100;
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, _data = new float[lengthSamples * channels] };
-        }
-
-        public bool GetData(float[] data, int offsetSamples)
-        {
-            Array.Copy(_data, offsetSamples * channels, data, 0, Math.Min(data.Length, _data.Length - offsetSamples * channels));
-            return true;
-        }
-
-        public bool SetData(float[] data, int offsetSamples)
-        {
-            Array.Copy(data, 0, _data, offsetSamples * channels, Math.Min(data.Length, _data.Length - offsetSamples * channels));
-            return true;
-        }
-    }
-
-    public class AudioSource : Behaviour
-    {
-        public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
-        public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = clip != null;
-        public void Stop() => isPlaying = false;
     }
 
     public sealed class Sprite : Object
@@ -48,7 +16,7 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
+        private float pixelsPerUnit = 100f;
 
         // The sprite's box in its own space, from the rect, the pivot and the pixels per unit.
         public Bounds bounds => new Bounds(

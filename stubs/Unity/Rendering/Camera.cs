@@ -14,12 +14,8 @@ namespace UnityEngine
         private float? _aspect;
 
         // The enabled camera tagged MainCamera, or null.
-        public static Camera main => allCameras.FirstOrDefault(c => c.gameObject.tag == "MainCamera");
-
-        public static Camera[] allCameras => FindObjectsByType<Camera>(FindObjectsSortMode.None)
-            .Where(c => c.enabled && c.gameObject.activeInHierarchy).ToArray();
-
-        public static int allCamerasCount => allCameras.Length;
+        public static Camera main => FindObjectsByType<Camera>(FindObjectsSortMode.None)
+            .FirstOrDefault(c => c.enabled && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera");
 
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
@@ -36,11 +32,10 @@ namespace UnityEngine
         public bool allowMSAA { get; set; } = true;
 
         // Without a target texture the stand-in's screen is 1920x1080.
-        public int pixelWidth => targetTexture != null ? targetTexture.width : 1920;
-        public int pixelHeight => targetTexture != null ? targetTexture.height : 1080;
+        private int pixelWidth => targetTexture != null ? targetTexture.width : 1920;
+        private int pixelHeight => targetTexture != null ? targetTexture.height : 1080;
 
         public float aspect { get => _aspect ?? (float)pixelWidth / Math.Max(1, pixelHeight); set => _aspect = value; }
-        public void ResetAspect() => _aspect = null;
 
         // World to view space: right-handed, the camera looking down negative z.
         public Matrix4x4 worldToCameraMatrix =>
@@ -86,9 +81,6 @@ namespace UnityEngine
 
         public Vector3 ScreenToWorldPoint(Vector3 position) =>
             ViewportToWorldPoint(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
-
-        public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
-        public Vector3 ViewportToScreenPoint(Vector3 position) => new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
 
         // The ray starts on the near plane; perspective rays leave the camera position.
         public Ray ViewportPointToRay(Vector3 position)

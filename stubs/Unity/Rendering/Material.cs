@@ -19,9 +19,6 @@ namespace UnityEngine
             return shader;
         }
 
-        public static int PropertyToID(string name) => name == null ? 0 : name.GetHashCode();
-        public bool isSupported => true;
-
         // The stand-in's shaders all declare the common colour and texture slots.
         internal static readonly HashSet<string> CommonProperties = new HashSet<string>
         {
@@ -47,24 +44,16 @@ namespace UnityEngine
             _values = new Dictionary<string, object>(source._values);
             _keywords = new HashSet<string>(source._keywords);
             _renderQueue = source._renderQueue;
-            enableInstancing = source.enableInstancing;
         }
 
         public Shader shader { get; set; }
-        public bool enableInstancing { get; set; }
         public int renderQueue { get => _renderQueue; set => _renderQueue = value; }
-        public string[] shaderKeywords { get => _keywords.ToArray(); set { _keywords.Clear(); foreach (var k in value ?? new string[0]) _keywords.Add(k); } }
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
 
         // A property exists when the shader declares it or once it has been set on the material.
         public bool HasProperty(string name) => name != null && ((shader != null && Shader.CommonProperties.Contains(name)) || _values.ContainsKey(name));
-        public bool HasColor(string name) => _values.TryGetValue(name, out var v) && v is Color;
-        public bool HasFloat(string name) => _values.TryGetValue(name, out var v) && v is float;
-        public bool HasTexture(string name) => _values.TryGetValue(name, out var v) && (v == null || v is Texture);
 
         private T Get<T>(string name, T fallback) => name != null && _values.TryGetValue(name, out var v) && v is T t ? t : fallback;
 
@@ -74,16 +63,10 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => _values[name] = value;
         public int GetInt(string name) => (int)Get(name, 0f);
         public void SetInt(string name, int value) => _values[name] = (float)value;
-        public int GetInteger(string name) => (int)Get(name, 0f);
-        public void SetInteger(string name, int value) => _values[name] = (float)value;
         public Vector4 GetVector(string name) => Get(name, default(Vector4));
         public void SetVector(string name, Vector4 value) => _values[name] = value;
         public Texture GetTexture(string name) => Get<Texture>(name, null);
         public void SetTexture(string name, Texture value) => _values[name] = value;
-        public Vector2 GetTextureScale(string name) => Get(name + "_ST.scale", new Vector2(1f, 1f));
-        public void SetTextureScale(string name, Vector2 value) => _values[name + "_ST.scale"] = value;
-        public Vector2 GetTextureOffset(string name) => Get(name + "_ST.offset", default(Vector2));
-        public void SetTextureOffset(string name, Vector2 value) => _values[name + "_ST.offset"] = value;
         public string[] GetTexturePropertyNames() =>
             new[] { "_MainTex", "_BaseMap", "_BumpMap", "_MetallicGlossMap", "_EmissionMap" }.Where(n => shader != null)
                 .Concat(_values.Where(kv => kv.Value is Texture).Select(kv => kv.Key)).Distinct().ToArray();
@@ -91,11 +74,5 @@ namespace UnityEngine
         public void EnableKeyword(string keyword) => _keywords.Add(keyword);
         public void DisableKeyword(string keyword) => _keywords.Remove(keyword);
         public bool IsKeywordEnabled(string keyword) => _keywords.Contains(keyword);
-
-        public void CopyPropertiesFromMaterial(Material source)
-        {
-            foreach (var kv in source._values) _values[kv.Key] = kv.Value;
-            foreach (var k in source._keywords) _keywords.Add(k);
-        }
     }
 }

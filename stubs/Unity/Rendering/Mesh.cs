@@ -82,9 +82,6 @@ namespace UnityEngine
             _normals = n;
         }
 
-        public void RecalculateTangents() { }
-        public void Optimize() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
 
         internal Mesh Copy()
         {

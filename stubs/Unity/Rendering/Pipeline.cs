@@ -8,24 +8,14 @@ namespace UnityEngine.Rendering
 
     public abstract class RenderPipelineAsset : ScriptableObject
     {
-        public virtual Material defaultMaterial => null;
         public virtual Material defaultTerrainMaterial => null;
-        public virtual Shader defaultShader => null;
     }
 
     public static class GraphicsSettings
     {
         public static RenderPipelineAsset defaultRenderPipeline { get; set; }
 
-        // The quality level's pipeline when it has one, else the default one.
-        public static RenderPipelineAsset currentRenderPipeline => QualitySettings.renderPipeline != null ? QualitySettings.renderPipeline : defaultRenderPipeline;
-    }
-}
-
-namespace UnityEngine
-{
-    public static class QualitySettings
-    {
-        public static Rendering.RenderPipelineAsset renderPipeline { get; set; }
+        // The stand-in has no quality levels, so the current pipeline is the default one.
+        public static RenderPipelineAsset currentRenderPipeline => defaultRenderPipeline;
     }
 }

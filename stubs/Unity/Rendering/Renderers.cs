@@ -74,7 +74,6 @@ namespace UnityEngine
         public Mesh sharedMesh { get; set; }
         public Transform[] bones { get; set; } = new Transform[0];
         public Transform rootBone { get; set; }
-        public bool updateWhenOffscreen { get; set; }
 
         internal override Bounds MeshLocalBounds() => sharedMesh != null ? sharedMesh.bounds : default;
     }
@@ -83,8 +82,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public SpriteMaskInteraction maskInteraction { get; set; }
 
         internal override Bounds MeshLocalBounds() => sprite != null ? sprite.bounds : default;

@@ -22,8 +22,6 @@ namespace UnityEngine
         public int height => _height;
         public TextureWrapMode wrapMode { get; set; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public int anisoLevel { get; set; } = 1;
-        public bool isReadable => true;
 
         internal void Resize(int w, int h)
         {
@@ -58,16 +56,13 @@ namespace UnityEngine
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
         {
             format = textureFormat;
-            mipmapCount = mipChain ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(width, height)), 2)) : 1;
             Resize(width, height);
         }
 
         public TextureFormat format { get; private set; }
-        public int mipmapCount { get; private set; }
 
         public Color GetPixel(int x, int y) => _pixels[Wrap(y, _height) * _width + Wrap(x, _width)];
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < _width && y < _height) _pixels[y * _width + x] = color; }
-        public Color GetPixelBilinear(float u, float v) => Sample(u, v);
         public Color[] GetPixels() => (Color[])_pixels.Clone();
         public Color[] GetPixels(int miplevel) => GetPixels();
 
@@ -200,7 +195,6 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         private static readonly List<RenderTexture> _temporary = new List<RenderTexture>();
-        private bool _created;
 
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
 
@@ -216,9 +210,9 @@ namespace UnityEngine
         public RenderTextureFormat format { get; set; }
         public int antiAliasing { get; set; } = 1;
 
-        public bool Create() { _created = true; return true; }
-        public bool IsCreated() => _created;
-        public void Release() { _created = false; Fill(Color.clear); }
+        // The pixel buffer exists from construction; Create has nothing left to do.
+        public bool Create() => true;
+        public void Release() => Fill(Color.clear);
 
         public static RenderTexture GetTemporary(int width, int height) => GetTemporary(width, height, 0, RenderTextureFormat.Default);
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) => GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default);
