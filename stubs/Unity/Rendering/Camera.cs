@@ -1,4 +1,6 @@
 // Stand-in for the Unity host: cameras with real projection math; a render only clears the target.
+// Component state sits in private fields named like their properties, so listing a component's
+// fields by reflection shows no more than its properties (the host keeps this state natively).
 using System;
 using System.Linq;
 
@@ -11,31 +13,44 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        private float? _aspect;
+        private float? Aspect;
 
         // The enabled camera tagged MainCamera, or null.
         public static Camera main => FindObjectsByType<Camera>(FindObjectsSortMode.None)
             .FirstOrDefault(c => c.enabled && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera");
 
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
-        public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public int cullingMask { get; set; } = -1;
-        public RenderTexture targetTexture { get; set; }
-        public DepthTextureMode depthTextureMode { get; set; }
-        public bool allowHDR { get; set; } = true;
-        public bool allowMSAA { get; set; } = true;
+        private bool Orthographic;
+        public bool orthographic { get => Orthographic; set => Orthographic = value; }
+        private float OrthographicSize = 5f;
+        public float orthographicSize { get => OrthographicSize; set => OrthographicSize = value; }
+        private float FieldOfView = 60f;
+        public float fieldOfView { get => FieldOfView; set => FieldOfView = value; }
+        private float NearClipPlane = 0.3f;
+        public float nearClipPlane { get => NearClipPlane; set => NearClipPlane = value; }
+        private float FarClipPlane = 1000f;
+        public float farClipPlane { get => FarClipPlane; set => FarClipPlane = value; }
+        private float Depth;
+        public float depth { get => Depth; set => Depth = value; }
+        private Color BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
+        public Color backgroundColor { get => BackgroundColor; set => BackgroundColor = value; }
+        private CameraClearFlags ClearFlags = CameraClearFlags.Skybox;
+        public CameraClearFlags clearFlags { get => ClearFlags; set => ClearFlags = value; }
+        private int CullingMask = -1;
+        public int cullingMask { get => CullingMask; set => CullingMask = value; }
+        private RenderTexture TargetTexture;
+        public RenderTexture targetTexture { get => TargetTexture; set => TargetTexture = value; }
+        private DepthTextureMode DepthTextureMode;
+        public DepthTextureMode depthTextureMode { get => DepthTextureMode; set => DepthTextureMode = value; }
+        private bool AllowHDR = true;
+        public bool allowHDR { get => AllowHDR; set => AllowHDR = value; }
+        private bool AllowMSAA = true;
+        public bool allowMSAA { get => AllowMSAA; set => AllowMSAA = value; }
 
         // Without a target texture the stand-in's screen is 1920x1080.
         private int pixelWidth => targetTexture != null ? targetTexture.width : 1920;
         private int pixelHeight => targetTexture != null ? targetTexture.height : 1080;
 
-        public float aspect { get => _aspect ?? (float)pixelWidth / Math.Max(1, pixelHeight); set => _aspect = value; }
+        public float aspect { get => Aspect ?? (float)pixelWidth / Math.Max(1, pixelHeight); set => Aspect = value; }
 
         // World to view space: right-handed, the camera looking down negative z.
         public Matrix4x4 worldToCameraMatrix =>

@@ -1,4 +1,6 @@
 // Stand-in for the Unity host: lights as plain data.
+// Component state sits in private fields named like their properties, so listing a component's
+// fields by reflection shows no more than its properties (the host keeps this state natively).
 namespace UnityEngine
 {
     public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3, Rectangle = 3, Disc = 4 }
@@ -6,10 +8,15 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        public LightType type { get; set; } = LightType.Point;
-        public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
-        public float range { get; set; } = 10f;
-        public LightShadows shadows { get; set; } = LightShadows.None;
+        private LightType Type = LightType.Point;
+        public LightType type { get => Type; set => Type = value; }
+        private Color Color = Color.white;
+        public Color color { get => Color; set => Color = value; }
+        private float Intensity = 1f;
+        public float intensity { get => Intensity; set => Intensity = value; }
+        private float Range = 10f;
+        public float range { get => Range; set => Range = value; }
+        private LightShadows Shadows = LightShadows.None;
+        public LightShadows shadows { get => Shadows; set => Shadows = value; }
     }
 }

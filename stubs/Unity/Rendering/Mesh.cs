@@ -1,4 +1,6 @@
 // Stand-in for the Unity host: meshes as plain vertex and index arrays.
+// Component state sits in private fields named like their properties, so listing a component's
+// fields by reflection shows no more than its properties (the host keeps this state natively).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -93,17 +95,17 @@ namespace UnityEngine
 
     public sealed class MeshFilter : Component
     {
-        private Mesh _mesh;
+        private Mesh SharedMesh;
 
-        public Mesh sharedMesh { get => _mesh; set => _mesh = value; }
+        public Mesh sharedMesh { get => SharedMesh; set => SharedMesh = value; }
 
         // Like Unity: reading mesh gives this filter its own copy of the shared mesh.
         public Mesh mesh
         {
             get
             {
-                if (_mesh != null && !ReferenceEquals(_mesh._owner, this)) { _mesh = _mesh.Copy(); _mesh._owner = this; }
-                return _mesh;
+                if (SharedMesh != null && !ReferenceEquals(SharedMesh._owner, this)) { SharedMesh = SharedMesh.Copy(); SharedMesh._owner = this; }
+                return SharedMesh;
             }
             set => sharedMesh = value;
         }

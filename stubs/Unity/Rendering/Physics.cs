@@ -1,4 +1,6 @@
 // Stand-in for the Unity host: colliders as data; queries test rays and boxes against their world bounds.
+// Component state sits in private fields named like their properties, so listing a component's
+// fields by reflection shows no more than its properties (the host keeps this state natively).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,9 +17,12 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
-        public PhysicsMaterial sharedMaterial { get; set; }
+        private bool Enabled = true;
+        public bool enabled { get => Enabled; set => Enabled = value; }
+        private bool IsTrigger;
+        public bool isTrigger { get => IsTrigger; set => IsTrigger = value; }
+        private PhysicsMaterial SharedMaterial;
+        public PhysicsMaterial sharedMaterial { get => SharedMaterial; set => SharedMaterial = value; }
 
         // The world-space box around the collider's shape.
         public Bounds bounds => Renderer.ToWorld(transform, LocalBounds());
@@ -38,26 +43,34 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
+        private Vector3 Center;
+        public Vector3 center { get => Center; set => Center = value; }
+        private Vector3 Size = Vector3.one;
+        public Vector3 size { get => Size; set => Size = value; }
         internal override Bounds LocalBounds() => new Bounds(center, size);
     }
 
     public class SphereCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
+        private Vector3 Center;
+        public Vector3 center { get => Center; set => Center = value; }
+        private float Radius = 0.5f;
+        public float radius { get => Radius; set => Radius = value; }
         internal override Bounds LocalBounds() => new Bounds(center, Vector3.one * radius * 2f);
     }
 
     public class CapsuleCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
+        private Vector3 Center;
+        public Vector3 center { get => Center; set => Center = value; }
+        private float Radius = 0.5f;
+        public float radius { get => Radius; set => Radius = value; }
+        private float Height = 2f;
+        public float height { get => Height; set => Height = value; }
 
         // 0 = x, 1 = y, 2 = z.
-        public int direction { get; set; } = 1;
+        private int Direction = 1;
+        public int direction { get => Direction; set => Direction = value; }
 
         internal override Bounds LocalBounds()
         {
@@ -69,8 +82,10 @@ namespace UnityEngine
 
     public class MeshCollider : Collider
     {
-        public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
+        private Mesh SharedMesh;
+        public Mesh sharedMesh { get => SharedMesh; set => SharedMesh = value; }
+        private bool Convex;
+        public bool convex { get => Convex; set => Convex = value; }
         internal override Bounds LocalBounds() => sharedMesh != null ? sharedMesh.bounds : default;
     }
 
@@ -80,8 +95,10 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public float mass { get; set; } = 1f;
-        public RigidbodyConstraints constraints { get; set; }
+        private float Mass = 1f;
+        public float mass { get => Mass; set => Mass = value; }
+        private RigidbodyConstraints Constraints;
+        public RigidbodyConstraints constraints { get => Constraints; set => Constraints = value; }
     }
 
     public struct RaycastHit
@@ -236,15 +253,18 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
-        public Vector2 offset { get; set; }
+        private bool IsTrigger;
+        public bool isTrigger { get => IsTrigger; set => IsTrigger = value; }
+        private Vector2 Offset;
+        public Vector2 offset { get => Offset; set => Offset = value; }
         public Bounds bounds => Renderer.ToWorld(transform, LocalBounds());
         internal virtual Bounds LocalBounds() => new Bounds(offset, Vector3.zero);
     }
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size { get; set; } = new Vector2(1f, 1f);
+        private Vector2 Size = new Vector2(1f, 1f);
+        public Vector2 size { get => Size; set => Size = value; }
         internal override Bounds LocalBounds() => new Bounds(offset, size);
     }
 

@@ -1,4 +1,6 @@
 // Stand-in for the Unity host: renderers hold their materials and give bounds; nothing is drawn.
+// Component state sits in private fields named like their properties, so listing a component's
+// fields by reflection shows no more than its properties (the host keeps this state natively).
 using System;
 using System.Linq;
 using UnityEngine.Rendering;
@@ -7,23 +9,28 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        private Material[] _materials = new Material[0];
-        private Bounds? _localBounds;
+        private Material[] SharedMaterials = new Material[0];
+        private Bounds? LocalBounds;
 
-        public bool enabled { get; set; } = true;
-        public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-        public bool receiveShadows { get; set; } = true;
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
+        private bool Enabled = true;
+        public bool enabled { get => Enabled; set => Enabled = value; }
+        private ShadowCastingMode ShadowCastingMode = ShadowCastingMode.On;
+        public ShadowCastingMode shadowCastingMode { get => ShadowCastingMode; set => ShadowCastingMode = value; }
+        private bool ReceiveShadows = true;
+        public bool receiveShadows { get => ReceiveShadows; set => ReceiveShadows = value; }
+        private int SortingOrder;
+        public int sortingOrder { get => SortingOrder; set => SortingOrder = value; }
+        private string SortingLayerName = "Default";
+        public string sortingLayerName { get => SortingLayerName; set => SortingLayerName = value; }
         public bool isVisible => enabled && gameObject != null && gameObject.activeInHierarchy;
 
         public Material sharedMaterial
         {
-            get => _materials.Length > 0 ? _materials[0] : null;
-            set { if (_materials.Length == 0) _materials = new Material[1]; _materials[0] = value; }
+            get => SharedMaterials.Length > 0 ? SharedMaterials[0] : null;
+            set { if (SharedMaterials.Length == 0) SharedMaterials = new Material[1]; SharedMaterials[0] = value; }
         }
 
-        public Material[] sharedMaterials { get => (Material[])_materials.Clone(); set => _materials = value == null ? new Material[0] : (Material[])value.Clone(); }
+        public Material[] sharedMaterials { get => (Material[])SharedMaterials.Clone(); set => SharedMaterials = value == null ? new Material[0] : (Material[])value.Clone(); }
 
         // Like Unity: reading material(s) gives this renderer its own copies.
         public Material material
@@ -34,18 +41,18 @@ namespace UnityEngine
 
         public Material[] materials
         {
-            get { for (int i = 0; i < _materials.Length; i++) Own(i); return sharedMaterials; }
+            get { for (int i = 0; i < SharedMaterials.Length; i++) Own(i); return sharedMaterials; }
             set => sharedMaterials = value;
         }
 
         private void Own(int i)
         {
-            if (i >= _materials.Length || _materials[i] == null || ReferenceEquals(_materials[i]._owner, this)) return;
-            _materials[i] = new Material(_materials[i]) { _owner = this };
+            if (i >= SharedMaterials.Length || SharedMaterials[i] == null || ReferenceEquals(SharedMaterials[i]._owner, this)) return;
+            SharedMaterials[i] = new Material(SharedMaterials[i]) { _owner = this };
         }
 
         // Bounds in the renderer's own space: from its mesh, unless set.
-        public Bounds localBounds { get => _localBounds ?? MeshLocalBounds(); set => _localBounds = value; }
+        public Bounds localBounds { get => LocalBounds ?? MeshLocalBounds(); set => LocalBounds = value; }
 
         // Bounds in world space: the local bounds' corners through the transform.
         public Bounds bounds => ToWorld(transform, localBounds);
@@ -71,18 +78,24 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        public Mesh sharedMesh { get; set; }
-        public Transform[] bones { get; set; } = new Transform[0];
-        public Transform rootBone { get; set; }
+        private Mesh SharedMesh;
+        public Mesh sharedMesh { get => SharedMesh; set => SharedMesh = value; }
+        private Transform[] Bones = new Transform[0];
+        public Transform[] bones { get => Bones; set => Bones = value; }
+        private Transform RootBone;
+        public Transform rootBone { get => RootBone; set => RootBone = value; }
 
         internal override Bounds MeshLocalBounds() => sharedMesh != null ? sharedMesh.bounds : default;
     }
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
-        public SpriteMaskInteraction maskInteraction { get; set; }
+        private Sprite Sprite;
+        public Sprite sprite { get => Sprite; set => Sprite = value; }
+        private Color Color = Color.white;
+        public Color color { get => Color; set => Color = value; }
+        private SpriteMaskInteraction MaskInteraction;
+        public SpriteMaskInteraction maskInteraction { get => MaskInteraction; set => MaskInteraction = value; }
 
         internal override Bounds MeshLocalBounds() => sprite != null ? sprite.bounds : default;
     }
