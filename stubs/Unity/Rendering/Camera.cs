@@ -21,28 +21,40 @@ namespace UnityEngine
 
         private bool Orthographic;
         public bool orthographic { get => Orthographic; set => Orthographic = value; }
+
         private float OrthographicSize = 5f;
         public float orthographicSize { get => OrthographicSize; set => OrthographicSize = value; }
+
         private float FieldOfView = 60f;
         public float fieldOfView { get => FieldOfView; set => FieldOfView = value; }
+
         private float NearClipPlane = 0.3f;
         public float nearClipPlane { get => NearClipPlane; set => NearClipPlane = value; }
+
         private float FarClipPlane = 1000f;
         public float farClipPlane { get => FarClipPlane; set => FarClipPlane = value; }
+
         private float Depth;
         public float depth { get => Depth; set => Depth = value; }
+
         private Color BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public Color backgroundColor { get => BackgroundColor; set => BackgroundColor = value; }
+
         private CameraClearFlags ClearFlags = CameraClearFlags.Skybox;
         public CameraClearFlags clearFlags { get => ClearFlags; set => ClearFlags = value; }
+
         private int CullingMask = -1;
         public int cullingMask { get => CullingMask; set => CullingMask = value; }
+
         private RenderTexture TargetTexture;
         public RenderTexture targetTexture { get => TargetTexture; set => TargetTexture = value; }
+
         private DepthTextureMode DepthTextureMode;
         public DepthTextureMode depthTextureMode { get => DepthTextureMode; set => DepthTextureMode = value; }
+
         private bool AllowHDR = true;
         public bool allowHDR { get => AllowHDR; set => AllowHDR = value; }
+
         private bool AllowMSAA = true;
         public bool allowMSAA { get => AllowMSAA; set => AllowMSAA = value; }
 

@@ -10,12 +10,16 @@ namespace UnityEngine
     {
         private LightType Type = LightType.Point;
         public LightType type { get => Type; set => Type = value; }
+
         private Color Color = Color.white;
         public Color color { get => Color; set => Color = value; }
+
         private float Intensity = 1f;
         public float intensity { get => Intensity; set => Intensity = value; }
+
         private float Range = 10f;
         public float range { get => Range; set => Range = value; }
+
         private LightShadows Shadows = LightShadows.None;
         public LightShadows shadows { get => Shadows; set => Shadows = value; }
     }

@@ -19,8 +19,10 @@ namespace UnityEngine
     {
         private bool Enabled = true;
         public bool enabled { get => Enabled; set => Enabled = value; }
+
         private bool IsTrigger;
         public bool isTrigger { get => IsTrigger; set => IsTrigger = value; }
+
         private PhysicsMaterial SharedMaterial;
         public PhysicsMaterial sharedMaterial { get => SharedMaterial; set => SharedMaterial = value; }
 
@@ -45,6 +47,7 @@ namespace UnityEngine
     {
         private Vector3 Center;
         public Vector3 center { get => Center; set => Center = value; }
+
         private Vector3 Size = Vector3.one;
         public Vector3 size { get => Size; set => Size = value; }
         internal override Bounds LocalBounds() => new Bounds(center, size);
@@ -54,6 +57,7 @@ namespace UnityEngine
     {
         private Vector3 Center;
         public Vector3 center { get => Center; set => Center = value; }
+
         private float Radius = 0.5f;
         public float radius { get => Radius; set => Radius = value; }
         internal override Bounds LocalBounds() => new Bounds(center, Vector3.one * radius * 2f);
@@ -63,8 +67,10 @@ namespace UnityEngine
     {
         private Vector3 Center;
         public Vector3 center { get => Center; set => Center = value; }
+
         private float Radius = 0.5f;
         public float radius { get => Radius; set => Radius = value; }
+
         private float Height = 2f;
         public float height { get => Height; set => Height = value; }
 
@@ -84,6 +90,7 @@ namespace UnityEngine
     {
         private Mesh SharedMesh;
         public Mesh sharedMesh { get => SharedMesh; set => SharedMesh = value; }
+
         private bool Convex;
         public bool convex { get => Convex; set => Convex = value; }
         internal override Bounds LocalBounds() => sharedMesh != null ? sharedMesh.bounds : default;
@@ -97,6 +104,7 @@ namespace UnityEngine
     {
         private float Mass = 1f;
         public float mass { get => Mass; set => Mass = value; }
+
         private RigidbodyConstraints Constraints;
         public RigidbodyConstraints constraints { get => Constraints; set => Constraints = value; }
     }
@@ -255,8 +263,10 @@ namespace UnityEngine
     {
         private bool IsTrigger;
         public bool isTrigger { get => IsTrigger; set => IsTrigger = value; }
+
         private Vector2 Offset;
         public Vector2 offset { get => Offset; set => Offset = value; }
+
         public Bounds bounds => Renderer.ToWorld(transform, LocalBounds());
         internal virtual Bounds LocalBounds() => new Bounds(offset, Vector3.zero);
     }

@@ -14,14 +14,19 @@ namespace UnityEngine
 
         private bool Enabled = true;
         public bool enabled { get => Enabled; set => Enabled = value; }
+
         private ShadowCastingMode ShadowCastingMode = ShadowCastingMode.On;
         public ShadowCastingMode shadowCastingMode { get => ShadowCastingMode; set => ShadowCastingMode = value; }
+
         private bool ReceiveShadows = true;
         public bool receiveShadows { get => ReceiveShadows; set => ReceiveShadows = value; }
+
         private int SortingOrder;
         public int sortingOrder { get => SortingOrder; set => SortingOrder = value; }
+
         private string SortingLayerName = "Default";
         public string sortingLayerName { get => SortingLayerName; set => SortingLayerName = value; }
+
         public bool isVisible => enabled && gameObject != null && gameObject.activeInHierarchy;
 
         public Material sharedMaterial
@@ -80,8 +85,10 @@ namespace UnityEngine
     {
         private Mesh SharedMesh;
         public Mesh sharedMesh { get => SharedMesh; set => SharedMesh = value; }
+
         private Transform[] Bones = new Transform[0];
         public Transform[] bones { get => Bones; set => Bones = value; }
+
         private Transform RootBone;
         public Transform rootBone { get => RootBone; set => RootBone = value; }
 
@@ -92,8 +99,10 @@ namespace UnityEngine
     {
         private Sprite Sprite;
         public Sprite sprite { get => Sprite; set => Sprite = value; }
+
         private Color Color = Color.white;
         public Color color { get => Color; set => Color = value; }
+
         private SpriteMaskInteraction MaskInteraction;
         public SpriteMaskInteraction maskInteraction { get => MaskInteraction; set => MaskInteraction = value; }
 
