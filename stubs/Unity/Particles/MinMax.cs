@@ -1,0 +1,142 @@
+// A plain stand-in for the Unity host: the particle system's value types (curves, gradients, bursts).
+namespace UnityEngine
+{
+    public enum ParticleSystemCurveMode
+    {
+        Constant,
+        Curve,
+        TwoCurves,
+        TwoConstants
+    }
+
+    public enum ParticleSystemGradientMode
+    {
+        Color,
+        Gradient,
+        TwoColors,
+        TwoGradients,
+        RandomColor
+    }
+
+    public sealed partial class ParticleSystem
+    {
+        /// <summary>A constant, a range of two constants, a curve or a range of two curves; the
+        /// curves are scaled by curveMultiplier.</summary>
+        public struct MinMaxCurve
+        {
+            public ParticleSystemCurveMode mode;
+            public float constant;
+            public float constantMin;
+            public float constantMax;
+            public float curveMultiplier;
+            public AnimationCurve curve;
+            public AnimationCurve curveMin;
+            public AnimationCurve curveMax;
+
+            public MinMaxCurve(float constant) : this()
+            {
+                mode = ParticleSystemCurveMode.Constant;
+                this.constant = constant;
+            }
+
+            public MinMaxCurve(float min, float max) : this()
+            {
+                mode = ParticleSystemCurveMode.TwoConstants;
+                constantMin = min;
+                constantMax = max;
+            }
+
+            public MinMaxCurve(float multiplier, AnimationCurve curve) : this()
+            {
+                mode = ParticleSystemCurveMode.Curve;
+                curveMultiplier = multiplier;
+                this.curve = curve;
+            }
+
+            public MinMaxCurve(float multiplier, AnimationCurve min, AnimationCurve max) : this()
+            {
+                mode = ParticleSystemCurveMode.TwoCurves;
+                curveMultiplier = multiplier;
+                curveMin = min;
+                curveMax = max;
+            }
+
+            /// <summary>The value at a normalised time, halfway between min and max for the two
+            /// range modes.</summary>
+            public float Evaluate(float time) => Evaluate(time, 0.5f);
+
+            public float Evaluate(float time, float lerpFactor)
+            {
+                switch (mode)
+                {
+                    case ParticleSystemCurveMode.Constant:
+                        return constant;
+                    case ParticleSystemCurveMode.TwoConstants:
+                        return constantMin + (constantMax - constantMin) * lerpFactor;
+                    case ParticleSystemCurveMode.Curve:
+                        return curveMultiplier * (curve?.Evaluate(time) ?? 0f);
+                    default:
+                        float min = curveMin?.Evaluate(time) ?? 0f;
+                        float max = curveMax?.Evaluate(time) ?? 0f;
+                        return curveMultiplier * (min + (max - min) * lerpFactor);
+                }
+            }
+
+            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
+        }
+
+        /// <summary>A colour, two colours, a gradient, two gradients or a random colour from a
+        /// gradient.</summary>
+        public struct MinMaxGradient
+        {
+            public ParticleSystemGradientMode mode;
+            public Color color;
+            public Color colorMin;
+            public Color colorMax;
+            public Gradient gradient;
+            public Gradient gradientMin;
+            public Gradient gradientMax;
+
+            public MinMaxGradient(Color color) : this()
+            {
+                mode = ParticleSystemGradientMode.Color;
+                this.color = color;
+            }
+
+            public MinMaxGradient(Color min, Color max) : this()
+            {
+                mode = ParticleSystemGradientMode.TwoColors;
+                colorMin = min;
+                colorMax = max;
+            }
+
+            public MinMaxGradient(Gradient gradient) : this()
+            {
+                mode = ParticleSystemGradientMode.Gradient;
+                this.gradient = gradient;
+            }
+
+            public MinMaxGradient(Gradient min, Gradient max) : this()
+            {
+                mode = ParticleSystemGradientMode.TwoGradients;
+                gradientMin = min;
+                gradientMax = max;
+            }
+
+            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
+
+            public static implicit operator MinMaxGradient(Gradient gradient) => new MinMaxGradient(gradient);
+        }
+
+        public struct Burst
+        {
+            public float time;
+            public MinMaxCurve count;
+            public short minCount;
+            public short maxCount;
+            public int cycleCount;
+            public float repeatInterval;
+            public float probability;
+        }
+    }
+}

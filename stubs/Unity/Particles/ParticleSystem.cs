@@ -1,0 +1,177 @@
+// A plain stand-in for the Unity host: the ParticleSystem component, its module data and its play state.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Each module property returns a fresh view struct on this system's data, so a value set
+    /// through any copy of a module is seen by the system. Playing is kept as data: nothing is
+    /// simulated.
+    /// </summary>
+    public sealed partial class ParticleSystem : Component
+    {
+        private readonly Dictionary<string, ModuleState> _modules = new Dictionary<string, ModuleState>();
+        private bool _playing;
+        private bool _paused;
+
+        public MainModule main => new MainModule(State(nameof(main)));
+
+        public EmissionModule emission => new EmissionModule(State(nameof(emission)));
+
+        public ShapeModule shape => new ShapeModule(State(nameof(shape)));
+
+        public VelocityOverLifetimeModule velocityOverLifetime => new VelocityOverLifetimeModule(State(nameof(velocityOverLifetime)));
+
+        public LimitVelocityOverLifetimeModule limitVelocityOverLifetime => new LimitVelocityOverLifetimeModule(State(nameof(limitVelocityOverLifetime)));
+
+        public InheritVelocityModule inheritVelocity => new InheritVelocityModule(State(nameof(inheritVelocity)));
+
+        public LifetimeByEmitterSpeedModule lifetimeByEmitterSpeed => new LifetimeByEmitterSpeedModule(State(nameof(lifetimeByEmitterSpeed)));
+
+        public ForceOverLifetimeModule forceOverLifetime => new ForceOverLifetimeModule(State(nameof(forceOverLifetime)));
+
+        public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule(State(nameof(colorOverLifetime)));
+
+        public ColorBySpeedModule colorBySpeed => new ColorBySpeedModule(State(nameof(colorBySpeed)));
+
+        public SizeOverLifetimeModule sizeOverLifetime => new SizeOverLifetimeModule(State(nameof(sizeOverLifetime)));
+
+        public SizeBySpeedModule sizeBySpeed => new SizeBySpeedModule(State(nameof(sizeBySpeed)));
+
+        public RotationOverLifetimeModule rotationOverLifetime => new RotationOverLifetimeModule(State(nameof(rotationOverLifetime)));
+
+        public RotationBySpeedModule rotationBySpeed => new RotationBySpeedModule(State(nameof(rotationBySpeed)));
+
+        public ExternalForcesModule externalForces => new ExternalForcesModule(State(nameof(externalForces)));
+
+        public NoiseModule noise => new NoiseModule(State(nameof(noise)));
+
+        public CollisionModule collision => new CollisionModule(State(nameof(collision)));
+
+        public TriggerModule trigger => new TriggerModule(State(nameof(trigger)));
+
+        public SubEmittersModule subEmitters => new SubEmittersModule(State(nameof(subEmitters)));
+
+        public TextureSheetAnimationModule textureSheetAnimation => new TextureSheetAnimationModule(State(nameof(textureSheetAnimation)));
+
+        public LightsModule lights => new LightsModule(State(nameof(lights)));
+
+        public TrailModule trails => new TrailModule(State(nameof(trails)));
+
+        public CustomDataModule customData => new CustomDataModule(State(nameof(customData)));
+
+        public bool useAutoRandomSeed { get; set; } = true;
+
+        public uint randomSeed { get; set; }
+
+        public float time { get; set; }
+
+        public bool isPlaying => _playing;
+
+        public bool isPaused => _paused;
+
+        public bool isStopped => !_playing && !_paused;
+
+        public void Play()
+        {
+            _playing = true;
+            _paused = false;
+        }
+
+        public void Pause()
+        {
+            if (_playing)
+            {
+                _playing = false;
+                _paused = true;
+            }
+        }
+
+        public void Stop()
+        {
+            _playing = false;
+            _paused = false;
+            time = 0f;
+        }
+
+        /// <summary>Advances the time and leaves the system paused.</summary>
+        public void Simulate(float t)
+        {
+            time += t;
+            _playing = false;
+            _paused = true;
+        }
+
+        /// <summary>Removes the live particles; the stand-in keeps none, so nothing changes.</summary>
+        public void Clear()
+        {
+        }
+
+        private ModuleState State(string module)
+        {
+            if (!_modules.TryGetValue(module, out ModuleState state))
+            {
+                _modules[module] = state = new ModuleState();
+            }
+            return state;
+        }
+
+        private static void Resize<T>(List<T> list, int count)
+        {
+            count = Math.Max(0, count);
+            if (list.Count > count)
+            {
+                list.RemoveRange(count, list.Count - count);
+            }
+            while (list.Count < count)
+            {
+                list.Add(default);
+            }
+        }
+
+        private static int CopyOut<T>(List<T> list, T[] target)
+        {
+            int n = Math.Min(list.Count, target?.Length ?? 0);
+            list.CopyTo(0, target, 0, n);
+            return n;
+        }
+
+        private static void CopyIn<T>(List<T> list, T[] source, int size)
+        {
+            list.Clear();
+            for (int i = 0; i < size && source != null && i < source.Length; i++)
+            {
+                list.Add(source[i]);
+            }
+        }
+
+        /// <summary>The stored values of one module, by property name; a value never set reads as
+        /// the module's default.</summary>
+        internal sealed class ModuleState
+        {
+            private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+
+            internal T Get<T>(string name, T defaultValue) => _values.TryGetValue(name, out object v) ? (T)v : defaultValue;
+
+            internal void Set<T>(string name, T value) => _values[name] = value;
+
+            internal List<T> List<T>(string name)
+            {
+                if (!_values.TryGetValue(name, out object v))
+                {
+                    _values[name] = v = new List<T>();
+                }
+                return (List<T>)v;
+            }
+        }
+
+        internal sealed class SubEmitter
+        {
+            internal ParticleSystem system;
+            internal ParticleSystemSubEmitterType type;
+            internal ParticleSystemSubEmitterProperties properties;
+            internal float emitProbability;
+        }
+    }
+}
