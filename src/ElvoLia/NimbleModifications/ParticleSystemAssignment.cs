@@ -15,7 +15,7 @@ using ObjectUtility = global::Execution.ObjectUtility;
 /// does work, and Revert, Apply and Execute leave the object untouched.
 /// </summary>
 [Serializable]
-internal class ParticleSystemAssignment : IModification
+internal class ParticleSystemAssignment : IModificationHandler
 {
     [JsonProperty("CanRevert_PSA")] [SerializeField]
     internal bool CanRevert;
@@ -58,10 +58,10 @@ internal class ParticleSystemAssignment : IModification
             : new();
     }
 
-    ModificationResult IModification.Revert(IModificationContext f)
+    ModificationResult IModificationHandler.Revert(ExecutionContext f)
         => ModificationResult.NOTHING_CHANGED;
 
-    ModificationResult IModification.Preview(IModificationContext f)
+    ModificationResult IModificationHandler.Preview(ExecutionContext f)
     {
         f.SourceObject.TryGetComponent<ParticleSystem>(out ParticleSystem t);
         if (t == null)
@@ -90,15 +90,15 @@ internal class ParticleSystemAssignment : IModification
         this.CanRevert = false;
     }
 
-    bool IModification.CanApply(IModificationContext f)
+    bool IModificationHandler.CanApply(ExecutionContext f)
         => f.SourceObject.GetComponent<ParticleSystem>() != null;
 
-    bool IModification.CanRevert(IModificationContext f)
+    bool IModificationHandler.CanRevert(ExecutionContext f)
         => CanRevert;
 
-    ModificationResult IModification.Apply(IModificationContext f)
+    ModificationResult IModificationHandler.Apply(ExecutionContext f)
         => ModificationResult.NOTHING_CHANGED;
 
-    ModificationResult IModification.Execute(IModificationContext f)
+    ModificationResult IModificationHandler.Execute(ExecutionContext f)
         => ModificationResult.NOTHING_CHANGED;
 }

@@ -3,11 +3,7 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using Newtonsoft.Json;
 using UnityEngine.SceneManagement;
-using ElvoLia.Mods;
 using ElvoLia.Tickets;
-using ElvoLia.JsonConverters;
-using ElvoLia.Exceptions;
-using ElvoLia.Debug;
 using App.Config;
 using App.Factories;
 using TicketProcessing;
@@ -248,6 +244,6 @@ namespace ElvoLia.ParticleSystems
 
 
 
-        public override string ToString() => ParticleSystemModificationDebugLogger.ToString(this);
+        public override string ToString() => ParticleSystemModificationDebugLogger.ToString(this, false, 0);
     }
 }

@@ -856,7 +856,7 @@ namespace ElvoLia.ParticleSystems
             if (target == null)
                 return;
 
-            SetBoolField(target, nameof(MainModification.enabled), enabled);
+            SetBoolField(target, nameof(EmissionModification.enabled), enabled);
         }
 
         private static void SetBoolField(object target, string fieldName, bool value)
@@ -864,7 +864,7 @@ namespace ElvoLia.ParticleSystems
             if (target == null || string.IsNullOrWhiteSpace(fieldName))
                 return;
 
-            var field = target.GetType().GetField(fieldName, BindingFlags.Public | BindingFlags.Instance);
+            var field = target.GetType().GetField(fieldName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (field == null)
                 return;
 
@@ -889,7 +889,7 @@ namespace ElvoLia.ParticleSystems
             if (fieldValue == null)
                 return false;
 
-            var valueProp = fieldValue.GetType().GetField("Value", BindingFlags.Public | BindingFlags.Instance);
+            var valueProp = fieldValue.GetType().GetField("Value", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (valueProp == null)
                 return false;
 
@@ -1640,7 +1640,7 @@ namespace ElvoLia.ParticleSystems
                 return cached;
 
             var lookup = new Dictionary<string, FieldInfo>(StringComparer.OrdinalIgnoreCase);
-            foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
+            foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
             {
                 if (field.IsStatic)
                     continue;
@@ -1666,7 +1666,7 @@ namespace ElvoLia.ParticleSystems
             {
                 AddAlias(lookup, type, "shape", nameof(ShapeModification.shapeType));
                 AddAlias(lookup, type, "randomizeDirection", nameof(ShapeModification.randomDirectionAmount));
-                AddAlias(lookup, type, "mesh", nameof(ShapeModification.meshId));
+                AddAlias(lookup, type, "mesh", nameof(MeshModification.meshId));
                 AddAlias(lookup, type, "meshrenderer", nameof(ShapeModification.meshRendererRefPath));
                 AddAlias(lookup, type, "skinnedmeshrenderer", nameof(ShapeModification.skinnedMeshRendererRefPath));
                 AddAlias(lookup, type, "sprite", nameof(ShapeModification.spriteId));
@@ -1699,7 +1699,7 @@ namespace ElvoLia.ParticleSystems
                 AddAlias(lookup, type, "material", nameof(RendererModification.materialId));
                 AddAlias(lookup, type, "trailmaterial", nameof(RendererModification.trailMaterialId));
                 AddAlias(lookup, type, "speedScale", nameof(RendererModification.velocityScale));
-                AddAlias(lookup, type, "mesh", nameof(RendererModification.meshId));
+                AddAlias(lookup, type, "mesh", nameof(MeshModification.meshId));
             }
 
             FieldLookupCache[type] = lookup;
@@ -1711,7 +1711,7 @@ namespace ElvoLia.ParticleSystems
             if (map == null || type == null)
                 return;
 
-            var field = type.GetField(fieldName, BindingFlags.Public | BindingFlags.Instance);
+            var field = type.GetField(fieldName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (field == null)
                 return;
 
@@ -1734,7 +1734,7 @@ namespace ElvoLia.ParticleSystems
                 (target is RotationOverLifetimeModification || target is RotationBySpeedModification))
                 return;
 
-            var separateField = target.GetType().GetField("separateAxes", BindingFlags.Public | BindingFlags.Instance);
+            var separateField = target.GetType().GetField("separateAxes", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (separateField == null)
                 return;
 
@@ -1751,7 +1751,7 @@ namespace ElvoLia.ParticleSystems
             if (target == null || string.IsNullOrWhiteSpace(fieldName))
                 return;
 
-            var field = target.GetType().GetField(fieldName, BindingFlags.Public | BindingFlags.Instance);
+            var field = target.GetType().GetField(fieldName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (field == null)
                 return;
 
@@ -1759,8 +1759,8 @@ namespace ElvoLia.ParticleSystems
             if (current == null)
                 return;
 
-            var enabledField = current.GetType().GetField("Enabled", BindingFlags.Public | BindingFlags.Instance);
-            var valueField = current.GetType().GetField("Value", BindingFlags.Public | BindingFlags.Instance);
+            var enabledField = current.GetType().GetField("Enabled", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            var valueField = current.GetType().GetField("Value", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (enabledField == null || valueField == null)
                 return;
 
@@ -1773,7 +1773,7 @@ namespace ElvoLia.ParticleSystems
             if (target == null || string.IsNullOrWhiteSpace(fieldName))
                 return;
 
-            var field = target.GetType().GetField(fieldName, BindingFlags.Public | BindingFlags.Instance);
+            var field = target.GetType().GetField(fieldName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (field == null)
                 return;
 
@@ -1781,7 +1781,7 @@ namespace ElvoLia.ParticleSystems
             if (current == null)
                 return;
 
-            var valueField = current.GetType().GetField("Value", BindingFlags.Public | BindingFlags.Instance);
+            var valueField = current.GetType().GetField("Value", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (valueField == null || !valueField.FieldType.IsEnum)
                 return;
 

@@ -4,11 +4,7 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using Newtonsoft.Json;
 using UnityEngine.SceneManagement;
-using ElvoLia.Mods;
 using ElvoLia.Tickets;
-using ElvoLia.JsonConverters;
-using ElvoLia.Exceptions;
-using ElvoLia.Debug;
 using TicketProcessing;
 using Logger = TicketProcessing.Logger;
 
@@ -308,6 +304,6 @@ namespace ElvoLia.ParticleSystems
 
 
 
-        public override string ToString() => ParticleSystemModificationDebugLogger.ToString(this);
+        public override string ToString() => ParticleSystemModificationDebugLogger.ToString(this, false, 0);
     }
 }
