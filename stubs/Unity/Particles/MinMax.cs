@@ -20,18 +20,22 @@ namespace UnityEngine
 
     public sealed partial class ParticleSystem
     {
-        /// <summary>A constant, a range of two constants, a curve or a range of two curves; the
-        /// curves are scaled by curveMultiplier.</summary>
+        /// <summary>A constant, a range of two constants, a curve or a range of two curves. One
+        /// scalar is the constant, the range's maximum and the curves' multiplier, and one curve is
+        /// both curve and curveMax, so a module's "...Multiplier" reads and writes that scalar.</summary>
         public struct MinMaxCurve
         {
-            public ParticleSystemCurveMode mode;
-            public float constant;
-            public float constantMin;
-            public float constantMax;
-            public float curveMultiplier;
-            public AnimationCurve curve;
-            public AnimationCurve curveMin;
-            public AnimationCurve curveMax;
+            private float _scalar;
+            private AnimationCurve _curve;
+
+            public ParticleSystemCurveMode mode { get; set; }
+            public float constantMin { get; set; }
+            public AnimationCurve curveMin { get; set; }
+            public float constant { get => _scalar; set => _scalar = value; }
+            public float constantMax { get => _scalar; set => _scalar = value; }
+            public float curveMultiplier { get => _scalar; set => _scalar = value; }
+            public AnimationCurve curve { get => _curve; set => _curve = value; }
+            public AnimationCurve curveMax { get => _curve; set => _curve = value; }
 
             public MinMaxCurve(float constant) : this()
             {

@@ -18,33 +18,33 @@ namespace UnityEngine
             public bool loop { get => s.Get(nameof(loop), true); set => s.Set(nameof(loop), value); }
             public bool prewarm { get => s.Get(nameof(prewarm), false); set => s.Set(nameof(prewarm), value); }
             public MinMaxCurve startDelay { get => s.Get(nameof(startDelay), new MinMaxCurve(0f)); set => s.Set(nameof(startDelay), value); }
-            public float startDelayMultiplier { get => s.Get(nameof(startDelayMultiplier), 0f); set => s.Set(nameof(startDelayMultiplier), value); }
+            public float startDelayMultiplier { get => startDelay.curveMultiplier; set => startDelay = WithScalar(startDelay, value); }
             public MinMaxCurve startLifetime { get => s.Get(nameof(startLifetime), new MinMaxCurve(5f)); set => s.Set(nameof(startLifetime), value); }
-            public float startLifetimeMultiplier { get => s.Get(nameof(startLifetimeMultiplier), 5f); set => s.Set(nameof(startLifetimeMultiplier), value); }
+            public float startLifetimeMultiplier { get => startLifetime.curveMultiplier; set => startLifetime = WithScalar(startLifetime, value); }
             public MinMaxCurve startSpeed { get => s.Get(nameof(startSpeed), new MinMaxCurve(5f)); set => s.Set(nameof(startSpeed), value); }
-            public float startSpeedMultiplier { get => s.Get(nameof(startSpeedMultiplier), 5f); set => s.Set(nameof(startSpeedMultiplier), value); }
+            public float startSpeedMultiplier { get => startSpeed.curveMultiplier; set => startSpeed = WithScalar(startSpeed, value); }
             public bool startSize3D { get => s.Get(nameof(startSize3D), false); set => s.Set(nameof(startSize3D), value); }
             public MinMaxCurve startSize { get => s.Get(nameof(startSize), new MinMaxCurve(1f)); set => s.Set(nameof(startSize), value); }
-            public float startSizeMultiplier { get => s.Get(nameof(startSizeMultiplier), 1f); set => s.Set(nameof(startSizeMultiplier), value); }
+            public float startSizeMultiplier { get => startSize.curveMultiplier; set => startSize = WithScalar(startSize, value); }
             public MinMaxCurve startSizeX { get => s.Get(nameof(startSizeX), new MinMaxCurve(1f)); set => s.Set(nameof(startSizeX), value); }
-            public float startSizeXMultiplier { get => s.Get(nameof(startSizeXMultiplier), 1f); set => s.Set(nameof(startSizeXMultiplier), value); }
+            public float startSizeXMultiplier { get => startSizeX.curveMultiplier; set => startSizeX = WithScalar(startSizeX, value); }
             public MinMaxCurve startSizeY { get => s.Get(nameof(startSizeY), new MinMaxCurve(1f)); set => s.Set(nameof(startSizeY), value); }
-            public float startSizeYMultiplier { get => s.Get(nameof(startSizeYMultiplier), 1f); set => s.Set(nameof(startSizeYMultiplier), value); }
+            public float startSizeYMultiplier { get => startSizeY.curveMultiplier; set => startSizeY = WithScalar(startSizeY, value); }
             public MinMaxCurve startSizeZ { get => s.Get(nameof(startSizeZ), new MinMaxCurve(1f)); set => s.Set(nameof(startSizeZ), value); }
-            public float startSizeZMultiplier { get => s.Get(nameof(startSizeZMultiplier), 1f); set => s.Set(nameof(startSizeZMultiplier), value); }
+            public float startSizeZMultiplier { get => startSizeZ.curveMultiplier; set => startSizeZ = WithScalar(startSizeZ, value); }
             public bool startRotation3D { get => s.Get(nameof(startRotation3D), false); set => s.Set(nameof(startRotation3D), value); }
             public MinMaxCurve startRotation { get => s.Get(nameof(startRotation), new MinMaxCurve(0f)); set => s.Set(nameof(startRotation), value); }
-            public float startRotationMultiplier { get => s.Get(nameof(startRotationMultiplier), 0f); set => s.Set(nameof(startRotationMultiplier), value); }
+            public float startRotationMultiplier { get => startRotation.curveMultiplier; set => startRotation = WithScalar(startRotation, value); }
             public MinMaxCurve startRotationX { get => s.Get(nameof(startRotationX), new MinMaxCurve(0f)); set => s.Set(nameof(startRotationX), value); }
-            public float startRotationXMultiplier { get => s.Get(nameof(startRotationXMultiplier), 0f); set => s.Set(nameof(startRotationXMultiplier), value); }
+            public float startRotationXMultiplier { get => startRotationX.curveMultiplier; set => startRotationX = WithScalar(startRotationX, value); }
             public MinMaxCurve startRotationY { get => s.Get(nameof(startRotationY), new MinMaxCurve(0f)); set => s.Set(nameof(startRotationY), value); }
-            public float startRotationYMultiplier { get => s.Get(nameof(startRotationYMultiplier), 0f); set => s.Set(nameof(startRotationYMultiplier), value); }
+            public float startRotationYMultiplier { get => startRotationY.curveMultiplier; set => startRotationY = WithScalar(startRotationY, value); }
             public MinMaxCurve startRotationZ { get => s.Get(nameof(startRotationZ), new MinMaxCurve(0f)); set => s.Set(nameof(startRotationZ), value); }
-            public float startRotationZMultiplier { get => s.Get(nameof(startRotationZMultiplier), 0f); set => s.Set(nameof(startRotationZMultiplier), value); }
+            public float startRotationZMultiplier { get => startRotationZ.curveMultiplier; set => startRotationZ = WithScalar(startRotationZ, value); }
             public float flipRotation { get => s.Get(nameof(flipRotation), 0f); set => s.Set(nameof(flipRotation), value); }
             public MinMaxGradient startColor { get => s.Get(nameof(startColor), new MinMaxGradient(new Color(1f, 1f, 1f, 1f))); set => s.Set(nameof(startColor), value); }
             public MinMaxCurve gravityModifier { get => s.Get(nameof(gravityModifier), new MinMaxCurve(0f)); set => s.Set(nameof(gravityModifier), value); }
-            public float gravityModifierMultiplier { get => s.Get(nameof(gravityModifierMultiplier), 0f); set => s.Set(nameof(gravityModifierMultiplier), value); }
+            public float gravityModifierMultiplier { get => gravityModifier.curveMultiplier; set => gravityModifier = WithScalar(gravityModifier, value); }
             public ParticleSystemGravitySource gravitySource { get => s.Get(nameof(gravitySource), ParticleSystemGravitySource.Physics3D); set => s.Set(nameof(gravitySource), value); }
             public ParticleSystemSimulationSpace simulationSpace { get => s.Get(nameof(simulationSpace), ParticleSystemSimulationSpace.Local); set => s.Set(nameof(simulationSpace), value); }
             public Transform customSimulationSpace { get => s.Get(nameof(customSimulationSpace), (Transform)null); set => s.Set(nameof(customSimulationSpace), value); }
@@ -72,9 +72,9 @@ namespace UnityEngine
 
             public bool enabled { get => s.Get(nameof(enabled), true); set => s.Set(nameof(enabled), value); }
             public MinMaxCurve rateOverTime { get => s.Get(nameof(rateOverTime), new MinMaxCurve(10f)); set => s.Set(nameof(rateOverTime), value); }
-            public float rateOverTimeMultiplier { get => s.Get(nameof(rateOverTimeMultiplier), 10f); set => s.Set(nameof(rateOverTimeMultiplier), value); }
+            public float rateOverTimeMultiplier { get => rateOverTime.curveMultiplier; set => rateOverTime = WithScalar(rateOverTime, value); }
             public MinMaxCurve rateOverDistance { get => s.Get(nameof(rateOverDistance), new MinMaxCurve(0f)); set => s.Set(nameof(rateOverDistance), value); }
-            public float rateOverDistanceMultiplier { get => s.Get(nameof(rateOverDistanceMultiplier), 0f); set => s.Set(nameof(rateOverDistanceMultiplier), value); }
+            public float rateOverDistanceMultiplier { get => rateOverDistance.curveMultiplier; set => rateOverDistance = WithScalar(rateOverDistance, value); }
 
             public int burstCount
             {
@@ -117,7 +117,7 @@ namespace UnityEngine
             public ParticleSystemShapeMultiModeValue meshSpawnMode { get => s.Get(nameof(meshSpawnMode), ParticleSystemShapeMultiModeValue.Random); set => s.Set(nameof(meshSpawnMode), value); }
             public float meshSpawnSpread { get => s.Get(nameof(meshSpawnSpread), 0f); set => s.Set(nameof(meshSpawnSpread), value); }
             public MinMaxCurve meshSpawnSpeed { get => s.Get(nameof(meshSpawnSpeed), new MinMaxCurve(1f)); set => s.Set(nameof(meshSpawnSpeed), value); }
-            public float meshSpawnSpeedMultiplier { get => s.Get(nameof(meshSpawnSpeedMultiplier), 1f); set => s.Set(nameof(meshSpawnSpeedMultiplier), value); }
+            public float meshSpawnSpeedMultiplier { get => meshSpawnSpeed.curveMultiplier; set => meshSpawnSpeed = WithScalar(meshSpawnSpeed, value); }
             public bool alignToDirection { get => s.Get(nameof(alignToDirection), false); set => s.Set(nameof(alignToDirection), value); }
             public float randomDirectionAmount { get => s.Get(nameof(randomDirectionAmount), 0f); set => s.Set(nameof(randomDirectionAmount), value); }
             public float sphericalDirectionAmount { get => s.Get(nameof(sphericalDirectionAmount), 0f); set => s.Set(nameof(sphericalDirectionAmount), value); }
@@ -131,7 +131,7 @@ namespace UnityEngine
             public ParticleSystemShapeMultiModeValue radiusMode { get => s.Get(nameof(radiusMode), ParticleSystemShapeMultiModeValue.Random); set => s.Set(nameof(radiusMode), value); }
             public float radiusSpread { get => s.Get(nameof(radiusSpread), 0f); set => s.Set(nameof(radiusSpread), value); }
             public MinMaxCurve radiusSpeed { get => s.Get(nameof(radiusSpeed), new MinMaxCurve(1f)); set => s.Set(nameof(radiusSpeed), value); }
-            public float radiusSpeedMultiplier { get => s.Get(nameof(radiusSpeedMultiplier), 1f); set => s.Set(nameof(radiusSpeedMultiplier), value); }
+            public float radiusSpeedMultiplier { get => radiusSpeed.curveMultiplier; set => radiusSpeed = WithScalar(radiusSpeed, value); }
             public float donutRadius { get => s.Get(nameof(donutRadius), 0.2f); set => s.Set(nameof(donutRadius), value); }
             public float angle { get => s.Get(nameof(angle), 25f); set => s.Set(nameof(angle), value); }
             public float length { get => s.Get(nameof(length), 5f); set => s.Set(nameof(length), value); }
@@ -139,7 +139,7 @@ namespace UnityEngine
             public ParticleSystemShapeMultiModeValue arcMode { get => s.Get(nameof(arcMode), ParticleSystemShapeMultiModeValue.Random); set => s.Set(nameof(arcMode), value); }
             public float arcSpread { get => s.Get(nameof(arcSpread), 0f); set => s.Set(nameof(arcSpread), value); }
             public MinMaxCurve arcSpeed { get => s.Get(nameof(arcSpeed), new MinMaxCurve(1f)); set => s.Set(nameof(arcSpeed), value); }
-            public float arcSpeedMultiplier { get => s.Get(nameof(arcSpeedMultiplier), 1f); set => s.Set(nameof(arcSpeedMultiplier), value); }
+            public float arcSpeedMultiplier { get => arcSpeed.curveMultiplier; set => arcSpeed = WithScalar(arcSpeed, value); }
             public Vector3 boxThickness { get => s.Get(nameof(boxThickness), new Vector3(0f, 0f, 0f)); set => s.Set(nameof(boxThickness), value); }
             public Mesh mesh { get => s.Get(nameof(mesh), (Mesh)null); set => s.Set(nameof(mesh), value); }
             public MeshRenderer meshRenderer { get => s.Get(nameof(meshRenderer), (MeshRenderer)null); set => s.Set(nameof(meshRenderer), value); }
@@ -161,27 +161,27 @@ namespace UnityEngine
             public bool enabled { get => s.Get(nameof(enabled), false); set => s.Set(nameof(enabled), value); }
             public ParticleSystemSimulationSpace space { get => s.Get(nameof(space), ParticleSystemSimulationSpace.Local); set => s.Set(nameof(space), value); }
             public MinMaxCurve x { get => s.Get(nameof(x), new MinMaxCurve(0f)); set => s.Set(nameof(x), value); }
-            public float xMultiplier { get => s.Get(nameof(xMultiplier), 0f); set => s.Set(nameof(xMultiplier), value); }
+            public float xMultiplier { get => x.curveMultiplier; set => x = WithScalar(x, value); }
             public MinMaxCurve y { get => s.Get(nameof(y), new MinMaxCurve(0f)); set => s.Set(nameof(y), value); }
-            public float yMultiplier { get => s.Get(nameof(yMultiplier), 0f); set => s.Set(nameof(yMultiplier), value); }
+            public float yMultiplier { get => y.curveMultiplier; set => y = WithScalar(y, value); }
             public MinMaxCurve z { get => s.Get(nameof(z), new MinMaxCurve(0f)); set => s.Set(nameof(z), value); }
-            public float zMultiplier { get => s.Get(nameof(zMultiplier), 0f); set => s.Set(nameof(zMultiplier), value); }
+            public float zMultiplier { get => z.curveMultiplier; set => z = WithScalar(z, value); }
             public MinMaxCurve orbitalX { get => s.Get(nameof(orbitalX), new MinMaxCurve(0f)); set => s.Set(nameof(orbitalX), value); }
-            public float orbitalXMultiplier { get => s.Get(nameof(orbitalXMultiplier), 0f); set => s.Set(nameof(orbitalXMultiplier), value); }
+            public float orbitalXMultiplier { get => orbitalX.curveMultiplier; set => orbitalX = WithScalar(orbitalX, value); }
             public MinMaxCurve orbitalY { get => s.Get(nameof(orbitalY), new MinMaxCurve(0f)); set => s.Set(nameof(orbitalY), value); }
-            public float orbitalYMultiplier { get => s.Get(nameof(orbitalYMultiplier), 0f); set => s.Set(nameof(orbitalYMultiplier), value); }
+            public float orbitalYMultiplier { get => orbitalY.curveMultiplier; set => orbitalY = WithScalar(orbitalY, value); }
             public MinMaxCurve orbitalZ { get => s.Get(nameof(orbitalZ), new MinMaxCurve(0f)); set => s.Set(nameof(orbitalZ), value); }
-            public float orbitalZMultiplier { get => s.Get(nameof(orbitalZMultiplier), 0f); set => s.Set(nameof(orbitalZMultiplier), value); }
+            public float orbitalZMultiplier { get => orbitalZ.curveMultiplier; set => orbitalZ = WithScalar(orbitalZ, value); }
             public MinMaxCurve orbitalOffsetX { get => s.Get(nameof(orbitalOffsetX), new MinMaxCurve(0f)); set => s.Set(nameof(orbitalOffsetX), value); }
-            public float orbitalOffsetXMultiplier { get => s.Get(nameof(orbitalOffsetXMultiplier), 0f); set => s.Set(nameof(orbitalOffsetXMultiplier), value); }
+            public float orbitalOffsetXMultiplier { get => orbitalOffsetX.curveMultiplier; set => orbitalOffsetX = WithScalar(orbitalOffsetX, value); }
             public MinMaxCurve orbitalOffsetY { get => s.Get(nameof(orbitalOffsetY), new MinMaxCurve(0f)); set => s.Set(nameof(orbitalOffsetY), value); }
-            public float orbitalOffsetYMultiplier { get => s.Get(nameof(orbitalOffsetYMultiplier), 0f); set => s.Set(nameof(orbitalOffsetYMultiplier), value); }
+            public float orbitalOffsetYMultiplier { get => orbitalOffsetY.curveMultiplier; set => orbitalOffsetY = WithScalar(orbitalOffsetY, value); }
             public MinMaxCurve orbitalOffsetZ { get => s.Get(nameof(orbitalOffsetZ), new MinMaxCurve(0f)); set => s.Set(nameof(orbitalOffsetZ), value); }
-            public float orbitalOffsetZMultiplier { get => s.Get(nameof(orbitalOffsetZMultiplier), 0f); set => s.Set(nameof(orbitalOffsetZMultiplier), value); }
+            public float orbitalOffsetZMultiplier { get => orbitalOffsetZ.curveMultiplier; set => orbitalOffsetZ = WithScalar(orbitalOffsetZ, value); }
             public MinMaxCurve radial { get => s.Get(nameof(radial), new MinMaxCurve(0f)); set => s.Set(nameof(radial), value); }
-            public float radialMultiplier { get => s.Get(nameof(radialMultiplier), 0f); set => s.Set(nameof(radialMultiplier), value); }
+            public float radialMultiplier { get => radial.curveMultiplier; set => radial = WithScalar(radial, value); }
             public MinMaxCurve speedModifier { get => s.Get(nameof(speedModifier), new MinMaxCurve(1f)); set => s.Set(nameof(speedModifier), value); }
-            public float speedModifierMultiplier { get => s.Get(nameof(speedModifierMultiplier), 1f); set => s.Set(nameof(speedModifierMultiplier), value); }
+            public float speedModifierMultiplier { get => speedModifier.curveMultiplier; set => speedModifier = WithScalar(speedModifier, value); }
         }
 
         public struct LimitVelocityOverLifetimeModule
@@ -197,16 +197,16 @@ namespace UnityEngine
             public bool separateAxes { get => s.Get(nameof(separateAxes), false); set => s.Set(nameof(separateAxes), value); }
             public ParticleSystemSimulationSpace space { get => s.Get(nameof(space), ParticleSystemSimulationSpace.Local); set => s.Set(nameof(space), value); }
             public MinMaxCurve limit { get => s.Get(nameof(limit), new MinMaxCurve(1f)); set => s.Set(nameof(limit), value); }
-            public float limitMultiplier { get => s.Get(nameof(limitMultiplier), 1f); set => s.Set(nameof(limitMultiplier), value); }
+            public float limitMultiplier { get => limit.curveMultiplier; set => limit = WithScalar(limit, value); }
             public MinMaxCurve limitX { get => s.Get(nameof(limitX), new MinMaxCurve(1f)); set => s.Set(nameof(limitX), value); }
-            public float limitXMultiplier { get => s.Get(nameof(limitXMultiplier), 1f); set => s.Set(nameof(limitXMultiplier), value); }
+            public float limitXMultiplier { get => limitX.curveMultiplier; set => limitX = WithScalar(limitX, value); }
             public MinMaxCurve limitY { get => s.Get(nameof(limitY), new MinMaxCurve(1f)); set => s.Set(nameof(limitY), value); }
-            public float limitYMultiplier { get => s.Get(nameof(limitYMultiplier), 1f); set => s.Set(nameof(limitYMultiplier), value); }
+            public float limitYMultiplier { get => limitY.curveMultiplier; set => limitY = WithScalar(limitY, value); }
             public MinMaxCurve limitZ { get => s.Get(nameof(limitZ), new MinMaxCurve(1f)); set => s.Set(nameof(limitZ), value); }
-            public float limitZMultiplier { get => s.Get(nameof(limitZMultiplier), 1f); set => s.Set(nameof(limitZMultiplier), value); }
+            public float limitZMultiplier { get => limitZ.curveMultiplier; set => limitZ = WithScalar(limitZ, value); }
             public float dampen { get => s.Get(nameof(dampen), 0f); set => s.Set(nameof(dampen), value); }
             public MinMaxCurve drag { get => s.Get(nameof(drag), new MinMaxCurve(0f)); set => s.Set(nameof(drag), value); }
-            public float dragMultiplier { get => s.Get(nameof(dragMultiplier), 0f); set => s.Set(nameof(dragMultiplier), value); }
+            public float dragMultiplier { get => drag.curveMultiplier; set => drag = WithScalar(drag, value); }
             public bool multiplyDragByParticleSize { get => s.Get(nameof(multiplyDragByParticleSize), true); set => s.Set(nameof(multiplyDragByParticleSize), value); }
             public bool multiplyDragByParticleVelocity { get => s.Get(nameof(multiplyDragByParticleVelocity), true); set => s.Set(nameof(multiplyDragByParticleVelocity), value); }
         }
@@ -223,7 +223,7 @@ namespace UnityEngine
             public bool enabled { get => s.Get(nameof(enabled), false); set => s.Set(nameof(enabled), value); }
             public ParticleSystemInheritVelocityMode mode { get => s.Get(nameof(mode), ParticleSystemInheritVelocityMode.Initial); set => s.Set(nameof(mode), value); }
             public MinMaxCurve curve { get => s.Get(nameof(curve), new MinMaxCurve(0f)); set => s.Set(nameof(curve), value); }
-            public float curveMultiplier { get => s.Get(nameof(curveMultiplier), 0f); set => s.Set(nameof(curveMultiplier), value); }
+            public float curveMultiplier { get => curve.curveMultiplier; set => curve = WithScalar(curve, value); }
         }
 
         public struct LifetimeByEmitterSpeedModule
@@ -237,7 +237,7 @@ namespace UnityEngine
 
             public bool enabled { get => s.Get(nameof(enabled), false); set => s.Set(nameof(enabled), value); }
             public MinMaxCurve curve { get => s.Get(nameof(curve), new MinMaxCurve(1f)); set => s.Set(nameof(curve), value); }
-            public float curveMultiplier { get => s.Get(nameof(curveMultiplier), 1f); set => s.Set(nameof(curveMultiplier), value); }
+            public float curveMultiplier { get => curve.curveMultiplier; set => curve = WithScalar(curve, value); }
             public Vector2 range { get => s.Get(nameof(range), new Vector2(0f, 1f)); set => s.Set(nameof(range), value); }
         }
 
@@ -254,11 +254,11 @@ namespace UnityEngine
             public ParticleSystemSimulationSpace space { get => s.Get(nameof(space), ParticleSystemSimulationSpace.Local); set => s.Set(nameof(space), value); }
             public bool randomized { get => s.Get(nameof(randomized), false); set => s.Set(nameof(randomized), value); }
             public MinMaxCurve x { get => s.Get(nameof(x), new MinMaxCurve(0f)); set => s.Set(nameof(x), value); }
-            public float xMultiplier { get => s.Get(nameof(xMultiplier), 0f); set => s.Set(nameof(xMultiplier), value); }
+            public float xMultiplier { get => x.curveMultiplier; set => x = WithScalar(x, value); }
             public MinMaxCurve y { get => s.Get(nameof(y), new MinMaxCurve(0f)); set => s.Set(nameof(y), value); }
-            public float yMultiplier { get => s.Get(nameof(yMultiplier), 0f); set => s.Set(nameof(yMultiplier), value); }
+            public float yMultiplier { get => y.curveMultiplier; set => y = WithScalar(y, value); }
             public MinMaxCurve z { get => s.Get(nameof(z), new MinMaxCurve(0f)); set => s.Set(nameof(z), value); }
-            public float zMultiplier { get => s.Get(nameof(zMultiplier), 0f); set => s.Set(nameof(zMultiplier), value); }
+            public float zMultiplier { get => z.curveMultiplier; set => z = WithScalar(z, value); }
         }
 
         public struct ColorOverLifetimeModule
@@ -300,13 +300,13 @@ namespace UnityEngine
             public bool enabled { get => s.Get(nameof(enabled), false); set => s.Set(nameof(enabled), value); }
             public bool separateAxes { get => s.Get(nameof(separateAxes), false); set => s.Set(nameof(separateAxes), value); }
             public MinMaxCurve size { get => s.Get(nameof(size), new MinMaxCurve(1f)); set => s.Set(nameof(size), value); }
-            public float sizeMultiplier { get => s.Get(nameof(sizeMultiplier), 1f); set => s.Set(nameof(sizeMultiplier), value); }
+            public float sizeMultiplier { get => size.curveMultiplier; set => size = WithScalar(size, value); }
             public MinMaxCurve x { get => s.Get(nameof(x), new MinMaxCurve(1f)); set => s.Set(nameof(x), value); }
-            public float xMultiplier { get => s.Get(nameof(xMultiplier), 1f); set => s.Set(nameof(xMultiplier), value); }
+            public float xMultiplier { get => x.curveMultiplier; set => x = WithScalar(x, value); }
             public MinMaxCurve y { get => s.Get(nameof(y), new MinMaxCurve(1f)); set => s.Set(nameof(y), value); }
-            public float yMultiplier { get => s.Get(nameof(yMultiplier), 1f); set => s.Set(nameof(yMultiplier), value); }
+            public float yMultiplier { get => y.curveMultiplier; set => y = WithScalar(y, value); }
             public MinMaxCurve z { get => s.Get(nameof(z), new MinMaxCurve(1f)); set => s.Set(nameof(z), value); }
-            public float zMultiplier { get => s.Get(nameof(zMultiplier), 1f); set => s.Set(nameof(zMultiplier), value); }
+            public float zMultiplier { get => z.curveMultiplier; set => z = WithScalar(z, value); }
         }
 
         public struct SizeBySpeedModule
@@ -321,13 +321,13 @@ namespace UnityEngine
             public bool enabled { get => s.Get(nameof(enabled), false); set => s.Set(nameof(enabled), value); }
             public bool separateAxes { get => s.Get(nameof(separateAxes), false); set => s.Set(nameof(separateAxes), value); }
             public MinMaxCurve size { get => s.Get(nameof(size), new MinMaxCurve(1f)); set => s.Set(nameof(size), value); }
-            public float sizeMultiplier { get => s.Get(nameof(sizeMultiplier), 1f); set => s.Set(nameof(sizeMultiplier), value); }
+            public float sizeMultiplier { get => size.curveMultiplier; set => size = WithScalar(size, value); }
             public MinMaxCurve x { get => s.Get(nameof(x), new MinMaxCurve(1f)); set => s.Set(nameof(x), value); }
-            public float xMultiplier { get => s.Get(nameof(xMultiplier), 1f); set => s.Set(nameof(xMultiplier), value); }
+            public float xMultiplier { get => x.curveMultiplier; set => x = WithScalar(x, value); }
             public MinMaxCurve y { get => s.Get(nameof(y), new MinMaxCurve(1f)); set => s.Set(nameof(y), value); }
-            public float yMultiplier { get => s.Get(nameof(yMultiplier), 1f); set => s.Set(nameof(yMultiplier), value); }
+            public float yMultiplier { get => y.curveMultiplier; set => y = WithScalar(y, value); }
             public MinMaxCurve z { get => s.Get(nameof(z), new MinMaxCurve(1f)); set => s.Set(nameof(z), value); }
-            public float zMultiplier { get => s.Get(nameof(zMultiplier), 1f); set => s.Set(nameof(zMultiplier), value); }
+            public float zMultiplier { get => z.curveMultiplier; set => z = WithScalar(z, value); }
             public Vector2 range { get => s.Get(nameof(range), new Vector2(0f, 1f)); set => s.Set(nameof(range), value); }
         }
 
@@ -343,11 +343,11 @@ namespace UnityEngine
             public bool enabled { get => s.Get(nameof(enabled), false); set => s.Set(nameof(enabled), value); }
             public bool separateAxes { get => s.Get(nameof(separateAxes), false); set => s.Set(nameof(separateAxes), value); }
             public MinMaxCurve x { get => s.Get(nameof(x), new MinMaxCurve(0f)); set => s.Set(nameof(x), value); }
-            public float xMultiplier { get => s.Get(nameof(xMultiplier), 0f); set => s.Set(nameof(xMultiplier), value); }
+            public float xMultiplier { get => x.curveMultiplier; set => x = WithScalar(x, value); }
             public MinMaxCurve y { get => s.Get(nameof(y), new MinMaxCurve(0f)); set => s.Set(nameof(y), value); }
-            public float yMultiplier { get => s.Get(nameof(yMultiplier), 0f); set => s.Set(nameof(yMultiplier), value); }
+            public float yMultiplier { get => y.curveMultiplier; set => y = WithScalar(y, value); }
             public MinMaxCurve z { get => s.Get(nameof(z), new MinMaxCurve(0f)); set => s.Set(nameof(z), value); }
-            public float zMultiplier { get => s.Get(nameof(zMultiplier), 0f); set => s.Set(nameof(zMultiplier), value); }
+            public float zMultiplier { get => z.curveMultiplier; set => z = WithScalar(z, value); }
         }
 
         public struct RotationBySpeedModule
@@ -362,11 +362,11 @@ namespace UnityEngine
             public bool enabled { get => s.Get(nameof(enabled), false); set => s.Set(nameof(enabled), value); }
             public bool separateAxes { get => s.Get(nameof(separateAxes), false); set => s.Set(nameof(separateAxes), value); }
             public MinMaxCurve x { get => s.Get(nameof(x), new MinMaxCurve(0f)); set => s.Set(nameof(x), value); }
-            public float xMultiplier { get => s.Get(nameof(xMultiplier), 0f); set => s.Set(nameof(xMultiplier), value); }
+            public float xMultiplier { get => x.curveMultiplier; set => x = WithScalar(x, value); }
             public MinMaxCurve y { get => s.Get(nameof(y), new MinMaxCurve(0f)); set => s.Set(nameof(y), value); }
-            public float yMultiplier { get => s.Get(nameof(yMultiplier), 0f); set => s.Set(nameof(yMultiplier), value); }
+            public float yMultiplier { get => y.curveMultiplier; set => y = WithScalar(y, value); }
             public MinMaxCurve z { get => s.Get(nameof(z), new MinMaxCurve(0f)); set => s.Set(nameof(z), value); }
-            public float zMultiplier { get => s.Get(nameof(zMultiplier), 0f); set => s.Set(nameof(zMultiplier), value); }
+            public float zMultiplier { get => z.curveMultiplier; set => z = WithScalar(z, value); }
             public Vector2 range { get => s.Get(nameof(range), new Vector2(0f, 1f)); set => s.Set(nameof(range), value); }
         }
 
@@ -398,13 +398,13 @@ namespace UnityEngine
             public bool enabled { get => s.Get(nameof(enabled), false); set => s.Set(nameof(enabled), value); }
             public bool separateAxes { get => s.Get(nameof(separateAxes), false); set => s.Set(nameof(separateAxes), value); }
             public MinMaxCurve strength { get => s.Get(nameof(strength), new MinMaxCurve(1f)); set => s.Set(nameof(strength), value); }
-            public float strengthMultiplier { get => s.Get(nameof(strengthMultiplier), 1f); set => s.Set(nameof(strengthMultiplier), value); }
+            public float strengthMultiplier { get => strength.curveMultiplier; set => strength = WithScalar(strength, value); }
             public MinMaxCurve strengthX { get => s.Get(nameof(strengthX), new MinMaxCurve(1f)); set => s.Set(nameof(strengthX), value); }
-            public float strengthXMultiplier { get => s.Get(nameof(strengthXMultiplier), 1f); set => s.Set(nameof(strengthXMultiplier), value); }
+            public float strengthXMultiplier { get => strengthX.curveMultiplier; set => strengthX = WithScalar(strengthX, value); }
             public MinMaxCurve strengthY { get => s.Get(nameof(strengthY), new MinMaxCurve(1f)); set => s.Set(nameof(strengthY), value); }
-            public float strengthYMultiplier { get => s.Get(nameof(strengthYMultiplier), 1f); set => s.Set(nameof(strengthYMultiplier), value); }
+            public float strengthYMultiplier { get => strengthY.curveMultiplier; set => strengthY = WithScalar(strengthY, value); }
             public MinMaxCurve strengthZ { get => s.Get(nameof(strengthZ), new MinMaxCurve(1f)); set => s.Set(nameof(strengthZ), value); }
-            public float strengthZMultiplier { get => s.Get(nameof(strengthZMultiplier), 1f); set => s.Set(nameof(strengthZMultiplier), value); }
+            public float strengthZMultiplier { get => strengthZ.curveMultiplier; set => strengthZ = WithScalar(strengthZ, value); }
             public float frequency { get => s.Get(nameof(frequency), 0.5f); set => s.Set(nameof(frequency), value); }
             public bool damping { get => s.Get(nameof(damping), true); set => s.Set(nameof(damping), value); }
             public int octaveCount { get => s.Get(nameof(octaveCount), 1); set => s.Set(nameof(octaveCount), value); }
@@ -412,16 +412,16 @@ namespace UnityEngine
             public float octaveScale { get => s.Get(nameof(octaveScale), 2f); set => s.Set(nameof(octaveScale), value); }
             public ParticleSystemNoiseQuality quality { get => s.Get(nameof(quality), ParticleSystemNoiseQuality.High); set => s.Set(nameof(quality), value); }
             public MinMaxCurve scrollSpeed { get => s.Get(nameof(scrollSpeed), new MinMaxCurve(0f)); set => s.Set(nameof(scrollSpeed), value); }
-            public float scrollSpeedMultiplier { get => s.Get(nameof(scrollSpeedMultiplier), 0f); set => s.Set(nameof(scrollSpeedMultiplier), value); }
+            public float scrollSpeedMultiplier { get => scrollSpeed.curveMultiplier; set => scrollSpeed = WithScalar(scrollSpeed, value); }
             public bool remapEnabled { get => s.Get(nameof(remapEnabled), false); set => s.Set(nameof(remapEnabled), value); }
             public MinMaxCurve remap { get => s.Get(nameof(remap), new MinMaxCurve(1f)); set => s.Set(nameof(remap), value); }
-            public float remapMultiplier { get => s.Get(nameof(remapMultiplier), 1f); set => s.Set(nameof(remapMultiplier), value); }
+            public float remapMultiplier { get => remap.curveMultiplier; set => remap = WithScalar(remap, value); }
             public MinMaxCurve remapX { get => s.Get(nameof(remapX), new MinMaxCurve(1f)); set => s.Set(nameof(remapX), value); }
-            public float remapXMultiplier { get => s.Get(nameof(remapXMultiplier), 1f); set => s.Set(nameof(remapXMultiplier), value); }
+            public float remapXMultiplier { get => remapX.curveMultiplier; set => remapX = WithScalar(remapX, value); }
             public MinMaxCurve remapY { get => s.Get(nameof(remapY), new MinMaxCurve(1f)); set => s.Set(nameof(remapY), value); }
-            public float remapYMultiplier { get => s.Get(nameof(remapYMultiplier), 1f); set => s.Set(nameof(remapYMultiplier), value); }
+            public float remapYMultiplier { get => remapY.curveMultiplier; set => remapY = WithScalar(remapY, value); }
             public MinMaxCurve remapZ { get => s.Get(nameof(remapZ), new MinMaxCurve(1f)); set => s.Set(nameof(remapZ), value); }
-            public float remapZMultiplier { get => s.Get(nameof(remapZMultiplier), 1f); set => s.Set(nameof(remapZMultiplier), value); }
+            public float remapZMultiplier { get => remapZ.curveMultiplier; set => remapZ = WithScalar(remapZ, value); }
             public MinMaxCurve positionAmount { get => s.Get(nameof(positionAmount), new MinMaxCurve(1f)); set => s.Set(nameof(positionAmount), value); }
             public MinMaxCurve rotationAmount { get => s.Get(nameof(rotationAmount), new MinMaxCurve(0f)); set => s.Set(nameof(rotationAmount), value); }
             public MinMaxCurve sizeAmount { get => s.Get(nameof(sizeAmount), new MinMaxCurve(0f)); set => s.Set(nameof(sizeAmount), value); }
@@ -440,11 +440,11 @@ namespace UnityEngine
             public ParticleSystemCollisionType type { get => s.Get(nameof(type), ParticleSystemCollisionType.Planes); set => s.Set(nameof(type), value); }
             public ParticleSystemCollisionMode mode { get => s.Get(nameof(mode), ParticleSystemCollisionMode.Collision3D); set => s.Set(nameof(mode), value); }
             public MinMaxCurve dampen { get => s.Get(nameof(dampen), new MinMaxCurve(0f)); set => s.Set(nameof(dampen), value); }
-            public float dampenMultiplier { get => s.Get(nameof(dampenMultiplier), 0f); set => s.Set(nameof(dampenMultiplier), value); }
+            public float dampenMultiplier { get => dampen.curveMultiplier; set => dampen = WithScalar(dampen, value); }
             public MinMaxCurve bounce { get => s.Get(nameof(bounce), new MinMaxCurve(1f)); set => s.Set(nameof(bounce), value); }
-            public float bounceMultiplier { get => s.Get(nameof(bounceMultiplier), 1f); set => s.Set(nameof(bounceMultiplier), value); }
+            public float bounceMultiplier { get => bounce.curveMultiplier; set => bounce = WithScalar(bounce, value); }
             public MinMaxCurve lifetimeLoss { get => s.Get(nameof(lifetimeLoss), new MinMaxCurve(0f)); set => s.Set(nameof(lifetimeLoss), value); }
-            public float lifetimeLossMultiplier { get => s.Get(nameof(lifetimeLossMultiplier), 0f); set => s.Set(nameof(lifetimeLossMultiplier), value); }
+            public float lifetimeLossMultiplier { get => lifetimeLoss.curveMultiplier; set => lifetimeLoss = WithScalar(lifetimeLoss, value); }
             public float minKillSpeed { get => s.Get(nameof(minKillSpeed), 0f); set => s.Set(nameof(minKillSpeed), value); }
             public float maxKillSpeed { get => s.Get(nameof(maxKillSpeed), 10000f); set => s.Set(nameof(maxKillSpeed), value); }
             public LayerMask collidesWith { get => s.Get(nameof(collidesWith), new LayerMask { value = -1 }); set => s.Set(nameof(collidesWith), value); }
@@ -554,9 +554,9 @@ namespace UnityEngine
             public ParticleSystemAnimationType animation { get => s.Get(nameof(animation), ParticleSystemAnimationType.WholeSheet); set => s.Set(nameof(animation), value); }
             public ParticleSystemAnimationRowMode rowMode { get => s.Get(nameof(rowMode), ParticleSystemAnimationRowMode.Custom); set => s.Set(nameof(rowMode), value); }
             public MinMaxCurve frameOverTime { get => s.Get(nameof(frameOverTime), new MinMaxCurve(1f, new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)))); set => s.Set(nameof(frameOverTime), value); }
-            public float frameOverTimeMultiplier { get => s.Get(nameof(frameOverTimeMultiplier), 1f); set => s.Set(nameof(frameOverTimeMultiplier), value); }
+            public float frameOverTimeMultiplier { get => frameOverTime.curveMultiplier; set => frameOverTime = WithScalar(frameOverTime, value); }
             public MinMaxCurve startFrame { get => s.Get(nameof(startFrame), new MinMaxCurve(0f)); set => s.Set(nameof(startFrame), value); }
-            public float startFrameMultiplier { get => s.Get(nameof(startFrameMultiplier), 0f); set => s.Set(nameof(startFrameMultiplier), value); }
+            public float startFrameMultiplier { get => startFrame.curveMultiplier; set => startFrame = WithScalar(startFrame, value); }
             public int cycleCount { get => s.Get(nameof(cycleCount), 1); set => s.Set(nameof(cycleCount), value); }
             public int rowIndex { get => s.Get(nameof(rowIndex), 0); set => s.Set(nameof(rowIndex), value); }
             public UVChannelFlags uvChannelMask { get => s.Get(nameof(uvChannelMask), UVChannelFlags.UV0 | UVChannelFlags.UV1 | UVChannelFlags.UV2 | UVChannelFlags.UV3); set => s.Set(nameof(uvChannelMask), value); }
@@ -590,9 +590,9 @@ namespace UnityEngine
             public bool sizeAffectsRange { get => s.Get(nameof(sizeAffectsRange), true); set => s.Set(nameof(sizeAffectsRange), value); }
             public bool alphaAffectsIntensity { get => s.Get(nameof(alphaAffectsIntensity), true); set => s.Set(nameof(alphaAffectsIntensity), value); }
             public MinMaxCurve range { get => s.Get(nameof(range), new MinMaxCurve(1f)); set => s.Set(nameof(range), value); }
-            public float rangeMultiplier { get => s.Get(nameof(rangeMultiplier), 1f); set => s.Set(nameof(rangeMultiplier), value); }
+            public float rangeMultiplier { get => range.curveMultiplier; set => range = WithScalar(range, value); }
             public MinMaxCurve intensity { get => s.Get(nameof(intensity), new MinMaxCurve(1f)); set => s.Set(nameof(intensity), value); }
-            public float intensityMultiplier { get => s.Get(nameof(intensityMultiplier), 1f); set => s.Set(nameof(intensityMultiplier), value); }
+            public float intensityMultiplier { get => intensity.curveMultiplier; set => intensity = WithScalar(intensity, value); }
             public int maxLights { get => s.Get(nameof(maxLights), 20); set => s.Set(nameof(maxLights), value); }
         }
 
@@ -609,7 +609,7 @@ namespace UnityEngine
             public ParticleSystemTrailMode mode { get => s.Get(nameof(mode), ParticleSystemTrailMode.PerParticle); set => s.Set(nameof(mode), value); }
             public float ratio { get => s.Get(nameof(ratio), 1f); set => s.Set(nameof(ratio), value); }
             public MinMaxCurve lifetime { get => s.Get(nameof(lifetime), new MinMaxCurve(1f)); set => s.Set(nameof(lifetime), value); }
-            public float lifetimeMultiplier { get => s.Get(nameof(lifetimeMultiplier), 1f); set => s.Set(nameof(lifetimeMultiplier), value); }
+            public float lifetimeMultiplier { get => lifetime.curveMultiplier; set => lifetime = WithScalar(lifetime, value); }
             public float minVertexDistance { get => s.Get(nameof(minVertexDistance), 0.2f); set => s.Set(nameof(minVertexDistance), value); }
             public ParticleSystemTrailTextureMode textureMode { get => s.Get(nameof(textureMode), ParticleSystemTrailTextureMode.Stretch); set => s.Set(nameof(textureMode), value); }
             public Vector2 textureScale { get => s.Get(nameof(textureScale), new Vector2(1f, 1f)); set => s.Set(nameof(textureScale), value); }
@@ -620,7 +620,7 @@ namespace UnityEngine
             public bool inheritParticleColor { get => s.Get(nameof(inheritParticleColor), true); set => s.Set(nameof(inheritParticleColor), value); }
             public MinMaxGradient colorOverLifetime { get => s.Get(nameof(colorOverLifetime), new MinMaxGradient(new Color(1f, 1f, 1f, 1f))); set => s.Set(nameof(colorOverLifetime), value); }
             public MinMaxCurve widthOverTrail { get => s.Get(nameof(widthOverTrail), new MinMaxCurve(1f)); set => s.Set(nameof(widthOverTrail), value); }
-            public float widthOverTrailMultiplier { get => s.Get(nameof(widthOverTrailMultiplier), 1f); set => s.Set(nameof(widthOverTrailMultiplier), value); }
+            public float widthOverTrailMultiplier { get => widthOverTrail.curveMultiplier; set => widthOverTrail = WithScalar(widthOverTrail, value); }
             public MinMaxGradient colorOverTrail { get => s.Get(nameof(colorOverTrail), new MinMaxGradient(new Color(1f, 1f, 1f, 1f))); set => s.Set(nameof(colorOverTrail), value); }
             public bool generateLightingData { get => s.Get(nameof(generateLightingData), false); set => s.Set(nameof(generateLightingData), value); }
             public int ribbonCount { get => s.Get(nameof(ribbonCount), 1); set => s.Set(nameof(ribbonCount), value); }

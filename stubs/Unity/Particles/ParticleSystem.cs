@@ -117,6 +117,12 @@ namespace UnityEngine
             return state;
         }
 
+        private static MinMaxCurve WithScalar(MinMaxCurve curve, float scalar)
+        {
+            curve.curveMultiplier = scalar;
+            return curve;
+        }
+
         private static void Resize<T>(List<T> list, int count)
         {
             count = Math.Max(0, count);
