@@ -21,16 +21,12 @@ namespace UnityEngine
         public float inTangent;
         public float outTangent;
 
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f)
-        {
-        }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
+        public Keyframe(float time, float value)
         {
             this.time = time;
             this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
+            inTangent = 0f;
+            outTangent = 0f;
         }
     }
 
@@ -67,8 +63,6 @@ namespace UnityEngine
         }
 
         public int length => _keys.Count;
-
-        public Keyframe this[int index] => _keys[index];
 
         public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
 

@@ -67,10 +67,9 @@ namespace UnityEngine
 
             /// <summary>The value at a normalised time, halfway between min and max for the two
             /// range modes.</summary>
-            public float Evaluate(float time) => Evaluate(time, 0.5f);
-
-            public float Evaluate(float time, float lerpFactor)
+            public float Evaluate(float time)
             {
+                const float lerpFactor = 0.5f;
                 switch (mode)
                 {
                     case ParticleSystemCurveMode.Constant:
@@ -107,29 +106,7 @@ namespace UnityEngine
                 this.color = color;
             }
 
-            public MinMaxGradient(Color min, Color max) : this()
-            {
-                mode = ParticleSystemGradientMode.TwoColors;
-                colorMin = min;
-                colorMax = max;
-            }
-
-            public MinMaxGradient(Gradient gradient) : this()
-            {
-                mode = ParticleSystemGradientMode.Gradient;
-                this.gradient = gradient;
-            }
-
-            public MinMaxGradient(Gradient min, Gradient max) : this()
-            {
-                mode = ParticleSystemGradientMode.TwoGradients;
-                gradientMin = min;
-                gradientMax = max;
-            }
-
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
-
-            public static implicit operator MinMaxGradient(Gradient gradient) => new MinMaxGradient(gradient);
         }
 
         public struct Burst

@@ -84,13 +84,7 @@ namespace UnityEngine
 
             public int GetBursts(Burst[] bursts) => CopyOut(s.List<Burst>("bursts"), bursts);
 
-            public void SetBursts(Burst[] bursts) => SetBursts(bursts, bursts?.Length ?? 0);
-
-            public void SetBursts(Burst[] bursts, int size) => CopyIn(s.List<Burst>("bursts"), bursts, size);
-
-            public Burst GetBurst(int index) => s.List<Burst>("bursts")[index];
-
-            public void SetBurst(int index, Burst burst) => s.List<Burst>("bursts")[index] = burst;
+            public void SetBursts(Burst[] bursts) => CopyIn(s.List<Burst>("bursts"), bursts, bursts?.Length ?? 0);
         }
 
         public struct ShapeModule
@@ -512,10 +506,7 @@ namespace UnityEngine
             public int subEmittersCount => s.List<SubEmitter>("subEmitters").Count;
 
             public void AddSubEmitter(ParticleSystem subEmitter, ParticleSystemSubEmitterType type, ParticleSystemSubEmitterProperties properties)
-                => AddSubEmitter(subEmitter, type, properties, 1f);
-
-            public void AddSubEmitter(ParticleSystem subEmitter, ParticleSystemSubEmitterType type, ParticleSystemSubEmitterProperties properties, float emitProbability)
-                => s.List<SubEmitter>("subEmitters").Add(new SubEmitter { system = subEmitter, type = type, properties = properties, emitProbability = emitProbability });
+                => s.List<SubEmitter>("subEmitters").Add(new SubEmitter { system = subEmitter, type = type, properties = properties, emitProbability = 1f });
 
             public void RemoveSubEmitter(int index) => s.List<SubEmitter>("subEmitters").RemoveAt(index);
 
@@ -526,14 +517,6 @@ namespace UnityEngine
             public void SetSubEmitterProperties(int index, ParticleSystemSubEmitterProperties properties) => s.List<SubEmitter>("subEmitters")[index].properties = properties;
 
             public void SetSubEmitterEmitProbability(int index, float emitProbability) => s.List<SubEmitter>("subEmitters")[index].emitProbability = emitProbability;
-
-            public ParticleSystem GetSubEmitterSystem(int index) => s.List<SubEmitter>("subEmitters")[index].system;
-
-            public ParticleSystemSubEmitterType GetSubEmitterType(int index) => s.List<SubEmitter>("subEmitters")[index].type;
-
-            public ParticleSystemSubEmitterProperties GetSubEmitterProperties(int index) => s.List<SubEmitter>("subEmitters")[index].properties;
-
-            public float GetSubEmitterEmitProbability(int index) => s.List<SubEmitter>("subEmitters")[index].emitProbability;
         }
 
         public struct TextureSheetAnimationModule
@@ -569,8 +552,6 @@ namespace UnityEngine
             public void RemoveSprite(int index) => s.List<Sprite>("sprites").RemoveAt(index);
 
             public void SetSprite(int index, Sprite sprite) => s.List<Sprite>("sprites")[index] = sprite;
-
-            public Sprite GetSprite(int index) => s.List<Sprite>("sprites")[index];
         }
 
         public struct LightsModule
@@ -642,19 +623,11 @@ namespace UnityEngine
 
             public void SetMode(ParticleSystemCustomData stream, ParticleSystemCustomDataMode mode) => s.Set("mode" + stream, mode);
 
-            public ParticleSystemCustomDataMode GetMode(ParticleSystemCustomData stream) => s.Get("mode" + stream, ParticleSystemCustomDataMode.Disabled);
-
             public void SetVectorComponentCount(ParticleSystemCustomData stream, int count) => s.Set("count" + stream, count);
-
-            public int GetVectorComponentCount(ParticleSystemCustomData stream) => s.Get("count" + stream, 4);
 
             public void SetVector(ParticleSystemCustomData stream, int component, MinMaxCurve curve) => s.Set("vector" + stream + component, curve);
 
-            public MinMaxCurve GetVector(ParticleSystemCustomData stream, int component) => s.Get("vector" + stream + component, new MinMaxCurve(0f));
-
             public void SetColor(ParticleSystemCustomData stream, MinMaxGradient gradient) => s.Set("color" + stream, gradient);
-
-            public MinMaxGradient GetColor(ParticleSystemCustomData stream) => s.Get("color" + stream, new MinMaxGradient(new Color(1f, 1f, 1f, 1f)));
         }
     }
 }

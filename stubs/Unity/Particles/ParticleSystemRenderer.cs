@@ -29,8 +29,6 @@ namespace UnityEngine
         public float shadowBias { get; set; }
         public Material trailMaterial { get; set; }
 
-        public int meshCount => _meshes.Count;
-
         /// <summary>Fills the array with as many meshes as it holds and returns how many it got.</summary>
         public int GetMeshes(Mesh[] meshes)
         {
@@ -38,8 +36,6 @@ namespace UnityEngine
             _meshes.CopyTo(0, meshes, 0, n);
             return n;
         }
-
-        public void SetMeshes(Mesh[] meshes) => SetMeshes(meshes, meshes?.Length ?? 0);
 
         public void SetMeshes(Mesh[] meshes, int size)
         {
