@@ -7,6 +7,7 @@ namespace UnityEngine
     public class Object
     {
         public string name { get; set; }
+        public static void DestroyImmediate(Object obj) { }
     }
 
     public class Component : Object
@@ -33,6 +34,13 @@ namespace UnityEngine
 
         public GameObject gameObject => this;
         public Transform transform => (Transform)_components[0];
+
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            GameObject go = new GameObject(type.ToString());
+            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
+            return go;
+        }
 
         public T AddComponent<T>() where T : Component, new()
         {
@@ -95,6 +103,8 @@ namespace UnityEngine
     }
 
     public class Mesh : Object { }
+    public class MeshFilter : Component { public Mesh sharedMesh { get; set; } }
+    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
     public class Material : Object { }
     public class Texture : Object { }
     public class Texture2D : Texture { }
