@@ -79,12 +79,12 @@ namespace UnityEngine
             public int burstCount
             {
                 get => s.List<Burst>("bursts").Count;
-                set => Resize(s.List<Burst>("bursts"), value);
+                set => s.Edit<Burst>("bursts", list => Resize(list, value));
             }
 
             public int GetBursts(Burst[] bursts) => CopyOut(s.List<Burst>("bursts"), bursts);
 
-            public void SetBursts(Burst[] bursts) => CopyIn(s.List<Burst>("bursts"), bursts, bursts?.Length ?? 0);
+            public void SetBursts(Burst[] bursts) => s.Edit<Burst>("bursts", list => CopyIn(list, bursts));
         }
 
         public struct ShapeModule
@@ -455,11 +455,11 @@ namespace UnityEngine
 
             public int planeCount => s.List<Transform>("planes").Count;
 
-            public void AddPlane(Transform transform) => s.List<Transform>("planes").Add(transform);
+            public void AddPlane(Transform transform) => s.Edit<Transform>("planes", list => list.Add(transform));
 
-            public void RemovePlane(int index) => s.List<Transform>("planes").RemoveAt(index);
+            public void RemovePlane(int index) => s.Edit<Transform>("planes", list => list.RemoveAt(index));
 
-            public void SetPlane(int index, Transform transform) => s.List<Transform>("planes")[index] = transform;
+            public void SetPlane(int index, Transform transform) => s.Edit<Transform>("planes", list => list[index] = transform);
 
             public Transform GetPlane(int index) => s.List<Transform>("planes")[index];
         }
@@ -483,11 +483,11 @@ namespace UnityEngine
 
             public int colliderCount => s.List<Component>("colliders").Count;
 
-            public void AddCollider(Component collider) => s.List<Component>("colliders").Add(collider);
+            public void AddCollider(Component collider) => s.Edit<Component>("colliders", list => list.Add(collider));
 
-            public void RemoveCollider(int index) => s.List<Component>("colliders").RemoveAt(index);
+            public void RemoveCollider(int index) => s.Edit<Component>("colliders", list => list.RemoveAt(index));
 
-            public void SetCollider(int index, Component collider) => s.List<Component>("colliders")[index] = collider;
+            public void SetCollider(int index, Component collider) => s.Edit<Component>("colliders", list => list[index] = collider);
 
             public Component GetCollider(int index) => s.List<Component>("colliders")[index];
         }
@@ -506,17 +506,17 @@ namespace UnityEngine
             public int subEmittersCount => s.List<SubEmitter>("subEmitters").Count;
 
             public void AddSubEmitter(ParticleSystem subEmitter, ParticleSystemSubEmitterType type, ParticleSystemSubEmitterProperties properties)
-                => s.List<SubEmitter>("subEmitters").Add(new SubEmitter { system = subEmitter, type = type, properties = properties, emitProbability = 1f });
+                => s.Edit<SubEmitter>("subEmitters", list => list.Add(new SubEmitter { system = subEmitter, type = type, properties = properties, emitProbability = 1f }));
 
-            public void RemoveSubEmitter(int index) => s.List<SubEmitter>("subEmitters").RemoveAt(index);
+            public void RemoveSubEmitter(int index) => s.Edit<SubEmitter>("subEmitters", list => list.RemoveAt(index));
 
-            public void SetSubEmitterSystem(int index, ParticleSystem subEmitter) => s.List<SubEmitter>("subEmitters")[index].system = subEmitter;
+            public void SetSubEmitterSystem(int index, ParticleSystem subEmitter) => s.Edit<SubEmitter>("subEmitters", list => { SubEmitter entry = list[index]; entry.system = subEmitter; list[index] = entry; });
 
-            public void SetSubEmitterType(int index, ParticleSystemSubEmitterType type) => s.List<SubEmitter>("subEmitters")[index].type = type;
+            public void SetSubEmitterType(int index, ParticleSystemSubEmitterType type) => s.Edit<SubEmitter>("subEmitters", list => { SubEmitter entry = list[index]; entry.type = type; list[index] = entry; });
 
-            public void SetSubEmitterProperties(int index, ParticleSystemSubEmitterProperties properties) => s.List<SubEmitter>("subEmitters")[index].properties = properties;
+            public void SetSubEmitterProperties(int index, ParticleSystemSubEmitterProperties properties) => s.Edit<SubEmitter>("subEmitters", list => { SubEmitter entry = list[index]; entry.properties = properties; list[index] = entry; });
 
-            public void SetSubEmitterEmitProbability(int index, float emitProbability) => s.List<SubEmitter>("subEmitters")[index].emitProbability = emitProbability;
+            public void SetSubEmitterEmitProbability(int index, float emitProbability) => s.Edit<SubEmitter>("subEmitters", list => { SubEmitter entry = list[index]; entry.emitProbability = emitProbability; list[index] = entry; });
         }
 
         public struct TextureSheetAnimationModule
@@ -547,11 +547,11 @@ namespace UnityEngine
 
             public int spriteCount => s.List<Sprite>("sprites").Count;
 
-            public void AddSprite(Sprite sprite) => s.List<Sprite>("sprites").Add(sprite);
+            public void AddSprite(Sprite sprite) => s.Edit<Sprite>("sprites", list => list.Add(sprite));
 
-            public void RemoveSprite(int index) => s.List<Sprite>("sprites").RemoveAt(index);
+            public void RemoveSprite(int index) => s.Edit<Sprite>("sprites", list => list.RemoveAt(index));
 
-            public void SetSprite(int index, Sprite sprite) => s.List<Sprite>("sprites")[index] = sprite;
+            public void SetSprite(int index, Sprite sprite) => s.Edit<Sprite>("sprites", list => list[index] = sprite);
         }
 
         public struct LightsModule

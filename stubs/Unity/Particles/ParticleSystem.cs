@@ -6,12 +6,13 @@ namespace UnityEngine
 {
     /// <summary>
     /// Each module property returns a fresh view struct on this system's data, so a value set
-    /// through any copy of a module is seen by the system. Playing is kept as data: nothing is
-    /// simulated.
+    /// through any copy of a module is seen by the system. The data is one table that every change
+    /// replaces (copy on write), so a copy of the component's fields, as Undo keeps, restores it.
+    /// Playing is kept as data: nothing is simulated.
     /// </summary>
     public sealed partial class ParticleSystem : Component
     {
-        private readonly Dictionary<string, ModuleState> _modules = new Dictionary<string, ModuleState>();
+        private Dictionary<string, object> _values = new Dictionary<string, object>();
         private bool _playing;
         private bool _paused;
 
@@ -108,14 +109,7 @@ namespace UnityEngine
         {
         }
 
-        private ModuleState State(string module)
-        {
-            if (!_modules.TryGetValue(module, out ModuleState state))
-            {
-                _modules[module] = state = new ModuleState();
-            }
-            return state;
-        }
+        private ModuleState State(string module) => new ModuleState(this, module + ".");
 
         private static MinMaxCurve WithScalar(MinMaxCurve curve, float scalar)
         {
@@ -143,36 +137,45 @@ namespace UnityEngine
             return n;
         }
 
-        private static void CopyIn<T>(List<T> list, T[] source, int size)
+        private static void CopyIn<T>(List<T> list, T[] source)
         {
             list.Clear();
-            for (int i = 0; i < size && source != null && i < source.Length; i++)
-            {
-                list.Add(source[i]);
-            }
+            list.AddRange(source ?? new T[0]);
         }
 
-        /// <summary>The stored values of one module, by property name; a value never set reads as
-        /// the module's default.</summary>
-        internal sealed class ModuleState
+        /// <summary>One module's values in its system's table, by property name; a value never
+        /// set reads as the module's default. Lists are read as stored and edited on a copy.</summary>
+        internal readonly struct ModuleState
         {
-            private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+            private readonly ParticleSystem _system;
+            private readonly string _prefix;
 
-            internal T Get<T>(string name, T defaultValue) => _values.TryGetValue(name, out object v) ? (T)v : defaultValue;
-
-            internal void Set<T>(string name, T value) => _values[name] = value;
-
-            internal List<T> List<T>(string name)
+            internal ModuleState(ParticleSystem system, string prefix)
             {
-                if (!_values.TryGetValue(name, out object v))
-                {
-                    _values[name] = v = new List<T>();
-                }
-                return (List<T>)v;
+                _system = system;
+                _prefix = prefix;
+            }
+
+            internal T Get<T>(string name, T defaultValue) => _system._values.TryGetValue(_prefix + name, out object v) ? (T)v : defaultValue;
+
+            internal void Set<T>(string name, T value)
+            {
+                var values = new Dictionary<string, object>(_system._values);
+                values[_prefix + name] = value;
+                _system._values = values;
+            }
+
+            internal List<T> List<T>(string name) => Get(name, new List<T>());
+
+            internal void Edit<T>(string name, Action<List<T>> edit)
+            {
+                var list = new List<T>(List<T>(name));
+                edit(list);
+                Set(name, list);
             }
         }
 
-        internal sealed class SubEmitter
+        internal struct SubEmitter
         {
             internal ParticleSystem system;
             internal ParticleSystemSubEmitterType type;
