@@ -1,3 +1,4 @@
+using AnimatorExport;
 using ElvoLia.ParticleSystems;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -18,7 +19,8 @@ namespace ElvoLia.Tests
         {
             var (modification, _) = ParticleLLMParser.Parse(text);
             // Stored the way an action keeps it, so the JSON keys of every module take part.
-            return JsonConvert.DeserializeObject<ParticleSystemModification>(JsonConvert.SerializeObject(modification));
+            var settings = JsonEncryption.GetJsonSettings();
+            return JsonConvert.DeserializeObject<ParticleSystemModification>(JsonConvert.SerializeObject(modification, settings), settings);
         }
 
         [Fact]
