@@ -10,9 +10,7 @@ namespace ElvoLia.Tests
     {
         private static ParticleSystem NewSystem()
         {
-            var go = new GameObject("fx");
-            go.AddComponent<ParticleSystemRenderer>();
-            return go.AddComponent<ParticleSystem>();
+            return new GameObject("fx").AddComponent<ParticleSystem>();
         }
 
         private static ParticleSystemModification Parse(string text)

@@ -8,8 +8,9 @@ namespace UnityEngine
     /// Each module property returns a fresh view struct on this system's data, so a value set
     /// through any copy of a module is seen by the system. The data is one table that every change
     /// replaces (copy on write), so a copy of the component's fields, as Undo keeps, restores it.
-    /// Playing is kept as data: nothing is simulated.
+    /// Playing is kept as data: nothing is simulated. Adding one adds its renderer.
     /// </summary>
+    [RequireComponent(typeof(ParticleSystemRenderer))]
     public sealed partial class ParticleSystem : Component
     {
         private Dictionary<string, object> _values = new Dictionary<string, object>();
