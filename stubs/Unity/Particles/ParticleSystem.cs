@@ -6,16 +6,15 @@ namespace UnityEngine
 {
     /// <summary>
     /// Each module property returns a fresh view struct on this system's data, so a value set
-    /// through any copy of a module is seen by the system. The data is one table that every change
-    /// replaces (copy on write), so a copy of the component's fields, as Undo keeps, restores it.
-    /// Playing is kept as data: nothing is simulated. Adding one adds its renderer.
+    /// through any copy of a module is seen by the system. All data, the play state too, is one
+    /// table in the component's only field, which every change replaces (copy on write), so a copy
+    /// of the component's fields, as Undo keeps, restores it. Playing is kept as data: nothing is
+    /// simulated. Adding one adds its renderer.
     /// </summary>
     [RequireComponent(typeof(ParticleSystemRenderer))]
     public sealed partial class ParticleSystem : Component
     {
         private Dictionary<string, object> _values = new Dictionary<string, object>();
-        private bool _playing;
-        private bool _paused;
 
         public MainModule main => new MainModule(State(nameof(main)));
 
@@ -63,37 +62,33 @@ namespace UnityEngine
 
         public CustomDataModule customData => new CustomDataModule(State(nameof(customData)));
 
-        public bool useAutoRandomSeed { get; set; } = true;
+        public bool useAutoRandomSeed { get => System.Get(nameof(useAutoRandomSeed), true); set => System.Set(nameof(useAutoRandomSeed), value); }
 
-        public uint randomSeed { get; set; }
+        public uint randomSeed { get => System.Get(nameof(randomSeed), 0u); set => System.Set(nameof(randomSeed), value); }
 
-        public float time { get; set; }
+        public float time { get => System.Get(nameof(time), 0f); set => System.Set(nameof(time), value); }
 
-        public bool isPlaying => _playing;
+        public bool isPlaying => System.Get(nameof(isPlaying), false);
 
-        public bool isPaused => _paused;
+        public bool isPaused => System.Get(nameof(isPaused), false);
 
-        public bool isStopped => !_playing && !_paused;
+        public bool isStopped => !isPlaying && !isPaused;
 
-        public void Play()
-        {
-            _playing = true;
-            _paused = false;
-        }
+        private ModuleState System => new ModuleState(this, "");
+
+        public void Play() => SetPlayState(true, false);
 
         public void Pause()
         {
-            if (_playing)
+            if (isPlaying)
             {
-                _playing = false;
-                _paused = true;
+                SetPlayState(false, true);
             }
         }
 
         public void Stop()
         {
-            _playing = false;
-            _paused = false;
+            SetPlayState(false, false);
             time = 0f;
         }
 
@@ -101,13 +96,18 @@ namespace UnityEngine
         public void Simulate(float t)
         {
             time += t;
-            _playing = false;
-            _paused = true;
+            SetPlayState(false, true);
         }
 
         /// <summary>Removes the live particles; the stand-in keeps none, so nothing changes.</summary>
         public void Clear()
         {
+        }
+
+        private void SetPlayState(bool playing, bool paused)
+        {
+            System.Set(nameof(isPlaying), playing);
+            System.Set(nameof(isPaused), paused);
         }
 
         private ModuleState State(string module) => new ModuleState(this, module + ".");
