@@ -1,0 +1,29 @@
+// A plain stand-in for the Unity host: the terrain's collider, splat layer, tree prototype and tree instance.
+namespace UnityEngine
+{
+    public class TerrainCollider : Collider
+    {
+        public TerrainData terrainData { get; set; }
+    }
+
+    public sealed class TerrainLayer : Object
+    {
+        public Texture2D diffuseTexture { get; set; }
+        public Texture2D normalMapTexture { get; set; }
+    }
+
+    public sealed class TreePrototype
+    {
+        public GameObject prefab { get; set; }
+    }
+
+    public struct TreeInstance
+    {
+        /// <summary>Position on the terrain, each axis normalized to 0..1.</summary>
+        public Vector3 position { get; set; }
+        public float widthScale { get; set; }
+        public float heightScale { get; set; }
+        public float rotation { get; set; }
+        public int prototypeIndex { get; set; }
+    }
+}
