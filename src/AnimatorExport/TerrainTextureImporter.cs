@@ -23,7 +23,7 @@ namespace AnimatorExport
             try
             {
                 TerrainAssignment? assignment =
-                    TerrainAssignmentFactory.A((AssetBasket?)null, data.Ticket?.registry, terrainAssetPath);
+                    TerrainAssignmentFactory.Parse((AssetBasket?)null, data.Ticket?.registry, terrainAssetPath);
                 if (assignment == null)
                     return;
 

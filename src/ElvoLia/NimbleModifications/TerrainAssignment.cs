@@ -10,11 +10,12 @@ using Execution;
 using Newtonsoft.Json;
 using ElvoLia.Terrain.Core;
 using UnityEngine;
+using ExecutionContext = Execution.ExecutionContext;
 
 namespace ElvoLia.NimbleModifications
 {
     [Serializable]
-    internal class TerrainAssignment : IModification
+    internal class TerrainAssignment : IModificationHandler
     {
         [JsonProperty("Identifier_TA")] [SerializeField]
         internal string Identifier;
@@ -143,7 +144,7 @@ namespace ElvoLia.NimbleModifications
                       ?? new List<TerrainTargetOperation>();
         }
 
-        ModificationResult IModification.Execute(IModificationContext context)
+        ModificationResult IModificationHandler.Execute(ExecutionContext context)
         {
             if (context == null) return ModificationResult.NOTHING_CHANGED;
             
@@ -270,7 +271,7 @@ namespace ElvoLia.NimbleModifications
             return revertedAny ? ModificationResult.OBJECT_MODIFIED : ModificationResult.NOTHING_CHANGED;
         }
         
-        bool IModification.CanRevert(IModificationContext context)
+        bool IModificationHandler.CanRevert(ExecutionContext context)
         {
             if (Targets == null)
                 Targets = new List<TerrainTargetOperation>();
@@ -282,7 +283,7 @@ namespace ElvoLia.NimbleModifications
                 (target?.State?.NewObjectCreated == true && !string.IsNullOrWhiteSpace(target.State.TerrainObjectId)));
         }
 
-        bool IModification.CanApply(IModificationContext context)
+        bool IModificationHandler.CanApply(ExecutionContext context)
         {
             // This call also normalizes HeightMaps as a side effect.
             var template = GetPrimaryHeightMap();
@@ -300,12 +301,12 @@ namespace ElvoLia.NimbleModifications
             return false;
         }
 
-        ModificationResult IModification.Apply(IModificationContext context)
+        ModificationResult IModificationHandler.Apply(ExecutionContext context)
         {
             return ModificationResult.NOTHING_CHANGED;
         }
 
-        ModificationResult IModification.Revert(IModificationContext context)
+        ModificationResult IModificationHandler.Revert(ExecutionContext context)
         {
             if (context == null)
                 return ModificationResult.NOTHING_CHANGED;
@@ -474,12 +475,12 @@ namespace ElvoLia.NimbleModifications
             }
         }
 
-        ModificationResult IModification.Preview(IModificationContext context)
+        ModificationResult IModificationHandler.Preview(ExecutionContext context)
         {
             return ModificationResult.NOTHING_CHANGED;
         }
         
-        string IModification.ToString()
+        public override string ToString()
         {
             return NimbleModificationService.ModificationToString(this);
         }

@@ -9,6 +9,8 @@ using Logger = TicketProcessing.Logger;
 
 namespace ElvoLia.NimbleModifications
 {
+    using Terrain = UnityEngine.Terrain;
+
     /// <summary>
     /// Custom snapshot for TerrainData to preserve terrain heights, resolution,
     /// textures (TerrainLayers), and alpha maps. Stored as plain asset paths and
