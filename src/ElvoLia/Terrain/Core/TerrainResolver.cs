@@ -125,7 +125,7 @@ namespace ElvoLia.Terrain.Core
 
             if (terrain.terrainData == null && state.OriginalState != null)
             {
-                var restored = state.OriginalState.CreateClone();
+                var restored = state.OriginalState.LoadTerrainData();
                 // If the clone returns null, a fresh empty TerrainData is assigned so the terrain
                 // never ends up without data.
                 terrain.terrainData = restored ?? terrain.terrainData ?? new TerrainData();
