@@ -7,12 +7,12 @@ namespace UnityEngine
     public partial class Object
     {
         public string name { get; set; }
-        public static bool operator ==(Object a, Object b) => ReferenceEquals(a, b) || (a is null && b != null && b.destroyed) || (b is null && a != null && a.destroyed);
+        public static bool operator ==(Object a, Object b) => ReferenceEquals(a, b) || (a is null && b is not null && b.destroyed) || (b is null && a is not null && a.destroyed);
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
+        public static implicit operator bool(Object o) => o is not null && !o.destroyed;
         internal bool destroyed;
         public static T Instantiate<T>(T original) where T : Object => (T)original.MemberwiseClone();
-        public static void DestroyImmediate(Object o) { if (o != null) o.destroyed = true; }
+        public static void DestroyImmediate(Object o) { if (o is not null) o.destroyed = true; }
         public override bool Equals(object other) => base.Equals(other);
         public override int GetHashCode() => base.GetHashCode();
     }
