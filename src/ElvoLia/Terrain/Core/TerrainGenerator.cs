@@ -66,7 +66,7 @@ namespace ElvoLia.Terrain.Core
                 TerrainHeightApplier.ApplyToTerrain(terrain.terrainData, assignment, terrain);
 
                 if (terrain.terrainData != null)
-                    ObjectUtility.SetMetalnessAsBlur(terrain.terrainData, false);
+                    ObjectUtility.MarkDirty(terrain.terrainData, false);
             }
             finally
             {
@@ -163,7 +163,7 @@ namespace ElvoLia.Terrain.Core
                 {
                     if (terrain.terrainData != null)
                     {
-                        ObjectUtility.SetMetalnessAsBlur(terrain.terrainData, false);
+                        ObjectUtility.MarkDirty(terrain.terrainData, false);
                     }
                 }
             }

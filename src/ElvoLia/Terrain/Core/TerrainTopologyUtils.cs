@@ -311,7 +311,7 @@ namespace ElvoLia.Terrain.Core
                     continue;
                 var data = terrainInstance.terrainData;
                 data.SetHeights(0, 0, heights);
-                ObjectUtility.SetDirty(data, false);
+                ObjectUtility.MarkDirty(data, false);
             }
         }
 
@@ -389,7 +389,7 @@ namespace ElvoLia.Terrain.Core
                     }
                 }
                 terrainInstance.terrainData.SetHeights(0, 0, region);
-                ObjectUtility.SetDirty(terrainInstance.terrainData, false);
+                ObjectUtility.MarkDirty(terrainInstance.terrainData, false);
             }
         }
 
