@@ -2,6 +2,7 @@ namespace Localization {
     internal partial class StringTable {
         /// <summary>
 <<<<<<< HEAD
+<<<<<<< HEAD
         /// One slot for every accessor index, 0 to 5032.
         /// </summary>
         internal static readonly string[] CachedStrings = new string[5033];
@@ -10,6 +11,11 @@ namespace Localization {
         /// </summary>
         internal static readonly string[] CachedStrings = new string[5132];
 >>>>>>> ui
+=======
+        /// One slot for every accessor index, 0 to 5132.
+        /// </summary>
+        internal static readonly string[] CachedStrings = new string[5133];
+>>>>>>> terrain
 
         /// <summary>
         /// The encoded text is not part of this checkout, and the hidden strings stay hidden: this
