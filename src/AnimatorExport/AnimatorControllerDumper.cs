@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using UnityEditor;
 using UnityEditor.Animations;
-using UnityEditor.U2D;
 using UnityEngine;
 using ElvoLia.Tickets;
 using App.AssetPaths;
@@ -472,7 +471,7 @@ namespace AnimatorExport
                 if (registry?.FileRegistry != null)
                 {
                     var path = AssetDatabase.GetAssetPath(clip);
-                    var regEntry = registry.FileRegistry.GetByName(AssetPathManager.ResolveFullPath(path));
+                    var regEntry = registry.FileRegistry.GetByPath(AssetPathManager.ResolveFullPath(path));
                     if (regEntry != null)
                         return $"{Quote(regEntry.Id)}";
                     TicketProcessing.Logger.LogNote($"Could not get registry for {clip.name}.anim at path: {path}");

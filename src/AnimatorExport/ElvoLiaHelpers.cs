@@ -100,7 +100,7 @@ namespace AnimatorExport
             var result = new Dictionary<string, string>();
             foreach (var pair in fileIdRegistry.FileRegistry.allKnownFileIds)
             {
-                var entry = fileIdRegistry.FileRegistry.GetFile(pair);
+                var entry = fileIdRegistry.FileRegistry.GetById(pair);
                 if (entry.FileType == "ANIMATOR_CONTROLLER_FILE_TYPE")
                 {
                     // Every animator-controller file is loaded and dumped in this pass.

@@ -74,8 +74,8 @@ namespace ElvoLia
 
         /// <summary>
         /// OperationType is fixed here, at construction. If no controller loads from the path at
-        /// this moment, the step is marked to load and then modify. Otherwise it is marked as
-        /// modifying an asset that already exists.
+        /// this moment, the step is marked as creating one. Otherwise it is marked as modifying
+        /// an asset that already exists.
         /// </summary>
         internal AnimatorControllerModificationExe(string targetAnimatorControllerId, 
             string animatorControllerAssetPath, Animations.AnimatorControllerModification animatorControllerModification)
@@ -83,8 +83,8 @@ namespace ElvoLia
             ExeId = Guid.NewGuid().ToString();
             OperationType = AssetDatabase.LoadAssetAtPath<AnimatorController>(
                     AssetPathManager.ToAssetPath(animatorControllerAssetPath)) == null
-                ? OperationType.LoadAssetThenModify
-                : OperationType.ModifyingExistingAssetFromOtherCollection;
+                ? OperationType.CREATE
+                : OperationType.MODIFY;
             CompletedExecutionPhases = 0;
             UndoGroupIndices = new List<int>();
 
@@ -225,7 +225,7 @@ namespace ElvoLia
                 return new OperationResult(OperationResult.NoAssignmentCode);
             }
 
-            _animatorControllerAssignment.ApplyToAnimatorController(new ExecutionContext(null, this, requester.GetRegistry(), requester.GetTicket()));
+            _animatorControllerAssignment.Apply(new ExecutionContext(null, this, requester.GetRegistry(), requester.GetTicket()));
             TryPushingUndoGroupIndex(resultIndex);
             // The stage is marked done only after the apply call returns. If that call throws, the
             // stage stays open.
@@ -335,7 +335,7 @@ namespace ElvoLia
             if (_animatorControllerAssignment == null) return OperationResult.NoAssignmentCode;
 
             var data = new ExecutionContext(null, this, requester.GetRegistry(), requester.GetTicket());
-            _animatorControllerAssignment.RevertCreatedController(data);
+            _animatorControllerAssignment.Execute(data);
             _animatorControllerAssignment.ResetFlags();
 
             return OperationResult.PassCode;
@@ -380,7 +380,7 @@ namespace ElvoLia
         {
             if (_animatorControllerAssignment == null) return false;
             var data = new ExecutionContext(null, this, requester.GetRegistry(), requester.GetTicket());
-            return _animatorControllerAssignment.WasModifiedExisting(data);
+            return _animatorControllerAssignment.CanRevert(data);
         }
 
         /// <summary>
@@ -390,7 +390,7 @@ namespace ElvoLia
         {
             if (_animatorControllerAssignment == null) return false;
             var data = new ExecutionContext(null, this, requester.GetRegistry(), requester.GetTicket());
-            return _animatorControllerAssignment.HasModification(data);
+            return _animatorControllerAssignment.CanApply(data);
         }
 
         string IObjectLocator.GetEntryDescription(TicketTracker requester) => $"{StringTable.ExecutionUnitNounStart()}{TargetAnimatorControllerId}{StringTable.ExecutionUnitNounEnd()}";

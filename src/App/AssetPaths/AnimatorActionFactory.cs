@@ -26,7 +26,7 @@ namespace App.AssetPaths
                     continue;
                 
                 // The registry lookup may find no entry, so the file path passed on can be null.
-                var registryEntry = processData.Ticket.registry.FileRegistry.FindEntryByFileId(entry.Target.Identifier);
+                var registryEntry = processData.Ticket.registry.FileRegistry.GetById(entry.Target.Identifier);
                 var mod = new AnimatorControllerModificationExe(entry.Target.Identifier, registryEntry?.FullFilePath,
                     animatorControllerModification);
 

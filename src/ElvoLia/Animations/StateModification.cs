@@ -90,7 +90,7 @@ namespace ElvoLia.Animations
             if (this.motionClip.Enabled)
             {
                 // A clip name that is not in the registry leaves the current motion unchanged.
-                var entry = registry.FileRegistry.A(this.motionClip.Value);
+                var entry = registry.FileRegistry.GetById(this.motionClip.Value);
                 if (entry != null)
                 {
                     state.motion = (AnimationClip)((IDescribable)new AnimationClipProvider()).ResolveValue(registry, entry.FullFilePath);

@@ -103,7 +103,7 @@ namespace ElvoLia.NimbleModifications
                 string assetPath;
                 // A null entry means this id has no registered file yet, so a path is built under
                 // the thumbnail folder and registered before the asset is loaded.
-                NimbleRegistryEntry? entry = arg.OwnerTicket.registry.FileRegistry.A(targetAnimatorControllerId);
+                NimbleRegistryEntry? entry = arg.OwnerTicket.registry.FileRegistry.GetById(targetAnimatorControllerId);
 
                 bool isOverriding = false;
                 if (entry == null)
@@ -111,7 +111,7 @@ namespace ElvoLia.NimbleModifications
                     string fileName = Constants.AnimationContollerExtention;
                     assetPath = arg.Registry.GetThumbnailFolder() + Constants.FOLDERSLASH + Constants.AnimationContollersFolder + Constants.FOLDERSLASH + targetAnimatorControllerId + Constants.FOLDERSLASH + fileName;
                     string canonPath = AssetPathManager.ResolveFullPath(assetPath);
-                    arg.OwnerTicket.registry.FileRegistry.A(canonPath, fileName, targetAnimatorControllerId);
+                    arg.OwnerTicket.registry.FileRegistry.AddFileWithId(canonPath, fileName, targetAnimatorControllerId);
                 }
                 else
                 {
@@ -159,7 +159,7 @@ namespace ElvoLia.NimbleModifications
             // the same id.
             if (createdNewController)
             {
-                AssetDatabase.DeleteAsset(AssetPathManager.ToAssetPath(arg.OwnerTicket.registry.FileRegistry.A(targetAnimatorControllerId).FullFilePath));
+                AssetDatabase.DeleteAsset(AssetPathManager.ToAssetPath(arg.OwnerTicket.registry.FileRegistry.GetById(targetAnimatorControllerId).FullFilePath));
                 return ModificationResult.OBJECT_MODIFIED;
             }
             return ModificationResult.NOTHING_CHANGED;
