@@ -179,6 +179,15 @@ namespace ElvoLia.Tests
         }
 
         [Fact]
+        public void DumpDescribesTheController()
+        {
+            var dump = AnimatorExport.AnimatorControllerDumper.DumpController(CreateFromSetup("Assets/AnimatorTests/Dump.controller"), false);
+
+            Assert.Contains("    State * = Idle\n      to Idle / Run {HasExitTime=false, Duration=0.1\n        if Speed > 0.1\n", dump.Replace("\r\n", "\n"));
+            Assert.EndsWith("Parameters:\nSpeed = Float\nJump = Trigger\n", dump.Replace("\r\n", "\n"));
+        }
+
+        [Fact]
         public void EditChangesAnExistingControllerAndStripsDeletedParameters()
         {
             var controller = CreateFromSetup("Assets/AnimatorTests/Edit.controller");
