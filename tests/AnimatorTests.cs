@@ -144,6 +144,7 @@ namespace ElvoLia.Tests
 
         private static AnimatorController CreateFromSetup(string path)
         {
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.dataPath, "AnimatorTests"));
             var controller = AnimatorController.CreateAnimatorControllerAtPath(path);
             var (modification, _) = AnimationOutputParser.DeserializeModification(Setup);
             Assert.True(modification.Apply(controller, new NimbleRegistry()));

@@ -16,6 +16,11 @@ namespace UnityEngine
     {
     }
 
+    public static class Application
+    {
+        public static string dataPath { get; set; } = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "Assets");
+    }
+
     public struct Vector2
     {
         public float x;
@@ -31,6 +36,7 @@ namespace UnityEditor
 
         public static void CreateAsset(UnityEngine.Object asset, string path)
         {
+            asset.name = System.IO.Path.GetFileNameWithoutExtension(path);
             Assets[path] = asset;
         }
 

@@ -1,7 +1,6 @@
 // A plain stand-in for the Unity host: the editor's animator controller asset with its layers and parameters.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 
 namespace UnityEditor.Animations
@@ -65,11 +64,11 @@ namespace UnityEditor.Animations
 
         /// <summary>
         /// A new controller has one layer with an empty state machine and is stored as an asset at
-        /// the path, named after the file.
+        /// the path.
         /// </summary>
         public static AnimatorController CreateAnimatorControllerAtPath(string path)
         {
-            var controller = new AnimatorController { name = Path.GetFileNameWithoutExtension(path) };
+            var controller = new AnimatorController();
             controller.AddLayer("Base Layer");
             AssetDatabase.CreateAsset(controller, path);
             return controller;
