@@ -7,8 +7,7 @@ namespace UnityEditor.Animations
 {
     public enum AnimatorLayerBlendingMode
     {
-        Override,
-        Additive
+        Override
     }
 
     public class AnimatorControllerLayer
@@ -24,16 +23,11 @@ namespace UnityEditor.Animations
         public bool iKPass { get; set; }
 
         public int syncedLayerIndex { get; set; } = -1;
-
-        internal AnimatorControllerLayer Copy()
-        {
-            return (AnimatorControllerLayer)MemberwiseClone();
-        }
     }
 
     /// <summary>
-    /// The arrays it hands out are copies: an edit to an element reaches the controller only when
-    /// the array is written back, as the editor's own controller does.
+    /// The parameters it hands out are copies: an edit to one reaches the controller only when
+    /// the array is written back.
     /// </summary>
     public class AnimatorController : RuntimeAnimatorController
     {
@@ -42,13 +36,7 @@ namespace UnityEditor.Animations
 
         public AnimatorControllerLayer[] layers
         {
-            get { return _layers.ConvertAll(l => l.Copy()).ToArray(); }
-            set
-            {
-                _layers.Clear();
-                if (value != null)
-                    _layers.AddRange(Array.ConvertAll(value, l => l.Copy()));
-            }
+            get { return _layers.ToArray(); }
         }
 
         public AnimatorControllerParameter[] parameters

@@ -16,11 +16,7 @@ namespace UnityEditor.Animations
 
     public enum TransitionInterruptionSource
     {
-        None,
-        Source,
-        Destination,
-        SourceThenDestination,
-        DestinationThenSource
+        None
     }
 
     public struct AnimatorCondition
