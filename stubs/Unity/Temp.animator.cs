@@ -1,33 +1,6 @@
 // A plain stand-in for the Unity host: minimal stand-ins of types owned by other helpers, until theirs are on main.
 using System.Collections.Generic;
 
-namespace UnityEngine
-{
-    public partial class Object
-    {
-        public string name { get; set; }
-    }
-
-    public partial class Component : Object
-    {
-    }
-
-    public class Behaviour : Component
-    {
-    }
-
-    public static class Application
-    {
-        public static string dataPath { get; set; } = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "Assets");
-    }
-
-    public struct Vector2
-    {
-        public float x;
-        public float y;
-    }
-}
-
 namespace UnityEditor
 {
     public static class AssetDatabase
