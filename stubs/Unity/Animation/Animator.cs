@@ -1,11 +1,31 @@
 // A plain stand-in for the Unity host: the Animator component and the engine's animation assets (controllers, clips, avatars, parameters).
+using System.Runtime.CompilerServices;
+
 namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        // Kept beside the component, not in its fields, as the host keeps them natively (the
+        // plug-in lists component fields by reflection).
+        private sealed class State
+        {
+            internal RuntimeAnimatorController Controller;
+            internal Avatar Avatar;
+        }
 
-        public Avatar avatar { get; set; }
+        private static readonly ConditionalWeakTable<Animator, State> s_State = new ConditionalWeakTable<Animator, State>();
+
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get => s_State.GetOrCreateValue(this).Controller;
+            set => s_State.GetOrCreateValue(this).Controller = value;
+        }
+
+        public Avatar avatar
+        {
+            get => s_State.GetOrCreateValue(this).Avatar;
+            set => s_State.GetOrCreateValue(this).Avatar = value;
+        }
     }
 
     public class RuntimeAnimatorController : Object
