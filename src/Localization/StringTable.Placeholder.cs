@@ -1,21 +1,9 @@
 namespace Localization {
     internal partial class StringTable {
         /// <summary>
-<<<<<<< HEAD
-<<<<<<< HEAD
-        /// One slot for every accessor index, 0 to 5032.
-        /// </summary>
-        internal static readonly string[] CachedStrings = new string[5033];
-=======
-        /// One slot for every accessor index, 0 to 5131.
-        /// </summary>
-        internal static readonly string[] CachedStrings = new string[5132];
->>>>>>> ui
-=======
         /// One slot for every accessor index, 0 to 5132.
         /// </summary>
         internal static readonly string[] CachedStrings = new string[5133];
->>>>>>> terrain
 
         /// <summary>
         /// The encoded text is not part of this checkout, and the hidden strings stay hidden: this
