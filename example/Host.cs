@@ -40,6 +40,7 @@ namespace Example
         {
             // Unity runs the continuations of the plug-in's tasks on its main thread, in its loop.
             SynchronizationContext.SetSynchronizationContext(_context);
+            EditorApplication.scheduledWork -= VisualElement.RunScheduled;
             EditorApplication.scheduledWork += VisualElement.RunScheduled;
             EditorApplication.StartEditor(projectFolder, Path.Combine(RepositoryFolder(), "src"));
             BuildScene();
@@ -150,7 +151,7 @@ namespace Example
                 _context.RunPending();
                 if (clock.Elapsed > StepLimit)
                 {
-                    Console.WriteLine("A ticket is still in progress after " + StepLimit.TotalSeconds + " s.");
+                    Console.WriteLine("Still busy after " + StepLimit.TotalSeconds + " s: a ticket in progress or posted work waiting.");
                     return false;
                 }
                 Thread.Sleep(10);
