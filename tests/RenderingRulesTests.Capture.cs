@@ -45,18 +45,41 @@ namespace ElvoLia.Tests
 
                 UnityEngine.Object.DestroyImmediate(camera.gameObject);
             }
-        }
 
+            UnityEngine.Object.DestroyImmediate(cube);
+        }
+    }
+
+    /// <summary>
+    /// Sets the project folder for its output, so it runs with the other tests that own the editor.
+    /// </summary>
+    [Collection("Unity editor")]
+    public class RenderingCaptureTests
+    {
         [Fact]
         public void CaptureWritesTheRenderAsAPngOfTheRequestedSize()
         {
             string project = Path.Combine(Path.GetTempPath(), "render-capture-" + Guid.NewGuid().ToString("N"));
+            string dataPath = Application.dataPath;
             Application.dataPath = Path.Combine(project, "Assets");
             var cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
             var arguments = new ScreenshotArguments(new List<string>(), 1.2f, string.Empty, string.Empty,
                 new ScreenshotCameraSettings(64, 48, string.Empty, 45f, false));
 
-            Assert.True(ScreenshotCapturer.Capture(new List<GameObject> { cube }, arguments, "shot", out CaptureResult result, out string error), error);
+            bool captured;
+            CaptureResult result;
+            string error;
+            try
+            {
+                captured = ScreenshotCapturer.Capture(new List<GameObject> { cube }, arguments, "shot", out result, out error);
+            }
+            finally
+            {
+                Application.dataPath = dataPath;
+                UnityEngine.Object.DestroyImmediate(cube);
+            }
+
+            Assert.True(captured, error);
 
             // The grid overlay stops at its hidden number format, which the capture only logs.
             Assert.Equal(64, result.CameraFrame.Width);

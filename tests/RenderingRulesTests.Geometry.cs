@@ -33,6 +33,8 @@ namespace ElvoLia.Tests
             Assert.True(GeometryUtil.GetChildrenLocalBounds(root, out Bounds local));
             AssertVector(new Vector3(1f, -0.5f, -0.5f), local.min);
             AssertVector(new Vector3(3f, 0.5f, 0.5f), local.max);
+            Object.DestroyImmediate(cube);
+            Object.DestroyImmediate(root);
         }
 
         [Fact]

@@ -35,6 +35,8 @@ namespace ElvoLia.Tests
             capsule.direction = 2;
 
             AssertVector(new Vector3(1f, 1f, 3f), BoundsCalculator.ComputeHierarchyBounds(capsuleHolder).size);
+            Object.DestroyImmediate(cube);
+            Object.DestroyImmediate(capsuleHolder);
         }
     }
 }
