@@ -62,7 +62,7 @@ namespace App.Config
                 if (registry != null)
                 {
                     NimbleRegistryEntry fileEntry;
-                    fileEntry = registry.FileRegistry.A(selection);
+                    fileEntry = registry.FileRegistry.GetById(selection);
                     if (fileEntry != null && TryAddByAssetPath(index, AssetSearchCache.NormalizeAssetPath(fileEntry.FullFilePath), result))
                     {
                         continue;

@@ -36,7 +36,7 @@ namespace App.Config
                 string id;
                 id = rawId.Trim();
                 NimbleRegistryEntry fileEntry;
-                fileEntry = registry.FileRegistry.A(id);
+                fileEntry = registry.FileRegistry.GetById(id);
                 if (fileEntry != null)
                 {
                     if (!string.IsNullOrEmpty(fileEntry.FullFilePath))

@@ -220,7 +220,7 @@ namespace App.Config
                 return false;
             }
 
-            var gameObject = ticket.registry.GameObjectRegistry.FindGameObject(setup.targetID, Direction.Neutral);
+            var gameObject = ticket.registry.GameObjectRegistry.FindObjectById(setup.targetID, Direction.Neutral);
 
             if (gameObject == null)
             {

@@ -45,7 +45,7 @@ namespace ElvoLia.Interactors
 
                 // A root ID that no longer resolves is dropped silently, so the result can be
                 // shorter than the number of prefab records.
-                GameObject rootObject = registry.GameObjectRegistry.FindGameObject(rootObjectId, Direction.Forward);
+                GameObject rootObject = registry.GameObjectRegistry.FindObjectById(rootObjectId, Direction.Forward);
                 if (rootObject != null)
                 {
                     roots.Add(rootObject);
@@ -81,7 +81,7 @@ namespace ElvoLia.Interactors
                     continue;
                 }
 
-                GameObject rootObject = registry.GameObjectRegistry.FindGameObject(rootObjectId, Direction.Forward);
+                GameObject rootObject = registry.GameObjectRegistry.FindObjectById(rootObjectId, Direction.Forward);
                 if (rootObject == null)
                 {
                     continue;

@@ -93,3 +93,29 @@ namespace UnityEditorInternal
         public static string[] tags => new[] { "Untagged", "Respawn", "Finish", "EditorOnly", "MainCamera", "Player", "GameController" };
     }
 }
+
+namespace UnityEditor
+{
+    public enum DragAndDropVisualMode
+    {
+        None = 0,
+        Copy = 1,
+        Rejected = 32
+    }
+
+    /// <summary>The drag in progress: what the host drags in, and how the drop target answers.</summary>
+    public static class DragAndDrop
+    {
+        public static UnityEngine.Object[] objectReferences { get; set; } = new UnityEngine.Object[0];
+
+        public static DragAndDropVisualMode visualMode { get; set; }
+
+        /// <summary>Host's view: whether the drop target took the drag.</summary>
+        public static bool accepted { get; private set; }
+
+        public static void AcceptDrag()
+        {
+            accepted = true;
+        }
+    }
+}
