@@ -73,7 +73,7 @@ namespace App.Factories
 
             // The scene lookup is tried first; if it gives nothing, the preserved scene-root ID is
             // returned, which may itself be empty.
-            string scenedId = registry.GameObjectRegistry.GetSceneObjectId(go);
+            string scenedId = registry.GameObjectRegistry.GetIdForObject(go);
             if (!string.IsNullOrEmpty(scenedId))
             {
                 return scenedId;

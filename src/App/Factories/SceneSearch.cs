@@ -72,7 +72,7 @@ namespace App.Factories
 
             // Objects without a registry id get one created on demand, so every object in the
             // context has an id.
-            string id = registry.GameObjectRegistry.GetIdFromGameObject(obj);
+            string id = registry.GameObjectRegistry.GetIdForObject(obj);
             if (string.IsNullOrWhiteSpace(id))
                 return registry.GameObjectRegistry.CreateIdForGameObject(obj, null);
             return id;

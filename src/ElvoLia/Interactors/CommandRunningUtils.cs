@@ -123,7 +123,7 @@ namespace ElvoLia.Interactors
                 return prefabObjectId;
             }
 
-            return registry.GameObjectRegistry.GetGameObjectId(gameObject) ?? string.Empty;
+            return registry.GameObjectRegistry.GetIdForObject(gameObject) ?? string.Empty;
         }
 
         /// <summary>
