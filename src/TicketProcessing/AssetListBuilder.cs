@@ -15,7 +15,7 @@ namespace TicketProcessing
         internal static List<ResourceLabel> ExtractMaterialEntries(UnifiedBuilderOutputContentsDto contents)
         {
             var assets = new List<ResourceLabel>();
-            Dictionary<string, UnifiedBuilderMaterialDto> materials = contents?.AssetClassLibrary?.Materials;
+            Dictionary<string, ElvoLia.WebDataTypes.UnifiedDownloadMaterialDto> materials = contents?.AssetClassLibrary?.Materials;
             if (materials == null || materials.Count == 0)
                 return assets;
 
