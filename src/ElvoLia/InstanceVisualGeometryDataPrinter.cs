@@ -67,7 +67,7 @@ namespace ElvoLia
                 ["supportSurfaceObjectID"] = instance.SupportSurfaceObjectID ?? string.Empty,
                 ["supportPlacementFrameCode"] = instance.SupportPlacementFrameCode,
                 ["supportPositionDirectionCode"] = instance.SupportPositionDirectionCode,
-                ["supportShiftXZ"] = KnowledgeJsonValuePrinter.BuildVector2Json(instance.SupportShiftXZ),
+                ["supportShiftXZ"] = ElvoLia.Interactors.SerializedPropertyJsonUtils.BuildVector2Json(instance.SupportShiftXZ),
 
                 ["supportModeCode"] = instance.SupportModeCode,
                 ["placementExpressionCode"] = instance.PlacementExpressionCode,
@@ -81,9 +81,9 @@ namespace ElvoLia
                 ["againstAreaDirectionCode"] = instance.AgainstAreaDirectionCode,
                 ["heightOffsetY"] = instance.HeightOffsetY,
 
-                ["worldPosition"] = KnowledgeJsonValuePrinter.BuildVector3Json(instance.WorldPosition),
-                ["worldRotationEuler"] = KnowledgeJsonValuePrinter.BuildVector3Json(instance.WorldRotationEuler),
-                ["worldScale"] = KnowledgeJsonValuePrinter.BuildVector3Json(instance.WorldScale)
+                ["worldPosition"] = ElvoLia.Interactors.SerializedPropertyJsonUtils.BuildVector3Json(instance.WorldPosition),
+                ["worldRotationEuler"] = ElvoLia.Interactors.SerializedPropertyJsonUtils.BuildVector3Json(instance.WorldRotationEuler),
+                ["worldScale"] = ElvoLia.Interactors.SerializedPropertyJsonUtils.BuildVector3Json(instance.WorldScale)
             };
         }
 

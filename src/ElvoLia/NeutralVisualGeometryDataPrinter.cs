@@ -48,7 +48,7 @@ namespace ElvoLia
 
             JObject json = new JObject
             {
-                ["neutralBounds"] = KnowledgeJsonValuePrinter.BuildBoundsJson(neutral.NeutralBounds)
+                ["neutralBounds"] = ElvoLia.Interactors.SerializedPropertyJsonUtils.BuildBoundsJson(neutral.NeutralBounds)
             };
 
             JArray pointsOfInterestJson = BuildPointsOfInterestJSON(neutral.PointsOfInterest);

@@ -59,7 +59,7 @@ namespace App.Config
                 // are not requested.
                 knowledge = new ElvoLia.Interactors.Commands.FileKnowledge
                 {
-                    Id = (ElvoLia.StringC)node.Id,
+                    Id = new ElvoLia.StringC(true, node.Id),
                     Name = new ElvoLia.StringC(true, node.Name ?? string.Empty),
                     ParentId = string.IsNullOrEmpty(node.ParentId)
                         ? new ElvoLia.StringC(false, string.Empty)
@@ -77,7 +77,7 @@ namespace App.Config
                 };
 
                 // Called after every field is set and before the entry joins the group.
-                knowledge.A();
+                knowledge.NormalizeInbound();
                 group.FileKnowledges.Add(knowledge);
             }
 

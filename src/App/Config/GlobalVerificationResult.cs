@@ -266,8 +266,8 @@ namespace App.Config {
                 return false;
             }
 
-            T main = hasSource == false ? default(T) : groups.Find(group => group.Key() == sourceName);
-            List<T> subjects = hasSubjects == true ? groups.FindAll(group => subjectNames.Contains(group.Key())) : new List<T>();
+            T main = hasSource == false ? default(T) : groups.Find(group => group.Key == sourceName);
+            List<T> subjects = hasSubjects == true ? groups.FindAll(group => subjectNames.Contains(group.Key)) : new List<T>();
 
             if(main == null) {
                 message = "Main target '" + sourceName + "' not found.";
@@ -445,6 +445,27 @@ namespace App.Config {
             report.AddMessage(string.Format(StringTable.tF(), label, current.Value, incoming.Value));
         }
 
+        internal static void CompareInt(ElvoLia.IntOverride current, ElvoLia.IntOverride incoming, string label, ChangeReport report = null) {
+            if(report == null) {
+                report = new ChangeReport();
+            }
+            if(current.Enabled == false) {
+                if(incoming.Enabled == false) {
+                    return;
+                }
+                current.Enabled = true;
+                current.Value = incoming.Value;
+                report.MarkChanged();
+                return;
+            }
+            if(incoming.Enabled == false) {
+                return;
+            }
+            if(current.Value == incoming.Value) {
+                return;
+            }
+            report.AddMessage(string.Format(StringTable.tF(), label, current.Value, incoming.Value));
+        }
         internal static void CompareDictionary(ElvoLia.SerializableDictionary<string, object> current, ElvoLia.SerializableDictionary<string, object> incoming,
             string label, ChangeReport report = null) {
 

@@ -241,7 +241,7 @@ namespace App.Factories
                     ticket.ticketContext.filesContext.unstagedGroups.Add(o);
                     ticket.ticketContext.filesContext.groups.Add(o);
                 },
-                (FileContextGroup o) => o.A(true, null),
+                (FileContextGroup o) => o.ToContextString(true, null),
                 out message);
             Result.Context = TicketTextHelpers.TruncateWithSuffix(message, MaxContextLength, StringTable.ui());
             return retVal;

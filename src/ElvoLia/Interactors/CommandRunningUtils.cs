@@ -563,6 +563,15 @@ namespace ElvoLia.Interactors
             };
         }
 
+        internal static JObject BuildVector2Json(Vector2 value)
+        {
+            return new JObject
+            {
+                ["x"] = value.x,
+                ["y"] = value.y
+            };
+        }
+
         internal static JObject BuildBoundsJson(Bounds value)
         {
             return new JObject

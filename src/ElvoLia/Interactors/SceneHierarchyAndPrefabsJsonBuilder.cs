@@ -245,9 +245,9 @@ namespace ElvoLia.Interactors
                 ["activeSelf"] = gameObject.activeSelf,
                 ["tag"] = gameObject.tag,
                 ["layer"] = gameObject.layer,
-                ["position"] = KnowledgeJsonValuePrinter.BuildVector3Json(gameObject.transform.localPosition),
-                ["rotation"] = KnowledgeJsonValuePrinter.BuildVector3Json(gameObject.transform.localEulerAngles),
-                ["scale"] = KnowledgeJsonValuePrinter.BuildVector3Json(gameObject.transform.localScale),
+                ["position"] = SerializedPropertyJsonUtils.BuildVector3Json(gameObject.transform.localPosition),
+                ["rotation"] = SerializedPropertyJsonUtils.BuildVector3Json(gameObject.transform.localEulerAngles),
+                ["scale"] = SerializedPropertyJsonUtils.BuildVector3Json(gameObject.transform.localScale),
                 ["components"] = components,
                 ["children"] = children
             };
@@ -729,9 +729,9 @@ namespace ElvoLia.Interactors
                 ["activeSelf"] = gameObject.activeSelf,
                 ["tag"] = gameObject.tag,
                 ["layer"] = gameObject.layer,
-                ["position"] = KnowledgeJsonValuePrinter.BuildVector3Json(gameObject.transform.localPosition),
-                ["rotation"] = KnowledgeJsonValuePrinter.BuildVector3Json(gameObject.transform.localEulerAngles),
-                ["scale"] = KnowledgeJsonValuePrinter.BuildVector3Json(gameObject.transform.localScale),
+                ["position"] = SerializedPropertyJsonUtils.BuildVector3Json(gameObject.transform.localPosition),
+                ["rotation"] = SerializedPropertyJsonUtils.BuildVector3Json(gameObject.transform.localEulerAngles),
+                ["scale"] = SerializedPropertyJsonUtils.BuildVector3Json(gameObject.transform.localScale),
                 ["components"] = components,
                 ["children"] = children
             };
@@ -784,12 +784,12 @@ namespace ElvoLia.Interactors
             {
                 ["bounds"] = new JObject
                 {
-                    ["pivotWorldPosition"] = KnowledgeJsonValuePrinter.BuildVector3Json(pivotWorldPosition),
-                    ["size"] = KnowledgeJsonValuePrinter.BuildVector3Json(boundsSize),
-                    ["worldRotation"] = KnowledgeJsonValuePrinter.BuildVector3Json(worldRotation)
+                    ["pivotWorldPosition"] = SerializedPropertyJsonUtils.BuildVector3Json(pivotWorldPosition),
+                    ["size"] = SerializedPropertyJsonUtils.BuildVector3Json(boundsSize),
+                    ["worldRotation"] = SerializedPropertyJsonUtils.BuildVector3Json(worldRotation)
                 },
                 ["unityPivotLocalOffsetFromBoundsPivot"] =
-                    KnowledgeJsonValuePrinter.BuildVector3Json(unityPivotLocalOffsetFromBoundsPivot)
+                    SerializedPropertyJsonUtils.BuildVector3Json(unityPivotLocalOffsetFromBoundsPivot)
             };
         }
 
@@ -802,12 +802,12 @@ namespace ElvoLia.Interactors
             {
                 ["bounds"] = new JObject
                 {
-                    ["pivotWorldPosition"] = KnowledgeJsonValuePrinter.BuildVector3Json(pivotWorldPosition),
-                    ["size"] = KnowledgeJsonValuePrinter.BuildVector3Json(Vector3.zero),
-                    ["worldRotation"] = KnowledgeJsonValuePrinter.BuildVector3Json(worldRotation)
+                    ["pivotWorldPosition"] = SerializedPropertyJsonUtils.BuildVector3Json(pivotWorldPosition),
+                    ["size"] = SerializedPropertyJsonUtils.BuildVector3Json(Vector3.zero),
+                    ["worldRotation"] = SerializedPropertyJsonUtils.BuildVector3Json(worldRotation)
                 },
                 ["unityPivotLocalOffsetFromBoundsPivot"] =
-                    KnowledgeJsonValuePrinter.BuildVector3Json(Vector3.zero)
+                    SerializedPropertyJsonUtils.BuildVector3Json(Vector3.zero)
             };
         }
 

@@ -31,10 +31,7 @@ namespace ElvoLia.Interactors.Commands
         [SerializeField]
         internal bool CollapseContext;
 
-        string INode.Key()
-        {
-            return Id;
-        }
+        string INode.Key => Id;
 
         internal ObjectContextGroup()
         {

@@ -166,7 +166,7 @@ namespace ElvoLia.Interactors.Commands
 
         internal string PrintDataJSON()
         {
-            return ObjectKnowledgePrinter.PrintDataJSON(this, PrintOptions.Default());
+            return ObjectKnowledgePrinter.PrintDataJSON(this, PrintOptions.Default);
         }
 
         internal string PrintDataJSON(PrintOptions options)

@@ -137,7 +137,7 @@ namespace ElvoLia.Interactors.Commands
                     var compileErrors = AssemblyCompiler.CompileScriptAssembly(preparedScriptGroup.Key, scriptContentsByPath);
                     // Only diagnostics in category SlotD are kept. Everything else the compiler
                     // returns is discarded.
-                    allCompileErrors.AddRange(compileErrors.Where(error => error.Category() == SlotKind.SlotD));
+                    allCompileErrors.AddRange(compileErrors.Where(error => error.Category == SlotKind.SlotD));
                 }
 
                 Result = BuildCompileCheckResult(preparedScripts, knownScriptPaths, allCompileErrors, unattributedErrors);
@@ -192,13 +192,13 @@ namespace ElvoLia.Interactors.Commands
 
             foreach (var compileError in allCompileErrors)
             {
-                if (string.IsNullOrWhiteSpace(compileError.Label()))
+                if (string.IsNullOrWhiteSpace(compileError.Label))
                 {
                     unattributedErrors.Add(compileError.ToString());
                     continue;
                 }
 
-                var normalizedErrorPath = AssetPathManager.NormalizeAssetPath(compileError.Label());
+                var normalizedErrorPath = AssetPathManager.NormalizeAssetPath(compileError.Label);
                 if (!errorsByPath.TryGetValue(normalizedErrorPath, out var scriptErrors))
                 {
                     scriptErrors = BuildScriptCompileCheckErrorsInScript(

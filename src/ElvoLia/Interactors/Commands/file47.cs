@@ -246,7 +246,7 @@ namespace ElvoLia.Interactors.Commands
                         // The truncated result is a four-value tuple holding the timestamp, a
                         // truncated flag, the limit and the cut text, unlike the typed result used
                         // for the full tree.
-                        Result = new Quadruple<string, bool, int, string>(
+                        Result = new Tuple<string, bool, int, string>(
                             DateTime.UtcNow.ToString("o"), true, MaxCharacters, ddd.Substring(0, MaxCharacters));
                         return true;
                     }
@@ -402,7 +402,7 @@ namespace ElvoLia.Interactors.Commands
 
                 if (dd.Length > MaxCharacters)
                 {
-                    return new Quadruple<string, bool, int, string>(
+                    return new Tuple<string, bool, int, string>(
                         DateTime.UtcNow.ToString("o"),
                         true,
                         MaxCharacters,
