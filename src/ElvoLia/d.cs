@@ -44,7 +44,7 @@ namespace ElvoLia
         internal List<string> AnswerHistory = new();
 
         [JsonProperty("MessageHistory")] [SerializeField]
-        internal List<CrawlMessageHistoryEntry> MessageHistory = new();
+        internal List<MessageQuestionAndAnswer> MessageHistory = new();
 
         [JsonProperty("UnityProjectReadResponse")] [SerializeField]
         internal string UnityProjectReadResponse = string.Empty;
@@ -68,7 +68,7 @@ namespace ElvoLia
             CrawlTaskDescription = crawlTaskDescription ?? StringTable.bw();
             CrawlerResponse = string.Empty;
             ChainOfThought = string.Empty;
-            MessageHistory = new List<CrawlMessageHistoryEntry>();
+            MessageHistory = new List<MessageQuestionAndAnswer>();
             EnsureMessageHistoryConsistency();
             SystemMap = systemMap ?? new List<ScriptNode>();
             SourceView = new List<SliceSet>();
@@ -90,7 +90,7 @@ namespace ElvoLia
             CrawlIndex = other.CrawlIndex;
             // Each history entry is rebuilt through its copy constructor and null entries stay
             // null, so editing the copy's dialogue leaves the source task untouched.
-            MessageHistory = other.MessageHistory != null ? other.MessageHistory.Select(x => x == null ? null : new CrawlMessageHistoryEntry(x)).ToList() : new List<CrawlMessageHistoryEntry>();
+            MessageHistory = other.MessageHistory != null ? other.MessageHistory.Select(x => x == null ? null : new MessageQuestionAndAnswer(x)).ToList() : new List<MessageQuestionAndAnswer>();
             QuestionHistory = other.QuestionHistory != null ? new List<string>(other.QuestionHistory) : new List<string>();
             AnswerHistory = other.AnswerHistory != null ? new List<string>(other.AnswerHistory) : new List<string>();
             // Map nodes and slice sets are copied one by one for the same reason; a shallow list
@@ -101,7 +101,7 @@ namespace ElvoLia
         }
 
         [JsonConstructor]
-        internal CrawlTaskData([JsonProperty("Done")] bool done, [JsonProperty("IsCodeCrawl")] bool isCodeCrawl, [JsonProperty("CrawlTaskDescription")] string crawlTaskDescription, [JsonProperty("CrawlerResponse")] string crawlerResponse, [JsonProperty("Questions")] List<string> questions, [JsonProperty("Answers")] List<string> answers, [JsonProperty("MessageHistory")] List<CrawlMessageHistoryEntry> messageHistory, [JsonProperty("ChainOfThought")] string chainOfThought, [JsonProperty("UnityProjectReadResponse")] string unityProjectReadResponse, [JsonProperty("CrawlIndex")] int crawlIndex, [JsonProperty("SystemMap")] List<ScriptNode> systemMap, [JsonProperty("SourceView")] List<SliceSet> sourceView, [JsonProperty("CumulativeSourceView")] List<SliceSet> cumulativeSourceView)
+        internal CrawlTaskData([JsonProperty("Done")] bool done, [JsonProperty("IsCodeCrawl")] bool isCodeCrawl, [JsonProperty("CrawlTaskDescription")] string crawlTaskDescription, [JsonProperty("CrawlerResponse")] string crawlerResponse, [JsonProperty("Questions")] List<string> questions, [JsonProperty("Answers")] List<string> answers, [JsonProperty("MessageHistory")] List<MessageQuestionAndAnswer> messageHistory, [JsonProperty("ChainOfThought")] string chainOfThought, [JsonProperty("UnityProjectReadResponse")] string unityProjectReadResponse, [JsonProperty("CrawlIndex")] int crawlIndex, [JsonProperty("SystemMap")] List<ScriptNode> systemMap, [JsonProperty("SourceView")] List<SliceSet> sourceView, [JsonProperty("CumulativeSourceView")] List<SliceSet> cumulativeSourceView)
         {
             Done = done;
             IsCodeCrawl = isCodeCrawl;
@@ -132,10 +132,10 @@ namespace ElvoLia
 
             if (MessageHistory == null)
             {
-                MessageHistory = new List<CrawlMessageHistoryEntry>();
+                MessageHistory = new List<MessageQuestionAndAnswer>();
             }
 
-            MessageHistory.Add(new CrawlMessageHistoryEntry(question, answer));
+            MessageHistory.Add(new MessageQuestionAndAnswer(question, answer));
             EnsureMessageHistoryConsistency();
         }
 
@@ -149,7 +149,7 @@ namespace ElvoLia
 
             for (int i = 0; i < MessageHistory.Count; i++)
             {
-                CrawlMessageHistoryEntry entry = MessageHistory[i];
+                MessageQuestionAndAnswer entry = MessageHistory[i];
                 if (entry == null)
                 {
                     continue;
@@ -171,7 +171,7 @@ namespace ElvoLia
             return messages;
         }
 
-        private List<CrawlMessageHistoryEntry> NormalizeMessageHistory(List<CrawlMessageHistoryEntry> messageHistory,
+        private List<MessageQuestionAndAnswer> NormalizeMessageHistory(List<MessageQuestionAndAnswer> messageHistory,
             List<string> questions, List<string> answers)
         {
             if (messageHistory != null && messageHistory.Count > 0)
@@ -179,7 +179,7 @@ namespace ElvoLia
                 return messageHistory;
             }
 
-            var normalized = new List<CrawlMessageHistoryEntry>();
+            var normalized = new List<MessageQuestionAndAnswer>();
             int questionCount = questions?.Count ?? 0;
             int answerCount = answers?.Count ?? 0;
 
@@ -210,7 +210,7 @@ namespace ElvoLia
                     continue;
                 }
 
-                normalized.Add(new CrawlMessageHistoryEntry(question, answer));
+                normalized.Add(new MessageQuestionAndAnswer(question, answer));
             }
 
             return normalized;
@@ -225,7 +225,7 @@ namespace ElvoLia
         {
             if (MessageHistory == null)
             {
-                MessageHistory = new List<CrawlMessageHistoryEntry>();
+                MessageHistory = new List<MessageQuestionAndAnswer>();
             }
 
             // A null entry becomes an empty string here rather than being skipped, so both lists
@@ -240,7 +240,7 @@ namespace ElvoLia
             // The cumulative flag changes only how the system map is rendered; the slice report
             // always reads SourceView, never CumulativeSourceView.
             string systemMapString = useCumulative ? ScriptReportBuilder.BuildDetailedSummary(SystemMap)
-                : ScriptReportBuilder.PrintTreeFromNodes(SystemMap);
+                : ScriptReportBuilder.BuildRuntimeView(SystemMap);
 
             string promptLines = GlobalState.Text94 + StringTable.bZ() +
                                   newLine + StringTable.bZ() +

@@ -56,9 +56,9 @@ namespace App.Config {
                 return result;
             }
 
-            int sceneMatches = CountMatches(names, context.sceneContext.A());
-            int prefabMatches = CountMatches(names, context.prefabsContext.A());
-            int fileMatches = CountMatches(names, context.filesContext.a());
+            int sceneMatches = CountMatches(names, context.sceneContext.CollectIds());
+            int prefabMatches = CountMatches(names, context.prefabsContext.CollectIds());
+            int fileMatches = CountMatches(names, context.filesContext.CollectIds());
 
             bool isScene = sceneMatches == total && prefabMatches == 0 && fileMatches == 0;
             bool isPrefabs = prefabMatches == total && sceneMatches == 0 && fileMatches == 0;

@@ -313,7 +313,7 @@ namespace ElvoLia.Indexing
                     return string.Empty;
                 }
 
-                return ScriptReportBuilder.BuildSliceReport(SystemMap);
+                return ScriptReportBuilder.BuildRuntimeView(SystemMap);
             }
         }
 

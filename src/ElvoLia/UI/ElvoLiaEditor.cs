@@ -685,7 +685,7 @@ namespace ElvoLia.UI {
         }
 
         private void TrySendUserMessage() {
-            if (TrySubmitUserPrompt(_inputTextField.text, null, _dragAndDropWrapper.GetTicketReferences(), true)) {
+            if (TrySubmitUserPrompt(_inputTextField.text, null, _dragAndDropWrapper.GetTicketReferences, true)) {
                 // The field is cleared without raising a change event.
                 // UpdateSubmitAndCancelButtons already runs when the ticket is added.
                 _inputTextField.Blur();

@@ -181,7 +181,7 @@ namespace ElvoLia.Interactors.Commands
             CodebaseContextData contextData = processData.Ticket.ticketContext.codebaseContextData;
             // The report is the normalized source view followed by the system map, joined by a
             // separator.
-            string contextMarkdown = ScriptReportBuilder.BuildNormalizedSliceReport(contextData.SourceView, true) + StringTable.bz() + ScriptReportBuilder.BuildSliceReport(contextData.SystemMap);
+            string contextMarkdown = ScriptReportBuilder.BuildNormalizedSliceReport(contextData.SourceView, true) + StringTable.bz() + ScriptReportBuilder.BuildRuntimeView(contextData.SystemMap);
             
             Result = new FindCodeCommandResult { Context = contextMarkdown };
             
