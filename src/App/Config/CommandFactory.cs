@@ -22,8 +22,8 @@ namespace App.Config
 
             // Missing params or metadata fall back to an empty tag and to not shared, so a payload
             // without metadata is still accepted.
-            var tag = wrapper.Params?.Metadata?.Tag ?? string.Empty;
-            var shared = wrapper.Params?.Metadata?.IsShared ?? false;
+            var tag = wrapper.Params?.Result?.ContextName ?? string.Empty;
+            var shared = wrapper.Params?.Result?.CollapseContext ?? false;
 
             return new SearchScene(wrapper.Command, args, new ObjectContextGroup(), null, tag, shared);
         }
@@ -43,7 +43,7 @@ namespace App.Config
 
             // Unlike the scene and prefab searches, the files search takes only a tag and has no
             // shared flag.
-            var tag = wrapper.Params?.Metadata?.Tag ?? string.Empty;
+            var tag = wrapper.Params?.Result?.ContextName ?? string.Empty;
 
             return new SearchFiles(wrapper.Command, doc, new FileContextGroup(), null, tag);
         }
@@ -53,8 +53,8 @@ namespace App.Config
             var wrapper = SearchArgumentParser.DeserializeSearchRequest(payload, StringTable.OpSearchPrefabs());
             var args = SearchArgumentParser.ToSearchArguments(wrapper, StringTable.OpSearchPrefabs());
 
-            var tag = wrapper.Params?.Metadata?.Tag ?? string.Empty;
-            var shared = wrapper.Params?.Metadata?.IsShared ?? false;
+            var tag = wrapper.Params?.Result?.ContextName ?? string.Empty;
+            var shared = wrapper.Params?.Result?.CollapseContext ?? false;
 
             return new SearchPrefabs(wrapper.Command, args, new ObjectContextGroup(), null, tag, shared);
         }
