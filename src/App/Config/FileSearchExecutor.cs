@@ -180,13 +180,13 @@ namespace App.Config
                 string normalizedPath = AssetPathManager.ResolveFullPath(node.AssetPath);
                 if (node.Kind == FileNodeKind.File)
                 {
-                    NimbleRegistryEntry registryEntry = registry.FileRegistry.Get(normalizedPath);
-                    node.Id = registryEntry != null ? registryEntry.Id : registry.FileRegistry.Register(normalizedPath, null);
+                    NimbleRegistryEntry registryEntry = registry.FileRegistry.GetByPath(normalizedPath);
+                    node.Id = registryEntry != null ? registryEntry.Id : registry.FileRegistry.AddFile(normalizedPath, null);
                 }
                 else
                 {
-                    NimbleRegistryEntry registryEntry = registry.DirectoryRegistry.Get(normalizedPath);
-                    node.Id = registryEntry != null ? registryEntry.Id : registry.DirectoryRegistry.Register(normalizedPath);
+                    NimbleRegistryEntry registryEntry = registry.DirectoryRegistry.FindByPath(normalizedPath);
+                    node.Id = registryEntry != null ? registryEntry.Id : registry.DirectoryRegistry.AddDirectory(normalizedPath);
                 }
             }
         }

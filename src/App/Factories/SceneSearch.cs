@@ -72,9 +72,9 @@ namespace App.Factories
 
             // Objects without a registry id get one created on demand, so every object in the
             // context has an id.
-            string id = registry.GameObjectRegistry.GetIdFromGameObject(obj);
+            string id = registry.GameObjectRegistry.GetIdForObject(obj);
             if (string.IsNullOrWhiteSpace(id))
-                return registry.GameObjectRegistry.CreateIdForGameObject(obj, null);
+                return registry.GameObjectRegistry.RegisterExistingObject(obj, null);
             return id;
         }
 
@@ -140,7 +140,7 @@ namespace App.Factories
             if (registry == null || registry.GameObjectRegistry == null)
                 return false;
 
-            GameObject objectInScene = registry.GameObjectRegistry.TryGetGameObjectFromId(objectId);
+            GameObject objectInScene = registry.GameObjectRegistry.FindObjectById(objectId);
             if (objectInScene == null)
                 return false;
 
@@ -305,7 +305,7 @@ namespace App.Factories
                 if (string.IsNullOrEmpty(id))
                     continue;
 
-                GameObject resolvedObject = registry.GameObjectRegistry.TryGetGameObjectFromId(id);
+                GameObject resolvedObject = registry.GameObjectRegistry.FindObjectById(id);
                 if (resolvedObject != null)
                     resolvedObjects.Add(resolvedObject);
             }

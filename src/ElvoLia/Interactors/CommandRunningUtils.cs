@@ -45,7 +45,7 @@ namespace ElvoLia.Interactors
 
                 // A root ID that no longer resolves is dropped silently, so the result can be
                 // shorter than the number of prefab records.
-                GameObject rootObject = registry.GameObjectRegistry.FindGameObject(rootObjectId, Direction.Forward);
+                GameObject rootObject = registry.GameObjectRegistry.FindObjectById(rootObjectId, Direction.Forward);
                 if (rootObject != null)
                 {
                     roots.Add(rootObject);
@@ -81,7 +81,7 @@ namespace ElvoLia.Interactors
                     continue;
                 }
 
-                GameObject rootObject = registry.GameObjectRegistry.FindGameObject(rootObjectId, Direction.Forward);
+                GameObject rootObject = registry.GameObjectRegistry.FindObjectById(rootObjectId, Direction.Forward);
                 if (rootObject == null)
                 {
                     continue;
@@ -123,7 +123,7 @@ namespace ElvoLia.Interactors
                 return prefabObjectId;
             }
 
-            return registry.GameObjectRegistry.GetGameObjectId(gameObject) ?? string.Empty;
+            return registry.GameObjectRegistry.GetIdForObject(gameObject) ?? string.Empty;
         }
 
         /// <summary>
@@ -486,7 +486,7 @@ namespace ElvoLia.Interactors
                 // The registry is keyed by the normalized full path, so the same two steps must be
                 // used when filling it.
                 string stableFileName = AssetPathManager.NormalizeSlashes(AssetPathManager.ResolveFullPath(assetPath));
-                NimbleRegistryEntry registryEntry = registry.FileRegistry.GetByFileName(stableFileName);
+                NimbleRegistryEntry registryEntry = registry.FileRegistry.GetByPath(stableFileName);
 
                 if (registryEntry != null && !string.IsNullOrEmpty(registryEntry.Id))
                 {

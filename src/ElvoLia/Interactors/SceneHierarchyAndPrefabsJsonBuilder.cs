@@ -847,7 +847,7 @@ namespace ElvoLia.Interactors
 
             // A null id from the registry becomes an empty string, so callers only need to test
             // IsNullOrEmpty.
-            return registry.GameObjectRegistry.GetOrCreateId(gameObject) ?? string.Empty;
+            return registry.GameObjectRegistry.GetIdForObject(gameObject) ?? string.Empty;
         }
     }
 }
