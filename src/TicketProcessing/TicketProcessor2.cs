@@ -253,7 +253,7 @@ namespace TicketProcessing
                     // awaited by anyone.
                     EditorApplication.delayCall += async () =>
                     {
-                        await global::App.AssetPaths.ActionRunner.A(
+                        await global::App.AssetPaths.ActionRunner.RunAsync(
                             session,
                             ticket,
                             ticketProcessData.fileUtils);

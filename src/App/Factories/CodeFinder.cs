@@ -25,7 +25,7 @@ namespace App.Factories
         {
           // A ticket without an indexing task skips the wait, but the dereference of Ticket
           // further down still requires a non-null Ticket.
-          Task indexingTask = processData.Ticket?.IndexingProcessTask?.AsTask();
+          Task indexingTask = processData.Ticket?.IndexingProcessTask?.GetTask();
           if (indexingTask != null)
           {
             try
@@ -58,7 +58,7 @@ namespace App.Factories
           CodebaseContextData codebaseContextData = processData.Ticket.ticketContext.codebaseContextData;
           List<string> stringList = new List<string>();
           foreach (string parameterScriptName in command.Arguments.ParameterScriptNames)
-            stringList.AddRange(processData.fileUtils.GetPathsForScriptNamesInProject(parameterScriptName));
+            stringList.AddRange(processData.fileUtils.FindMatchingFiles(parameterScriptName));
           // Several script names can resolve to the same path; the set drops duplicates before
           // filtering.
           HashSet<string> paths = new HashSet<string>(stringList);
@@ -68,7 +68,7 @@ namespace App.Factories
           // Each crawl takes a fresh index from the shared context data, so concurrent crawls get
           // distinct numbers.
           int num = codebaseContextData.TakeNextCrawlerIndex();
-          Task<(CrawlTaskData, bool)> crawlTask = CrawlRunner.RunAsync(crawlTaskData, true, processData.GenerativeService, processData, num);
+          Task<(CrawlTaskData, bool)> crawlTask = CrawlTasks.RunCrawl(crawlTaskData, processData.GenerativeService, processData, num);
           try
           {
             // Item2 is the crawl's success flag; the returned crawl data is not used here.

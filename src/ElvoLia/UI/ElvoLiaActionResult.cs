@@ -462,7 +462,7 @@ namespace ElvoLia.UI
 
         private async void RunAllActions()
         {
-            await ActionRunner.ExecuteAITicketActions(_repo, _ticket, _llmTicketHandler);
+            await ActionRunner.RunAsync(_repo, _ticket, _llmTicketHandler);
 
             CheckForUndos(true);
         }

@@ -450,7 +450,7 @@ namespace ElvoLia.UI {
         }
         
         public static void OnDelayCall() {
-            ActionRunner.A(ProjectDatabase.ClearState());
+            ActionRunner.ResumeLoadingActions(ProjectDatabase.ClearState());
             ElvoLia.Interactors.GenericSceneActions.TryRefreshScene();
         }
 
