@@ -445,27 +445,6 @@ namespace App.Config {
             report.AddMessage(string.Format(StringTable.tF(), label, current.Value, incoming.Value));
         }
 
-        internal static void CompareInt(ElvoLia.IntOverride current, ElvoLia.IntOverride incoming, string label, ChangeReport report = null) {
-            if(report == null) {
-                report = new ChangeReport();
-            }
-            if(current.Enabled == false) {
-                if(incoming.Enabled == false) {
-                    return;
-                }
-                current.Enabled = true;
-                current.Value = incoming.Value;
-                report.MarkChanged();
-                return;
-            }
-            if(incoming.Enabled == false) {
-                return;
-            }
-            if(current.Value == incoming.Value) {
-                return;
-            }
-            report.AddMessage(string.Format(StringTable.tF(), label, current.Value, incoming.Value));
-        }
         internal static void CompareDictionary(ElvoLia.SerializableDictionary<string, object> current, ElvoLia.SerializableDictionary<string, object> incoming,
             string label, ChangeReport report = null) {
 

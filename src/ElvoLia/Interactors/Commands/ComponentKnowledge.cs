@@ -6,8 +6,8 @@ using UnityEngine;
 namespace ElvoLia.Interactors.Commands
 {
     /// <summary>
-    /// Record of one component of an object: its type name, its position among components of
-    /// that type, and the member values that a search asked for.
+    /// One component of an object record: its type name, its index among components of that
+    /// type on the object (0 for the first), and the member values that were captured.
     /// </summary>
     [Serializable]
     internal class ComponentKnowledge
@@ -33,47 +33,56 @@ namespace ElvoLia.Interactors.Commands
             NormalizeInbound();
         }
 
+        /// <summary>Copy with its own dictionary, so editing the copy's values leaves the source alone.</summary>
         internal ComponentKnowledge(ComponentKnowledge other)
         {
-            Name = other?.Name;
-            Index = other?.Index ?? 0;
-            Values = new SerializableDictionary<string, object>();
-            if (other?.Values != null)
-            {
-                foreach (var entry in other.Values)
-                {
-                    Values[entry.Key] = entry.Value;
-                }
-            }
+            Name = other.Name;
+            Index = other.Index;
+            Values = other.Values == null
+                ? new SerializableDictionary<string, object>()
+                : new SerializableDictionary<string, object>(other.Values);
             NormalizeInbound();
         }
 
         internal void NormalizeInbound()
         {
-            Name = ArgumentNormalizer.OrEmpty(Name);
-            if (Index < 0)
+            if (Name == null)
             {
-                Index = 0;
+                Name = string.Empty;
             }
-            Values ??= new SerializableDictionary<string, object>();
+            if (Values == null)
+            {
+                Values = new SerializableDictionary<string, object>();
+            }
         }
 
         internal string PrintDataReadable(ContextGroupRenderingSettings settings = null)
         {
-            return ComponentKnowledgePrinter.PrintDataReadable(this);
+            return ComponentKnowledgePrinter.PrintDataReadable(this, settings);
         }
 
+        /// <summary>
+        /// Adds the incoming values this record lacks; a value both have but differently is only
+        /// reported, under "&lt;objectPath&gt; Name[Index].Values". A null incoming record changes nothing.
+        /// </summary>
         internal ChangeReport Merge(ComponentKnowledge other, string objectPath, ChangeReport report = null)
         {
             NormalizeInbound();
-            report ??= new ChangeReport();
+            if (report == null)
+            {
+                report = new ChangeReport();
+            }
             report.EnsureMessages();
+
             if (other == null)
             {
                 return report;
             }
             other.NormalizeInbound();
-            ChangeComparer.CompareDictionary(Values, other.Values, objectPath + "." + Name + "[" + Index + "]", report);
+
+            string componentPath = objectPath + " " + Name + "[" + Index + "]";
+            ChangeComparer.CompareDictionary(Values, other.Values, componentPath + ".Values", report);
+
             return report;
         }
     }

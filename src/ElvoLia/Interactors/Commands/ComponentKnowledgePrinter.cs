@@ -6,73 +6,94 @@ using Newtonsoft.Json.Linq;
 namespace ElvoLia.Interactors.Commands
 {
     /// <summary>
-    /// Prints a component record as "Name[Index]: key = value, ..." or as a JSON object; a
-    /// component with no values prints its name alone.
+    /// Prints a component record as "Name (Member = value, ...)" and as JSON with its name, index
+    /// and values; the index shows only from the second component of a type on.
     /// </summary>
     internal static class ComponentKnowledgePrinter
     {
-        internal static string PrintDataReadable(ComponentKnowledge componentKnowledge)
+        internal static string PrintDataReadable(ComponentKnowledge componentKnowledge, ContextGroupRenderingSettings settings = null)
         {
             if (componentKnowledge == null)
             {
                 return string.Empty;
             }
 
-            string header = componentKnowledge.Index > 0
-                ? componentKnowledge.Name + "[" + componentKnowledge.Index + "]"
-                : componentKnowledge.Name;
-            if (componentKnowledge.Values == null || componentKnowledge.Values.Count == 0)
+            if (settings == null)
             {
-                return header;
+                settings = new ContextGroupRenderingSettings();
             }
 
-            List<string> parts = new List<string>();
+            string name = string.IsNullOrEmpty(componentKnowledge.Name) ? "(unnamed)" : componentKnowledge.Name;
+            if (componentKnowledge.Index > 0)
+            {
+                name = name + "[" + componentKnowledge.Index + "]";
+            }
+
+            if (componentKnowledge.Values == null || componentKnowledge.Values.Count == 0)
+            {
+                return name;
+            }
+
+            List<string> values = new List<string>(componentKnowledge.Values.Count);
             foreach (KeyValuePair<string, object> entry in componentKnowledge.Values)
             {
-                parts.Add(entry.Key + " = " + FormatValue(entry.Value));
+                values.Add(entry.Key + " = " + PrintValue(entry.Value, settings));
             }
-            return header + ": " + string.Join(", ", parts);
+
+            return name + " (" + string.Join(", ", values) + ")";
         }
 
         internal static JObject BuildDataJSON(ComponentKnowledge componentKnowledge)
         {
             JObject json = new JObject();
-            if (componentKnowledge == null || string.IsNullOrEmpty(componentKnowledge.Name))
+            if (componentKnowledge == null)
             {
                 return json;
             }
 
-            json["type"] = componentKnowledge.Name;
+            if (!string.IsNullOrEmpty(componentKnowledge.Name))
+            {
+                json["name"] = componentKnowledge.Name;
+            }
+
             if (componentKnowledge.Index > 0)
             {
                 json["index"] = componentKnowledge.Index;
             }
 
-            JObject values = new JObject();
-            if (componentKnowledge.Values != null)
+            if (componentKnowledge.Values != null && componentKnowledge.Values.Count > 0)
             {
+                JObject values = new JObject();
                 foreach (KeyValuePair<string, object> entry in componentKnowledge.Values)
                 {
                     values[entry.Key] = entry.Value == null ? JValue.CreateNull() : JToken.FromObject(entry.Value);
                 }
+                json["values"] = values;
             }
-            json["values"] = values;
+
             return json;
         }
 
-        private static string FormatValue(object value)
+        /// <summary>Floats with the group's decimals, an empty string as "", null as null.</summary>
+        private static string PrintValue(object value, ContextGroupRenderingSettings settings)
         {
-            switch (value)
+            if (value == null)
             {
-                case null:
-                    return "null";
-                case JToken token:
-                    return token.ToString(Newtonsoft.Json.Formatting.None);
-                case IFormattable formattable:
-                    return formattable.ToString(null, CultureInfo.InvariantCulture);
-                default:
-                    return value.ToString();
+                return "null";
             }
+
+            if (value is float f)
+            {
+                return ContextGroupRenderingSettings.FormatFloat(f, settings.FloatDecimals);
+            }
+
+            if (value is double d)
+            {
+                return ContextGroupRenderingSettings.FormatFloat((float)d, settings.FloatDecimals);
+            }
+
+            string text = Convert.ToString(value, CultureInfo.InvariantCulture);
+            return string.IsNullOrEmpty(text) ? "\"\"" : text;
         }
     }
 }
