@@ -91,20 +91,4 @@ namespace ElvoLia
         [JsonProperty("identifier")]
         public string Identifier;
     }
-
-    /// <summary>
-    /// A script as the builder writes it and as the compile check sends it.
-    /// </summary>
-    [Serializable]
-    public class NimbleScript
-    {
-        [JsonProperty("scriptName")]
-        public string ScriptName;
-
-        [JsonProperty("contents")]
-        public string Contents;
-
-        [JsonProperty("localPath")]
-        public string LocalPath;
-    }
 }
