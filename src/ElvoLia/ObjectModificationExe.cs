@@ -406,7 +406,7 @@ namespace ElvoLia
             return new OperationResult(scriptModified ? 2002 : 2000, false, true);
         }
 
-        public (GameObject gameObject, OperationResult result) FindEntryWithObject(TicketTracker hiveMind,
+        public (GameObject, OperationResult) FindEntryWithObject(TicketTracker hiveMind,
             bool trackUndo)
         {
             // Without a source ID there is nothing to create, so the Image phase is marked done
@@ -485,7 +485,7 @@ namespace ElvoLia
             return (createdGameObject, OperationResult.Succeeded);
         }
 
-        public (GameObject gameObject, OperationResult result) ResolveEntryWithObject(TicketTracker hiveMind,
+        public (GameObject, OperationResult) ResolveEntryWithObject(TicketTracker hiveMind,
             bool trackUndo)
         {
             // An object that is already cached completes the Audio phase without creating

@@ -220,7 +220,7 @@ namespace ElvoLia
             return OperationResult.Succeeded;
         }
 
-        (UnityEngine.GameObject owner, OperationResult result) IObjectLocator.FindEntryWithObject(TicketTracker phase, bool fromResume)
+        (UnityEngine.GameObject, OperationResult) IObjectLocator.FindEntryWithObject(TicketTracker phase, bool fromResume)
         {
             if (!CanHandleCommand(Capabilities.Image))
                 return (null, OperationResult.Rejected);
@@ -229,7 +229,7 @@ namespace ElvoLia
             return (null, OperationResult.Succeeded);
         }
 
-        (UnityEngine.GameObject owner, OperationResult result) IObjectLocator.ResolveEntryWithObject(TicketTracker phase, bool fromResume)
+        (UnityEngine.GameObject, OperationResult) IObjectLocator.ResolveEntryWithObject(TicketTracker phase, bool fromResume)
         {
             if (!CanHandleCommand(Capabilities.Audio))
                 return (null, OperationResult.Rejected);
@@ -293,7 +293,7 @@ namespace ElvoLia
             }
 
             // Runs after all member bindings, whether or not any setup was bound.
-            phase.GetTicket().registry.b();
+            phase.GetTicket().registry.RefreshGameObjects();
 
             HandleCommand(Capabilities.Embed);
 

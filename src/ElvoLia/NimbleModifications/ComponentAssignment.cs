@@ -215,7 +215,7 @@ namespace ElvoLia.NimbleModifications
                 return ModificationResult.NOTHING_CHANGED;
             }
 
-            if (!arg.OwnerTicket.registry.A(mesh, out NimbleBlock? block) || block == null)
+            if (!arg.OwnerTicket.registry.TryGetBlock(mesh, out NimbleBlock? block) || block == null)
             {
                 return ModificationResult.NOTHING_CHANGED;
             }

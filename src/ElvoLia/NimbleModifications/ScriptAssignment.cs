@@ -15,7 +15,7 @@ using Logger = global::TicketProcessing.Logger;
 /// recording which of these it did so Execute can undo exactly those steps.
 /// </summary>
 [Serializable]
-internal class ScriptAssignment : IModification
+internal class ScriptAssignment : IModificationHandler
 {
     [JsonProperty("Name_SA")] [SerializeField]
     internal string Name;
@@ -103,7 +103,7 @@ internal class ScriptAssignment : IModification
         this.AppliedLocalPath = appliedLocalPath;
     }
 
-    ModificationResult IModification.Execute(IModificationContext f)
+    ModificationResult IModificationHandler.Execute(ExecutionContext f)
     {
         bool result = false;
 
@@ -164,7 +164,7 @@ internal class ScriptAssignment : IModification
         return !result ? ModificationResult.NOTHING_CHANGED : ModificationResult.SCRIPT_MODIFIED;
     }
 
-    bool IModification.CanRevert(IModificationContext? f)
+    bool IModificationHandler.CanRevert(ExecutionContext? f)
     {
         if (f == null)
         {
@@ -197,9 +197,9 @@ internal class ScriptAssignment : IModification
         return true;
     }
 
-    ModificationResult IModification.Apply(IModificationContext f)
+    ModificationResult IModificationHandler.Apply(ExecutionContext f)
     {
-        ScriptModification? modification = f.OwnerTicket.GetScript(ScriptModificationId);
+        ScriptModification? modification = f.OwnerTicket.FindScriptModification(ScriptModificationId);
         if (modification == null)
         {
             Logger.LogHint(StringTable.ScriptDoesNotExistInModFile());
@@ -238,7 +238,7 @@ internal class ScriptAssignment : IModification
         }
     }
 
-    ModificationResult IModification.Revert(IModificationContext f)
+    ModificationResult IModificationHandler.Revert(ExecutionContext f)
     {
         int result = 0;
 
@@ -264,12 +264,12 @@ internal class ScriptAssignment : IModification
         return ModificationResult.OBJECT_MODIFIED;
     }
 
-    ModificationResult IModification.Preview(IModificationContext f)
+    ModificationResult IModificationHandler.Preview(ExecutionContext f)
         => ModificationResult.NOTHING_CHANGED;
 
-    bool IModification.CanApply(IModificationContext f)
+    bool IModificationHandler.CanApply(ExecutionContext f)
         => !string.IsNullOrEmpty(Name);
 
-    string IModification.ToString()
+    public override string ToString()
         => StringTable.AssignmentScriptModString() + this.Name;
 }

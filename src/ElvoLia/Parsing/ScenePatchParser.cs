@@ -250,7 +250,7 @@ namespace ElvoLia.Parsing
                 return;
             }
 
-            NimbleRegistryEntry? entry = ticket.registry.RegisterWithIdentifier(block.Id, "block", "mesh");
+            NimbleRegistryEntry? entry = ticket.registry.UpsertFileEntry(block.Id, "block", "mesh");
             // A block with no payload stores an empty string.
             if (entry != null)
                 entry.VirtualDataJson = block.PayloadJson ?? string.Empty;
