@@ -42,7 +42,7 @@ namespace App.AssetPaths
                 {
                     // Component targets are "Component.property" paths; a dot at the start or end
                     // gives no usable pair and is skipped.
-                    string path = PathNormalizer.A(item.Name);
+                    string path = PathNormalizer.Normalize(item.Name);
                     int dot = path.IndexOf('.');
                     if (dot > 0 && dot < path.Length - 1)
                     {

@@ -21,7 +21,7 @@ namespace App.AssetPaths
 			return false;
 		}
 
-		propertyPath = PathNormalizer.a(me, propertyPath);
+		propertyPath = PathNormalizer.ResolveTokens(me, propertyPath);
 
 		if (me is GameObject)
 		{

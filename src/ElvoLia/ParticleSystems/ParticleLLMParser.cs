@@ -1509,7 +1509,7 @@ namespace ElvoLia.ParticleSystems
             return true;
         }
 
-        private static bool TryParseVector2(string text, out Vector2 v2)
+        internal static bool TryParseVector2(string text, out Vector2 v2)
         {
             v2 = default;
 
@@ -1534,7 +1534,7 @@ namespace ElvoLia.ParticleSystems
             return true;
         }
 
-        private static bool TryParseVector3(string text, out Vector3 v3)
+        internal static bool TryParseVector3(string text, out Vector3 v3)
         {
             v3 = default;
 
@@ -1561,7 +1561,7 @@ namespace ElvoLia.ParticleSystems
             return true;
         }
 
-        private static bool TryParseColor(string text, out Color color)
+        internal static bool TryParseColor(string text, out Color color)
         {
             color = default;
             string clean = TrimTrailingSemicolons(text).Trim();
