@@ -101,7 +101,7 @@ namespace AnimatorExport
             }
             TicketProcessData data = new TicketProcessData(ticket, token, scheduler, processingClient, 6f);
             // The basket gets the process data before the chat or full pipeline starts.
-            data.Ticket.AssetBasket.A(data);
+            data.Ticket.AssetBasket.SetProcessData(data);
             if (ticket.processingMode == TicketprocessingMode.CHAT)
             {
                 // Neither pipeline is awaited; failures surface through the catch blocks in the

@@ -175,9 +175,9 @@ namespace TicketProcessing
 			if (nimbleAsset != null && (!string.IsNullOrWhiteSpace(nimbleAsset.QueryID) || !string.IsNullOrWhiteSpace(nimbleAsset.SignedAssetUrl)))
 			{
 				nimbleAsset.IsCharacter = nimbleUserInputRequest.targetIsCharacter;
-				NimbleAsset nimbleAsset2 = data.Ticket.AssetBasket.A(nimbleUserInputRequest.targetName, nimbleUserInputRequest.targetDescription, nimbleUserInputRequest.assetType, nimbleUserInputRequest.targetIsCharacter, false);
+				NimbleAsset nimbleAsset2 = data.Ticket.AssetBasket.GetOrAddAssetWithQueue(nimbleUserInputRequest.targetName, nimbleUserInputRequest.targetDescription, nimbleUserInputRequest.assetType, nimbleUserInputRequest.targetIsCharacter, false);
 				nimbleAsset2.MergeFrom(nimbleAsset, true);
-				data.Ticket.AssetBasket.a(nimbleAsset2);
+				data.Ticket.AssetBasket.QueueAsset(nimbleAsset2);
 				nimbleUserInputRequest.addedToBasket = true;
 				session.AddTicket(data.Ticket);
 			}

@@ -127,7 +127,7 @@ namespace TicketProcessing
 
                 #region load additional files
 
-                    await ticket.AssetBasket.a(ticketProcessData);
+                    await ticket.AssetBasket.ProcessBasketAsync(ticketProcessData);
                     // Cancellation is checked again after each awaited stage so that a cancel
                     // during loading or import stops before the next stage runs.
                     if (IsCancelled())

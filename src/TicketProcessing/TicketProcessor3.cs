@@ -57,7 +57,7 @@ namespace TicketProcessing {
             if ( string.IsNullOrWhiteSpace( data.UnifiedPlanSummaryResponse ) )
                 return;
             // The session gets the ticket only when A returns true.
-            if ( data.Ticket.A( data.UnifiedPlanSummaryResponse, TextResponseType.PRELIMINARY, StringTable.CT() ) )
+            if ( data.Ticket.AddResponse( data.UnifiedPlanSummaryResponse, TextResponseType.PRELIMINARY, StringTable.CT() ) )
                 projectSession.AddTicket( data.Ticket );
             // Cleared after sending so a repeated call cannot post the same preliminary answer
             // twice.
@@ -158,7 +158,7 @@ namespace TicketProcessing {
             var history = data.Ticket.ChatHistory;
             var response = await processingClient.ValidateTicket( data, StringTable.zN(), history );
             data.CancellationToken.ThrowIfCancellationRequested();
-            data.Ticket.A( response, TextResponseType.PRELIMINARY, StringTable.zN() );
+            data.Ticket.AddResponse( response, TextResponseType.PRELIMINARY, StringTable.zN() );
             Logger.LogVerbose( StringTable.zn() + response, 1 );
             return (data, true);
         }
@@ -170,7 +170,7 @@ namespace TicketProcessing {
             Logger.LogInfo( StringTable.zO(), 1 );
             var response = await processingClient.FinalizeTicket( data, StringTable.zo(), history );
             data.CancellationToken.ThrowIfCancellationRequested();
-            data.Ticket.A( response, TextResponseType.CHAT, StringTable.zo() );
+            data.Ticket.AddResponse( response, TextResponseType.CHAT, StringTable.zo() );
             Logger.LogVerbose( StringTable.zP() + response, 1 );
             return (data, true);
         }
@@ -189,7 +189,7 @@ namespace TicketProcessing {
             Logger.LogFlagged( StringTable.zr() + second, false );
             // Only the second part, with marker tokens removed, is posted as the final answer; the
             // first part is only logged.
-            data.Ticket.A( TicketTextHelpers.RemoveMarkerTokens( second ), TextResponseType.FINAL, StringTable.zQ() );
+            data.Ticket.AddResponse( TicketTextHelpers.RemoveMarkerTokens( second ), TextResponseType.FINAL, StringTable.zQ() );
             return (data, true);
         }
 

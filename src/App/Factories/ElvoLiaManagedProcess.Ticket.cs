@@ -55,7 +55,7 @@ namespace App.Factories
             // The returned ticket is discarded.
             CreateEmptyTicket();
 
-            App.AssetPaths.RegistryPopulator.A(registry);
+            App.AssetPaths.RegistryPopulator.Populate(registry);
 
             TicketContext ticketContext = CreateTicketContext(new ElvoLiaSettings()
                                             {
