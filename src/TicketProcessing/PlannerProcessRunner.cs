@@ -73,7 +73,7 @@ internal class PlannerProcessRunner
 
         if (data.IndexingTask == null) Logger.LogNote(Localization.StringTable.zz());
 
-        var indexingTask = data.IndexingTask.A();
+        var indexingTask = data.IndexingTask.GetTask();
         // Task.Delay with an infinite span ends only when the token is cancelled, so WhenAny
         // returns either when indexing finishes or on cancellation, without cancelling the
         // indexing task itself.

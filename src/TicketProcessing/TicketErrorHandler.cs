@@ -27,7 +27,7 @@ namespace TicketProcessing
             if (exception is System.OperationCanceledException)
             {
                 Logger.LogFlagged(Localization.StringTable.TicketCancelledMessage(), false);
-                ticket.registry.Reset();
+                ticket.registry.ResetAll();
                 session.AddTicket(ticket);
                 return;
             }
@@ -44,7 +44,7 @@ namespace TicketProcessing
             // Status is set after the message so the ticket is already carrying its error text by
             // the time it is marked ERROR.
             ticket.Status = TicketStatus.ERROR;
-            ticket.registry.Reset();
+            ticket.registry.ResetAll();
             session.AddTicket(ticket);
         }
     }

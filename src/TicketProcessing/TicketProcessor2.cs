@@ -386,7 +386,7 @@ namespace TicketProcessing
 
                         TicketScriptLinker.LinkScriptSetups(
                             ticketProcessData);
-                        ticketProcessData.Ticket.registry.b();
+                        ticketProcessData.Ticket.registry.RefreshGameObjects();
                         // Asks the display to draw attention to the ticket once its actions are
                         // ready.
                         ticketProcessData.Ticket.PingOnDisplay = true;

@@ -62,14 +62,14 @@ namespace App.Config
                 if (registry != null)
                 {
                     NimbleRegistryEntry fileEntry;
-                    fileEntry = registry.FileRegistry.A(selection);
+                    fileEntry = registry.FileRegistry.GetById(selection);
                     if (fileEntry != null && TryAddByAssetPath(index, AssetSearchCache.NormalizeAssetPath(fileEntry.FullFilePath), result))
                     {
                         continue;
                     }
 
                     NimbleRegistryEntry directoryEntry;
-                    directoryEntry = registry.DirectoryRegistry.a(selection);
+                    directoryEntry = registry.DirectoryRegistry.FindById(selection);
                     if (directoryEntry != null && TryAddByAssetPath(index, AssetSearchCache.NormalizeAssetPath(directoryEntry.FullFilePath), result))
                     {
                         continue;

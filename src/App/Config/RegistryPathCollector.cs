@@ -36,7 +36,7 @@ namespace App.Config
                 string id;
                 id = rawId.Trim();
                 NimbleRegistryEntry fileEntry;
-                fileEntry = registry.FileRegistry.A(id);
+                fileEntry = registry.FileRegistry.GetById(id);
                 if (fileEntry != null)
                 {
                     if (!string.IsNullOrEmpty(fileEntry.FullFilePath))
@@ -48,7 +48,7 @@ namespace App.Config
                 }
 
                 NimbleRegistryEntry directoryEntry;
-                directoryEntry = registry.DirectoryRegistry.a(id);
+                directoryEntry = registry.DirectoryRegistry.FindById(id);
                 if (directoryEntry != null && !string.IsNullOrEmpty(directoryEntry.FullFilePath))
                 {
                     paths.Add(AssetSearchCache.NormalizeAssetPath(directoryEntry.FullFilePath));

@@ -175,7 +175,7 @@ namespace App.Config
                 content = content.Replace(StringTable.Sn(), StringTable.SO());
             }
 
-            if (GlobalState.IsLegacyUnity()) content = TicketTextHelpers.ReplaceLegacyTokens(content);
+            if (GlobalState.IsLegacyUnity) content = TicketTextHelpers.ReplaceLegacyTokens(content);
 
             // Drops only lines that match the start, contains and end tokens and have three or
             // more commas; every other line is kept unchanged.
@@ -220,7 +220,7 @@ namespace App.Config
                 return false;
             }
 
-            var gameObject = ticket.registry.GameObjectRegistry.FindGameObject(setup.targetID, Direction.Neutral);
+            var gameObject = ticket.registry.GameObjectRegistry.FindObjectById(setup.targetID, Direction.Neutral);
 
             if (gameObject == null)
             {
@@ -258,7 +258,7 @@ namespace App.Config
 
             // File-level undo is recorded before loading, because edits to loaded prefab contents
             // are not covered by object undo.
-            ticket.FileUndoManager.RecordFileUndo(setup.targetID, assetPath, ticket.registry.GameObjectRegistry,
+            ticket.FileUndoManager.RecordPrefabContent(setup.targetID, assetPath, ticket.registry.GameObjectRegistry,
                 new AssetPathManager(ProjectLocator.GetProjectRoot()));
 
             GameObject prefabRoot = null;
@@ -628,7 +628,7 @@ namespace App.Config
 
                 // Ids are file-registry keys; the first id that does not load as an asset rejects
                 // the entire list.
-                var assetIDHierarchy = ticket.registry.FileRegistry.TryGet(assetID);
+                var assetIDHierarchy = ticket.registry.FileRegistry.GetById(assetID);
 
                 var mainAsset = AssetDatabase.LoadAssetAtPath<UnityEngine.Object>(AssetPathManager.ToAssetPath(assetIDHierarchy.FullFilePath));
 
@@ -886,7 +886,7 @@ namespace App.Config
 
                 // A single id not in the file registry makes the whole value be treated as
                 // non-asset.
-                if (registry.FileRegistry.TryGet(id) == null)
+                if (registry.FileRegistry.GetById(id) == null)
                 {
                     return false;
                 }

@@ -116,7 +116,7 @@ namespace App.Factories
 
             var lastTicketId = GetOrCreateTicketId(chatVersion);
 
-            registry.GameObjectRegistry.a();
+            registry.GameObjectRegistry.ResolvePrefabs();
 
             var ticketContext = CreateTicketContext(settings, useCustomReferencedCO: sceneCO, useCustomReferencedPO: prefabsCO, useCustomReferencedFC: filesCO);
 

@@ -73,13 +73,13 @@ namespace App.Factories
 
             // The scene lookup is tried first; if it gives nothing, the preserved scene-root ID is
             // returned, which may itself be empty.
-            string scenedId = registry.GameObjectRegistry.GetSceneObjectId(go);
+            string scenedId = registry.GameObjectRegistry.GetExistingIdForObject(go);
             if (!string.IsNullOrEmpty(scenedId))
             {
                 return scenedId;
             }
 
-            string preservedScenedId = registry.GameObjectRegistry.ResolveSceneRootScenedId(go, null);
+            string preservedScenedId = registry.GameObjectRegistry.RegisterExistingObject(go, null);
             return preservedScenedId;
         }
 
@@ -91,7 +91,7 @@ namespace App.Factories
             }
 
             string normalized = path.Trim();
-            NimbleRegistryEntry? serializedFile = registry.FileRegistry.GetFileByPath(normalized);
+            NimbleRegistryEntry? serializedFile = registry.FileRegistry.GetByPath(normalized);
             if (serializedFile == null)
             {
                 return registry.RegisterFile(normalized, null);
@@ -112,7 +112,7 @@ namespace App.Factories
 
             if (targetPrefab == null)
             {
-                registry.GameObjectRegistry.ResolveOrCreatePrefabPathId(relativePath, assetGo.transform.root, null);
+                registry.GameObjectRegistry.RegisterExistingPrefab(relativePath, assetGo.transform.root, null);
                 targetPrefab = FindPrefabByPath(registry.GameObjectRegistry.PrefabDatas, relativePath);
             }
 
@@ -120,7 +120,7 @@ namespace App.Factories
             string resolvedPrefabObjectId = TryResolvePrefabObjectIdByPathIndex(assetGo.transform, targetPrefab);
             if (string.IsNullOrEmpty(resolvedPrefabObjectId))
             {
-                return registry.GameObjectRegistry.ResolvePrefabRootId(assetGo);
+                return registry.GameObjectRegistry.GetIdForObject(assetGo);
             }
 
             return resolvedPrefabObjectId;

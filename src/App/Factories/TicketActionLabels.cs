@@ -87,7 +87,7 @@ namespace App.Factories
                             // anything unresolved falls back to the plain object label.
                             if (objExe.TargetObjectId != null)
                             {
-                                var go = ticket.registry.GameObjectRegistry.A(objExe.TargetObjectId, Direction.Forward);
+                                var go = ticket.registry.GameObjectRegistry.FindObjectById(objExe.TargetObjectId, Direction.Forward);
 
                                 if (go != null)
                                 {
@@ -134,7 +134,7 @@ namespace App.Factories
                     return Localization.StringTable.Wa();
 
                 case AnimatorControllerModificationExe animExe:
-                    var entry = registry.FileRegistry.A(animExe.TargetAnimatorControllerId);
+                    var entry = registry.FileRegistry.GetById(animExe.TargetAnimatorControllerId);
                     if (entry != null && !string.IsNullOrWhiteSpace(entry.FullFilePath))
                     {
                         return System.IO.Path.GetFileNameWithoutExtension(entry.FullFilePath);
