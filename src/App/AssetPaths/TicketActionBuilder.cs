@@ -584,7 +584,7 @@ namespace App.AssetPaths
                     // Empty or missing file text counts as a new file.
                     var existingScript = assetPaths.ReadFileText(scriptMod.ScriptName, null);
                     var shouldUpdate = !string.IsNullOrEmpty(existingScript);
-                    var operationType = shouldUpdate ? OperationType.UPD_SCRIPT_FILE : OperationType.NEW_SCRIPT_FILE;
+                    var operationType = shouldUpdate ? OperationType.MODIFY : OperationType.CREATE;
 
                     var wrapper = new ScriptModificationExe(operationType, scriptMod);
                     var actionLabel = TicketActionLabels.BuildActionLabel(ticket, wrapper);

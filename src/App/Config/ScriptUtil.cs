@@ -259,7 +259,7 @@ namespace App.Config
             // File-level undo is recorded before loading, because edits to loaded prefab contents
             // are not covered by object undo.
             ticket.FileUndoManager.RecordPrefabContent(setup.targetID, assetPath, ticket.registry.GameObjectRegistry,
-                new AssetPathManager(ProjectLocator.GetProjectRoot()));
+                new AssetPathManager(PathProvider.GetRootPath()));
 
             GameObject prefabRoot = null;
 

@@ -298,12 +298,4 @@ namespace ElvoLia.Indexing
             };
         }
     }
-
-    [Serializable]
-    internal class RenderPipelineInfo
-    {
-        [JsonProperty("pipelineType")] [SerializeField] internal UnityRenderPipeline PipelineType;
-        [JsonProperty("displayName")] [SerializeField] internal string DisplayName = string.Empty;
-        [JsonProperty("renderingMode")] [SerializeField] internal string RenderingMode = string.Empty;
-    }
 }

@@ -111,7 +111,7 @@ internal class ScriptAssignment : IModificationHandler
         // one.
         if (ThisAppliedEnsurationChange && f.SourceObject != null && EnsureComponentExists)
         {
-            if (ComponentAssigner.RemoveComponentByType(Name, f.SourceObject) == 1)
+            if (ObjectPathAccessor.RemoveComponentByType(Name, f.SourceObject) == 1)
             {
                 result = true;
             }
@@ -246,11 +246,11 @@ internal class ScriptAssignment : IModificationHandler
         // result of 1 means the object was changed.
         if (EnsureComponentExists)
         {
-            result = ComponentAssigner.EnsureComponentAtPath(f.OwnerTicket.registry, Name, f.SourceObject);
+            result = ObjectPathAccessor.EnsureComponentAtPath(f.OwnerTicket.registry, Name, f.SourceObject);
         }
         else
         {
-            result = ComponentAssigner.RemoveComponentByType(Name, f.SourceObject);
+            result = ObjectPathAccessor.RemoveComponentByType(Name, f.SourceObject);
         }
 
         // Recorded so Execute removes only a component that was really added here.

@@ -89,12 +89,12 @@ namespace ElvoLia.Interactors.Commands
             {
                 // Only the scene read is sent to the Unity scheduler. Building, counting and
                 // compressing run later on a background task that works on the captured snapshot.
-                var snapshot = await EditorTaskRunner.RunOnScheduler<SceneListGameObjectsSnapshot>(
+                var snapshot = await TicketProcessing.EditorTaskRunner.RunOnScheduler<SceneListGameObjectsSnapshot>(
                     process.UnityScheduler,
                     CaptureSnapshot,
                     process.CancellationToken);
 
-                Result = await EditorTaskRunner.RunAsync<object>(
+                Result = await TicketProcessing.EditorTaskRunner.RunAsync<object>(
                     nameof(SceneListGameObjects),
                     token =>
                     {
