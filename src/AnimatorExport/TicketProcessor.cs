@@ -116,7 +116,7 @@ internal class PlanningTicketProcessor : ITicketListener
 			await TicketProcessor4.ProcessOnSchedulerAsync(Task.CompletedTask, data.Ticket, data.UnityScheduler, saved =>
 			{
 				Logger.LogDetail(string.Format(StringTable.ProcessingFailedFormat(), error));
-				data.Ticket.registry.b();
+				data.Ticket.registry.RefreshGameObjects();
 				projectSession.AddTicket(data.Ticket);
 				((ITicketListener)this).Reset();
 			});

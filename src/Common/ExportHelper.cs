@@ -112,7 +112,7 @@ namespace Common
                     // Matching is by first exact file name. If nothing matches, a null node is
                     // passed to the report builder, and a count mismatch has only been logged.
                     var matchedNode = matchingScripts.FirstOrDefault(x => x.scriptName == entry.FileName);
-                    var nodeContext = ScriptReportBuilder.BuildSliceReport(new List<ScriptNode> { matchedNode });
+                    var nodeContext = ScriptReportBuilder.BuildRuntimeView(new List<ScriptNode> { matchedNode });
                     
                     entry.Tag = nodeContext;
                     builder.AppendLine(string.Format(NimbleConstants.AI_SCRIPT_CONTEXT_FILE_FORMAT, entry.FileName, entry.Priority));

@@ -39,7 +39,7 @@ namespace Common
         {
             var projectDimension = metaContext.projectDimensionTechnical == GlobalState.Text26 ? string.Empty : LaterProjectAnalysisRule;
             // The legacy fragment is appended on top of either dimension variant.
-            if (GlobalState.IsLegacyUnity())
+            if (GlobalState.IsLegacyUnity)
             {
                 projectDimension += SecondProjectAnalysisRule;
             }

@@ -93,7 +93,7 @@ internal static class ScriptPayloadBuilder
             var knowledge = context.ObjectKnowledges[idx];
             if (knowledge == null)
                 continue;
-            var gameObject = NimbleRegistry.GameObjectRegistry.A(knowledge.Id, Direction.Neutral);
+            var gameObject = NimbleRegistry.GameObjectRegistry.FindObjectById(knowledge.Id, Direction.Neutral);
             if ((UnityEngine.Object) gameObject == (UnityEngine.Object) null)
                 continue;
             foreach (var behaviour in gameObject.GetComponents<MonoBehaviour>())

@@ -376,6 +376,7 @@ namespace ElvoLia
         [SerializeField] internal string UnifiedPlanSummaryResponse = string.Empty;
         [SerializeField] internal string ScenePatchResponseSection = string.Empty;
         [NonSerialized] internal List<ResourceLabel> MaterialDataHolders = new List<ResourceLabel>();
+        [NonSerialized] internal List<CustomTextureTask> CustomTextureTasks = new List<CustomTextureTask>();
         [SerializeField] internal bool HasGeneratedActions = false;
         [SerializeField]
         internal Ticket Ticket;

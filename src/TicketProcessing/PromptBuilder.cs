@@ -21,7 +21,7 @@ namespace TicketProcessing
         {
             var userPrompt = GetUnifiedInputUserPromptTrimmed(d);
             var userReferences = FormatOptionalNonEmptyTrimmed(d.Ticket.userReferences, "[]");
-            var answerSoFar = FormatOptionalNonEmptyTrimmed(d.Ticket.GetAnswerSoFar(), "[]");
+            var answerSoFar = FormatOptionalNonEmptyTrimmed(d.Ticket.GetAnswerText(), "[]");
             var projectDimension = FormatOptionalNonEmptyTrimmed(
                 d.Ticket.ticketContext.projectMetaContext.projectDimension, "[]");
             var gamePerspective = FormatOptionalNonEmptyTrimmed(

@@ -69,7 +69,7 @@ namespace App.AssetPaths
             // An action that has already run stays visible but is drawn at half opacity.
             this.ActionContainer.style.opacity = this.Action.HasExecuted ? 0.5f : 1.0f;
             
-            bool nimbleExecMethodHasBinding = cAction.Exe != null && cAction.Exe.HasBinding(new TicketTracker(ticket, ctx));
+            bool nimbleExecMethodHasBinding = cAction.Exe != null && cAction.Exe.IsEntryEmpty(new TicketTracker(ticket, ctx));
             
             if(nimbleExecMethodHasBinding)
             {
@@ -99,7 +99,7 @@ namespace App.AssetPaths
         {
             // A null action or a null Exe counts as "cannot execute", so the execute button is
             // hidden.
-            bool canExecute = this.Action?.Exe?.Evaluate(new TicketTracker(this.ticket, resolvingContext)) ?? false;
+            bool canExecute = this.Action?.Exe?.IsAvailable(new TicketTracker(this.ticket, resolvingContext)) ?? false;
 
             if (canExecute)
             {
@@ -183,7 +183,7 @@ namespace App.AssetPaths
             return () =>
             {
                 // A missing or destroyed target object leaves the click doing nothing.
-                GameObject target = this.ticket.registry.TryGet(this.Action.targetGameObjectId);
+                GameObject target = this.ticket.registry.FindGameObject(this.Action.targetGameObjectId);
 
                 if (target == null) return;
                 
@@ -207,7 +207,7 @@ namespace App.AssetPaths
                 // The checkpoint is taken before the evaluation that changes the scene.
                 SceneContext2.SafeCheckpoint();
                 
-                int status = execAction.Exe.Evaluate(new TicketTracker(this.ticket, pathManager), false);
+                int status = execAction.Exe.GetEntryCount(new TicketTracker(this.ticket, pathManager));
                 // Status 2001 or 2002 from the evaluation leads to a rebuild of the action data
                 // and shows the spinner. Any other status skips that step.
                 if(status == 2001 || status == 2002)     // should the action be rebuilt?

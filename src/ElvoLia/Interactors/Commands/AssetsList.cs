@@ -57,7 +57,7 @@ namespace ElvoLia.Interactors.Commands
                 AssetsListResult fullResult = new AssetsListResult
                 {
                     ExportedAtUtc = System.DateTime.UtcNow.ToString("O"),
-                    Count = AssetTreeBuilder.BuildNodeTree(roots),
+                    Count = AssetTreeBuilder.CountNodes(roots),
                     Roots = roots
                 };
                 Result = new AssetsListCompressedResult { Compressed = Compress(fullResult) };
@@ -98,7 +98,7 @@ namespace ElvoLia.Interactors.Commands
                         AssetsListResult fullResult = new AssetsListResult
                         {
                             ExportedAtUtc = System.DateTime.UtcNow.ToString("O"),
-                            Count = AssetTreeBuilder.BuildNodeTree(localRoots),
+                            Count = AssetTreeBuilder.CountNodes(localRoots),
                             Roots = localRoots
                         };
                         return new AssetsListCompressedResult { Compressed = Compress(fullResult) };
