@@ -406,7 +406,7 @@ namespace AnimatorExport
 				bool shouldAdd = false;
 				foreach (NimbleAction action in ticket.Actions)
 				{
-					if (action?.Exe == null || !action.Exe.InspectTicket(pov))
+					if (action?.Exe == null || !action.Exe.IsAvailable(pov))
 						continue;
 
 					shouldAdd = true;

@@ -1,21 +1,26 @@
 using System;
 using Newtonsoft.Json;
+using UnityEngine;
 
 namespace ElvoLia
 {
     /// <summary>
-    /// A script as the builder writes it and as the compile check sends it.
+    /// One whole script as the builder exchanges it with the backend: its file name, its folder
+    /// in the project and its source text.
     /// </summary>
     [Serializable]
-    public class NimbleScript
+    public sealed class NimbleScript
     {
-        [JsonProperty("scriptName")]
-        public string ScriptName;
+        [JsonProperty]
+        [SerializeField]
+        internal string ScriptName;
 
-        [JsonProperty("contents")]
-        public string Contents;
+        [JsonProperty]
+        [SerializeField]
+        internal string LocalPath;
 
-        [JsonProperty("localPath")]
-        public string LocalPath;
+        [JsonProperty]
+        [SerializeField]
+        internal string Contents;
     }
 }

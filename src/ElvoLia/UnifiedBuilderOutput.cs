@@ -1,94 +1,110 @@
 using System;
 using System.Collections.Generic;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using ElvoLia.Parsing;
 using ElvoLia.WebDataTypes;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace ElvoLia
 {
     /// <summary>
-    /// The builder's reply: Payload is itself a JSON string holding the contents.
+    /// The builder's reply: its contents come as a JSON string in Payload.
     /// </summary>
     [Serializable]
-    internal class BuilderResponseEnvelope
+    internal sealed class BuilderResponseEnvelope
     {
-        [JsonProperty("payload")]
-        public string Payload;
+        [JsonProperty]
+        internal string Payload;
+    }
+
+    /// <summary>
+    /// What the builder produced for a ticket: the scene patch, the assets to fetch, the scripts
+    /// and their setup, the animator and particle setups, the terrain and the summary text.
+    /// </summary>
+    [Serializable]
+    internal sealed class UnifiedBuilderOutputContentsDto
+    {
+        [JsonProperty]
+        internal ScenePatchData ScenePatch;
+
+        [JsonProperty]
+        internal UnifiedBuilderAssetLibraryDto AssetClassLibrary;
+
+        /// <summary>
+        /// Either an object of script name to source text or a list of scripts.
+        /// </summary>
+        [JsonProperty]
+        internal JToken ScriptWriterOutputs;
+
+        [JsonProperty]
+        internal JToken ScriptSetupperOutput;
+
+        [JsonProperty]
+        internal List<AnimationSetupResultDto> AnimationSetups = new List<AnimationSetupResultDto>();
+
+        [JsonProperty]
+        internal List<ParticleSystemTargetOutputDto> ParticleSystemTargetData;
+
+        [JsonProperty]
+        internal string SolutionSummaryOutput;
+
+        [JsonProperty]
+        internal string TerrainGeneratorOutput;
+    }
+
+    /// <summary>
+    /// The assets the builder's plan uses, by key: materials and 3D models.
+    /// </summary>
+    [Serializable]
+    internal sealed class UnifiedBuilderAssetLibraryDto
+    {
+        [JsonProperty]
+        internal Dictionary<string, UnifiedDownloadMaterialDto> Materials;
+
+        [JsonProperty]
+        internal Dictionary<string, UnifiedBuilderVisual3DModelDto> Visual3DModels;
     }
 
     [Serializable]
-    internal class UnifiedBuilderOutputContentsDto
+    internal sealed class UnifiedBuilderVisual3DModelDto
     {
-        [JsonProperty("scenePatch")]
-        public ScenePatchData ScenePatch;
+        [JsonProperty]
+        internal string Id;
 
-        [JsonProperty("assetClassLibrary")]
-        public UnifiedBuilderAssetLibraryDto AssetClassLibrary;
+        [JsonProperty]
+        internal string Description;
+    }
 
-        [JsonProperty("particleSystemTargetData")]
-        public List<ParticleSystemTargetOutputDto> ParticleSystemTargetData;
+    /// <summary>
+    /// One animator controller writer's output for its target controller.
+    /// </summary>
+    [Serializable]
+    internal sealed class AnimationSetupResultDto
+    {
+        [JsonProperty]
+        internal AnimationSetupTargetDto Target;
 
-        [JsonProperty("scriptWriterOutputs")]
-        public JToken ScriptWriterOutputs;
-
-        [JsonProperty("scriptSetupperOutput")]
-        public JToken ScriptSetupperOutput;
-
-        [JsonProperty("animationSetups")]
-        public List<AnimationSetupResultDto> AnimationSetups;
-
-        [JsonProperty("solutionSummaryOutput")]
-        public string SolutionSummaryOutput;
-
-        [JsonProperty("terrainGeneratorOutput")]
-        public string TerrainGeneratorOutput;
+        [JsonProperty]
+        internal string Output;
     }
 
     [Serializable]
-    internal class UnifiedBuilderAssetLibraryDto
+    internal sealed class AnimationSetupTargetDto
     {
-        [JsonProperty("materials")]
-        public Dictionary<string, UnifiedDownloadMaterialDto> Materials;
-
-        [JsonProperty("visual3DModels")]
-        public Dictionary<string, UnifiedBuilderVisual3DModelDto> Visual3DModels;
+        [JsonProperty]
+        internal string Identifier;
     }
 
+    /// <summary>
+    /// One particle system's settings as JSON text, for the particle system class ClassId.
+    /// </summary>
     [Serializable]
-    internal class UnifiedBuilderVisual3DModelDto
+    internal sealed class ParticleSystemTargetOutputDto
     {
-        [JsonProperty("id")]
-        public string Id;
+        [JsonProperty]
+        internal string ClassId;
 
-        [JsonProperty("description")]
-        public string Description;
-    }
-
-    [Serializable]
-    internal class ParticleSystemTargetOutputDto
-    {
-        [JsonProperty("classId")]
-        public string ClassId;
-
-        [JsonProperty("output")]
-        public string Output;
-    }
-
-    [Serializable]
-    internal class AnimationSetupResultDto
-    {
-        [JsonProperty("target")]
-        public AnimationSetupTargetDto Target;
-
-        [JsonProperty("output")]
-        public string Output;
-    }
-
-    [Serializable]
-    internal class AnimationSetupTargetDto
-    {
-        [JsonProperty("identifier")]
-        public string Identifier;
+        [JsonProperty]
+        internal string Output;
     }
 }

@@ -6,50 +6,59 @@ using Newtonsoft.Json.Linq;
 namespace ElvoLia.Parsing
 {
     /// <summary>
-    /// The builder's scene patch: a tree of changes, each with its components and children.
+    /// The builder's scene patch: a tree of changes to scene objects, each with its properties and
+    /// the components to add, set or remove.
     /// </summary>
     [Serializable]
-    internal class ScenePatchData
+    internal sealed class ScenePatchData
     {
-        [JsonProperty("changes")]
-        public List<ScenePatchChangeData> Changes;
+        [JsonProperty]
+        internal List<ScenePatchChangeData> Changes = new List<ScenePatchChangeData>();
     }
 
+    /// <summary>
+    /// One change: what to do with which object (by id, under which parent, under which name), its
+    /// object properties, its components and the changes of its children.
+    /// </summary>
     [Serializable]
-    internal class ScenePatchChangeData
+    internal sealed class ScenePatchChangeData
     {
-        [JsonProperty("action")]
-        public string Action;
+        [JsonProperty]
+        internal string Action;
 
-        [JsonProperty("targetId")]
-        public string TargetId;
+        [JsonProperty]
+        internal string TargetId;
 
-        [JsonProperty("parentId")]
-        public string ParentId;
+        [JsonProperty]
+        internal string ParentId;
 
-        [JsonProperty("name")]
-        public string Name;
+        [JsonProperty]
+        internal string Name;
 
-        [JsonProperty("properties")]
-        public JObject Properties;
+        [JsonProperty]
+        internal JObject Properties;
 
-        [JsonProperty("components")]
-        public List<ScenePatchComponentData> Components;
+        [JsonProperty]
+        internal List<ScenePatchComponentData> Components = new List<ScenePatchComponentData>();
 
-        [JsonProperty("children")]
-        public List<ScenePatchChangeData> Children;
+        [JsonProperty]
+        internal List<ScenePatchChangeData> Children = new List<ScenePatchChangeData>();
     }
 
+    /// <summary>
+    /// One component of a change: its type name, the values to set and the action (a removal or
+    /// not).
+    /// </summary>
     [Serializable]
-    internal class ScenePatchComponentData
+    internal sealed class ScenePatchComponentData
     {
-        [JsonProperty("type")]
-        public string Type;
+        [JsonProperty]
+        internal string Type;
 
-        [JsonProperty("values")]
-        public JObject Values;
+        [JsonProperty]
+        internal JObject Values;
 
-        [JsonProperty("action")]
-        public string Action;
+        [JsonProperty]
+        internal string Action;
     }
 }
