@@ -127,7 +127,7 @@ namespace TicketProcessing
 
                 #region load additional files
 
-                    await ticket.AssetBasket.a(ticketProcessData);
+                    await ticket.AssetBasket.ProcessBasketAsync(ticketProcessData);
                     // Cancellation is checked again after each awaited stage so that a cancel
                     // during loading or import stops before the next stage runs.
                     if (IsCancelled())
@@ -253,7 +253,7 @@ namespace TicketProcessing
                     // awaited by anyone.
                     EditorApplication.delayCall += async () =>
                     {
-                        await global::App.AssetPaths.ActionRunner.A(
+                        await global::App.AssetPaths.ActionRunner.RunAsync(
                             session,
                             ticket,
                             ticketProcessData.fileUtils);
@@ -386,7 +386,7 @@ namespace TicketProcessing
 
                         TicketScriptLinker.LinkScriptSetups(
                             ticketProcessData);
-                        ticketProcessData.Ticket.registry.b();
+                        ticketProcessData.Ticket.registry.RefreshGameObjects();
                         // Asks the display to draw attention to the ticket once its actions are
                         // ready.
                         ticketProcessData.Ticket.PingOnDisplay = true;

@@ -69,7 +69,7 @@ namespace App.Config
                     }
 
                     NimbleRegistryEntry directoryEntry;
-                    directoryEntry = registry.DirectoryRegistry.a(selection);
+                    directoryEntry = registry.DirectoryRegistry.FindById(selection);
                     if (directoryEntry != null && TryAddByAssetPath(index, AssetSearchCache.NormalizeAssetPath(directoryEntry.FullFilePath), result))
                     {
                         continue;

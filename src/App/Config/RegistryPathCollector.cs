@@ -48,7 +48,7 @@ namespace App.Config
                 }
 
                 NimbleRegistryEntry directoryEntry;
-                directoryEntry = registry.DirectoryRegistry.a(id);
+                directoryEntry = registry.DirectoryRegistry.FindById(id);
                 if (directoryEntry != null && !string.IsNullOrEmpty(directoryEntry.FullFilePath))
                 {
                     paths.Add(AssetSearchCache.NormalizeAssetPath(directoryEntry.FullFilePath));

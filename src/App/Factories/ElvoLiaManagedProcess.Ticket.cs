@@ -55,7 +55,7 @@ namespace App.Factories
             // The returned ticket is discarded.
             CreateEmptyTicket();
 
-            App.AssetPaths.RegistryPopulator.A(registry);
+            App.AssetPaths.RegistryPopulator.Populate(registry);
 
             TicketContext ticketContext = CreateTicketContext(new ElvoLiaSettings()
                                             {
@@ -116,7 +116,7 @@ namespace App.Factories
 
             var lastTicketId = GetOrCreateTicketId(chatVersion);
 
-            registry.GameObjectRegistry.a();
+            registry.GameObjectRegistry.ResolvePrefabs();
 
             var ticketContext = CreateTicketContext(settings, useCustomReferencedCO: sceneCO, useCustomReferencedPO: prefabsCO, useCustomReferencedFC: filesCO);
 

@@ -486,7 +486,7 @@ namespace ElvoLia.Interactors
                 // The registry is keyed by the normalized full path, so the same two steps must be
                 // used when filling it.
                 string stableFileName = AssetPathManager.NormalizeSlashes(AssetPathManager.ResolveFullPath(assetPath));
-                NimbleRegistryEntry registryEntry = registry.FileRegistry.GetByFileName(stableFileName);
+                NimbleRegistryEntry registryEntry = registry.FileRegistry.GetByPath(stableFileName);
 
                 if (registryEntry != null && !string.IsNullOrEmpty(registryEntry.Id))
                 {
