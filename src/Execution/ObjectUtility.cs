@@ -129,5 +129,97 @@ namespace Execution
         {
             return Undo.AddComponent<T>(gameObject);
         }
+        /// <summary>
+        /// Records the object before a rename, tag, layer, active or transform change.
+        /// </summary>
+        internal static void Deprecated_BeginObjectMutation(Object target, string name)
+        {
+            Undo.RecordObject(target, name);
+        }
+
+        /// <summary>
+        /// Records both objects, as a reparenting changes the child and its new parent.
+        /// </summary>
+        internal static void Deprecated_BeginObjectMutation(Object target, Object other, string name)
+        {
+            Undo.RecordObject(target, name);
+            Undo.RecordObject(other, name);
+        }
+
+        internal static void Deprecated_EndObjectMutation(Object target, bool isPrefabOverride)
+        {
+            MarkDirty(target, isPrefabOverride);
+        }
+
+        internal static void Deprecated_RenameObject(GameObject gameObject, string name)
+        {
+            Undo.RecordObject(gameObject, name);
+            gameObject.name = name;
+        }
+
+        /// <summary>
+        /// Unpacks the outermost prefab instance the object belongs to, with its nested ones.
+        /// </summary>
+        internal static void Deprecated_BreakPrefabInstanceInHierarchy(GameObject gameObject)
+        {
+            GameObject root = PrefabUtility.GetOutermostPrefabInstanceRoot(gameObject);
+            PrefabUtility.UnpackPrefabInstance(root != null ? root : gameObject, PrefabUnpackMode.Completely, InteractionMode.AutomatedAction);
+        }
+
+        /// <summary>
+        /// A new scene instance of the prefab asset the object belongs to (its root), as an
+        /// undoable creation.
+        /// </summary>
+        internal static GameObject Deprecated_CloneOutermostToScene(GameObject gameObject)
+        {
+            GameObject instance = PrefabUtility.InstantiatePrefab(gameObject.transform.root.gameObject) as GameObject;
+            if (instance != null)
+            {
+                Undo.RegisterCreatedObjectUndo(instance, instance.name);
+            }
+
+            return instance;
+        }
+
+        /// <summary>
+        /// Destroys a scene object as an undoable step; prefab asset content is never destroyed.
+        /// </summary>
+        internal static void Deprecated_DestroyImmediateIfSupported(GameObject gameObject)
+        {
+            if (gameObject == null || PrefabUtility.IsPartOfPrefabAsset(gameObject))
+            {
+                return;
+            }
+
+            Undo.DestroyObjectImmediate(gameObject);
+        }
+
+        internal static void DestroySafely(Component component)
+        {
+            if (component == null)
+            {
+                return;
+            }
+
+            Undo.DestroyObjectImmediate(component);
+        }
+
+        internal static void NameAsset(Object asset, string name)
+        {
+            if (asset != null)
+            {
+                asset.name = name;
+            }
+        }
+
+        internal static T ToIfNot<T>(GameObject gameObject) where T : Component
+        {
+            return GetOrAddComponent<T>(gameObject);
+        }
+
+        internal static void SetActiveGameObject(Renderer renderer, bool active)
+        {
+            renderer.enabled = active;
+        }
     }
 }
