@@ -273,7 +273,7 @@ namespace App.AssetPaths
             registry.RegisterGameObjectWithMap(prefabPath, prefabAsset.transform, sceneObjectId, prefabObjectData, out _);
             // Links the scene id to the new asset path so the undo record can trace the
             // conversion.
-            ticket.FileUndoManager.Deprecated_RegisterModifiedPath(sceneObjectId, prefabPath);
+            ticket.FileUndoManager.AddCreatedAssetPath(sceneObjectId, prefabPath);
             return prefabAsset;
         }
 
