@@ -221,5 +221,25 @@ namespace Execution
         {
             renderer.enabled = active;
         }
+        /// <summary>
+        /// Records the particle system for undo and pauses it, so its settings change outside a
+        /// running simulation.
+        /// </summary>
+        internal static void WhilePaused(ParticleSystem particleSystem, string name)
+        {
+            Undo.RecordObject(particleSystem, name);
+            particleSystem.Pause();
+        }
+
+        /// <summary>
+        /// Ends the pause of WhilePaused: the system plays again unless it is to stay paused.
+        /// </summary>
+        internal static void DisableOnPaused(ParticleSystem particleSystem, bool stayPaused)
+        {
+            if (!stayPaused && particleSystem.isPaused)
+            {
+                particleSystem.Play();
+            }
+        }
     }
 }
