@@ -5,10 +5,11 @@ namespace Localization {
         /// <summary>
         /// The accessors behind the missing constant holders of the UI and code-context files (EditorGUIDs,
         /// Paths3DModel, PathUtils, NFStatics, UINames, UIPaths, Styles, ModuleStatics, NimbleConstants) and the
-        /// page that PageNavigator opens from the window's Discord button and the tooltip of an action's run
-        /// button when it affects no ticket (ElvoLiaConfirmationPopup.noTicketsTooltip), numbered on from index 5033
-        /// (5032 is StringTable.4.cs's) in ordinal order of their names. Their encoded text is not in this
-        /// checkout, so every start is the end of the last block (87111) and every count is 0.
+        /// page that PageNavigator opens from the window's Discord button, numbered on from index 5033 (5032
+        /// is StringTable.4.cs's) in ordinal order of their names; then the tooltip of an action's run button
+        /// when it affects no ticket (ElvoLiaConfirmationPopup.noTicketsTooltip) at 5133, after the terrain
+        /// accessors. Their encoded text is not in this checkout, so every start is the end of the last
+        /// block (87111) and every count is 0.
         /// </summary>
         public static string AIDisplayContainer() {
             return CachedStrings[5033] ?? DecodeString(5033, 87111, 0);
@@ -194,216 +195,216 @@ namespace Localization {
             return CachedStrings[5078] ?? DecodeString(5078, 87111, 0);
         }
 
-        public static string NoTicketsTooltip() {
+        public static string NodeCountMismatchError() {
             return CachedStrings[5079] ?? DecodeString(5079, 87111, 0);
         }
 
-        public static string NodeCountMismatchError() {
+        public static string ObjectPrefabTicketContextId() {
             return CachedStrings[5080] ?? DecodeString(5080, 87111, 0);
         }
 
-        public static string ObjectPrefabTicketContextId() {
+        public static string ObjectTicketContextId() {
             return CachedStrings[5081] ?? DecodeString(5081, 87111, 0);
         }
 
-        public static string ObjectTicketContextId() {
+        public static string OptionToChitChat() {
             return CachedStrings[5082] ?? DecodeString(5082, 87111, 0);
         }
 
-        public static string OptionToChitChat() {
+        public static string P3DModelPreviewName() {
             return CachedStrings[5083] ?? DecodeString(5083, 87111, 0);
         }
 
-        public static string P3DModelPreviewName() {
+        public static string P3DModelUIPath() {
             return CachedStrings[5084] ?? DecodeString(5084, 87111, 0);
         }
 
-        public static string P3DModelUIPath() {
+        public static string P3dPreviewUIPath() {
             return CachedStrings[5085] ?? DecodeString(5085, 87111, 0);
         }
 
-        public static string P3dPreviewUIPath() {
+        public static string ProjectCodebaseEnding() {
             return CachedStrings[5086] ?? DecodeString(5086, 87111, 0);
         }
 
-        public static string ProjectCodebaseEnding() {
+        public static string RefLabel() {
             return CachedStrings[5087] ?? DecodeString(5087, 87111, 0);
         }
 
-        public static string RefLabel() {
+        public static string ReferenceLinesFormat() {
             return CachedStrings[5088] ?? DecodeString(5088, 87111, 0);
         }
 
-        public static string ReferenceLinesFormat() {
+        public static string RegionBlockEnd() {
             return CachedStrings[5089] ?? DecodeString(5089, 87111, 0);
         }
 
-        public static string RegionBlockEnd() {
+        public static string RegionBlockStart() {
             return CachedStrings[5090] ?? DecodeString(5090, 87111, 0);
         }
 
-        public static string RegionBlockStart() {
+        public static string ResourceNimbleCreditsUxmlPath() {
             return CachedStrings[5091] ?? DecodeString(5091, 87111, 0);
         }
 
-        public static string ResourceNimbleCreditsUxmlPath() {
+        public static string ScriptFilePrefix() {
             return CachedStrings[5092] ?? DecodeString(5092, 87111, 0);
         }
 
-        public static string ScriptFilePrefix() {
+        public static string SecondProjectAnalysis() {
             return CachedStrings[5093] ?? DecodeString(5093, 87111, 0);
         }
 
-        public static string SecondProjectAnalysis() {
+        public static string SkipCanceledTicket() {
             return CachedStrings[5094] ?? DecodeString(5094, 87111, 0);
         }
 
-        public static string SkipCanceledTicket() {
+        public static string SkipProcessingSuffix() {
             return CachedStrings[5095] ?? DecodeString(5095, 87111, 0);
         }
 
-        public static string SkipProcessingSuffix() {
+        public static string SourceCodeFilesFrom() {
             return CachedStrings[5096] ?? DecodeString(5096, 87111, 0);
         }
 
-        public static string SourceCodeFilesFrom() {
+        public static string SourceCodeFilesFromEnding() {
             return CachedStrings[5097] ?? DecodeString(5097, 87111, 0);
         }
 
-        public static string SourceCodeFilesFromEnding() {
+        public static string SourceCodeIndexingRegion() {
             return CachedStrings[5098] ?? DecodeString(5098, 87111, 0);
         }
 
-        public static string SourceCodeIndexingRegion() {
+        public static string SourceCodeLineNumberOutOfRange() {
             return CachedStrings[5099] ?? DecodeString(5099, 87111, 0);
         }
 
-        public static string SourceCodeLineNumberOutOfRange() {
+        public static string SourceCodeNoLines() {
             return CachedStrings[5100] ?? DecodeString(5100, 87111, 0);
         }
 
-        public static string SourceCodeNoLines() {
+        public static string StartOfCodebaseRule() {
             return CachedStrings[5101] ?? DecodeString(5101, 87111, 0);
         }
 
-        public static string StartOfCodebaseRule() {
+        public static string ThinkingContainerName() {
             return CachedStrings[5102] ?? DecodeString(5102, 87111, 0);
         }
 
-        public static string ThinkingContainerName() {
+        public static string ThinkingLabelName() {
             return CachedStrings[5103] ?? DecodeString(5103, 87111, 0);
         }
 
-        public static string ThinkingLabelName() {
+        public static string ThirdAirulesPart() {
             return CachedStrings[5104] ?? DecodeString(5104, 87111, 0);
         }
 
-        public static string ThirdAirulesPart() {
+        public static string TicketAlreadyInEvaluation() {
             return CachedStrings[5105] ?? DecodeString(5105, 87111, 0);
         }
 
-        public static string TicketAlreadyInEvaluation() {
+        public static string TicketContextNull() {
             return CachedStrings[5106] ?? DecodeString(5106, 87111, 0);
         }
 
-        public static string TicketContextNull() {
+        public static string TicketIndexingTaskName() {
             return CachedStrings[5107] ?? DecodeString(5107, 87111, 0);
         }
 
-        public static string TicketIndexingTaskName() {
+        public static string TranslatedExamples() {
             return CachedStrings[5108] ?? DecodeString(5108, 87111, 0);
         }
 
-        public static string TranslatedExamples() {
+        public static string UIActiveObjectPath() {
             return CachedStrings[5109] ?? DecodeString(5109, 87111, 0);
         }
 
-        public static string UIActiveObjectPath() {
+        public static string UIButtonCollection() {
             return CachedStrings[5110] ?? DecodeString(5110, 87111, 0);
         }
 
-        public static string UIButtonCollection() {
+        public static string UIButtonSizeSlider() {
             return CachedStrings[5111] ?? DecodeString(5111, 87111, 0);
         }
 
-        public static string UIButtonSizeSlider() {
+        public static string UIFilterDropDown() {
             return CachedStrings[5112] ?? DecodeString(5112, 87111, 0);
         }
 
-        public static string UIFilterDropDown() {
+        public static string UIRefreshButton() {
             return CachedStrings[5113] ?? DecodeString(5113, 87111, 0);
         }
 
-        public static string UIRefreshButton() {
+        public static string UISearchBar() {
             return CachedStrings[5114] ?? DecodeString(5114, 87111, 0);
         }
 
-        public static string UISearchBar() {
+        public static string UXMLAssetLibraryContainer() {
             return CachedStrings[5115] ?? DecodeString(5115, 87111, 0);
         }
 
-        public static string UXMLAssetLibraryContainer() {
+        public static string UndoElementName() {
             return CachedStrings[5116] ?? DecodeString(5116, 87111, 0);
         }
 
-        public static string UndoElementName() {
+        public static string UsingCollectionFailedLog() {
             return CachedStrings[5117] ?? DecodeString(5117, 87111, 0);
         }
 
-        public static string UsingCollectionFailedLog() {
+        public static string UsingEditorBeginCMethod() {
             return CachedStrings[5118] ?? DecodeString(5118, 87111, 0);
         }
 
-        public static string UsingEditorBeginCMethod() {
+        public static string UsingEditorEndCMethod() {
             return CachedStrings[5119] ?? DecodeString(5119, 87111, 0);
         }
 
-        public static string UsingEditorEndCMethod() {
+        public static string UsingEditorGetCountMethod() {
             return CachedStrings[5120] ?? DecodeString(5120, 87111, 0);
         }
 
-        public static string UsingEditorGetCountMethod() {
+        public static string UsingEditorGetDeclarationMethod() {
             return CachedStrings[5121] ?? DecodeString(5121, 87111, 0);
         }
 
-        public static string UsingEditorGetDeclarationMethod() {
+        public static string UsingEditorType() {
             return CachedStrings[5122] ?? DecodeString(5122, 87111, 0);
         }
 
-        public static string UsingEditorType() {
+        public static string UsingEditorUpdateUsingsMethod() {
             return CachedStrings[5123] ?? DecodeString(5123, 87111, 0);
         }
 
-        public static string UsingEditorUpdateUsingsMethod() {
+        public static string UsingTriggerFailedLog() {
             return CachedStrings[5124] ?? DecodeString(5124, 87111, 0);
         }
 
-        public static string UsingTriggerFailedLog() {
+        public static string UsingTypeFlagsField() {
             return CachedStrings[5125] ?? DecodeString(5125, 87111, 0);
         }
 
-        public static string UsingTypeFlagsField() {
+        public static string UsingTypeNamespaceField() {
             return CachedStrings[5126] ?? DecodeString(5126, 87111, 0);
         }
 
-        public static string UsingTypeNamespaceField() {
+        public static string UsingTypeStruct() {
             return CachedStrings[5127] ?? DecodeString(5127, 87111, 0);
         }
 
-        public static string UsingTypeStruct() {
+        public static string ViewActionsMessage() {
             return CachedStrings[5128] ?? DecodeString(5128, 87111, 0);
         }
 
-        public static string ViewActionsMessage() {
+        public static string ViewModelContainerName() {
             return CachedStrings[5129] ?? DecodeString(5129, 87111, 0);
         }
 
-        public static string ViewModelContainerName() {
+        public static string VisualElementName() {
             return CachedStrings[5130] ?? DecodeString(5130, 87111, 0);
         }
 
-        public static string VisualElementName() {
-            return CachedStrings[5131] ?? DecodeString(5131, 87111, 0);
+        public static string NoTicketsTooltip() {
+            return CachedStrings[5133] ?? DecodeString(5133, 87111, 0);
         }
     }
 }

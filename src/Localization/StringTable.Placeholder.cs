@@ -1,9 +1,9 @@
 namespace Localization {
     internal partial class StringTable {
         /// <summary>
-        /// One slot for every accessor index, 0 to 5132.
+        /// One slot for every accessor index, 0 to 5133.
         /// </summary>
-        internal static readonly string[] CachedStrings = new string[5133];
+        internal static readonly string[] CachedStrings = new string[5134];
 
         /// <summary>
         /// The encoded text is not part of this checkout, and the hidden strings stay hidden: this
