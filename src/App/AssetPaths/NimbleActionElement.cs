@@ -183,7 +183,7 @@ namespace App.AssetPaths
             return () =>
             {
                 // A missing or destroyed target object leaves the click doing nothing.
-                GameObject target = this.ticket.registry.TryGet(this.Action.targetGameObjectId);
+                GameObject target = this.ticket.registry.FindGameObject(this.Action.targetGameObjectId);
 
                 if (target == null) return;
                 
