@@ -5,11 +5,14 @@ namespace UnityEngine.UIElements
 {
     internal static class UiHooks
     {
+        // Runs when the stand-in assembly loads, before any asset is read or any step is taken.
+#pragma warning disable CA2255
         [ModuleInitializer]
         internal static void Register()
         {
             UnityEditor.AssetDatabase.RegisterLoader(UiAssetLoader.Load);
             UnityEditor.EditorApplication.scheduledWork += VisualElement.RunScheduled;
         }
+#pragma warning restore CA2255
     }
 }
