@@ -321,22 +321,10 @@ namespace UnityEngine.UIElements
         }
     }
 
-    public enum TwoPaneSplitViewOrientation { Horizontal = 0, Vertical = 1 }
-
     public class TwoPaneSplitView : VisualElement
     {
-        public TwoPaneSplitView() { }
-
-        public TwoPaneSplitView(int fixedPaneIndex, float fixedPaneStartDimension, TwoPaneSplitViewOrientation orientation)
-        {
-            this.fixedPaneIndex = fixedPaneIndex;
-            this.fixedPaneInitialDimension = fixedPaneStartDimension;
-            this.orientation = orientation;
-        }
-
         public int fixedPaneIndex { get; set; }
         public float fixedPaneInitialDimension { get; set; }
-        public TwoPaneSplitViewOrientation orientation { get; set; }
     }
 
     public class TemplateContainer : VisualElement
@@ -348,8 +336,6 @@ namespace UnityEngine.UIElements
 
     public class DropdownMenuAction
     {
-        public enum Status { None = 0, Normal = 1, Disabled = 2, Checked = 4, Hidden = 8 }
-
         private readonly Action<DropdownMenuAction> _action;
 
         internal DropdownMenuAction(string actionName, Action<DropdownMenuAction> actionCallback)
@@ -359,8 +345,8 @@ namespace UnityEngine.UIElements
         }
 
         public string name { get; }
-        public object userData { get; set; }
 
+        /// <summary>Runs the action, as choosing the menu entry does.</summary>
         public void Execute() => _action?.Invoke(this);
     }
 

@@ -62,21 +62,6 @@ namespace UnityEngine.UIElements
             return null;
         }
 
-        public T Last()
-        {
-            T last = null;
-            foreach (T e in Matches())
-                last = e;
-            return last;
-        }
-
-        public T AtIndex(int index)
-        {
-            List<T> all = ToList();
-            return index >= 0 && index < all.Count ? all[index] : null;
-        }
-
-        public UQueryBuilder<T> Build() => this;
     }
 
     public static class UQueryExtensions

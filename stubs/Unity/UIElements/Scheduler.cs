@@ -21,8 +21,6 @@ namespace UnityEngine.UIElements
         void ExecuteLater(long delayMs);
         IVisualElementScheduledItem StartingIn(long delayMs);
         IVisualElementScheduledItem Every(long intervalMs);
-        IVisualElementScheduledItem Until(Func<bool> stopCondition);
-        IVisualElementScheduledItem ForDuration(long durationMs);
     }
 
     public interface IVisualElementScheduler
@@ -89,10 +87,8 @@ namespace UnityEngine.UIElements
         private readonly Action<TimerState> _action;
         private long _delay;
         private long _interval = -1;
-        private long _duration = -1;
         private long _startTime;
         private long _lastRun;
-        private Func<bool> _until;
 
         internal long NextRun;
 
@@ -139,25 +135,8 @@ namespace UnityEngine.UIElements
             return this;
         }
 
-        public IVisualElementScheduledItem Until(Func<bool> stopCondition)
-        {
-            _until = stopCondition;
-            return this;
-        }
-
-        public IVisualElementScheduledItem ForDuration(long durationMs)
-        {
-            _duration = durationMs;
-            return this;
-        }
-
         internal void Run(long now)
         {
-            if (_until != null && _until())
-            {
-                Pause();
-                return;
-            }
             try
             {
                 _action(new TimerState { start = _lastRun, now = now });
@@ -167,8 +146,7 @@ namespace UnityEngine.UIElements
                 Debug.LogException(ex);
             }
             _lastRun = now;
-            bool expired = _duration >= 0 && now - _startTime >= _duration;
-            if (_interval < 0 || expired)
+            if (_interval < 0)
             {
                 Pause();
                 return;

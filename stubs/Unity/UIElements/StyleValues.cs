@@ -26,7 +26,6 @@ namespace UnityEngine.UIElements
             this.unit = unit;
         }
 
-        public static Length Percent(float value) => new Length(value, LengthUnit.Percent);
         public static implicit operator Length(float value) => new Length(value);
         public static bool operator ==(Length a, Length b) => a.Equals(b);
         public static bool operator !=(Length a, Length b) => !a.Equals(b);

@@ -63,7 +63,6 @@ namespace UnityEngine.UIElements
         public string tooltip { get; set; }
         public bool visible { get; set; }
         public PickingMode pickingMode { get; set; }
-        public string viewDataKey { get; set; }
 
         // Styles: stored, not laid out.
         public IStyle style => _style;
@@ -71,7 +70,6 @@ namespace UnityEngine.UIElements
 
         public Rect layout => new Rect(0, 0, PixelsOf(_style.width), PixelsOf(_style.height));
         public Rect worldBound => layout;
-        public Rect contentRect => layout;
 
         private static float PixelsOf(StyleLength l)
         {
@@ -199,22 +197,6 @@ namespace UnityEngine.UIElements
                     return true;
             }
             return false;
-        }
-
-        public void BringToFront()
-        {
-            if (_parent == null)
-                return;
-            _parent._children.Remove(this);
-            _parent._children.Add(this);
-        }
-
-        public void SendToBack()
-        {
-            if (_parent == null)
-                return;
-            _parent._children.Remove(this);
-            _parent._children.Insert(0, this);
         }
 
         public struct Hierarchy
