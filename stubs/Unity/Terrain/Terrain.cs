@@ -13,9 +13,13 @@ namespace UnityEngine
                 all.Add(this);
         }
 
-        public TerrainData terrainData { get; set; }
+        // Named as the properties, so the plug-in's reflection over component members lists each once.
+        private TerrainData TerrainData;
+        private Material MaterialTemplate;
 
-        public Material materialTemplate { get; set; }
+        public TerrainData terrainData { get => TerrainData; set => TerrainData = value; }
+
+        public Material materialTemplate { get => MaterialTemplate; set => MaterialTemplate = value; }
 
         /// <summary>The enabled terrains on active objects that are not destroyed.</summary>
         public static Terrain[] activeTerrains
@@ -30,28 +34,7 @@ namespace UnityEngine
             }
         }
 
-        public static Terrain activeTerrain
-        {
-            get
-            {
-                var terrains = activeTerrains;
-                return terrains.Length > 0 ? terrains[0] : null;
-            }
-        }
-
         public Vector3 GetPosition() => transform.position;
-
-        /// <summary>World height of the terrain surface under a world position.</summary>
-        public float SampleHeight(Vector3 worldPosition)
-        {
-            if (terrainData == null)
-                return 0f;
-            Vector3 origin = GetPosition();
-            Vector3 size = terrainData.size;
-            float u = size.x > 0 ? (worldPosition.x - origin.x) / size.x : 0f;
-            float v = size.z > 0 ? (worldPosition.z - origin.z) / size.z : 0f;
-            return terrainData.GetInterpolatedHeight(u, v);
-        }
 
         public void Flush()
         {

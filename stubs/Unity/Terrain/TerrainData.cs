@@ -97,8 +97,6 @@ namespace UnityEngine
             }
         }
 
-        public int alphamapWidth => alphaRes;
-        public int alphamapHeight => alphaRes;
         public int alphamapLayers => layers.Length;
 
         /// <summary>
@@ -162,8 +160,6 @@ namespace UnityEngine
             get => (TreeInstance[])trees.Clone();
             set => trees = value != null ? (TreeInstance[])value.Clone() : Array.Empty<TreeInstance>();
         }
-
-        public int treeInstanceCount => trees.Length;
 
         private static float[,,] NewAlphamaps(int res, int layerCount)
         {

@@ -3,7 +3,13 @@ namespace UnityEngine
 {
     public class TerrainCollider : Collider
     {
-        public TerrainData terrainData { get; set; }
+        // Named as the property, so the plug-in's reflection over component members lists it once.
+        private TerrainData TerrainData;
+
+        public TerrainData terrainData { get => TerrainData; set => TerrainData = value; }
+
+        // Queries test against the box of the terrain's data.
+        internal override Bounds LocalBounds() => TerrainData != null ? TerrainData.bounds : default;
     }
 
     public sealed class TerrainLayer : Object
