@@ -43,7 +43,6 @@ public class FastNoiseLite
         UpdateBounding();
     }
 
-    public void SetSeed(int value) => seed = value;
     public void SetNoiseType(NoiseType value) => noiseType = value;
     public void SetFrequency(float value) => frequency = value;
     public void SetFractalType(FractalType value) => fractalType = value;
