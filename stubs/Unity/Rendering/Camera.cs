@@ -59,8 +59,8 @@ namespace UnityEngine
         public bool allowMSAA { get => AllowMSAA; set => AllowMSAA = value; }
 
         // Without a target texture the stand-in's screen is 1920x1080.
-        private int pixelWidth => targetTexture != null ? targetTexture.width : 1920;
-        private int pixelHeight => targetTexture != null ? targetTexture.height : 1080;
+        public int pixelWidth => targetTexture != null ? targetTexture.width : 1920;
+        public int pixelHeight => targetTexture != null ? targetTexture.height : 1080;
 
         public float aspect { get => Aspect ?? (float)pixelWidth / Math.Max(1, pixelHeight); set => Aspect = value; }
 
