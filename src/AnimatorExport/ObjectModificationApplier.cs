@@ -52,7 +52,7 @@ namespace AnimatorExport
             // method.
             Undo.ClearUndo(pieceRoot);
 
-            ObjectUtility.A(target.transform, Localization.StringTable.wv());
+            ObjectUtility.RecordUndo(target.transform, Localization.StringTable.wv());
             // The transform is copied back only after the revert has run on the temporary object.
             target.transform.localPosition = pieceRoot.transform.localPosition;
             target.transform.localRotation = pieceRoot.transform.localRotation;

@@ -22,10 +22,10 @@ internal static class ProviderRegistry
         FindProvider(requestedFolder).ConvertFilter(paths);
 
     internal static string ResolvePath(string requestedFolder) =>
-        FindProvider(requestedFolder)?.Title() ?? AssetPathManager.NormalizeExtension(requestedFolder);
+        FindProvider(requestedFolder)?.Title ?? AssetPathManager.NormalizeExtension(requestedFolder);
 
     internal static string ResolveName(string requestedFolder) =>
-        FindProvider(requestedFolder)?.Description() ?? AssetPathManager.NormalizeExtension(requestedFolder);
+        FindProvider(requestedFolder)?.Description ?? AssetPathManager.NormalizeExtension(requestedFolder);
 
     internal static bool HasProvider(string requestedFolder) {
         var normalizedFolder = AssetPathManager.NormalizeExtension(requestedFolder);

@@ -284,11 +284,11 @@ namespace Common
                     continue;
                 }
 
-                ObjectUtility.CleanupObject((UnityEngine.Object)f);
+                ObjectUtility.DestroySafely((UnityEngine.Object)f);
 
                 if ((UnityEngine.Object)f.gameObject != (UnityEngine.Object)null)
                 {
-                    ObjectUtility.CleanupObject((UnityEngine.Object)f.gameObject);
+                    ObjectUtility.DestroySafely((UnityEngine.Object)f.gameObject);
                 }
 
                 Component[] components = f.GetComponents<Component>();
@@ -296,7 +296,7 @@ namespace Common
                 {
                     if ((UnityEngine.Object)components[i] != (UnityEngine.Object)null)
                     {
-                        ObjectUtility.CleanupObject((UnityEngine.Object)components[i]);
+                        ObjectUtility.DestroySafely((UnityEngine.Object)components[i]);
                     }
                 }
             }

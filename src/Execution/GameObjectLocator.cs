@@ -65,5 +65,13 @@ namespace Execution
 
             return null;
         }
+
+        /// <summary>
+        /// Runs the ticket's actions with the project's own paths.
+        /// </summary>
+        internal static System.Threading.Tasks.Task<bool> ExecuteTicketActions(Ticket ticket, AnimatorExport.IProjectSession session)
+        {
+            return App.AssetPaths.ActionRunner.RunAsync(session, ticket, new App.AssetPaths.AssetPathManager(App.Config.PathProvider.GetRootPath()));
+        }
     }
 }

@@ -129,5 +129,62 @@ namespace Execution
         {
             return Undo.AddComponent<T>(gameObject);
         }
+
+        /// <summary>
+        /// Destroys any object, a component as well as a game object, as an undoable step.
+        /// </summary>
+        internal static void DestroySafely(Object target)
+        {
+            if (target == null)
+            {
+                return;
+            }
+
+            Undo.DestroyObjectImmediate(target);
+        }
+
+        /// <summary>
+        /// Drops the undo history of an object that only lives for the current step.
+        /// </summary>
+        internal static void Sanitize(Object target)
+        {
+            if (target != null)
+            {
+                Undo.ClearUndo(target);
+            }
+        }
+
+        internal static void NameAsset(Object asset, string name)
+        {
+            if (asset != null)
+            {
+                asset.name = name;
+            }
+        }
+
+        internal static void Deprecated_RenameObject(GameObject gameObject, string name)
+        {
+            Undo.RecordObject(gameObject, name);
+            gameObject.name = name;
+        }
+
+        internal static void Deprecated_BreakPrefabInstanceInHierarchy(GameObject instanceRoot)
+        {
+            PrefabUtility.UnpackPrefabInstance(instanceRoot, PrefabUnpackMode.Completely, InteractionMode.UserAction);
+        }
+
+        /// <summary>
+        /// A scene instance of the prefab asset, registered as a created object for undo.
+        /// </summary>
+        internal static GameObject Deprecated_CloneOutermostToScene(GameObject prefabAsset)
+        {
+            GameObject instance = PrefabUtility.InstantiatePrefab(prefabAsset) as GameObject;
+            if (instance != null)
+            {
+                Undo.RegisterCreatedObjectUndo(instance, instance.name);
+            }
+
+            return instance;
+        }
     }
 }

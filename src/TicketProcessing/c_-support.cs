@@ -560,7 +560,7 @@ namespace TicketProcessing
             if (assetName == StringTable.RecoveryMetaObjectId() || assetName == null)
                 return image;
 
-            SpriteRenderer spriteCom = ObjectUtility.ToIfNot<SpriteRenderer>(image);
+            SpriteRenderer spriteCom = ObjectUtility.GetOrAddComponent<SpriteRenderer>(image);
             Sprite iconSprite = LoadSprite(assetName);
             if (iconSprite != null)
             {
@@ -573,7 +573,7 @@ namespace TicketProcessing
 
             // The sorting layer is set and the renderer deactivated even when no sprite was found.
             spriteCom.sortingLayerName = sortLayerName;
-            ObjectUtility.SetActiveGameObject(spriteCom, false);
+            ObjectUtility.MarkDirty(spriteCom, false);
             return image;
         }
     }

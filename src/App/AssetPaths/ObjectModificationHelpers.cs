@@ -44,7 +44,7 @@ namespace App.AssetPaths
             var renameRequested = !string.IsNullOrWhiteSpace(exe.ObjectSettings.Name);
             if (renameRequested && targetGameObject.name != exe.ObjectSettings.Name)
             {
-                ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject, StringTable.renameFileMarker());
+                ObjectUtility.RecordUndo(targetGameObject, StringTable.renameFileMarker());
                 targetGameObject.name = exe.ObjectSettings.Name;
                 mutationStarted = true;
             }
@@ -69,7 +69,7 @@ namespace App.AssetPaths
 
                 if (UnityEditorInternal.InternalEditorUtility.tags.Contains(normalizedTag) && normalizedTag != targetGameObject.tag)
                 {
-                    ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject, StringTable.tagLayerFileMarker());
+                    ObjectUtility.RecordUndo(targetGameObject, StringTable.tagLayerFileMarker());
                     targetGameObject.tag = normalizedTag;
                     mutationStarted = true;
                 }
@@ -109,7 +109,7 @@ namespace App.AssetPaths
 
                 if (resolvedLayerIndex != -1 && targetGameObject.layer != resolvedLayerIndex)
                 {
-                    ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject, StringTable.layerFileMarker());
+                    ObjectUtility.RecordUndo(targetGameObject, StringTable.layerFileMarker());
                     targetGameObject.layer = resolvedLayerIndex;
                     mutationStarted = true;
                 }
@@ -120,7 +120,7 @@ namespace App.AssetPaths
                 var nextActive = exe.ObjectSettings.Active == BooleanSetState.True;
                 if (targetGameObject.activeSelf != nextActive)
                 {
-                    ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject, StringTable.activeStateFileMarker());
+                    ObjectUtility.RecordUndo(targetGameObject, StringTable.activeStateFileMarker());
                     targetGameObject.SetActive(nextActive);
                     mutationStarted = true;
                 }
@@ -134,7 +134,7 @@ namespace App.AssetPaths
 
             if (mutationStarted)
             {
-                ObjectUtility.Deprecated_EndObjectMutation(targetGameObject, false);
+                ObjectUtility.MarkDirty(targetGameObject, false);
             }
 
             return 2000;
@@ -160,8 +160,8 @@ namespace App.AssetPaths
                     var previousLocalRotation = new Quaternion(targetGameObject.transform.localRotation.x, targetGameObject.transform.localRotation.y, targetGameObject.transform.localRotation.z, targetGameObject.transform.localRotation.w);
                     var previousLocalScale = new Vector3(targetGameObject.transform.localScale.x, targetGameObject.transform.localScale.y, targetGameObject.transform.localScale.z);
 
-                    ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject.transform, parentGameObject.transform, StringTable.hierarchyParentFileMarker());
-                    ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject.transform, StringTable.transformFileMarker());
+                    ObjectUtility.RecordUndo(targetGameObject.transform, StringTable.hierarchyParentFileMarker());
+                    ObjectUtility.RecordUndo(targetGameObject.transform, StringTable.transformFileMarker());
 
                     targetGameObject.transform.localPosition = previousLocalPosition;
                     targetGameObject.transform.localRotation = previousLocalRotation;
@@ -268,12 +268,12 @@ namespace App.AssetPaths
                 registry.GameObjectRegistry.RemoveBindingsById(seen);
             }
 
-            ObjectUtility.Deprecated_DestroyImmediateIfSupported(sourceRoot);
+            ObjectUtility.DestroyGameObject(sourceRoot);
 
             registry.RegisterGameObjectWithMap(prefabPath, prefabAsset.transform, sceneObjectId, prefabObjectData, out _);
             // Links the scene id to the new asset path so the undo record can trace the
             // conversion.
-            ticket.FileUndoManager.Deprecated_RegisterModifiedPath(sceneObjectId, prefabPath);
+            ticket.FileUndoManager.AddCreatedAssetPath(sceneObjectId, prefabPath);
             return prefabAsset;
         }
 
@@ -440,11 +440,11 @@ namespace App.AssetPaths
                     continue;
                 }
 
-                ObjectUtility.Deprecated_BeginObjectMutation(root.transform, StringTable.hierarchyRotationFileMarker());
+                ObjectUtility.RecordUndo(root.transform, StringTable.hierarchyRotationFileMarker());
                 // The override is written even when it equals the current rotation, unlike the
                 // preset and look-at paths.
                 root.transform.rotation = Quaternion.Euler(rotationOverride.Value);
-                ObjectUtility.Deprecated_EndObjectMutation(root.transform, false);
+                ObjectUtility.MarkDirty(root.transform, false);
             }
         }
 
@@ -492,9 +492,9 @@ namespace App.AssetPaths
                 return;
             }
 
-            ObjectUtility.Deprecated_BeginObjectMutation(gameObject.transform, StringTable.hierarchyRotationFileMarker());
+            ObjectUtility.RecordUndo(gameObject.transform, StringTable.hierarchyRotationFileMarker());
             gameObject.transform.rotation = targetRotation;
-            ObjectUtility.Deprecated_EndObjectMutation(gameObject.transform, false);
+            ObjectUtility.MarkDirty(gameObject.transform, false);
         }
 
         private static bool TryParseRotationPreset(string token, out float yawDegrees)
@@ -586,9 +586,9 @@ namespace App.AssetPaths
                 return true;
             }
 
-            ObjectUtility.Deprecated_BeginObjectMutation(gameObject.transform, StringTable.hierarchyRotationFileMarker());
+            ObjectUtility.RecordUndo(gameObject.transform, StringTable.hierarchyRotationFileMarker());
             gameObject.transform.rotation = Quaternion.Euler(currentEuler.x, targetYaw, currentEuler.z);
-            ObjectUtility.Deprecated_EndObjectMutation(gameObject.transform, false);
+            ObjectUtility.MarkDirty(gameObject.transform, false);
             return true;
         }
 

@@ -33,7 +33,7 @@ namespace App.AssetPaths
 
             // The undo group is registered before any conversion, so it captures the id bindings
             // as they were beforehand.
-            ticket.FileUndoManager.Deprecated_RegisterUndoGroup(exe.TargetObjectId, registry.GameObjectRegistry);
+            ticket.FileUndoManager.RegisterTarget(exe.TargetObjectId, registry.GameObjectRegistry);
 
             if (exe.ObjectSettings.IsPrefab == BooleanSetState.True)
             {

@@ -162,7 +162,7 @@ namespace ElvoLia.Assets
                         continue;
 
                     // A missing object is logged and skipped; it does not stop the other targets.
-                    var targetObject = registry.GameObjectRegistry.FindGameObject(targetId, Direction.Neutral);
+                    var targetObject = registry.GameObjectRegistry.FindObjectById(targetId, Direction.Neutral);
                     if (targetObject == null)
                     {
                         Logger.LogDetail(

@@ -9,5 +9,9 @@ namespace ElvoLia.NimbleModifications
         internal const string FOLDERSLASH = "/";
         internal const string AnimationContollersFolder = "AnimatorControllers";
         internal const string AnimationContollerExtention = ".controller";
+
+        // The two property names under which a component assignment names its material.
+        internal const string PropertyModificationPropertyName = "sharedMaterial";
+        internal const string PropertyModificationName = "material";
     }
 }

@@ -72,12 +72,12 @@ internal class ParticleSystemAssignment : IModificationHandler
         
         // The system is paused before the settings are written and re-enabled afterwards, keeping
         // the change from mixing with a running simulation.
-        ObjectUtility.WhilePaused(t, StringTable.PSA_NO_UPD_PAUSED());
+        ObjectUtility.RecordUndo(t, StringTable.PSA_NO_UPD_PAUSED());
         ParticleSystemModification.Apply(t, f.OwnerTicket.registry);
         // Set only after Apply has run; the no-component path returns earlier and leaves it
         // unchanged.
         CanRevert = true;
-        ObjectUtility.DisableOnPaused(t, false);
+        ObjectUtility.MarkDirty(t, false);
         return ModificationResult.OBJECT_MODIFIED;
     }
 

@@ -103,5 +103,50 @@ namespace ElvoLia.Tickets
                 ?? 0;
             return Exe != null && (completed & (int)phase) == (int)phase;
         }
+
+        /// <summary>
+        /// After a run that changed scripts the action waits for the project to reload: it shows
+        /// as loading, and the ticket is stored so the action can be read back from the session.
+        /// </summary>
+        internal void RebuildActionData(Ticket ticket, AnimatorExport.IProjectSession session)
+        {
+            IsLoading = true;
+            _pendingTicketId = ticket?.ID;
+            _pendingSession = session;
+            if (ticket != null)
+            {
+                session?.AddTicket(ticket);
+            }
+        }
+
+        /// <summary>
+        /// Takes the stored copy of this action from the session when a rebuild is pending.
+        /// </summary>
+        internal void TryReloadActionFromCache()
+        {
+            if (!IsLoading || _pendingSession == null || string.IsNullOrEmpty(_pendingTicketId))
+            {
+                return;
+            }
+
+            NimbleAction cached = _pendingSession.FindTicket(_pendingTicketId)?.FindAction(actionId);
+            if (cached != null && !ReferenceEquals(cached, this))
+            {
+                HasExecuted = cached.HasExecuted;
+                _objectModificationExe = cached._objectModificationExe;
+                _scriptModificationExe = cached._scriptModificationExe;
+                _animatorControllerModificationExe = cached._animatorControllerModificationExe;
+            }
+
+            IsLoading = false;
+            _pendingSession = null;
+            _pendingTicketId = null;
+        }
+
+        [NonSerialized, JsonIgnore]
+        private string _pendingTicketId;
+
+        [NonSerialized, JsonIgnore]
+        private AnimatorExport.IProjectSession _pendingSession;
     }
 }

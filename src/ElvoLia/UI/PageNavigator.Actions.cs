@@ -11,7 +11,7 @@ namespace ElvoLia.UI
         /// </summary>
         internal static string BuildActionLabel(NimbleAction action, Ticket ticket)
         {
-            GameObject target = string.IsNullOrEmpty(action.targetGameObjectId) ? null : ticket?.registry?.TryGet(action.targetGameObjectId);
+            GameObject target = string.IsNullOrEmpty(action.targetGameObjectId) ? null : ticket?.registry?.FindGameObject(action.targetGameObjectId);
             return target != null ? target.name : action.label.targetName;
         }
     }
