@@ -58,7 +58,7 @@ namespace App.Factories
 
             // The import runs even when the download was skipped, so an existing file is imported
             // again on every call.
-            ProviderRegistry.FindProvider(StringTable.ca()).ImportAsset(AssetPathManager.ToAssetPath(downloadPath), false);
+            ProviderRegistry.FindProvider(StringTable.ca()).Matches(AssetPathManager.ToAssetPath(downloadPath), false);
 
             AssetDatabase.Refresh();
         }

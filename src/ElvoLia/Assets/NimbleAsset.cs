@@ -313,7 +313,7 @@ namespace ElvoLia.Assets
             var didAssetGetImported = ProviderRegistry
                 .FindProvider(
                     !string.IsNullOrEmpty(this.AssetType) ? this.AssetType : this.AssetRawData.AssetType
-                ).Import(tempFilePath, IsCharacter);
+                ).Matches(tempFilePath, IsCharacter);
 
             // Set even when the provider reports no import, so the same asset is not imported
             // again.
