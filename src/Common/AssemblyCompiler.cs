@@ -144,8 +144,7 @@ namespace Common
                     assemblyDefinition.Identifier,
                     trees,
                     metadataReferences,
-                    new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary))
-                .WithAllowUnsafe(assemblyDefinition.Enabled);
+                    new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary).WithAllowUnsafe(assemblyDefinition.Enabled));
 
             // Warnings and info are dropped; only errors are returned, after any read or reference
             // entries gathered earlier.
