@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using App.Factories;
+using ElvoLia.Interactors.Commands;
+using ElvoLia.Parsing;
+using ElvoLia.Tickets;
+using Newtonsoft.Json;
+using TicketProcessing;
+using UnityEditor;
+using Xunit;
+
+namespace ElvoLia.Tests
+{
+    [Collection("Unity editor")]
+    public class PipelineRulesTests
+    {
+        private static readonly string Project = Path.Combine(Path.GetTempPath(), "elvolia-pipeline-" + Guid.NewGuid().ToString("N"));
+
+        static PipelineRulesTests()
+        {
+            string plugin = Path.Combine(Project, "Plugin");
+            Directory.CreateDirectory(plugin);
+            EditorApplication.StartEditor(Project, plugin, "com.example.plugin");
+        }
+
+        private static Ticket NewTicket()
+        {
+            return new Ticket("session", "prompt", new ObjectContextGroup(), new ObjectContextGroup(), new FileContextGroup(),
+                string.Empty, new List<string>(), new ChatHistory(), new NimbleRegistry());
+        }
+
+        [Fact]
+        public void ScenePatchFlattensDepthFirstWithParentsAndActions()
+        {
+            var patch = JsonConvert.DeserializeObject<ScenePatchData>(@"{
+                ""Changes"": [
+                    { ""Action"": ""create"", ""TargetId"": "" House "", ""Name"": ""House"", ""Children"": [
+                        { ""Action"": ""Update"", ""TargetId"": ""Door"" },
+                        { ""Action"": ""remove"", ""TargetId"": ""Window"", ""ParentId"": ""Wall"" } ] },
+                    { ""Action"": ""create"", ""TargetId"": ""  "", ""Children"": [
+                        { ""Action"": ""fly"", ""TargetId"": ""Roof"" } ] }
+                ] }");
+
+            List<ObjectModificationExe> exes = ScenePatchParser.ParseObjectModificationExes(NewTicket(), patch);
+
+            Assert.Equal(new[] { "House", "Door", "Window", "Roof" }, exes.Select(e => e.TargetObjectId));
+            Assert.Equal(new[] { OperationType.CREATE, OperationType.MODIFY, OperationType.DELETE, OperationType.MODIFY },
+                exes.Select(e => e.OperationType));
+            // A child gets its parent's target id unless it names its own parent; the child of a
+            // change skipped for its blank target gets none.
+            Assert.Equal(new[] { string.Empty, "House", "Wall", string.Empty }, exes.Select(e => e.ObjectSettings.ParentID ?? string.Empty));
+            Assert.Empty(ScenePatchParser.ParseObjectModificationExes(NewTicket(), null));
+        }
+
+        [Fact]
+        public void ExecutorPhasesRunOnceEachInBitOrder()
+        {
+            var exe = new ScriptModificationExe(OperationType.CREATE, new ScriptModification(new NewScriptData("A.cs", "class A {}", "Assets")));
+
+            Assert.True(exe.CanHandleCommand(Capabilities.Text));
+            Assert.False(exe.CanHandleCommand(Capabilities.Image));
+            // A combined flag or none is never a phase.
+            Assert.False(exe.CanHandleCommand(Capabilities.Text | Capabilities.Image));
+            Assert.False(exe.CanHandleCommand(Capabilities.None));
+
+            exe.HandleCommand(Capabilities.Text);
+            Assert.False(exe.CanHandleCommand(Capabilities.Text));
+            Assert.True(exe.CanHandleCommand(Capabilities.Image));
+            Assert.False(exe.CanHandleCommand(Capabilities.Audio));
+
+            exe.Reset();
+            Assert.True(exe.CanHandleCommand(Capabilities.Text));
+        }
+
+        [Fact]
+        public void PushedCommandTypeSelectsItsCommandOrAnError()
+        {
+            Assert.IsType<PingCommand>(PushedCommandFactory.CreateFromType(" ping ", "{\"command\":\"ping\"}"));
+            Assert.IsType<SearchFiles>(PushedCommandFactory.CreateFromType("files.search_source", "{}"));
+
+            var unknown = PushedCommandFactory.CreateFromType("Ping", "{}");
+            Assert.IsType<InvalidPushedCommand>(unknown);
+            Assert.Equal("[ERROR] Invalid command: unsupported command 'Ping'.", unknown.GetName());
+            Assert.Equal("[ERROR] Invalid command: missing required command type.", PushedCommandFactory.CreateFromType("  ", "{}").GetName());
+        }
+
+        [Fact]
+        public void ProcessingModeIsCreateOnlyForAConfidentCreateIntent()
+        {
+            string create = Localization.StringTable.CreateIntentName();
+            var sure = new PromptCategorizationData { Intent = " " + create.ToLowerInvariant() + " ", Confidence = 15 };
+            var unsure = new PromptCategorizationData { Intent = create, Confidence = 14 };
+
+            Assert.Equal(TicketprocessingMode.CREATE, ResponseTextExtractor.ResolveProcessingMode(sure, TicketprocessingMode.CREATE));
+            Assert.Equal(TicketprocessingMode.CHAT, ResponseTextExtractor.ResolveProcessingMode(unsure, TicketprocessingMode.CREATE));
+            Assert.Equal(TicketprocessingMode.CHAT, ResponseTextExtractor.ResolveProcessingMode(sure, TicketprocessingMode.CHAT));
+            Assert.Equal(TicketprocessingMode.CHAT, ResponseTextExtractor.ResolveProcessingMode(null, TicketprocessingMode.CREATE));
+        }
+    }
+}
