@@ -27,4 +27,33 @@ namespace UnityEditor
 
         public static UnityEngine.Object GlobalObjectIdentifierToObjectSlow(GlobalObjectId id) => null;
     }
+
+    /// <summary>
+    /// The stand-in renders no previews.
+    /// </summary>
+    public static class AssetPreview
+    {
+        public static UnityEngine.Texture2D GetAssetPreview(UnityEngine.Object asset) => null;
+    }
+
+    /// <summary>
+    /// The stand-in has no scene view camera: the ray starts at the GUI point and runs along z.
+    /// </summary>
+    public static class HandleUtility
+    {
+        public static UnityEngine.Ray GUIPointToWorldRay(UnityEngine.Vector2 position)
+        {
+            return new UnityEngine.Ray(new UnityEngine.Vector3(position.x, position.y, 0f), UnityEngine.Vector3.forward);
+        }
+    }
+}
+
+namespace UnityEditor.Compilation
+{
+    public enum AssembliesType
+    {
+        Editor = 0,
+        Player = 1,
+        PlayerWithoutTestAssemblies = 2
+    }
 }
