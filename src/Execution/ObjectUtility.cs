@@ -194,14 +194,28 @@ namespace Execution
             Undo.DestroyObjectImmediate(gameObject);
         }
 
-        internal static void DestroySafely(Component component)
+        /// <summary>
+        /// Destroys any object, a component as well as a game object, as an undoable step.
+        /// </summary>
+        internal static void DestroySafely(Object target)
         {
-            if (component == null)
+            if (target == null)
             {
                 return;
             }
 
-            Undo.DestroyObjectImmediate(component);
+            Undo.DestroyObjectImmediate(target);
+        }
+
+        /// <summary>
+        /// Drops the undo history of an object that only lives for the current step.
+        /// </summary>
+        internal static void Sanitize(Object target)
+        {
+            if (target != null)
+            {
+                Undo.ClearUndo(target);
+            }
         }
 
         internal static void NameAsset(Object asset, string name)
