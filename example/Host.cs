@@ -47,7 +47,7 @@ namespace Example
             StepUntilIdle();
             if (!EditorApplication.ExecuteMenuItem("Window/ElvoLia"))
             {
-                Console.WriteLine("No menu item Window/ElvoLia: the window is not in the plug-in's build yet.");
+                Console.WriteLine("No menu item Window/ElvoLia.");
                 return;
             }
             Window = Resources.FindObjectsOfTypeAll<EditorWindow>().FirstOrDefault(w => w.GetType().Name == "ElvoLiaEditor");

@@ -13,8 +13,14 @@ namespace ElvoLia.Tests
     /// J27: an animation setup's output, parsed by AnimationOutputParser and applied to an
     /// animator controller by the Animations modifications.
     /// </summary>
+    [Collection("Unity editor")]
     public class AnimatorTests
     {
+        static AnimatorTests()
+        {
+            TestEditor.Start("animator");
+        }
+
         // Two parameters, three states and three transitions on the base layer.
         private const string Setup = """
             {

@@ -16,13 +16,11 @@ namespace ElvoLia.Tests
     [Collection("Unity editor")]
     public class PipelineRulesTests
     {
-        private static readonly string Project = Path.Combine(Path.GetTempPath(), "elvolia-pipeline-" + Guid.NewGuid().ToString("N"));
+        private static readonly string Project;
 
         static PipelineRulesTests()
         {
-            string plugin = Path.Combine(Project, "Plugin");
-            Directory.CreateDirectory(plugin);
-            EditorApplication.StartEditor(Project, plugin, "com.example.plugin");
+            Project = TestEditor.Start("pipeline");
         }
 
         private static Ticket NewTicket()

@@ -11,8 +11,14 @@ using ExecutionContext = Execution.ExecutionContext;
 
 namespace ElvoLia.Tests
 {
+    [Collection("Unity editor")]
     public class TerrainTests
     {
+        static TerrainTests()
+        {
+            TestEditor.Start("terrain");
+        }
+
         // One height map from a Perlin template and one texture layer over every height and slope,
         // as the terrain generator's output carries them.
         private const string AssignmentJson = @"{
@@ -21,7 +27,7 @@ namespace ElvoLia.Tests
       ""Seed_TA"": 7, ""NoiseType_TA"": 3, ""FractalType_TA"": 1, ""Frequency_TA"": 0.02, ""Octaves_TA"": 4,
       ""Lacunarity_TA"": 2, ""Gain_TA"": 0.5, ""AmplitudeMeters_TA"": 20 } },
     ""HeightScale_HT"": 1, ""HeightMapScale_HT"": 1, ""NoiseScaleMultiplier_HT"": 1 } ],
-  ""Textures_TA"": [ { ""Layer_TA"": { ""Name"": ""Grass"", ""MinHeight"": 0, ""MaxHeight"": 1, ""MinSlope"": 0, ""MaxSlope"": 1 } } ]
+  ""Textures_TA"": [ { ""Layer_TA"": { ""Name"": ""Grass"", ""MinHeight"": 0, ""MaxHeight"": 1, ""MinSlope"": 0, ""MaxSlope"": 1 }, ""Path_TA"": ""Assets/Grass.png"" } ]
 }";
 
         [Fact]

@@ -18,13 +18,11 @@ namespace ElvoLia.Tests
     [Collection("Unity editor")]
     public class TicketStoreTests
     {
-        private static readonly string Project = Path.Combine(Path.GetTempPath(), "elvolia-store-" + Guid.NewGuid().ToString("N"));
+        private static readonly string Project;
 
         static TicketStoreTests()
         {
-            string plugin = Path.Combine(Project, "Plugin");
-            Directory.CreateDirectory(plugin);
-            EditorApplication.StartEditor(Project, plugin, "com.example.plugin");
+            Project = TestEditor.Start("store");
         }
 
         private static Ticket NewTicket(string name)

@@ -59,7 +59,16 @@ namespace UnityEditor
                 MethodInfo method = type.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
                 if (method != null)
                 {
-                    method.Invoke(this, null);
+                    // As in the editor, an exception thrown by a window message is logged and the
+                    // window stays open.
+                    try
+                    {
+                        method.Invoke(this, null);
+                    }
+                    catch (TargetInvocationException exception)
+                    {
+                        Debug.LogException(exception.InnerException);
+                    }
                     return;
                 }
             }
