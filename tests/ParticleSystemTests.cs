@@ -1,5 +1,6 @@
 using AnimatorExport;
 using ElvoLia.ParticleSystems;
+using Execution;
 using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
@@ -117,6 +118,38 @@ namespace ElvoLia.Tests
             Assert.Same(plane1, ps.collision.GetPlane(0));
             Assert.Equal(1, ps.trigger.colliderCount);
             Assert.Same(collider0, ps.trigger.GetCollider(0));
+        }
+
+        [Fact]
+        public void AppliedInAnUndoGroupWhilePausedAndRevertedWithIt()
+        {
+            var ps = NewSystem();
+            ps.Play();
+            var modification = Parse(string.Join("\n",
+                "[Enabled] Noise",
+                "- Strength: 0.6;",
+                "Main",
+                "- Duration: 3;",
+                "Renderer",
+                "- Render Mode: Mesh;"));
+
+            // As ParticleSystemAssignment.Preview does it, inside the group an action reverts.
+            int group = ObjectUtility.BeginUndoGroup("particles", ps.gameObject);
+            ObjectUtility.WhilePaused(ps, "particles");
+            Assert.True(modification.Apply(ps, null));
+            ObjectUtility.DisableOnPaused(ps, false);
+            ObjectUtility.EndUndoGroup(group);
+
+            Assert.True(ps.isPlaying);
+            Assert.Equal(3f, ps.main.duration);
+            Assert.True(ps.noise.enabled);
+            Assert.Equal(ParticleSystemRenderMode.Mesh, ps.GetComponent<ParticleSystemRenderer>().renderMode);
+
+            ObjectUtility.RevokeUndo(group);
+
+            Assert.Equal(5f, ps.main.duration);
+            Assert.False(ps.noise.enabled);
+            Assert.Equal(ParticleSystemRenderMode.Billboard, ps.GetComponent<ParticleSystemRenderer>().renderMode);
         }
     }
 }

@@ -129,5 +129,32 @@ namespace Execution
         {
             return Undo.AddComponent<T>(gameObject);
         }
+
+        /// <summary>
+        /// Records the particle system and its renderer for undo under the given name and pauses
+        /// it, so the settings written next land on a system that is not simulating.
+        /// </summary>
+        internal static void WhilePaused(ParticleSystem particleSystem, string name)
+        {
+            Undo.RecordObject(particleSystem, name);
+            ParticleSystemRenderer renderer = particleSystem.GetComponent<ParticleSystemRenderer>();
+            if (renderer != null)
+            {
+                Undo.RecordObject(renderer, name);
+            }
+
+            particleSystem.Pause();
+        }
+
+        /// <summary>
+        /// Ends the pause WhilePaused began: with paused false a paused system plays again.
+        /// </summary>
+        internal static void DisableOnPaused(ParticleSystem particleSystem, bool paused)
+        {
+            if (!paused && particleSystem.isPaused)
+            {
+                particleSystem.Play();
+            }
+        }
     }
 }

@@ -143,7 +143,7 @@ namespace ElvoLia.ParticleSystems
                     // The suffix is added before the null check. Because of that, the check below
                     // can only catch a null result if string concatenation returns null, which it
                     // does not.
-                    string refPath = registry.GameObjectRegistry.GetRefPath(goInstance.gameObject) + ".ParticleSystem";
+                    string refPath = registry.GameObjectRegistry.GetIdForObject(goInstance.gameObject) + ".ParticleSystem";
 
                     if(refPath == null)
                     {
