@@ -1,4 +1,6 @@
 // A plain stand-in for the Unity host: the ParticleSystem component, its module data and its play state.
+// Component state sits in private fields named like their properties, so listing a component's
+// fields by reflection shows no more than its properties (the host keeps this state natively).
 using System;
 using System.Collections.Generic;
 
@@ -6,97 +8,130 @@ namespace UnityEngine
 {
     /// <summary>
     /// Each module property returns a fresh view struct on this system's data, so a value set
-    /// through any copy of a module is seen by the system. All data, the play state too, is one
-    /// table in the component's only field, which every change replaces (copy on write), so a copy
-    /// of the component's fields, as Undo keeps, restores it. Playing is kept as data: nothing is
+    /// through any copy of a module is seen by the system. A module's values are one table in the
+    /// field named like the module, which every change replaces (copy on write), so a copy of the
+    /// component's fields, as Undo keeps, restores them. Playing is kept as data: nothing is
     /// simulated. Adding one adds its renderer.
     /// </summary>
     [RequireComponent(typeof(ParticleSystemRenderer))]
     public sealed partial class ParticleSystem : Component
     {
-        private Dictionary<string, object> _values = new Dictionary<string, object>();
+        private static readonly Dictionary<string, object> Empty = new Dictionary<string, object>();
 
-        public MainModule main => new MainModule(State(nameof(main)));
+        private Dictionary<string, object> Main = Empty;
+        public MainModule main => new MainModule(new ModuleState(this, 0));
 
-        public EmissionModule emission => new EmissionModule(State(nameof(emission)));
+        private Dictionary<string, object> Emission = Empty;
+        public EmissionModule emission => new EmissionModule(new ModuleState(this, 1));
 
-        public ShapeModule shape => new ShapeModule(State(nameof(shape)));
+        private Dictionary<string, object> Shape = Empty;
+        public ShapeModule shape => new ShapeModule(new ModuleState(this, 2));
 
-        public VelocityOverLifetimeModule velocityOverLifetime => new VelocityOverLifetimeModule(State(nameof(velocityOverLifetime)));
+        private Dictionary<string, object> VelocityOverLifetime = Empty;
+        public VelocityOverLifetimeModule velocityOverLifetime => new VelocityOverLifetimeModule(new ModuleState(this, 3));
 
-        public LimitVelocityOverLifetimeModule limitVelocityOverLifetime => new LimitVelocityOverLifetimeModule(State(nameof(limitVelocityOverLifetime)));
+        private Dictionary<string, object> LimitVelocityOverLifetime = Empty;
+        public LimitVelocityOverLifetimeModule limitVelocityOverLifetime => new LimitVelocityOverLifetimeModule(new ModuleState(this, 4));
 
-        public InheritVelocityModule inheritVelocity => new InheritVelocityModule(State(nameof(inheritVelocity)));
+        private Dictionary<string, object> InheritVelocity = Empty;
+        public InheritVelocityModule inheritVelocity => new InheritVelocityModule(new ModuleState(this, 5));
 
-        public LifetimeByEmitterSpeedModule lifetimeByEmitterSpeed => new LifetimeByEmitterSpeedModule(State(nameof(lifetimeByEmitterSpeed)));
+        private Dictionary<string, object> LifetimeByEmitterSpeed = Empty;
+        public LifetimeByEmitterSpeedModule lifetimeByEmitterSpeed => new LifetimeByEmitterSpeedModule(new ModuleState(this, 6));
 
-        public ForceOverLifetimeModule forceOverLifetime => new ForceOverLifetimeModule(State(nameof(forceOverLifetime)));
+        private Dictionary<string, object> ForceOverLifetime = Empty;
+        public ForceOverLifetimeModule forceOverLifetime => new ForceOverLifetimeModule(new ModuleState(this, 7));
 
-        public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule(State(nameof(colorOverLifetime)));
+        private Dictionary<string, object> ColorOverLifetime = Empty;
+        public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule(new ModuleState(this, 8));
 
-        public ColorBySpeedModule colorBySpeed => new ColorBySpeedModule(State(nameof(colorBySpeed)));
+        private Dictionary<string, object> ColorBySpeed = Empty;
+        public ColorBySpeedModule colorBySpeed => new ColorBySpeedModule(new ModuleState(this, 9));
 
-        public SizeOverLifetimeModule sizeOverLifetime => new SizeOverLifetimeModule(State(nameof(sizeOverLifetime)));
+        private Dictionary<string, object> SizeOverLifetime = Empty;
+        public SizeOverLifetimeModule sizeOverLifetime => new SizeOverLifetimeModule(new ModuleState(this, 10));
 
-        public SizeBySpeedModule sizeBySpeed => new SizeBySpeedModule(State(nameof(sizeBySpeed)));
+        private Dictionary<string, object> SizeBySpeed = Empty;
+        public SizeBySpeedModule sizeBySpeed => new SizeBySpeedModule(new ModuleState(this, 11));
 
-        public RotationOverLifetimeModule rotationOverLifetime => new RotationOverLifetimeModule(State(nameof(rotationOverLifetime)));
+        private Dictionary<string, object> RotationOverLifetime = Empty;
+        public RotationOverLifetimeModule rotationOverLifetime => new RotationOverLifetimeModule(new ModuleState(this, 12));
 
-        public RotationBySpeedModule rotationBySpeed => new RotationBySpeedModule(State(nameof(rotationBySpeed)));
+        private Dictionary<string, object> RotationBySpeed = Empty;
+        public RotationBySpeedModule rotationBySpeed => new RotationBySpeedModule(new ModuleState(this, 13));
 
-        public ExternalForcesModule externalForces => new ExternalForcesModule(State(nameof(externalForces)));
+        private Dictionary<string, object> ExternalForces = Empty;
+        public ExternalForcesModule externalForces => new ExternalForcesModule(new ModuleState(this, 14));
 
-        public NoiseModule noise => new NoiseModule(State(nameof(noise)));
+        private Dictionary<string, object> Noise = Empty;
+        public NoiseModule noise => new NoiseModule(new ModuleState(this, 15));
 
-        public CollisionModule collision => new CollisionModule(State(nameof(collision)));
+        private Dictionary<string, object> Collision = Empty;
+        public CollisionModule collision => new CollisionModule(new ModuleState(this, 16));
 
-        public TriggerModule trigger => new TriggerModule(State(nameof(trigger)));
+        private Dictionary<string, object> Trigger = Empty;
+        public TriggerModule trigger => new TriggerModule(new ModuleState(this, 17));
 
-        public SubEmittersModule subEmitters => new SubEmittersModule(State(nameof(subEmitters)));
+        private Dictionary<string, object> SubEmitters = Empty;
+        public SubEmittersModule subEmitters => new SubEmittersModule(new ModuleState(this, 18));
 
-        public TextureSheetAnimationModule textureSheetAnimation => new TextureSheetAnimationModule(State(nameof(textureSheetAnimation)));
+        private Dictionary<string, object> TextureSheetAnimation = Empty;
+        public TextureSheetAnimationModule textureSheetAnimation => new TextureSheetAnimationModule(new ModuleState(this, 19));
 
-        public LightsModule lights => new LightsModule(State(nameof(lights)));
+        private Dictionary<string, object> Lights = Empty;
+        public LightsModule lights => new LightsModule(new ModuleState(this, 20));
 
-        public TrailModule trails => new TrailModule(State(nameof(trails)));
+        private Dictionary<string, object> Trails = Empty;
+        public TrailModule trails => new TrailModule(new ModuleState(this, 21));
 
-        public CustomDataModule customData => new CustomDataModule(State(nameof(customData)));
+        private Dictionary<string, object> CustomData = Empty;
+        public CustomDataModule customData => new CustomDataModule(new ModuleState(this, 22));
 
-        public bool useAutoRandomSeed { get => System.Get(nameof(useAutoRandomSeed), true); set => System.Set(nameof(useAutoRandomSeed), value); }
+        private bool UseAutoRandomSeed = true;
+        public bool useAutoRandomSeed { get => UseAutoRandomSeed; set => UseAutoRandomSeed = value; }
 
-        public uint randomSeed { get => System.Get(nameof(randomSeed), 0u); set => System.Set(nameof(randomSeed), value); }
+        private uint RandomSeed;
+        public uint randomSeed { get => RandomSeed; set => RandomSeed = value; }
 
-        public float time { get => System.Get(nameof(time), 0f); set => System.Set(nameof(time), value); }
+        private float Time;
+        public float time { get => Time; set => Time = value; }
 
-        public bool isPlaying => System.Get(nameof(isPlaying), false);
+        private bool IsPlaying;
+        public bool isPlaying => IsPlaying;
 
-        public bool isPaused => System.Get(nameof(isPaused), false);
+        private bool IsPaused;
+        public bool isPaused => IsPaused;
 
-        public bool isStopped => !isPlaying && !isPaused;
+        public bool isStopped => !IsPlaying && !IsPaused;
 
-        private ModuleState System => new ModuleState(this, "");
-
-        public void Play() => SetPlayState(true, false);
+        public void Play()
+        {
+            IsPlaying = true;
+            IsPaused = false;
+        }
 
         public void Pause()
         {
-            if (isPlaying)
+            if (IsPlaying)
             {
-                SetPlayState(false, true);
+                IsPlaying = false;
+                IsPaused = true;
             }
         }
 
         public void Stop()
         {
-            SetPlayState(false, false);
-            time = 0f;
+            IsPlaying = false;
+            IsPaused = false;
+            Time = 0f;
         }
 
         /// <summary>Advances the time and leaves the system paused.</summary>
         public void Simulate(float t)
         {
-            time += t;
-            SetPlayState(false, true);
+            Time += t;
+            IsPlaying = false;
+            IsPaused = true;
         }
 
         /// <summary>Removes the live particles; the stand-in keeps none, so nothing changes.</summary>
@@ -104,13 +139,36 @@ namespace UnityEngine
         {
         }
 
-        private void SetPlayState(bool playing, bool paused)
+        private ref Dictionary<string, object> Table(int module)
         {
-            System.Set(nameof(isPlaying), playing);
-            System.Set(nameof(isPaused), paused);
+            switch (module)
+            {
+                case 0: return ref Main;
+                case 1: return ref Emission;
+                case 2: return ref Shape;
+                case 3: return ref VelocityOverLifetime;
+                case 4: return ref LimitVelocityOverLifetime;
+                case 5: return ref InheritVelocity;
+                case 6: return ref LifetimeByEmitterSpeed;
+                case 7: return ref ForceOverLifetime;
+                case 8: return ref ColorOverLifetime;
+                case 9: return ref ColorBySpeed;
+                case 10: return ref SizeOverLifetime;
+                case 11: return ref SizeBySpeed;
+                case 12: return ref RotationOverLifetime;
+                case 13: return ref RotationBySpeed;
+                case 14: return ref ExternalForces;
+                case 15: return ref Noise;
+                case 16: return ref Collision;
+                case 17: return ref Trigger;
+                case 18: return ref SubEmitters;
+                case 19: return ref TextureSheetAnimation;
+                case 20: return ref Lights;
+                case 21: return ref Trails;
+                case 22: return ref CustomData;
+                default: throw new ArgumentOutOfRangeException(nameof(module));
+            }
         }
-
-        private ModuleState State(string module) => new ModuleState(this, module + ".");
 
         private static MinMaxCurve WithScalar(MinMaxCurve curve, float scalar)
         {
@@ -144,26 +202,25 @@ namespace UnityEngine
             list.AddRange(source ?? new T[0]);
         }
 
-        /// <summary>One module's values in its system's table, by property name; a value never
-        /// set reads as the module's default. Lists are read as stored and edited on a copy.</summary>
+        /// <summary>One module's table, by property name; a value never set reads as the module's
+        /// default. Lists are read as stored and edited on a copy.</summary>
         internal readonly struct ModuleState
         {
             private readonly ParticleSystem _system;
-            private readonly string _prefix;
+            private readonly int _module;
 
-            internal ModuleState(ParticleSystem system, string prefix)
+            internal ModuleState(ParticleSystem system, int module)
             {
                 _system = system;
-                _prefix = prefix;
+                _module = module;
             }
 
-            internal T Get<T>(string name, T defaultValue) => _system._values.TryGetValue(_prefix + name, out object v) ? (T)v : defaultValue;
+            internal T Get<T>(string name, T defaultValue) => _system.Table(_module).TryGetValue(name, out object v) ? (T)v : defaultValue;
 
             internal void Set<T>(string name, T value)
             {
-                var values = new Dictionary<string, object>(_system._values);
-                values[_prefix + name] = value;
-                _system._values = values;
+                ref Dictionary<string, object> table = ref _system.Table(_module);
+                table = new Dictionary<string, object>(table) { [name] = value };
             }
 
             internal List<T> List<T>(string name) => Get(name, new List<T>());
