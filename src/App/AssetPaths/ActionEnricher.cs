@@ -39,7 +39,7 @@ namespace App.AssetPaths
                     // The mapped modification is wrapped in a new instance, so the same mapping
                     // entry can be attached to several actions.
                     var psMod = new ParticleSystemModification(mod);
-                    action._objectModificationExe.Setup(new ParticleSystemAssignment(false, psMod));
+                    action._objectModificationExe.AddAssignment(new ParticleSystemAssignment(false, psMod));
                 }
             }
 
