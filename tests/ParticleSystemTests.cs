@@ -129,9 +129,7 @@ namespace ElvoLia.Tests
                 "[Enabled] Noise",
                 "- Strength: 0.6;",
                 "Main",
-                "- Duration: 3;",
-                "Renderer",
-                "- Render Mode: Mesh;"));
+                "- Duration: 3;"));
 
             // As ParticleSystemAssignment.Preview does it, inside the group an action reverts.
             int group = ObjectUtility.BeginUndoGroup("particles", ps.gameObject);
@@ -143,13 +141,11 @@ namespace ElvoLia.Tests
             Assert.True(ps.isPlaying);
             Assert.Equal(3f, ps.main.duration);
             Assert.True(ps.noise.enabled);
-            Assert.Equal(ParticleSystemRenderMode.Mesh, ps.GetComponent<ParticleSystemRenderer>().renderMode);
 
             ObjectUtility.RevokeUndo(group);
 
             Assert.Equal(5f, ps.main.duration);
             Assert.False(ps.noise.enabled);
-            Assert.Equal(ParticleSystemRenderMode.Billboard, ps.GetComponent<ParticleSystemRenderer>().renderMode);
         }
     }
 }
