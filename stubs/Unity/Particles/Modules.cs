@@ -623,11 +623,19 @@ namespace UnityEngine
 
             public void SetMode(ParticleSystemCustomData stream, ParticleSystemCustomDataMode mode) => s.Set("mode" + stream, mode);
 
+            public ParticleSystemCustomDataMode GetMode(ParticleSystemCustomData stream) => s.Get("mode" + stream, ParticleSystemCustomDataMode.Disabled);
+
             public void SetVectorComponentCount(ParticleSystemCustomData stream, int count) => s.Set("count" + stream, count);
+
+            public int GetVectorComponentCount(ParticleSystemCustomData stream) => s.Get("count" + stream, 4);
 
             public void SetVector(ParticleSystemCustomData stream, int component, MinMaxCurve curve) => s.Set("vector" + stream + component, curve);
 
+            public MinMaxCurve GetVector(ParticleSystemCustomData stream, int component) => s.Get("vector" + stream + component, new MinMaxCurve(0f));
+
             public void SetColor(ParticleSystemCustomData stream, MinMaxGradient gradient) => s.Set("color" + stream, gradient);
+
+            public MinMaxGradient GetColor(ParticleSystemCustomData stream) => s.Get("color" + stream, new MinMaxGradient(new Color(1f, 1f, 1f, 1f)));
         }
     }
 }

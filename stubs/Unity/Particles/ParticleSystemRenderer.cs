@@ -10,6 +10,18 @@ namespace UnityEngine
     {
         private Mesh[] Meshes = new Mesh[0];
 
+        /// <summary>The first of the meshes.</summary>
+        public Mesh mesh
+        {
+            get => Meshes.Length > 0 ? Meshes[0] : null;
+            set
+            {
+                Mesh[] meshes = Meshes.Length > 0 ? (Mesh[])Meshes.Clone() : new Mesh[1];
+                meshes[0] = value;
+                Meshes = meshes;
+            }
+        }
+
         private ParticleSystemRenderMode RenderMode = ParticleSystemRenderMode.Billboard;
         public ParticleSystemRenderMode renderMode { get => RenderMode; set => RenderMode = value; }
 
