@@ -138,12 +138,13 @@ namespace Execution
         }
 
         /// <summary>
-        /// Records both objects, as a reparenting changes the child and its new parent.
+        /// Puts the child under the new parent as an undoable step (as Undo.SetTransformParent
+        /// does): the child's place is recorded, then it is reparented keeping its world pose.
         /// </summary>
-        internal static void Deprecated_BeginObjectMutation(Object target, Object other, string name)
+        internal static void Deprecated_BeginObjectMutation(Transform target, Transform parent, string name)
         {
             Undo.RecordObject(target, name);
-            Undo.RecordObject(other, name);
+            target.SetParent(parent, true);
         }
 
         internal static void Deprecated_EndObjectMutation(Object target, bool isPrefabOverride)

@@ -12,8 +12,9 @@ namespace App.AssetPaths
     /// <summary>
     /// Runs a ticket's actions against the project. Every executor goes through the same phases
     /// in bit order of Capabilities, each phase over all actions before the next begins, so that
-    /// all objects exist before any is parented or changed. A phase an executor has already done
-    /// is skipped, so a run that stopped half way goes on where it stopped.
+    /// all objects exist before any is parented or changed; then each takes its last step, where
+    /// deletes happen. A phase an executor has already done is skipped, so a run that stopped half
+    /// way goes on where it stopped.
     /// </summary>
     internal static class ActionRunner
     {
@@ -128,6 +129,26 @@ namespace App.AssetPaths
                         failed.Add(action);
                         Logger.LogError("Action " + action.actionId + " failed in phase " + phase + ": " + ex.Message);
                     }
+                }
+            }
+
+            // After the phases each executor takes its last step: a delete destroys its object
+            // (every kind clears its run state).
+            foreach (NimbleAction action in actions)
+            {
+                if (failed.Contains(action))
+                {
+                    continue;
+                }
+
+                try
+                {
+                    action.Exe.TryCreateEntry(tracker, true);
+                }
+                catch (Exception ex)
+                {
+                    failed.Add(action);
+                    Logger.LogError("Action " + action.actionId + " failed in its last step: " + ex.Message);
                 }
             }
 

@@ -160,7 +160,7 @@ namespace App.AssetPaths
                     var previousLocalRotation = new Quaternion(targetGameObject.transform.localRotation.x, targetGameObject.transform.localRotation.y, targetGameObject.transform.localRotation.z, targetGameObject.transform.localRotation.w);
                     var previousLocalScale = new Vector3(targetGameObject.transform.localScale.x, targetGameObject.transform.localScale.y, targetGameObject.transform.localScale.z);
 
-                    ObjectUtility.RecordUndo(targetGameObject.transform, StringTable.hierarchyParentFileMarker());
+                    ObjectUtility.Deprecated_BeginObjectMutation(targetGameObject.transform, parentGameObject.transform, StringTable.hierarchyParentFileMarker());
                     ObjectUtility.RecordUndo(targetGameObject.transform, StringTable.transformFileMarker());
 
                     targetGameObject.transform.localPosition = previousLocalPosition;

@@ -5,9 +5,9 @@ using System.IO;
 namespace ElvoLia.Tickets
 {
     /// <summary>
-    /// An index of a ticket's script modifications by script name (without extension, any case),
-    /// rebuilt whenever the list it was built from is another list or has another length. The
-    /// first modification of a name wins.
+    /// An index of a ticket's script modifications by script name (without extension, any case)
+    /// and by modification id, rebuilt whenever the list it was built from is another list or has
+    /// another length. The first modification of a name wins.
     /// </summary>
     internal sealed class ScriptModificationLookup
     {
@@ -20,7 +20,7 @@ namespace ElvoLia.Tickets
         }
 
         /// <summary>
-        /// The modification of the script, or null.
+        /// The modification of the script (by name or id), or null.
         /// </summary>
         internal ScriptModification Ensure(List<ScriptModification> modifications, string scriptName)
         {
@@ -32,6 +32,11 @@ namespace ElvoLia.Tickets
                     if (modification != null && !string.IsNullOrEmpty(modification.ScriptName))
                     {
                         _byName.TryAdd(Key(modification.ScriptName), modification);
+                    }
+
+                    if (modification != null && !string.IsNullOrEmpty(modification.ScriptModificationId))
+                    {
+                        _byName.TryAdd(modification.ScriptModificationId, modification);
                     }
                 }
 
