@@ -1,5 +1,9 @@
+using System.Collections.Generic;
 using AnimatorExport;
+using ElvoLia.Interactors.Commands;
+using ElvoLia.NimbleModifications;
 using ElvoLia.ParticleSystems;
+using ElvoLia.Tickets;
 using Execution;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -7,8 +11,14 @@ using Xunit;
 
 namespace ElvoLia.Tests
 {
+    [Collection("Unity editor")]
     public class ParticleSystemTests
     {
+        static ParticleSystemTests()
+        {
+            TestEditor.Start("particles");
+        }
+
         private static ParticleSystem NewSystem()
         {
             return new GameObject("fx").AddComponent<ParticleSystem>();
@@ -121,24 +131,25 @@ namespace ElvoLia.Tests
         }
 
         [Fact]
-        public void AppliedInAnUndoGroupWhilePausedAndRevertedWithIt()
+        public void AssignmentPreviewAppliesInTheActionsUndoGroupAndRevertsWithIt()
         {
             var ps = NewSystem();
-            ps.Play();
-            var modification = Parse(string.Join("\n",
+            IModificationHandler assignment = new ParticleSystemAssignment { ParticleSystemModification = Parse(string.Join("\n",
                 "[Enabled] Noise",
                 "- Strength: 0.6;",
                 "Main",
-                "- Duration: 3;"));
+                "- Duration: 3;")) };
+            var ticket = new Ticket("session", "prompt", new ObjectContextGroup(), new ObjectContextGroup(), new FileContextGroup(),
+                string.Empty, new List<string>(), new ChatHistory(), new NimbleRegistry());
+            var context = new ExecutionContext(ps.gameObject, "fx", "fx", null, ticket);
 
-            // As ParticleSystemAssignment.Preview does it, inside the group an action reverts.
+            // As an action runs it: inside the undo group that its revert takes back.
             int group = ObjectUtility.BeginUndoGroup("particles", ps.gameObject);
-            ObjectUtility.WhilePaused(ps, "particles");
-            Assert.True(modification.Apply(ps, null));
-            ObjectUtility.DisableOnPaused(ps, false);
+            Assert.True(assignment.CanApply(context));
+            Assert.Equal(ModificationResult.OBJECT_MODIFIED, assignment.Preview(context));
             ObjectUtility.EndUndoGroup(group);
 
-            Assert.True(ps.isPlaying);
+            Assert.True(assignment.CanRevert(context));
             Assert.Equal(3f, ps.main.duration);
             Assert.True(ps.noise.enabled);
 
@@ -146,6 +157,7 @@ namespace ElvoLia.Tests
 
             Assert.Equal(5f, ps.main.duration);
             Assert.False(ps.noise.enabled);
+            Object.DestroyImmediate(ps.gameObject);
         }
     }
 }
