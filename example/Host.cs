@@ -81,6 +81,11 @@ namespace Example
                 return;
             }
             TextField field = Window.rootVisualElement.Q<TextField>(StringTable.ne());
+            if (field == null)
+            {
+                Console.WriteLine("No text field named " + StringTable.ne() + ".");
+                return;
+            }
             field.value = text;
             Click(StringTable.nF());
         }
