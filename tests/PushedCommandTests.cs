@@ -197,5 +197,24 @@ namespace ElvoLia.Tests
                 UnityEngine.Object.DestroyImmediate(bush);
             }
         }
+
+        [Fact]
+        public async Task FileCreateWritesUnderTheProjectAndRefusesAPathOutsideIt()
+        {
+            string Payload(string relativeName) => new JObject
+            {
+                [StringTable.CF()] = StringTable.Uu(),
+                [StringTable.BU()] = relativeName,
+                [StringTable.pH()] = "hello"
+            }.ToString();
+
+            var (written, _) = await Run("file.create", Payload("Assets/Notes/notes.txt"), NewData());
+            Assert.True(written);
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(Project, "Assets", "Notes", "notes.txt")));
+
+            Assert.False((await Run("file.create", Payload("Assets/Notes/notes.txt"), NewData())).Processed);
+            Assert.False((await Run("file.create", Payload("../outside.txt"), NewData())).Processed);
+            Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(Project), "outside.txt")));
+        }
     }
 }
