@@ -101,14 +101,22 @@ namespace ElvoLia.Interactors.Commands
             }
 
             ticket.ticketContext?.sceneContext.unstagedGroups.Add(ContextGroup);
-            Result = new UnifiedBuilderObjectContextGroupDto
-            {
-                Id = ContextGroup.Id,
-                Name = ContextGroup.Name,
-                CollapseContext = ContextGroup.CollapseContext,
-                Data = ObjectContextGroupPrinter.BuildDataJSON(ContextGroup)
-            };
+            Result = ToResult(ContextGroup);
             return true;
+        }
+
+        /// <summary>
+        /// The found group as it is answered: its id, name, collapse flag and printed data.
+        /// </summary>
+        internal static UnifiedBuilderObjectContextGroupDto ToResult(ObjectContextGroup group)
+        {
+            return new UnifiedBuilderObjectContextGroupDto
+            {
+                Id = group.Id,
+                Name = group.Name,
+                CollapseContext = group.CollapseContext,
+                Data = ObjectContextGroupPrinter.BuildDataJSON(group)
+            };
         }
 
         public string GetName() => string.IsNullOrEmpty(ErrorMessage) ? ContextGroup.ToReadableString() : ErrorMessage;
@@ -188,13 +196,7 @@ namespace ElvoLia.Interactors.Commands
             ContextGroup.CollapseContext = CollapseContext;
             ContextGroup.Id = ticket.ticketContext?.A(ContextName) ?? ContextName;
             ticket.ticketContext?.prefabsContext.unstagedGroups.Add(ContextGroup);
-            Result = new UnifiedBuilderObjectContextGroupDto
-            {
-                Id = ContextGroup.Id,
-                Name = ContextGroup.Name,
-                CollapseContext = ContextGroup.CollapseContext,
-                Data = ObjectContextGroupPrinter.BuildDataJSON(ContextGroup)
-            };
+            Result = SearchScene.ToResult(ContextGroup);
             return true;
         }
 
