@@ -216,5 +216,35 @@ namespace ElvoLia.Tests
             Assert.False((await Run("file.create", Payload("../outside.txt"), NewData())).Processed);
             Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(Project), "outside.txt")));
         }
+
+        [Fact]
+        public async Task ScreenshotCommandsCaptureTheirTargetsAndRefuseTheOtherOperationsPayload()
+        {
+            var cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            cube.name = "Shot-" + Guid.NewGuid().ToString("N");
+            try
+            {
+                // The backend names its targets by the ids that a scene search gave it.
+                var data = NewData();
+                var (_, group) = await Run("scene.search_source", Search("shot"), data);
+                string id = (string)group["data"]["objects"].Single(o => (string)o["name"] == cube.name)["id"];
+                string payload = "{\"command\":\"" + StringTable.OpTakeScreenshot() + "\",\"params\":{\"targets\":[\""
+                                 + id + "\"],\"camera_settings\":{\"width\":32,\"height\":24}}}";
+
+                var (captured, result) = await Run(StringTable.OpTakeScreenshot(), payload, data);
+                Assert.True(captured);
+                Assert.Equal(32, (int)result["CameraFrame_CR"]["Width_SCF"]);
+                Assert.False(string.IsNullOrEmpty((string)result["ScreenshotId_CR"]));
+
+                // The prefab screenshot's builder refuses a payload that names the scene operation.
+                var prefabs = PushedCommandFactory.CreateFromType(StringTable.OpTakeScreenshotOfPrefab(), payload);
+                Assert.False(prefabs.CanProcess(data));
+                Assert.StartsWith(StringTable.uc(), prefabs.GetName());
+            }
+            finally
+            {
+                UnityEngine.Object.DestroyImmediate(cube);
+            }
+        }
     }
 }

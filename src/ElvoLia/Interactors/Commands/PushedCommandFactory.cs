@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using App.Config;
 using App.Factories;
+using Localization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -57,6 +58,10 @@ namespace ElvoLia.Interactors.Commands
         internal static IResultProvider<object> CreateFromType(string commandType, string payloadJson, long commandIndex = -1)
         {
             var normalizedType = string.IsNullOrWhiteSpace(commandType) ? string.Empty : commandType.Trim();
+            if (normalizedType == StringTable.OpTakeScreenshot())
+                return new SceneScreenshot(payloadJson);
+            if (normalizedType == StringTable.OpTakeScreenshotOfPrefab())
+                return new PrefabsScreenshot(payloadJson);
 
             // Adding a command means adding a case here. Each command gets the raw payload and
             // parses its own arguments from it.
