@@ -18,24 +18,9 @@ namespace ElvoLia.Interactors.Commands
             };
         }
 
-        internal static JObject BuildVector3Json(Vector3 value)
-        {
-            return new JObject
-            {
-                ["x"] = value.x,
-                ["y"] = value.y,
-                ["z"] = value.z
-            };
-        }
+        internal static JObject BuildVector3Json(Vector3 value) => SerializedPropertyJsonUtils.BuildVector3Json(value);
 
-        internal static JObject BuildBoundsJson(Bounds value)
-        {
-            return new JObject
-            {
-                ["center"] = BuildVector3Json(value.center),
-                ["size"] = BuildVector3Json(value.size)
-            };
-        }
+        internal static JObject BuildBoundsJson(Bounds value) => SerializedPropertyJsonUtils.BuildBoundsJson(value);
 
         internal static void AddKnownValue(JObject json, string key, IntValue value)
         {
