@@ -134,14 +134,6 @@ namespace UnityEngine
             return false;
         }
 
-        public void DetachChildren()
-        {
-            foreach (Transform child in new List<Transform>(m_Children))
-            {
-                child.SetParent(null, true);
-            }
-        }
-
         /// <summary>A descendant by a path of child names separated by '/'.</summary>
         public Transform Find(string n)
         {
@@ -199,10 +191,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
         public Vector3 localPosition
         {
             get => m_LocalPosition;
@@ -254,12 +242,6 @@ namespace UnityEngine
             this.position = position;
         }
 
-        public void SetLocalPositionAndRotation(Vector3 localPosition, Quaternion localRotation)
-        {
-            m_LocalPosition = localPosition;
-            this.localRotation = localRotation;
-        }
-
         public Matrix4x4 localToWorldMatrix
         {
             get
@@ -295,9 +277,6 @@ namespace UnityEngine
         public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
         public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-        public Vector3 TransformVector(Vector3 vector) => localToWorldMatrix.MultiplyVector(vector);
-        public Vector3 InverseTransformVector(Vector3 vector) => worldToLocalMatrix.MultiplyVector(vector);
 
         public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
         public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);

@@ -92,8 +92,6 @@ namespace UnityEngine
             return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
         }
 
-        public float SqrDistance(Vector3 point) => (ClosestPoint(point) - point).sqrMagnitude;
-
         public bool IntersectRay(Ray ray) => IntersectRay(ray, out float _);
 
         /// <summary>Slab test; distance is where the ray enters (0 when it starts inside, negative on a miss).</summary>

@@ -5,12 +5,6 @@ namespace UnityEngine
     {
         private static System.Random s_random = new System.Random();
 
-        /// <summary>Seeds the generator so that the following draws repeat.</summary>
-        public static void InitState(int seed)
-        {
-            s_random = new System.Random(seed);
-        }
-
         public static float value => (float)s_random.NextDouble();
 
         /// <summary>A float in [min, max], both ends included.</summary>

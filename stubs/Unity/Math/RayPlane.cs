@@ -27,8 +27,6 @@ namespace UnityEngine
             set => m_Direction = value.normalized;
         }
 
-        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
-
         public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
     }
 
@@ -69,10 +67,6 @@ namespace UnityEngine
         }
 
         public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(m_Normal, point) + m_Distance;
-
-        public bool GetSide(Vector3 point) => GetDistanceToPoint(point) > 0f;
-
-        public Vector3 ClosestPointOnPlane(Vector3 point) => point - m_Normal * GetDistanceToPoint(point);
 
         /// <summary>Distance along the ray to the plane; false when parallel or behind the origin.</summary>
         public bool Raycast(Ray ray, out float enter)

@@ -126,14 +126,6 @@ namespace UnityEngine
             Time = 0f;
         }
 
-        /// <summary>Advances the time and leaves the system paused.</summary>
-        public void Simulate(float t)
-        {
-            Time += t;
-            IsPlaying = false;
-            IsPaused = true;
-        }
-
         /// <summary>Removes the live particles; the stand-in keeps none, so nothing changes.</summary>
         public void Clear()
         {

@@ -106,9 +106,6 @@ namespace UnityEngine
             return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position) =>
-            ViewportToWorldPoint(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
-
         // The ray starts on the near plane; perspective rays leave the camera position.
         public Ray ViewportPointToRay(Vector3 position)
         {

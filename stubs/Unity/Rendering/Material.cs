@@ -30,7 +30,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
         private readonly HashSet<string> _keywords = new HashSet<string>();
-        private int _renderQueue = -1;
 
         // The renderer that made this copy for itself through Renderer.material(s).
         internal Renderer _owner;
@@ -43,14 +42,11 @@ namespace UnityEngine
             name = source.name;
             _values = new Dictionary<string, object>(source._values);
             _keywords = new HashSet<string>(source._keywords);
-            _renderQueue = source._renderQueue;
         }
 
         public Shader shader { get; set; }
-        public int renderQueue { get => _renderQueue; set => _renderQueue = value; }
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
         // A property exists when the shader declares it or once it has been set on the material.
         public bool HasProperty(string name) => name != null && ((shader != null && Shader.CommonProperties.Contains(name)) || _values.ContainsKey(name));
@@ -59,10 +55,7 @@ namespace UnityEngine
 
         public Color GetColor(string name) => Get(name, Color.white);
         public void SetColor(string name, Color value) => _values[name] = value;
-        public float GetFloat(string name) => Get(name, 0f);
         public void SetFloat(string name, float value) => _values[name] = value;
-        public int GetInt(string name) => (int)Get(name, 0f);
-        public void SetInt(string name, int value) => _values[name] = (float)value;
         public Vector4 GetVector(string name) => Get(name, default(Vector4));
         public void SetVector(string name, Vector4 value) => _values[name] = value;
         public Texture GetTexture(string name) => Get<Texture>(name, null);
@@ -72,7 +65,6 @@ namespace UnityEngine
                 .Concat(_values.Where(kv => kv.Value is Texture).Select(kv => kv.Key)).Distinct().ToArray();
 
         public void EnableKeyword(string keyword) => _keywords.Add(keyword);
-        public void DisableKeyword(string keyword) => _keywords.Remove(keyword);
         public bool IsKeywordEnabled(string keyword) => _keywords.Contains(keyword);
     }
 }

@@ -24,7 +24,6 @@ namespace UnityEngine
         public Vector2[] uv { get => (Vector2[])_uv.Clone(); set => _uv = value == null ? new Vector2[0] : (Vector2[])value.Clone(); }
         public int vertexCount => _vertices.Length;
         public Bounds bounds { get; set; }
-        public bool isReadable => true;
 
         public int subMeshCount
         {
@@ -43,7 +42,6 @@ namespace UnityEngine
             set { _subMeshes = new List<int[]> { value == null ? new int[0] : (int[])value.Clone() }; }
         }
 
-        public int[] GetTriangles(int submesh) => (int[])_subMeshes[submesh].Clone();
         public void SetTriangles(int[] triangles, int submesh) => _subMeshes[submesh] = (int[])triangles.Clone();
         public void SetTriangles(List<int> triangles, int submesh) => _subMeshes[submesh] = triangles.ToArray();
         public void SetVertices(List<Vector3> inVertices) => _vertices = inVertices.ToArray();
@@ -68,22 +66,6 @@ namespace UnityEngine
         }
 
         // Area-weighted face normals summed per vertex.
-        public void RecalculateNormals()
-        {
-            var n = new Vector3[_vertices.Length];
-            foreach (var tris in _subMeshes)
-            {
-                for (int i = 0; i + 2 < tris.Length; i += 3)
-                {
-                    Vector3 a = _vertices[tris[i]], b = _vertices[tris[i + 1]], c = _vertices[tris[i + 2]];
-                    Vector3 f = Vector3.Cross(b - a, c - a);
-                    n[tris[i]] += f; n[tris[i + 1]] += f; n[tris[i + 2]] += f;
-                }
-            }
-            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            _normals = n;
-        }
-
 
         internal Mesh Copy()
         {

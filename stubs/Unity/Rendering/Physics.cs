@@ -191,14 +191,6 @@ namespace UnityEngine
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
             RaycastAll(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
 
-        public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            var hits = RaycastAll(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
-            int count = Math.Min(hits.Length, results.Length);
-            Array.Copy(hits, results, count);
-            return count;
-        }
-
         // Colliders whose world bounds overlap the box (its rotation widens it to the box around it).
         public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
@@ -268,14 +260,7 @@ namespace UnityEngine
         public Vector2 offset { get => Offset; set => Offset = value; }
 
         public Bounds bounds => Renderer.ToWorld(transform, LocalBounds());
-        internal virtual Bounds LocalBounds() => new Bounds(offset, Vector3.zero);
-    }
-
-    public class BoxCollider2D : Collider2D
-    {
-        private Vector2 Size = new Vector2(1f, 1f);
-        public Vector2 size { get => Size; set => Size = value; }
-        internal override Bounds LocalBounds() => new Bounds(offset, size);
+        internal Bounds LocalBounds() => new Bounds(offset, Vector3.zero);
     }
 
     public static class Physics2D

@@ -9,8 +9,6 @@ namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, R8 = 63 }
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
 
     public class Texture : Object
     {
@@ -20,8 +18,6 @@ namespace UnityEngine
 
         public int width => _width;
         public int height => _height;
-        public TextureWrapMode wrapMode { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 
         internal void Resize(int w, int h)
         {
@@ -194,8 +190,6 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        private static readonly List<RenderTexture> _temporary = new List<RenderTexture>();
-
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
 
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
@@ -221,16 +215,7 @@ namespace UnityEngine
         {
             var texture = new RenderTexture(width, height, depthBuffer, format);
             texture.Create();
-            _temporary.Add(texture);
             return texture;
-        }
-
-        public static void ReleaseTemporary(RenderTexture temp)
-        {
-            if (temp == null) return;
-            _temporary.Remove(temp);
-            temp.Release();
-            DestroyImmediate(temp);
         }
     }
 

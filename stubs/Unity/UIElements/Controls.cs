@@ -173,7 +173,6 @@ namespace UnityEngine.UIElements
         }
 
         public bool multiline { get; set; }
-        public bool isDelayed { get; set; }
         public int maxLength { get; set; } = -1;
 
         public override void SetValueWithoutNotify(string newValue)
@@ -323,8 +322,6 @@ namespace UnityEngine.UIElements
 
     public class TwoPaneSplitView : VisualElement
     {
-        public int fixedPaneIndex { get; set; }
-        public float fixedPaneInitialDimension { get; set; }
     }
 
     public class TemplateContainer : VisualElement
@@ -336,29 +333,13 @@ namespace UnityEngine.UIElements
 
     public class DropdownMenuAction
     {
-        private readonly Action<DropdownMenuAction> _action;
-
-        internal DropdownMenuAction(string actionName, Action<DropdownMenuAction> actionCallback)
-        {
-            name = actionName;
-            _action = actionCallback;
-        }
-
-        public string name { get; }
-
-        /// <summary>Runs the action, as choosing the menu entry does.</summary>
-        public void Execute() => _action?.Invoke(this);
     }
 
+    /// <summary>A menu is drawn and chosen from by the user; the stand-in keeps no entries.</summary>
     public class DropdownMenu
     {
-        private readonly List<DropdownMenuAction> _items = new List<DropdownMenuAction>();
-
-        public List<DropdownMenuAction> MenuItems() => _items;
-
         public void AppendAction(string actionName, Action<DropdownMenuAction> action)
         {
-            _items.Add(new DropdownMenuAction(actionName, action));
         }
     }
 }

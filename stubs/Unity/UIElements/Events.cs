@@ -33,7 +33,6 @@ namespace UnityEngine.UIElements
         public long timestamp { get; } = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;
         public bool isPropagationStopped { get; private set; }
         public bool isImmediatePropagationStopped { get; private set; }
-        public bool isDefaultPrevented { get; private set; }
 
         internal virtual bool Bubbles => true;
         internal virtual bool TricklesDown => true;
@@ -47,8 +46,6 @@ namespace UnityEngine.UIElements
             isPropagationStopped = true;
             isImmediatePropagationStopped = true;
         }
-
-        public void PreventDefault() => isDefaultPrevented = true;
 
         public void Dispose() { }
     }
@@ -93,7 +90,6 @@ namespace UnityEngine.UIElements
         public EventModifiers modifiers { get; set; }
         public bool shiftKey => (modifiers & EventModifiers.Shift) != 0;
         public bool ctrlKey => (modifiers & EventModifiers.Control) != 0;
-        public bool altKey => (modifiers & EventModifiers.Alt) != 0;
         internal override bool SkipsDisabled => true;
     }
 
@@ -337,7 +333,6 @@ namespace UnityEngine.UIElements
     public abstract class Focusable : CallbackEventHandler
     {
         public virtual bool focusable { get; set; }
-        public int tabIndex { get; set; }
         public virtual FocusController focusController => null;
         public virtual bool canGrabFocus => focusable;
 

@@ -119,17 +119,6 @@ namespace UnityEngine.UIElements
 
         public float value => _value;
         public AngleUnit unit => _unit;
-
-        public float ToDegrees()
-        {
-            switch (_unit)
-            {
-                case AngleUnit.Gradian: return _value * 360f / 400f;
-                case AngleUnit.Radian: return _value * 180f / (float)Math.PI;
-                case AngleUnit.Turn: return _value * 360f;
-                default: return _value;
-            }
-        }
     }
 
     public struct Rotate

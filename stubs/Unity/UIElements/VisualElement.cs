@@ -59,7 +59,6 @@ namespace UnityEngine.UIElements
         }
 
         public string name { get; set; }
-        public object userData { get; set; }
         public string tooltip { get; set; }
         public bool visible { get; set; }
         public PickingMode pickingMode { get; set; }
@@ -69,7 +68,6 @@ namespace UnityEngine.UIElements
         public IResolvedStyle resolvedStyle => new Resolved(this);
 
         public Rect layout => new Rect(0, 0, PixelsOf(_style.width), PixelsOf(_style.height));
-        public Rect worldBound => layout;
 
         private static float PixelsOf(StyleLength l)
         {
@@ -96,7 +94,6 @@ namespace UnityEngine.UIElements
         Vector3 ITransform.scale { get => _scale; set => _scale = value; }
 
         // Classes.
-        public IEnumerable<string> GetClasses() => _classes.ToArray();
         public bool ClassListContains(string cls) => _classes.Contains(cls);
 
         public void AddToClassList(string className)
@@ -106,15 +103,6 @@ namespace UnityEngine.UIElements
         }
 
         public void RemoveFromClassList(string className) => _classes.Remove(className);
-        public void ClearClassList() => _classes.Clear();
-
-        public void ToggleInClassList(string className)
-        {
-            if (ClassListContains(className))
-                RemoveFromClassList(className);
-            else
-                AddToClassList(className);
-        }
 
         public void EnableInClassList(string className, bool enable)
         {
