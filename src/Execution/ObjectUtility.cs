@@ -130,14 +130,6 @@ namespace Execution
             return Undo.AddComponent<T>(gameObject);
         }
         /// <summary>
-        /// Records the object before a rename, tag, layer, active or transform change.
-        /// </summary>
-        internal static void Deprecated_BeginObjectMutation(Object target, string name)
-        {
-            Undo.RecordObject(target, name);
-        }
-
-        /// <summary>
         /// Puts the child under the new parent as an undoable step (as Undo.SetTransformParent
         /// does): the child's place is recorded, then it is reparented keeping its world pose.
         /// </summary>
@@ -145,11 +137,6 @@ namespace Execution
         {
             Undo.RecordObject(target, name);
             target.SetParent(parent, true);
-        }
-
-        internal static void Deprecated_EndObjectMutation(Object target, bool isPrefabOverride)
-        {
-            MarkDirty(target, isPrefabOverride);
         }
 
         internal static void Deprecated_RenameObject(GameObject gameObject, string name)
@@ -183,19 +170,6 @@ namespace Execution
         }
 
         /// <summary>
-        /// Destroys a scene object as an undoable step; prefab asset content is never destroyed.
-        /// </summary>
-        internal static void Deprecated_DestroyImmediateIfSupported(GameObject gameObject)
-        {
-            if (gameObject == null || PrefabUtility.IsPartOfPrefabAsset(gameObject))
-            {
-                return;
-            }
-
-            Undo.DestroyObjectImmediate(gameObject);
-        }
-
-        /// <summary>
         /// Destroys any object, a component as well as a game object, as an undoable step.
         /// </summary>
         internal static void DestroySafely(Object target)
@@ -224,36 +198,6 @@ namespace Execution
             if (asset != null)
             {
                 asset.name = name;
-            }
-        }
-
-        internal static T ToIfNot<T>(GameObject gameObject) where T : Component
-        {
-            return GetOrAddComponent<T>(gameObject);
-        }
-
-        internal static void SetActiveGameObject(Renderer renderer, bool active)
-        {
-            renderer.enabled = active;
-        }
-        /// <summary>
-        /// Records the particle system for undo and pauses it, so its settings change outside a
-        /// running simulation.
-        /// </summary>
-        internal static void WhilePaused(ParticleSystem particleSystem, string name)
-        {
-            Undo.RecordObject(particleSystem, name);
-            particleSystem.Pause();
-        }
-
-        /// <summary>
-        /// Ends the pause of WhilePaused: the system plays again unless it is to stay paused.
-        /// </summary>
-        internal static void DisableOnPaused(ParticleSystem particleSystem, bool stayPaused)
-        {
-            if (!stayPaused && particleSystem.isPaused)
-            {
-                particleSystem.Play();
             }
         }
     }
