@@ -92,32 +92,7 @@ namespace AnimatorExport {
                 Content = form,
             };
             using var response = await ApiClient.httpClient.SendAsync(request, cancellationToken);
-            if (!response.IsSuccessStatusCode) {
-                var error = await response.Content.ReadAsStringAsync();
-                var message = string.Format(Localization.StringTable.GetHttpErrorFormat(), response.StatusCode, error);
-                // On 403, a body containing the version marker means the client version was
-                // rejected; any other 403 is treated as a bad key. The marker check has to come
-                // before the key exception.
-                if (response.StatusCode == HttpStatusCode.Forbidden) {
-                    if (error.Contains(Localization.StringTable.GetVersionErrorMarker())) {
-                        throw new InvalidVersionException(message);
-                    }
-                    throw new InvalidAPIKeyException(message);
-                }
-
-                if (response.StatusCode == HttpStatusCode.BadRequest) {
-                    throw new BadRequestException(message);
-                }
-
-                if (response.StatusCode == HttpStatusCode.PaymentRequired) {
-                    throw new PaymentRequiredException(message);
-                }
-
-                // Any other failure status becomes a plain Exception carrying the status code and
-                // the body.
-                throw new Exception(message);
-            }
-            return await response.Content.ReadAsStringAsync();
+            return await ApiClient.ReadResponseAsync(response);
         }
 
         /// <summary>
@@ -145,20 +120,7 @@ namespace AnimatorExport {
             // sent as the body. Serializing again could change the text and make the signature
             // wrong.
             var json = JsonConvert.SerializeObject(data, JsonEncryption.GetJsonSettings());
-            var signature = ApiClient.ComputeHmacSignature(json, TicketProcessing.GlobalState.Text09);
-            // Add the payload to the request
-            using var request = new HttpRequestMessage {
-                RequestUri = new Uri(url),
-                Method = HttpMethod.Post,
-                Content = new StringContent(json, Encoding.UTF8, Localization.StringTable.GetString3075()),
-            };
-            // Add the extra headers
-            request.Headers.Add(Localization.StringTable.GetApiKeyHeaderName(), apiKey);
-            if (!string.IsNullOrWhiteSpace(sessionId)) {
-                request.Headers.Add(Localization.StringTable.GetSessionHeaderName(), sessionId);
-            }
-            request.Headers.Add(Localization.StringTable.GetClientVersionHeaderName(), Localization.StringTable.GetString3082());
-            request.Headers.Add(Localization.StringTable.GetSignatureHeaderName(), signature);
+            using var request = ApiClient.CreateSignedPost(url, json, apiKey, sessionId, Localization.StringTable.GetString3082());
             using var response = await ApiClient.httpClient.SendAsync(request, cancellationToken);
             if (!response.IsSuccessStatusCode) {
                 var error = await response.Content.ReadAsStringAsync();

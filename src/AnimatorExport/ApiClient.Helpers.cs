@@ -23,30 +23,42 @@ namespace AnimatorExport
     {
         /// <summary>
         /// POSTs a step's body to url: a string body is sent as it is (already JSON), anything else
-        /// is serialized. The headers are those of the signed POST: the ticket ID, the session ID
-        /// when there is one, the step label in key, and the HMAC over the exact body sent. A
-        /// long-running request goes through a client with no timeout.
+        /// is serialized. It is the signed POST with the ticket's ID and session ID and the step
+        /// label in key as the client version. A long-running request goes through a client with
+        /// no timeout.
         /// </summary>
         private static async Task<string> SendPromptAsync(Ticket ticket, string url, string key, object body, bool longRunning,
             CancellationToken cancellationToken)
         {
             var json = body as string ?? JsonConvert.SerializeObject(body, JsonEncryption.GetJsonSettings());
-            using var request = new HttpRequestMessage
+            using var request = CreateSignedPost(url, json, ticket.ID, ticket.SessionID, key);
+            using var client = longRunning ? CreateDefaultHttpClient() : null;
+            using var response = await (client ?? httpClient).SendAsync(request, cancellationToken);
+            return await ReadResponseAsync(response);
+        }
+
+        /// <summary>
+        /// The signed JSON POST: the API key, the session ID when there is one, the client version,
+        /// and the HMAC over json, which goes as the body unchanged (serializing again could change
+        /// the text and make the signature wrong).
+        /// </summary>
+        private static HttpRequestMessage CreateSignedPost(string url, string json, string apiKey, string sessionId, string clientVersion)
+        {
+            var signature = ComputeHmacSignature(json, TicketProcessing.GlobalState.Text09);
+            var request = new HttpRequestMessage
             {
                 RequestUri = new Uri(url),
                 Method = HttpMethod.Post,
                 Content = new StringContent(json, Encoding.UTF8, StringTable.GetString3075()),
             };
-            request.Headers.Add(StringTable.GetApiKeyHeaderName(), ticket.ID);
-            if (!string.IsNullOrWhiteSpace(ticket.SessionID))
+            request.Headers.Add(StringTable.GetApiKeyHeaderName(), apiKey);
+            if (!string.IsNullOrWhiteSpace(sessionId))
             {
-                request.Headers.Add(StringTable.GetSessionHeaderName(), ticket.SessionID);
+                request.Headers.Add(StringTable.GetSessionHeaderName(), sessionId);
             }
-            request.Headers.Add(StringTable.GetClientVersionHeaderName(), key);
-            request.Headers.Add(StringTable.GetSignatureHeaderName(), ComputeHmacSignature(json, TicketProcessing.GlobalState.Text09));
-            using var client = longRunning ? CreateDefaultHttpClient() : null;
-            using var response = await (client ?? httpClient).SendAsync(request, cancellationToken);
-            return await ReadResponseAsync(response);
+            request.Headers.Add(StringTable.GetClientVersionHeaderName(), clientVersion);
+            request.Headers.Add(StringTable.GetSignatureHeaderName(), signature);
+            return request;
         }
 
         /// <summary>

@@ -226,6 +226,7 @@ internal partial class ApiClient : IProcessingClient
         await PostAsync(url, QueryBuilder.Build(query), ticket.ID, content, token);
     }
 
+#if ELVOLIA_SECOND_COPY // helper of the second copy of StopTicketProcessing above
     /// <summary>
     /// Builds a bounded de-duplication record of failures: a signature seen among the last
     /// MaxRecentKeys entries returns false, so each distinct (key, retries, data, message) failure
@@ -261,6 +262,7 @@ internal partial class ApiClient : IProcessingClient
             return true;
         }
     }
+#endif
 
     /// <summary>
     /// Null tokens and JSON null both give an empty string. String tokens return their raw value
@@ -450,11 +452,13 @@ internal partial class ApiClient : IProcessingClient
     }
 #endif
 
+#if ELVOLIA_SECOND_COPY // helper of the second copies of SendRequest, SendMessage and ContinueChat below
     private async Task<string> ProcessChatAsync(string path, ElvoLia.Tickets.Ticket ticket, string apiKey, string prompt,
         ElvoLia.Tickets.ChatHistory? history = null)
     {
         return await ProcessChatWithHistoryAsync(path, ticket, apiKey, prompt, history);
     }
+#endif
 
     /// <summary>
     /// Posts the ticket's prompt (PromptBuilder.SerializePrompt) to one of the ticket-data routes,
