@@ -2,8 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// Draws text into a pixel array with a fixed 5x7 bitmap font, each font pixel a scale x scale
-/// block, one scaled pixel between characters. Rows of the array run bottom-up, so (x, y) is the
-/// lower-left corner of the first glyph. Lower case is drawn as upper case; characters without a
+/// block, one scaled pixel between characters. (x, y) is the upper-left corner of the first glyph,
+/// y counting from the top as in the grid renderer's panel; the array's rows run bottom-up, as
+/// GetPixels32 returns them. Lower case is drawn as upper case; characters without a
 /// glyph leave a blank cell.
 /// </summary>
 internal static class TextRenderer
@@ -89,9 +90,8 @@ internal static class TextRenderer
                         continue;
                     }
 
-                    // Row 0 is the top of the glyph, so it lands on the highest pixel rows.
                     int blockX = left + column * scale;
-                    int blockY = y + (6 - row) * scale;
+                    int blockY = y + row * scale;
                     for (int dy = 0; dy < scale; dy++)
                     {
                         for (int dx = 0; dx < scale; dx++)
@@ -100,7 +100,7 @@ internal static class TextRenderer
                             int py = blockY + dy;
                             if (px >= 0 && py >= 0 && px < width && py < height)
                             {
-                                pixels[py * width + px] = color;
+                                pixels[(height - 1 - py) * width + px] = color;
                             }
                         }
                     }
