@@ -183,7 +183,7 @@ namespace Common
                 FindTexture(textureMaps, GlobalState.Text31));
         }
 
-        private static NimbleTextureMap FindTexture(IReadOnlyList<NimbleTextureMap> textures, string slot)
+        internal static NimbleTextureMap FindTexture(IReadOnlyList<NimbleTextureMap> textures, string slot)
         {
             if (textures == null || textures.Count == 0 || string.IsNullOrWhiteSpace(slot))
             {

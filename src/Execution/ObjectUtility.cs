@@ -99,15 +99,7 @@ namespace Execution
         /// <summary>
         /// Destroys the object as an undoable step.
         /// </summary>
-        internal static void DestroyGameObject(GameObject gameObject)
-        {
-            if (gameObject == null)
-            {
-                return;
-            }
-
-            Undo.DestroyObjectImmediate(gameObject);
-        }
+        internal static void DestroyGameObject(GameObject gameObject) => DestroySafely(gameObject);
 
         internal static Component AddComponent(GameObject gameObject, Type type)
         {
@@ -122,13 +114,11 @@ namespace Execution
         internal static T GetOrAddComponent<T>(GameObject gameObject) where T : Component
         {
             T existing = gameObject.GetComponent<T>();
-            return existing != null ? existing : Undo.AddComponent<T>(gameObject);
+            return existing != null ? existing : AddComponent<T>(gameObject);
         }
 
-        internal static T AddNimbleComponent<T>(GameObject gameObject) where T : Component
-        {
-            return Undo.AddComponent<T>(gameObject);
-        }
+        internal static T AddNimbleComponent<T>(GameObject gameObject) where T : Component => AddComponent<T>(gameObject);
+
         /// <summary>
         /// Puts the child under the new parent as an undoable step (as Undo.SetTransformParent
         /// does): the child's place is recorded, then it is reparented keeping its world pose.

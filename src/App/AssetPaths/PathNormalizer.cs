@@ -65,7 +65,7 @@ namespace App.AssetPaths
 
         /// <summary>
         /// The component of the object whose type has the name, else the direct child of that
-        /// name; with add set, a component type that the object lacks is added.
+        /// name. Every caller passes add as false, so nothing is added.
         /// </summary>
         internal static bool TryResolveSpecialComponent(GameObject gameObject, string name, out object result, bool add)
         {
@@ -87,16 +87,6 @@ namespace App.AssetPaths
             {
                 result = child.gameObject;
                 return true;
-            }
-
-            if (add)
-            {
-                Type type = ScriptTypeResolver.GetTypeByFileName(name);
-                if (type != null && typeof(Component).IsAssignableFrom(type))
-                {
-                    result = Execution.ObjectUtility.AddComponent(gameObject, type);
-                    return result != null;
-                }
             }
 
             return false;

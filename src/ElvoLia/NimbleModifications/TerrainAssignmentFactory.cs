@@ -49,9 +49,7 @@ namespace ElvoLia.NimbleModifications
                 if (maps == null || maps.Count == 0)
                     continue;
 
-                var baseMap = maps.FirstOrDefault(map => string.Equals(
-                    Common.AssetFileImporter.MapExtensionToKind(map.TextureType, false),
-                    GlobalState.Text30, System.StringComparison.OrdinalIgnoreCase)) ?? maps[0];
+                var baseMap = Common.MaterialTextureSync.FindTexture(maps, GlobalState.Text30) ?? maps[0];
                 texture.Path = AssetPathManager.NormalizeAssetPath(baseMap.FilePath);
             }
 

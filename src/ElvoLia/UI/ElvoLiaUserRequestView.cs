@@ -312,7 +312,7 @@ namespace ElvoLia.UI
 
             // The locked state applies only when the response did not succeed and input is locked;
             // a successful locked response still shows its final choice.
-            bool isLocked = NimbleResponseWrapper.Response().Status != TicketStatus.DONE && NimbleResponseWrapper.Response().UserInputRequestsLocked;
+            bool isLocked = NimbleResponseWrapper.Response().Status != APIResponseStatus.Success && NimbleResponseWrapper.Response().UserInputRequestsLocked;
             string currentChoice = isLocked ? string.Empty : request.currentChoice;
 
             foreach (var preview in _3dModelPreviewDictionary.Values) preview.SetSelected(false);
