@@ -1,11 +1,13 @@
 // The host's part of the start: Unity would load the plug-in and open its window; this does that on the stand-in editor.
 using System;
-using System.Collections;
+using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using ElvoLia.Tickets;
+using ElvoLia.UI;
 using Localization;
 using UnityEditor;
 using UnityEngine;
@@ -40,8 +42,6 @@ namespace Example
         {
             // Unity runs the continuations of the plug-in's tasks on its main thread, in its loop.
             SynchronizationContext.SetSynchronizationContext(_context);
-            EditorApplication.scheduledWork -= VisualElement.RunScheduled;
-            EditorApplication.scheduledWork += VisualElement.RunScheduled;
             EditorApplication.StartEditor(projectFolder, Path.Combine(RepositoryFolder(), "src"));
             BuildScene();
             StepUntilIdle();
@@ -50,7 +50,7 @@ namespace Example
                 Console.WriteLine("No menu item Window/ElvoLia.");
                 return;
             }
-            Window = Resources.FindObjectsOfTypeAll<EditorWindow>().FirstOrDefault(w => w.GetType().Name == "ElvoLiaEditor");
+            Window = Resources.FindObjectsOfTypeAll<ElvoLiaEditor>().FirstOrDefault();
             StepUntilIdle();
         }
 
@@ -165,26 +165,11 @@ namespace Example
             return true;
         }
 
-        /// <summary>
-        /// Whether a ticket of the window's database has the status IN_PROGRESS. By reflection, as
-        /// the window and its database are not in src's build yet; once they are, this reads
-        /// window.Database.GetTickets() directly.
-        /// </summary>
+        /// <summary>Whether a ticket of the window's database has the status IN_PROGRESS.</summary>
         public bool TicketInProgress()
         {
-            if (Window == null)
-                return false;
-            object database = Window.GetType().GetProperty("Database", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(Window);
-            Type session = database?.GetType().GetInterface("IProjectSession");
-            if (session?.GetMethod("GetTickets").Invoke(database, null) is not IEnumerable tickets)
-                return false;
-            foreach (object ticket in tickets)
-            {
-                object status = ticket?.GetType().GetProperty("Status", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)?.GetValue(ticket);
-                if (status?.ToString() == "IN_PROGRESS")
-                    return true;
-            }
-            return false;
+            List<Ticket> tickets = (Window as ElvoLiaEditor)?.Database?.GetTickets();
+            return tickets != null && tickets.Any(t => t != null && t.Status == TicketStatus.IN_PROGRESS);
         }
 
         /// <summary>The editor's main thread: work posted to it runs when the host steps the editor.</summary>
