@@ -46,15 +46,10 @@ namespace Backend
         public TextWriter Log { get; set; }
 
         /// <summary>How long the event stream stays open after its events when the client does not close it.</summary>
-        public TimeSpan StreamHold { get; set; } = TimeSpan.FromSeconds(3);
+        private static readonly TimeSpan StreamHold = TimeSpan.FromSeconds(3);
 
         /// <summary>For a test's own use only: the subscription reply to a DELETE; null is the free one.</summary>
         public JObject SubscriptionReply { get; set; }
-
-        public string LatestPrompt
-        {
-            get { lock (_gate) return _latestPrompt; }
-        }
 
         /// <summary>Serves on http://127.0.0.1:port/; port 0 takes a free port (see Port).</summary>
         public void Start(int port)

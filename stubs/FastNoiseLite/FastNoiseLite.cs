@@ -178,14 +178,9 @@ public class FastNoiseLite
     {
         int x1 = FastFloor(x), y1 = FastFloor(y);
         float tx = x - x1, ty = y - y1;
-        float[] rows = new float[4];
-        for (int j = 0; j < 4; j++)
-        {
-            int yy = y1 - 1 + j;
-            rows[j] = Cubic(ValueAt(s, x1 - 1, yy), ValueAt(s, x1, yy), ValueAt(s, x1 + 1, yy), ValueAt(s, x1 + 2, yy), tx);
-        }
+        float Row(int yy) => Cubic(ValueAt(s, x1 - 1, yy), ValueAt(s, x1, yy), ValueAt(s, x1 + 1, yy), ValueAt(s, x1 + 2, yy), tx);
         // A bicubic of values in -1..1 can overshoot; scaled back toward that range.
-        float v = Cubic(rows[0], rows[1], rows[2], rows[3], ty) * (1f / 1.5f);
+        float v = Cubic(Row(y1 - 1), Row(y1), Row(y1 + 1), Row(y1 + 2), ty) * (1f / 1.5f);
         return Math.Clamp(v, -1f, 1f);
     }
 

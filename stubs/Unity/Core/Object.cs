@@ -64,6 +64,15 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The live object with the id, or null.</summary>
+        internal static Object FindLive(int instanceID)
+        {
+            lock (s_Lock)
+            {
+                return s_Live.TryGetValue(instanceID, out Object obj) ? obj : null;
+            }
+        }
+
         internal bool isDestroyed => m_Destroyed;
 
         public string name
@@ -190,6 +199,9 @@ namespace UnityEngine
         {
             return FindSceneObjects(typeof(T), false).Cast<T>().FirstOrDefault();
         }
+
+        /// <summary>The object itself when it is a game object, else the game object of a component.</summary>
+        internal static GameObject GameObjectOf(Object obj) => obj as GameObject ?? (obj as Component)?.gameObject;
 
         private static IEnumerable<Object> FindSceneObjects(Type type, bool includeInactive)
         {

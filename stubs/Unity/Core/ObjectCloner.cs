@@ -20,7 +20,7 @@ namespace UnityEngine
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             ObjectCloner cloner = new ObjectCloner();
-            GameObject sourceGo = original as GameObject ?? (original as Component)?.gameObject;
+            GameObject sourceGo = Object.GameObjectOf(original);
             if ((object)sourceGo == null)
             {
                 Object copy = cloner.CloneLooseObject(original);

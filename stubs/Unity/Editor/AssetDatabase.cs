@@ -79,22 +79,6 @@ namespace UnityEditor
             return Path.Combine(ProjectFolder, path);
         }
 
-        /// <summary>File to asset path (the reverse of FullPath), or null when the file is in neither place.</summary>
-        internal static string ToAssetPath(string fullPath)
-        {
-            string full = Path.GetFullPath(fullPath).Replace('\\', '/');
-            foreach (PackageManager.PackageInfo package in PackageManager.PackageInfo.GetAllRegisteredPackages())
-            {
-                string root = package.resolvedPath.Replace('\\', '/').TrimEnd('/');
-                if (full.Equals(root, StringComparison.OrdinalIgnoreCase) || full.StartsWith(root + "/", StringComparison.OrdinalIgnoreCase))
-                    return "Packages/" + package.name + full.Substring(root.Length);
-            }
-            string project = Path.GetFullPath(ProjectFolder).Replace('\\', '/').TrimEnd('/');
-            if (full.StartsWith(project + "/", StringComparison.OrdinalIgnoreCase))
-                return full.Substring(project.Length + 1);
-            return null;
-        }
-
         private static bool Exists(string assetPath)
         {
             string full = FullPath(assetPath);
@@ -152,7 +136,7 @@ namespace UnityEditor
             }
             string full = FullPath(path);
             // A folder loads as a plain object, as Unity's folder assets do.
-            Object main = Directory.Exists(full) ? new FileAsset(string.Empty, new byte[0]) { name = Path.GetFileName(full) }
+            Object main = Directory.Exists(full) ? new FileAsset { name = Path.GetFileName(full) }
                 : File.Exists(full) ? ReadFile(full)
                 : null;
             if (main == null)
@@ -171,12 +155,9 @@ namespace UnityEditor
                 if (loaded != null)
                     return loaded;
             }
-            string text = File.ReadAllText(full);
-            if (text.StartsWith(CreatedMark, StringComparison.Ordinal))
+            if (File.ReadAllText(full).StartsWith(CreatedMark, StringComparison.Ordinal))
                 return null;
-            Object asset = Path.GetExtension(full).Equals(".cs", StringComparison.OrdinalIgnoreCase)
-                ? new MonoScript(text, full)
-                : new FileAsset(text, File.ReadAllBytes(full));
+            Object asset = Path.GetExtension(full).Equals(".cs", StringComparison.OrdinalIgnoreCase) ? new MonoScript() : new FileAsset();
             asset.name = Path.GetFileNameWithoutExtension(full);
             return asset;
         }
@@ -273,17 +254,14 @@ namespace UnityEditor
         {
             foreach (KeyValuePair<string, List<Object>> entry in Assets.ToList())
             {
-                foreach (Object o in entry.Value)
-                    EditorUtility.ClearDirty(o);
                 if (!LoadedFromFile.Contains(entry.Key) && entry.Value.Count > 0 && !File.Exists(FullPath(entry.Key)))
                     WriteMarkFile(entry.Key, entry.Value[0]);
             }
         }
 
+        /// <summary>Unity saves the asset if it is marked dirty; the stand-in saves every asset on SaveAssets.</summary>
         public static void SaveAssetIfDirty(Object obj)
         {
-            if (obj != null && IsAsset(obj))
-                EditorUtility.ClearDirty(obj);
         }
 
         public static void ImportAsset(string path, ImportAssetOptions options = ImportAssetOptions.Default)
@@ -576,12 +554,12 @@ namespace UnityEditor
         {
             { "Folder", new string[0] },
             { "Prefab", new[] { ".prefab" } },
-            { "Model", new[] { ".fbx", ".obj", ".blend", ".dae", ".3ds", ".max", ".gltf", ".glb" } },
-            { "GameObject", new[] { ".prefab", ".fbx", ".obj", ".blend", ".dae", ".3ds", ".max", ".gltf", ".glb" } },
+            { "Model", AssetImporter.ModelExtensions },
+            { "GameObject", AssetImporter.ModelExtensions.Prepend(".prefab").ToArray() },
             { "Script", new[] { ".cs" } },
             { "MonoScript", new[] { ".cs" } },
-            { "Texture", new[] { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".bmp", ".gif", ".exr", ".hdr", ".tif", ".tiff" } },
-            { "Texture2D", new[] { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".bmp", ".gif", ".exr", ".hdr", ".tif", ".tiff" } },
+            { "Texture", AssetImporter.TextureExtensions },
+            { "Texture2D", AssetImporter.TextureExtensions },
             { "Sprite", new[] { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".bmp", ".gif" } },
             { "Material", new[] { ".mat" } },
             { "Shader", new[] { ".shader", ".shadergraph" } },

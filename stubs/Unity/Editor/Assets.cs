@@ -6,27 +6,11 @@ namespace UnityEditor
 {
     public class MonoScript : UnityEngine.Object
     {
-        internal readonly string text;
-        internal readonly string file;
-
-        internal MonoScript(string text, string file)
-        {
-            this.text = text;
-            this.file = file;
-        }
     }
 
-    /// <summary>Any other file read from disk (text, or bytes no loader took).</summary>
+    /// <summary>Any other file read from disk (a folder, or a file no loader took).</summary>
     internal class FileAsset : UnityEngine.Object
     {
-        internal readonly string text;
-        internal readonly byte[] bytes;
-
-        internal FileAsset(string text, byte[] bytes)
-        {
-            this.text = text;
-            this.bytes = bytes;
-        }
     }
 }
 

@@ -1,6 +1,5 @@
-// A plain stand-in for the Unity host: dialogs and progress bars answered by the host, dirty flags, selection, clipboard.
+// A plain stand-in for the Unity host: dialogs and progress bars answered by the host, selection, clipboard.
 using System;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -8,29 +7,15 @@ namespace UnityEditor
 {
     public static class EditorUtility
     {
-        private static readonly ConditionalWeakTable<Object, object> Dirty = new ConditionalWeakTable<Object, object>();
-
         /// <summary>Host's handle: what every dialog answers (the first button when true).</summary>
         public static bool DialogAnswer { get; set; } = true;
 
         /// <summary>Host's view of the progress bar: its title, text and progress while one is shown, else null.</summary>
         public static (string title, string info, float progress)? Progress { get; private set; }
 
+        /// <summary>Unity marks the object to be saved; the stand-in saves every asset on SaveAssets.</summary>
         public static void SetDirty(Object target)
         {
-            if (target != null)
-                Dirty.AddOrUpdate(target, null);
-        }
-
-        internal static bool IsDirty(Object target)
-        {
-            return target != null && Dirty.TryGetValue(target, out _);
-        }
-
-        internal static void ClearDirty(Object target)
-        {
-            if (target != null)
-                Dirty.Remove(target);
         }
 
         public static bool DisplayDialog(string title, string message, string ok, string cancel = "")
@@ -51,15 +36,7 @@ namespace UnityEditor
             Progress = null;
         }
 
-        public static Object InstanceIDToObject(int instanceID)
-        {
-            foreach (Object candidate in Resources.FindObjectsOfTypeAll<Object>())
-            {
-                if (candidate.GetInstanceID() == instanceID)
-                    return candidate;
-            }
-            return null;
-        }
+        public static Object InstanceIDToObject(int instanceID) => Object.FindLive(instanceID);
     }
 
     public static class EditorGUIUtility
@@ -79,7 +56,7 @@ namespace UnityEditor
 
         public static GameObject activeGameObject
         {
-            get => activeObject as GameObject ?? (activeObject as Component)?.gameObject;
+            get => Object.GameObjectOf(activeObject);
             set => _active = value;
         }
     }

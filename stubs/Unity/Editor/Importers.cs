@@ -16,8 +16,8 @@ namespace UnityEditor
     public class AssetImporter
     {
         private static readonly Dictionary<string, AssetImporter> Importers = new Dictionary<string, AssetImporter>(StringComparer.OrdinalIgnoreCase);
-        private static readonly string[] ModelExtensions = { ".fbx", ".obj", ".blend", ".dae", ".3ds", ".max", ".gltf", ".glb" };
-        private static readonly string[] TextureExtensions = { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".bmp", ".gif", ".exr", ".hdr", ".tif", ".tiff" };
+        internal static readonly string[] ModelExtensions = { ".fbx", ".obj", ".blend", ".dae", ".3ds", ".max", ".gltf", ".glb" };
+        internal static readonly string[] TextureExtensions = { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".bmp", ".gif", ".exr", ".hdr", ".tif", ".tiff" };
 
         internal string assetPath;
 

@@ -37,8 +37,6 @@ namespace UnityEditor
         // Roots opened with LoadPrefabContents (their own preview scene).
         internal static readonly HashSet<GameObject> PreviewRoots = new HashSet<GameObject>();
 
-        private static readonly string[] ModelExtensions = { ".fbx", ".obj", ".blend", ".dae", ".3ds", ".max", ".gltf", ".glb" };
-
         public static GameObject SaveAsPrefabAsset(GameObject instanceRoot, string assetPath)
         {
             if (instanceRoot == null || !Path.GetExtension(assetPath).Equals(".prefab", System.StringComparison.OrdinalIgnoreCase))
@@ -51,7 +49,7 @@ namespace UnityEditor
 
         public static Object InstantiatePrefab(Object assetComponentOrGameObject)
         {
-            GameObject asset = assetComponentOrGameObject as GameObject ?? (assetComponentOrGameObject as Component)?.gameObject;
+            GameObject asset = Object.GameObjectOf(assetComponentOrGameObject);
             string path = AssetDatabase.GetAssetPath(asset);
             if (asset == null || path.Length == 0)
                 return null;
@@ -84,13 +82,13 @@ namespace UnityEditor
 
         public static bool IsPartOfPrefabAsset(Object componentOrGameObject)
         {
-            GameObject go = GameObjectOf(componentOrGameObject);
+            GameObject go = Object.GameObjectOf(componentOrGameObject);
             return go != null && AssetDatabase.LoadMainAssetAtPath(AssetDatabase.GetAssetPath(go)) is GameObject;
         }
 
         public static bool IsPartOfPrefabInstance(Object componentOrGameObject)
         {
-            return NearestInstanceRoot(GameObjectOf(componentOrGameObject)) != null;
+            return NearestInstanceRoot(Object.GameObjectOf(componentOrGameObject)) != null;
         }
 
         public static bool IsAnyPrefabInstanceRoot(GameObject gameObject)
@@ -101,7 +99,7 @@ namespace UnityEditor
         public static GameObject GetOutermostPrefabInstanceRoot(Object componentOrGameObject)
         {
             GameObject outermost = null;
-            for (Transform t = GameObjectOf(componentOrGameObject)?.transform; t != null; t = t.parent)
+            for (Transform t = Object.GameObjectOf(componentOrGameObject)?.transform; t != null; t = t.parent)
             {
                 if (SourceOf.TryGetValue(t.gameObject, out _))
                     outermost = t.gameObject;
@@ -111,13 +109,13 @@ namespace UnityEditor
 
         public static string GetPrefabAssetPathOfNearestInstanceRoot(Object instance)
         {
-            GameObject root = NearestInstanceRoot(GameObjectOf(instance));
+            GameObject root = NearestInstanceRoot(Object.GameObjectOf(instance));
             return root != null && SourceOf.TryGetValue(root, out string path) ? path : string.Empty;
         }
 
         public static PrefabAssetType GetPrefabAssetType(Object componentOrGameObject)
         {
-            GameObject go = GameObjectOf(componentOrGameObject);
+            GameObject go = Object.GameObjectOf(componentOrGameObject);
             string path = AssetDatabase.GetAssetPath(go);
             if (path.Length == 0)
             {
@@ -128,7 +126,7 @@ namespace UnityEditor
                 if (AssetDatabase.LoadMainAssetAtPath(path) == null)
                     return PrefabAssetType.MissingAsset;
             }
-            foreach (string extension in ModelExtensions)
+            foreach (string extension in AssetImporter.ModelExtensions)
             {
                 if (path.EndsWith(extension, System.StringComparison.OrdinalIgnoreCase))
                     return PrefabAssetType.Model;
@@ -155,11 +153,6 @@ namespace UnityEditor
                 return;
             foreach (Transform t in instanceRoot.GetComponentsInChildren<Transform>(true))
                 SourceOf.Remove(t.gameObject);
-        }
-
-        private static GameObject GameObjectOf(Object obj)
-        {
-            return obj as GameObject ?? (obj as Component)?.gameObject;
         }
 
         private static GameObject NearestInstanceRoot(GameObject go)

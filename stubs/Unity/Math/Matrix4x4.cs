@@ -59,8 +59,6 @@ namespace UnityEngine
 
         public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
 
-        public Vector3 GetPosition() => new Vector3(m03, m13, m23);
-
         public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
         {
             Matrix4x4 res = new Matrix4x4();
@@ -93,16 +91,6 @@ namespace UnityEngine
             res.x = m00 * point.x + m01 * point.y + m02 * point.z + m03;
             res.y = m10 * point.x + m11 * point.y + m12 * point.z + m13;
             res.z = m20 * point.x + m21 * point.y + m22 * point.z + m23;
-            return res;
-        }
-
-        /// <summary>Transforms a direction (no translation).</summary>
-        public Vector3 MultiplyVector(Vector3 vector)
-        {
-            Vector3 res;
-            res.x = m00 * vector.x + m01 * vector.y + m02 * vector.z;
-            res.y = m10 * vector.x + m11 * vector.y + m12 * vector.z;
-            res.z = m20 * vector.x + m21 * vector.y + m22 * vector.z;
             return res;
         }
 
@@ -150,21 +138,6 @@ namespace UnityEngine
                 return Quaternion.LookRotation(f, u);
             }
         }
-
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                Matrix4x4 t = new Matrix4x4();
-                for (int r = 0; r < 4; r++)
-                {
-                    for (int c = 0; c < 4; c++) t[r, c] = this[c, r];
-                }
-                return t;
-            }
-        }
-
-        public static Matrix4x4 Inverse(Matrix4x4 m) => m.inverse;
 
         /// <summary>The full inverse by cofactors (zero when the matrix is singular).</summary>
         public Matrix4x4 inverse

@@ -1,4 +1,4 @@
-// A plain stand-in for the Unity host: rays and planes, computed for real.
+// A plain stand-in for the Unity host: rays, computed for real.
 using System;
 
 namespace UnityEngine
@@ -28,58 +28,5 @@ namespace UnityEngine
         }
 
         public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
-    }
-
-    [Serializable]
-    public struct Plane
-    {
-        private Vector3 m_Normal;
-        private float m_Distance;
-
-        public Plane(Vector3 inNormal, Vector3 inPoint)
-        {
-            m_Normal = inNormal.normalized;
-            m_Distance = -Vector3.Dot(m_Normal, inPoint);
-        }
-
-        public Plane(Vector3 inNormal, float d)
-        {
-            m_Normal = inNormal.normalized;
-            m_Distance = d;
-        }
-
-        public Plane(Vector3 a, Vector3 b, Vector3 c)
-        {
-            m_Normal = Vector3.Normalize(Vector3.Cross(b - a, c - a));
-            m_Distance = -Vector3.Dot(m_Normal, a);
-        }
-
-        public Vector3 normal
-        {
-            get => m_Normal;
-            set => m_Normal = value;
-        }
-
-        public float distance
-        {
-            get => m_Distance;
-            set => m_Distance = value;
-        }
-
-        public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(m_Normal, point) + m_Distance;
-
-        /// <summary>Distance along the ray to the plane; false when parallel or behind the origin.</summary>
-        public bool Raycast(Ray ray, out float enter)
-        {
-            float vdot = Vector3.Dot(ray.direction, m_Normal);
-            float ndot = -Vector3.Dot(ray.origin, m_Normal) - m_Distance;
-            if (Math.Abs(vdot) < Mathf.Epsilon)
-            {
-                enter = 0f;
-                return false;
-            }
-            enter = ndot / vdot;
-            return enter > 0f;
-        }
     }
 }

@@ -65,8 +65,6 @@ namespace UnityEngine
             bounds = b;
         }
 
-        // Area-weighted face normals summed per vertex.
-
         internal Mesh Copy()
         {
             var m = new Mesh { name = name + " Instance", _vertices = _vertices, _normals = _normals, _uv = _uv, bounds = bounds };

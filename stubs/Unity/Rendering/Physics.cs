@@ -32,12 +32,7 @@ namespace UnityEngine
         internal virtual Bounds LocalBounds() => default;
 
         // The nearest point of the collider's bounds to position.
-        public Vector3 ClosestPoint(Vector3 position)
-        {
-            Bounds b = bounds;
-            Vector3 min = b.min, max = b.max;
-            return new Vector3(Math.Min(max.x, Math.Max(min.x, position.x)), Math.Min(max.y, Math.Max(min.y, position.y)), Math.Min(max.z, Math.Max(min.z, position.z)));
-        }
+        public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
 
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) =>
             Physics.HitBounds(this, ray.origin, ray.direction, maxDistance, out hitInfo);
@@ -198,11 +193,8 @@ namespace UnityEngine
             var box = new Bounds(center, Vector3.zero);
             for (int i = 0; i < 8; i++)
                 box.Encapsulate(center + q * new Vector3((i & 1) == 0 ? -halfExtents.x : halfExtents.x, (i & 2) == 0 ? -halfExtents.y : halfExtents.y, (i & 4) == 0 ? -halfExtents.z : halfExtents.z));
-            return Active(layerMask, queryTriggerInteraction).Where(c => Overlaps(c.bounds, box)).ToArray();
+            return Active(layerMask, queryTriggerInteraction).Where(c => c.bounds.Intersects(box)).ToArray();
         }
-
-        internal static bool Overlaps(Bounds a, Bounds b) =>
-            a.min.x <= b.max.x && a.max.x >= b.min.x && a.min.y <= b.max.y && a.max.y >= b.min.y && a.min.z <= b.max.z && a.max.z >= b.min.z;
 
         // The shortest move along one axis that separates the two colliders' world bounds.
         public static bool ComputePenetration(Collider colliderA, Vector3 positionA, Quaternion rotationA, Collider colliderB, Vector3 positionB, Quaternion rotationB, out Vector3 direction, out float distance)
@@ -212,7 +204,7 @@ namespace UnityEngine
             Bounds a = colliderA.bounds, b = colliderB.bounds;
             a.center += positionA - colliderA.transform.position;
             b.center += positionB - colliderB.transform.position;
-            if (!Overlaps(a, b)) return false;
+            if (!a.Intersects(b)) return false;
             float best = float.PositiveInfinity;
             for (int i = 0; i < 3; i++)
             {

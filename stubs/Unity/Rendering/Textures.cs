@@ -107,10 +107,6 @@ namespace UnityEngine
         public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
-        public bool Reinitialize(int width, int height) { _pixels = new Color[0]; _width = _height = 0; Resize(width, height); return true; }
-        public bool Reinitialize(int width, int height, TextureFormat format, bool hasMipMap) { this.format = format; return Reinitialize(width, height); }
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) => Reinitialize(width, height, format, hasMipMap);
-
         // Copies a rectangle of the active render texture into this texture at (destX, destY).
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
         {
@@ -177,15 +173,6 @@ namespace UnityEngine
             new ImageWriter().WritePng(tex.ToRgbaTopDown(), tex.width, tex.height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream);
             return stream.ToArray();
         }
-
-        public static byte[] EncodeToJPG(this Texture2D tex) => EncodeToJPG(tex, 75);
-
-        public static byte[] EncodeToJPG(this Texture2D tex, int quality)
-        {
-            using var stream = new MemoryStream();
-            new ImageWriter().WriteJpg(tex.ToRgbaTopDown(), tex.width, tex.height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream, quality);
-            return stream.ToArray();
-        }
     }
 
     public class RenderTexture : Texture
@@ -207,16 +194,6 @@ namespace UnityEngine
         // The pixel buffer exists from construction; Create has nothing left to do.
         public bool Create() => true;
         public void Release() => Fill(Color.clear);
-
-        public static RenderTexture GetTemporary(int width, int height) => GetTemporary(width, height, 0, RenderTextureFormat.Default);
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) => GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default);
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)
-        {
-            var texture = new RenderTexture(width, height, depthBuffer, format);
-            texture.Create();
-            return texture;
-        }
     }
 
     public static class Graphics

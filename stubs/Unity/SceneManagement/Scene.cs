@@ -104,7 +104,7 @@ namespace UnityEditor.SceneManagement
     {
         public static bool IsPreviewSceneObject(UnityEngine.Object obj)
         {
-            GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
+            GameObject go = Object.GameObjectOf(obj);
             return go != null && UnityEngine.SceneManagement.SceneManager.SceneOf(go).handle == UnityEngine.SceneManagement.Scene.PreviewHandle;
         }
     }

@@ -1,18 +1,10 @@
 // A plain stand-in for the Unity host: the Terrain component, which holds its TerrainData; drawing is not done.
-using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
     public class Terrain : Behaviour
     {
-        private static readonly List<Terrain> all = new List<Terrain>();
-
-        public Terrain()
-        {
-            lock (all)
-                all.Add(this);
-        }
-
         // Named as the properties, so the plug-in's reflection over component members lists each once.
         private TerrainData TerrainData;
         private Material MaterialTemplate;
@@ -22,17 +14,8 @@ namespace UnityEngine
         public Material materialTemplate { get => MaterialTemplate; set => MaterialTemplate = value; }
 
         /// <summary>The enabled terrains on active objects that are not destroyed.</summary>
-        public static Terrain[] activeTerrains
-        {
-            get
-            {
-                lock (all)
-                {
-                    all.RemoveAll(t => t == null);
-                    return all.FindAll(t => t.enabled && t.gameObject != null && t.gameObject.activeInHierarchy).ToArray();
-                }
-            }
-        }
+        public static Terrain[] activeTerrains =>
+            LiveObjects().OfType<Terrain>().Where(t => t.enabled && t.gameObject != null && t.gameObject.activeInHierarchy).ToArray();
 
         public Vector3 GetPosition() => transform.position;
 

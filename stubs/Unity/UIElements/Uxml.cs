@@ -59,15 +59,6 @@ namespace UnityEngine.UIElements
             return new VisualTreeAsset { _root = XDocument.Parse(uxml).Root, _file = file, name = Path.GetFileNameWithoutExtension(file ?? string.Empty) };
         }
 
-        public TemplateContainer Instantiate()
-        {
-            var container = new TemplateContainer(name);
-            CloneTree(container);
-            return container;
-        }
-
-        public TemplateContainer CloneTree() => Instantiate();
-
         public void CloneTree(VisualElement target)
         {
             if (target == null)
@@ -120,23 +111,17 @@ namespace UnityEngine.UIElements
                 return known;
             string simple = tag.Substring(tag.LastIndexOf('.') + 1);
             Type found = null;
-            foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (Type t in UnityEditor.EditorApplication.LoadedTypes())
             {
-                Type[] types;
-                try { types = asm.GetTypes(); }
-                catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-                foreach (Type t in types)
-                {
-                    if (!typeof(VisualElement).IsAssignableFrom(t) || t.IsAbstract)
-                        continue;
-                    bool stock = t.Assembly == typeof(VisualElement).Assembly;
-                    var mark = t.GetCustomAttribute<UxmlElementAttribute>();
-                    if (!stock && mark == null)
-                        continue;
-                    string uxmlName = mark?.name ?? t.Name;
-                    if (t.FullName == tag || uxmlName == tag || (uxmlName == simple && (found == null || !stock)))
-                        found = t;
-                }
+                if (!typeof(VisualElement).IsAssignableFrom(t) || t.IsAbstract)
+                    continue;
+                bool stock = t.Assembly == typeof(VisualElement).Assembly;
+                var mark = t.GetCustomAttribute<UxmlElementAttribute>();
+                if (!stock && mark == null)
+                    continue;
+                string uxmlName = mark?.name ?? t.Name;
+                if (t.FullName == tag || uxmlName == tag || (uxmlName == simple && (found == null || !stock)))
+                    found = t;
             }
             KnownTypes[tag] = found;
             return found;
