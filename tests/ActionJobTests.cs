@@ -27,11 +27,6 @@ namespace ElvoLia.Tests
             TestEditor.Start("actions");
         }
 
-        private static Ticket NewTicket()
-        {
-            return new Ticket("session", "prompt", new ObjectContextGroup(), new ObjectContextGroup(), new FileContextGroup(), string.Empty, null, null, new NimbleRegistry());
-        }
-
         /// <summary>
         /// The backend's reply: an envelope whose Payload is the JSON text of the contents.
         /// </summary>
@@ -64,7 +59,7 @@ namespace ElvoLia.Tests
             var table = new GameObject("Work Table");
             var lamp = new GameObject("Work Lamp");
             var crate = new GameObject("Work Crate");
-            Ticket ticket = NewTicket();
+            Ticket ticket = TestEditor.NewTicket();
             ticket.registry.GameObjectRegistry.RegisterExistingObject(table, "table_1");
             ticket.registry.GameObjectRegistry.RegisterExistingObject(lamp, "lamp_1");
             ticket.registry.GameObjectRegistry.RegisterExistingObject(crate, "crate_1");
@@ -129,7 +124,7 @@ namespace ElvoLia.Tests
         [Fact]
         public void ScriptWriterOutputBecomesTheTicketsScriptAction()
         {
-            Ticket ticket = NewTicket();
+            Ticket ticket = TestEditor.NewTicket();
             const string code = "using UnityEngine;\npublic class Spinner : MonoBehaviour { public float speed; }\n";
             TicketProcessData data = Process(ticket, new
             {

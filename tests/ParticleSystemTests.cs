@@ -139,9 +139,7 @@ namespace ElvoLia.Tests
                 "- Strength: 0.6;",
                 "Main",
                 "- Duration: 3;")) };
-            var ticket = new Ticket("session", "prompt", new ObjectContextGroup(), new ObjectContextGroup(), new FileContextGroup(),
-                string.Empty, new List<string>(), new ChatHistory(), new NimbleRegistry());
-            var context = new ExecutionContext(ps.gameObject, "fx", "fx", null, ticket);
+            var context = new ExecutionContext(ps.gameObject, "fx", "fx", null, TestEditor.NewTicket());
 
             // As an action runs it: inside the undo group that its revert takes back.
             int group = ObjectUtility.BeginUndoGroup("particles", ps.gameObject);

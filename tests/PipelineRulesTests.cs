@@ -23,12 +23,6 @@ namespace ElvoLia.Tests
             Project = TestEditor.Start("pipeline");
         }
 
-        private static Ticket NewTicket()
-        {
-            return new Ticket("session", "prompt", new ObjectContextGroup(), new ObjectContextGroup(), new FileContextGroup(),
-                string.Empty, new List<string>(), new ChatHistory(), new NimbleRegistry());
-        }
-
         [Fact]
         public void ScenePatchFlattensDepthFirstWithParentsAndActions()
         {
@@ -41,7 +35,7 @@ namespace ElvoLia.Tests
                         { ""Action"": ""fly"", ""TargetId"": ""Roof"" } ] }
                 ] }");
 
-            List<ObjectModificationExe> exes = ScenePatchParser.ParseObjectModificationExes(NewTicket(), patch);
+            List<ObjectModificationExe> exes = ScenePatchParser.ParseObjectModificationExes(TestEditor.NewTicket(), patch);
 
             Assert.Equal(new[] { "House", "Door", "Window", "Roof" }, exes.Select(e => e.TargetObjectId));
             Assert.Equal(new[] { OperationType.CREATE, OperationType.MODIFY, OperationType.DELETE, OperationType.MODIFY },
@@ -49,7 +43,7 @@ namespace ElvoLia.Tests
             // A child gets its parent's target id unless it names its own parent; the child of a
             // change skipped for its blank target gets none.
             Assert.Equal(new[] { string.Empty, "House", "Wall", string.Empty }, exes.Select(e => e.ObjectSettings.ParentID ?? string.Empty));
-            Assert.Empty(ScenePatchParser.ParseObjectModificationExes(NewTicket(), null));
+            Assert.Empty(ScenePatchParser.ParseObjectModificationExes(TestEditor.NewTicket(), null));
         }
 
         [Fact]

@@ -29,9 +29,7 @@ namespace ElvoLia.Tests
 
         private static TicketProcessData NewData()
         {
-            var ticket = new Ticket("session", "prompt", new ObjectContextGroup(), new ObjectContextGroup(), new FileContextGroup(),
-                string.Empty, new List<string>(), new ChatHistory(), new NimbleRegistry());
-            return new TicketProcessData(ticket, CancellationToken.None, TaskScheduler.Default, null);
+            return new TicketProcessData(TestEditor.NewTicket(), CancellationToken.None, TaskScheduler.Default, null);
         }
 
         /// <summary>

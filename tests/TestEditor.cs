@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using ElvoLia.Interactors.Commands;
+using ElvoLia.Tickets;
 using UnityEditor;
 
 namespace ElvoLia.Tests
@@ -18,6 +20,12 @@ namespace ElvoLia.Tests
             Directory.CreateDirectory(plugin);
             EditorApplication.StartEditor(project, plugin, "com.example.plugin");
             return project;
+        }
+
+        /// <summary>A ticket of the session with empty references and its own registry.</summary>
+        internal static Ticket NewTicket(string session = "session")
+        {
+            return new Ticket(session, "prompt", new ObjectContextGroup(), new ObjectContextGroup(), new FileContextGroup(), string.Empty, null, null, new NimbleRegistry());
         }
     }
 }

@@ -27,7 +27,7 @@ namespace ElvoLia.Tests
 
         private static Ticket NewTicket(string name)
         {
-            var ticket = new Ticket(string.Empty, "prompt", new ObjectContextGroup(), new ObjectContextGroup(), new FileContextGroup(), string.Empty, null, null, new NimbleRegistry());
+            var ticket = TestEditor.NewTicket(string.Empty);
             ticket.Name = name;
             return ticket;
         }
