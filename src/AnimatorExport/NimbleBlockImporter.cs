@@ -128,7 +128,7 @@ namespace AnimatorExport
             if(registry != null && registry.TryGetBlock(path, out var nimbleBlock))
                 return false;
 
-            entry = registry.GetFileById(path);
+            entry = registry?.GetFileById(path);
 
             if (entry == null || string.IsNullOrWhiteSpace(entry.FullFilePath))
                 return false;
