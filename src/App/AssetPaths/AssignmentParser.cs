@@ -44,11 +44,11 @@ namespace App.AssetPaths
             if (string.IsNullOrWhiteSpace(response))
                 return list;
 
-            // A block runs from an add or remove script header up to the next add/remove header or
+            // A block runs from an add or remove script header up to the next add/remove/set header or
             // the end of the response, so its content may span several lines.
             var scriptBlocks = new Regex(
-                $@"\[\s*(?<action>{NimbleHeaderItem.Add.ToString()}|{NimbleHeaderItem.Remove.ToString()})\s*;\s*({NimbleHeaderItem.Script.ToString()})\s*\](?<content>.*?)(?=(?:\[(?:{NimbleHeaderItem.Add.ToString()}|{NimbleHeaderItem.Remove.ToString()})\s*;\s*[^\[\]]+?\]|$))",
-                System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.CultureInvariant);
+                $@"\[\s*(?<action>{NimbleHeaderItem.Add.ToString()}|{NimbleHeaderItem.Remove.ToString()})\s*;\s*({NimbleHeaderItem.Script.ToString()})\s*\](?<content>.*?)(?=(?:\[(?:{NimbleHeaderItem.Add.ToString()}|{NimbleHeaderItem.Remove.ToString()}|{NimbleHeaderItem.Set.ToString()})\s*;\s*[^\[\]]+?\]|$))",
+                System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.CultureInvariant | System.Text.RegularExpressions.RegexOptions.Singleline);
             // Set entries are matched on the trailing text after each block, not on the block
             // itself.
             var componentAssignmentRegex = new Regex($@"\[\s*(?<action>{NimbleHeaderItem.Set.ToString()})\s*;\s*(?<Component>[^;\[\]]+?)\s*;\s*(?<Field>[^;\[\]]+?)\s*;\s*(?<Value>.+?)(?=\]|$)",
@@ -112,8 +112,8 @@ namespace App.AssetPaths
             var propertyMatches = propertyRegex.Matches(trailingText);
             foreach (Match propertyMatch in propertyMatches)
             {
-                var property = propertyMatch.Groups[NimbleHeaderItem.property.ToString()].Value.Trim();
-                var value = propertyMatch.Groups[NimbleHeaderItem.value.ToString()].Value.Trim();
+                var property = propertyMatch.Groups["Field"].Value.Trim();
+                var value = propertyMatch.Groups["Value"].Value.Trim();
 
                 // Entries whose property is a boolean flag name are skipped and never reach the
                 // lists.
