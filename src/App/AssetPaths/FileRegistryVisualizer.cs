@@ -83,6 +83,7 @@ namespace App.AssetPaths
             // registered again on each scan.
             PathIndex index = indexCache.GetValue(registry, _ => new PathIndex());
             index.Refresh(registry);
+            index.scannedFileCount = 0;
             bool hitLimit = false;
             var pending = new Stack<string>(256);
             pending.Push(rootPath);
@@ -140,10 +141,8 @@ namespace App.AssetPaths
 
                     foreach (string file in files)
                     {
-                        // The count lives on the cached index, not in this call, so it carries
-                        // over between scans until Refresh sees a registry change and resets it. A
-                        // second scan with no registrations in between can therefore stop at once
-                        // with the limit reported.
+                        // The count lives on the cached index and is reset at the start of each
+                        // scan, so the cap applies per scan.
                         if (index.scannedFileCount >= 10000)
                         {
                             hitLimit = true;
@@ -205,8 +204,7 @@ namespace App.AssetPaths
 
                 FileIds.Clear();
                 DirectoryIds.Clear();
-                // Resetting the scanned count here means the 10000 cap applies per registry
-                // change, not per call.
+                // The scanned count is reset here too; ScanDisk also resets it before every scan.
                 scannedFileCount = 0;
 
                 List<NimbleRegistryEntry> files = registry.FileRegistry.FilesOnDisk;
@@ -595,9 +593,9 @@ namespace App.AssetPaths
             if (node.Entries.Count > 0)
             {
                 node.Entries.Sort((x, y) => StringComparer.OrdinalIgnoreCase.Compare(x.Item1, y.Item1));
-                // File lines sit one level deeper than their directory line, which is written at
-                // depth + 1.
-                string entryIndent = new string(' ', (depth + 2) * 2);
+                // File lines sit one level deeper than their directory line, which the caller
+                // wrote at this depth.
+                string entryIndent = new string(' ', (depth + 1) * 2);
                 for (int i = 0; i < node.Entries.Count; i++)
                 {
                     if (truncated)
