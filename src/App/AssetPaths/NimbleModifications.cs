@@ -19,9 +19,9 @@ internal static class ComponentHelper
             return string.Empty;
 
         var simpleName = value.Trim();
-        // This drops three characters for a two-character suffix, so "Foo[]" becomes "Fo".
+        // This drops the two-character array suffix, so "Foo[]" becomes "Foo".
         if (simpleName.EndsWith("[]", StringComparison.OrdinalIgnoreCase))
-            simpleName = simpleName.Substring(0, simpleName.Length - 3);
+            simpleName = simpleName.Substring(0, simpleName.Length - 2);
 
         // Everything from the backtick on is cut, so generic arity suffixes such as "`1" are
         // removed.
