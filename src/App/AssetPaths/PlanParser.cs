@@ -239,8 +239,8 @@ namespace App.AssetPaths
                 return string.Empty;
 
             // StringSplitOptions.None keeps blank lines so paragraph breaks inside the section
-            // survive; "\r\n" yields an extra blank that the final Trim cannot remove mid-text.
-            var lines = content.Split(new[] { '\n', '\r' }, StringSplitOptions.None);
+            // survive; "\r\n" is split as one line ending so it yields no extra blank.
+            var lines = content.Split(new[] { "\r\n", "\n", "\r" }, StringSplitOptions.None);
             bool inSection = false;
             var sb = new StringBuilder();
 
