@@ -256,11 +256,12 @@ namespace App.AssetPaths
                 throw new System.FormatException(StringTable.ph());
             }
 
-            if (dict.TryGetValue(GlobalState.Text87, out goal)) goal = goal.Trim();
-            if (dict.TryGetValue(GlobalState.Text88, out currentState)) currentState = currentState.Trim();
-            if (dict.TryGetValue(GlobalState.Text89, out expectedBehavior)) expectedBehavior = expectedBehavior.Trim();
-            if (dict.TryGetValue(GlobalState.Text90, out userReferences)) userReferences = userReferences.Trim();
-            if (dict.TryGetValue(GlobalState.Text91, out rules)) rules = rules.Trim();
+            string fieldValue;
+            if (dict.TryGetValue(GlobalState.Text87, out fieldValue)) goal = fieldValue.Trim();
+            if (dict.TryGetValue(GlobalState.Text88, out fieldValue)) currentState = fieldValue.Trim();
+            if (dict.TryGetValue(GlobalState.Text89, out fieldValue)) expectedBehavior = fieldValue.Trim();
+            if (dict.TryGetValue(GlobalState.Text90, out fieldValue)) userReferences = fieldValue.Trim();
+            if (dict.TryGetValue(GlobalState.Text91, out fieldValue)) rules = fieldValue.Trim();
 
             return dict;
         }
