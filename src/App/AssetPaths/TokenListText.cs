@@ -99,7 +99,7 @@ namespace App.AssetPaths
             // still yields a=1.
             int close = trimmed.LastIndexOf(')');
             if (close < open)
-                close = trimmed.Length - 1;
+                close = trimmed.Length;
 
             List<string> args = SplitTopLevel(trimmed.Substring(open + 1, Math.Max(0, close - (open + 1))));
             var properties = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
