@@ -58,8 +58,8 @@ namespace App.Config
 
             // Reuses an existing component of that type, or adds one, so a camera never gets a
             // second copy.
-            var component = camera.gameObject.GetComponent(typeInAssembly) ??
-                            camera.gameObject.AddComponent(typeInAssembly);
+            var component = camera.gameObject.GetComponent(typeInAssembly);
+            if (component == null) component = camera.gameObject.AddComponent(typeInAssembly);
             if (component == null)
             {
                 return false;
