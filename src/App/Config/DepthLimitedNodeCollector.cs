@@ -27,7 +27,20 @@ namespace App.Config
             int startIndex;
             for (startIndex = 0; startIndex < startNodes.Count; startIndex++)
             {
-                Collect(startNodes[startIndex], 0, maxDepth, index, visited, result);
+                // Each start node is walked on its own, so an earlier, shallower visit does not
+                // cut short its descendants.
+                List<FileSearchNode> found;
+                found = new List<FileSearchNode>();
+                Collect(startNodes[startIndex], 0, maxDepth, index, new HashSet<string>(StringComparer.Ordinal), found);
+
+                int foundIndex;
+                for (foundIndex = 0; foundIndex < found.Count; foundIndex++)
+                {
+                    if (visited.Add(found[foundIndex].Id))
+                    {
+                        result.Add(found[foundIndex]);
+                    }
+                }
             }
 
             return result;
