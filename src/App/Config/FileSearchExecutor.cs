@@ -77,7 +77,7 @@ namespace App.Config
                 searchIndex,
                 matchedNodeIds,
                 explicitTargetNodeIds,
-                includePaths || keepAllNodes);
+                keepAllNodes);
 
             // Ids must be assigned before parents are resolved, because ResolveParentIds maps
             // parent paths to these ids.
