@@ -82,7 +82,7 @@ namespace App.Config
                         continue;
                     }
 
-                    matchedIndexed.Add(indexedKey);
+                    matchedIndexed.Add(GetNodeKey(found));
                 }
             }
 
@@ -145,7 +145,7 @@ namespace App.Config
             }
 
             string parentKey = node.ParentId;
-            while (!string.IsNullOrEmpty(parentKey) && allowedKeys.Contains(parentKey))
+            while (!string.IsNullOrEmpty(parentKey))
             {
                 ElvoLia.Interactors.Commands.FileSearchNode parent;
                 if (!TryFindNode(index, parentKey, out parent))
@@ -153,9 +153,15 @@ namespace App.Config
                     break;
                 }
 
+                string parentNodeKey = GetNodeKey(parent);
+                if (!allowedKeys.Contains(parentNodeKey))
+                {
+                    break;
+                }
+
                 // A parent already in the target set means the rest of the chain was added
                 // earlier, or the ids form a cycle, so the walk stops.
-                if (!target.Add(parentKey))
+                if (!target.Add(parentNodeKey))
                 {
                     break;
                 }
@@ -186,7 +192,7 @@ namespace App.Config
                     break;
                 }
 
-                if (!target.Add(parentKey))
+                if (!target.Add(GetNodeKey(parent)))
                 {
                     break;
                 }
