@@ -99,7 +99,7 @@ namespace App.Config
                 {
                     var prop = currentType.GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.IgnoreCase);
                     
-                    if (prop != null && prop.CanWrite)
+                    if (prop != null && (prop.CanWrite || i < segmentsList.Length - 1))
                     {
                         if (i == segmentsList.Length - 1)
                         {
