@@ -958,7 +958,7 @@ namespace App.Config
         /// </summary>
         private static List<GameObject> FilterByQueries(List<string> queries, List<GameObject> source, bool emptyWhenNoQueries)
         {
-            if (queries == null || queries.Count == 0)
+            if (!HasQueries(queries))
             {
                 return emptyWhenNoQueries ? new List<GameObject>() : new List<GameObject>(source);
             }
