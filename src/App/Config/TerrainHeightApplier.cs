@@ -593,8 +593,7 @@ namespace App.Config
         private static float ApplyDistributionShaping(float normalizedValue, ElvoLia.NimbleModifications.HeightMapInstanceSettings instance)
         {
             float clampedNormalized = Mathf.Clamp01(normalizedValue);
-            float heightScale = Mathf.Max(0f, instance?.HeightScale ?? 1f);
-            return clampedNormalized * heightScale;
+            return clampedNormalized;
         }
 
         private static void NormalizeHeightsForTerrainData(float maxHeightMeters, float[,] source, out float[,] normalized)
