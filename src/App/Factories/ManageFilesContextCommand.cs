@@ -58,8 +58,9 @@ namespace App.Factories
                 Command = parsed.Command;
                 Operation = parsed.Operation;
                 BaseContextGroupId = parsed.BaseContextGroupId;
-                // TargetObjectIds is not copied from the parsed command here, so Normalize fills
-                // it from null.
+                // TargetObjectIds is copied from the parsed command here, and Normalize then
+                // cleans it.
+                TargetObjectIds = parsed.TargetObjectIds;
                 OtherContextGroupIds = parsed.OtherContextGroupIds;
                 FinalContextName = parsed.FinalContextName;
                 Result = parsed.Result;
@@ -125,6 +126,7 @@ namespace App.Factories
             Operation = other.Operation;
             BaseContextGroupId = other.BaseContextGroupId;
             OtherContextGroupIds = other.OtherContextGroupIds;
+            TargetObjectIds = other.TargetObjectIds;
             FinalContextName = other.FinalContextName;
             Result = other.Result;
             this.Normalize();
