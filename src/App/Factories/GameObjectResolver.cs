@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 using UnityEditor;
+using UnityEditor.SceneManagement;
 
 namespace App.Factories
 {
@@ -88,8 +89,8 @@ namespace App.Factories
         }
 
         /// <summary>
-        /// Each distinct root is unloaded once. Errors are swallowed so one bad root does not stop
-        /// the others from being unloaded.
+        /// Each distinct root loaded into a preview scene is unloaded once; scene objects stay.
+        /// Errors are swallowed so one bad root does not stop the others from being unloaded.
         /// </summary>
         internal static void UnloadPrefabRoots(List<GameObject> gameObjects)
         {
@@ -112,7 +113,7 @@ namespace App.Factories
                 }
                 GameObject root = rootTransform.gameObject;
                 int instanceId = root.GetInstanceID();
-                if (unloadedIds.Add(instanceId))
+                if (EditorSceneManager.IsPreviewSceneObject(root) && unloadedIds.Add(instanceId))
                 {
                     try
                     {
