@@ -422,14 +422,14 @@ namespace App.Factories
 
                 for (int y = 0; y < resolution; y++)
                 {
-                    // Texture row 0 is the bottom row. Flipping with resolution - 1 - y and adding
-                    // 0.5 samples the centre of each pixel, so row 0 of a 4-row image casts at
-                    // screen y 3.5.
-                    float sampleY = resolution - 1 - y + 0.5f;
+                    // Texture row 0 and screen row 0 are both the bottom row, so no flip is
+                    // needed. Adding 0.5 samples the centre of each pixel, scaled into the
+                    // camera's pixel rect.
+                    float sampleY = cameraComponent.pixelRect.y + (y + 0.5f) * cameraComponent.pixelRect.height / resolution;
 
                     for (int x = 0; x < width; x++)
                     {
-                        float sampleX = x + 0.5f;
+                        float sampleX = cameraComponent.pixelRect.x + (x + 0.5f) * cameraComponent.pixelRect.width / width;
                         Ray ray = cameraComponent.ScreenPointToRay(new Vector3(sampleX, sampleY, 0f));
                         float foregroundBrightness = 0f;
 

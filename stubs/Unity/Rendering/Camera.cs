@@ -61,6 +61,7 @@ namespace UnityEngine
         // Without a target texture the stand-in's screen is 1920x1080.
         public int pixelWidth => targetTexture != null ? targetTexture.width : 1920;
         public int pixelHeight => targetTexture != null ? targetTexture.height : 1080;
+        public Rect pixelRect => new Rect(0f, 0f, pixelWidth, pixelHeight);
 
         public float aspect { get => Aspect ?? (float)pixelWidth / Math.Max(1, pixelHeight); set => Aspect = value; }
 
