@@ -331,7 +331,7 @@ namespace Common
                     char before = k - 1 >= 0 ? code[k - 1] : '\0';
                     // Skips the parts of "==", "=>", ">=" and "<="; a lone '=' such as in "+="
                     // still counts as an assignment.
-                    if (after != '=' && after != '>' && before != '>' && before != '<')
+                    if (after != '=' && after != '>' && before != '>' && before != '<' && before != '=' && before != '!')
                     {
                         return true;
                     }
