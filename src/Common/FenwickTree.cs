@@ -46,10 +46,10 @@ internal class FenwickTree
 
     internal int PrefixSum(int tokenEstimate)
     {
-        if (tokenEstimate < 1 || tokenEstimate > this.size)
+        if (tokenEstimate < 0 || tokenEstimate > this.size)
         {
             Logger.LogNote(string.Format(StringTable.Me(), (object) this.size, (object) tokenEstimate));
-            tokenEstimate = Math.Max(1, Math.Min(tokenEstimate, this.size));
+            tokenEstimate = Math.Max(0, Math.Min(tokenEstimate, this.size));
         }
         var sum = 0;
         // Removing the lowest set bit walks down the covering ranges, e.g. 7 → 6 → 4 → 0.
