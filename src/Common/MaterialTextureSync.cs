@@ -171,10 +171,12 @@ namespace Common
                 return;
             }
 
-            // The base color slot falls back to the first usable map when no map has that kind;
-            // the other slots stay unset when not matched.
+            // The base color slot falls back to the first usable map that is not a normal map when
+            // no map has that kind; the other slots stay unset when not matched.
             RegisterTexturePath(registry, PathFormatter.JoinPathSegment(data.Checksum, GlobalState.Text30),
-                FindTexture(textureMaps, GlobalState.Text30) ?? textureMaps[0]);
+                FindTexture(textureMaps, GlobalState.Text30) ?? textureMaps.FirstOrDefault(i =>
+                    !string.Equals(AssetFileImporter.MapExtensionToKind(i.TextureType, false), GlobalState.Text29,
+                        StringComparison.OrdinalIgnoreCase)));
             RegisterTexturePath(registry, PathFormatter.JoinPathSegment(data.Checksum, GlobalState.Text29),
                 FindTexture(textureMaps, GlobalState.Text29));
             RegisterTexturePath(registry, PathFormatter.JoinPathSegment(data.Checksum, GlobalState.Text28),
