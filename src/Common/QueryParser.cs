@@ -96,8 +96,8 @@ namespace Common
                 } else {
                     string trimmed = line.Trim();
                     if (trimmed.StartsWith("-") && currentPointer != null) {
-                        // Substring(2) assumes a "- " bullet; a lone "-" line would throw here.
-                        string symText = trimmed.Substring(2).Trim();
+                        // The leading dash is dropped whether or not a space follows it.
+                        string symText = trimmed.Substring(1).Trim();
                         int symType = DeclarationClassifier.ClassifyDeclaration(symText);
                         // For declarations classified as type 1, the name is cut at the first
                         // parenthesis, e.g. "Jump(float h)" keeps "Jump"; other kinds keep the
@@ -140,7 +140,7 @@ namespace Common
                     // Fallback for loose class names without script name prefixes inside expand section
                     if (trimmed.StartsWith("-"))
                     {
-                        string className = trimmed.Substring(2).Trim();
+                        string className = trimmed.Substring(1).Trim();
                         if (!string.IsNullOrEmpty(className))
                         {
                             currentTarget = new ExpandClassTarget { ScriptName = null, ClassName = className };
@@ -172,7 +172,7 @@ namespace Common
                 string trimmed = line.Trim();
                 if (trimmed.StartsWith("-"))
                 {
-                    string content = trimmed.Substring(2).Trim();
+                    string content = trimmed.Substring(1).Trim();
 
                     int bracketIndex = content.IndexOf('[');
                     if (bracketIndex >= 0)
@@ -237,7 +237,7 @@ namespace Common
                 string trimmed = line.Trim();
                 if (trimmed.StartsWith("-"))
                 {
-                    string content = trimmed.Substring(2).Trim();
+                    string content = trimmed.Substring(1).Trim();
                     if (!string.IsNullOrEmpty(content))
                     {
                         results.Add(content);
