@@ -112,7 +112,7 @@ namespace Common
 
             // If e is not an ancestor of d, the loop runs up to the scene root and returns that
             // root rather than null.
-            while (d.parent != null && d.parent != e)
+            while (d != e && d.parent != null && d.parent != e)
             {
                 d = d.parent;
             }
