@@ -543,17 +543,17 @@ namespace Common
         }
 
         /// <summary>
-        /// This keeps only values that are in the known set; an empty or null set always gives an
-        /// empty list.
+        /// This keeps only values that are not in the known set; an empty or null set keeps every
+        /// non-blank value.
         /// </summary>
         internal static List<string> ExcludeKnown(IEnumerable<string> values, ISet<string> knownValues)
         {
-            if (values == null || knownValues == null || knownValues.Count == 0)
+            if (values == null)
             {
                 return new List<string>();
             }
 
-            return values.Where(value => !string.IsNullOrWhiteSpace(value) && knownValues.Contains(value)).Distinct(StringComparer.Ordinal).ToList();
+            return values.Where(value => !string.IsNullOrWhiteSpace(value) && (knownValues == null || !knownValues.Contains(value))).Distinct(StringComparer.Ordinal).ToList();
         }
     }
 
