@@ -52,7 +52,7 @@ public static class CompilerErrorScanner
                     string carpetaNormalizada = Path.GetFullPath(rutaCompletaCarpeta).Replace('\\', '/');
                     carpetaNormalizada = StartStringFrom(carpetaNormalizada, StringTable.Y());
 
-                    if (cadena.StartsWith(carpetaNormalizada))
+                    if (cadena.StartsWith(carpetaNormalizada.TrimEnd('/') + '/'))
                     {
                         esDeCarpetaInvalida = true;
                         break;
