@@ -68,6 +68,7 @@ namespace ElvoLia.Animations
                 if (TryGetCondition(ref animatorConditions, out var stateTransition))
                 {
                     animatorStateTransition.RemoveCondition(stateTransition);
+                    animatorConditions.Remove(id);
                 }
 
                 return true;
