@@ -210,15 +210,11 @@ namespace ElvoLia.Animations
 
                 foreach (var anyStateTransition in layer.stateMachine.anyStateTransitions)
                 {
-                    // Compares each any-state transition with the target state's own outgoing
-                    // transitions.
-                    foreach (var anyState in toState.transitions)
+                    // Compares each any-state transition's destination with the target state.
+                    if (anyStateTransition.destinationState == toState)
                     {
-                        if (anyStateTransition.Equals(anyState))
-                        {
-                            animation = anyStateTransition;
-                            return true;
-                        }
+                        animation = anyStateTransition;
+                        return true;
                     }
                 }
                 var state = StateModification.FindState(layer, identifier, false);
