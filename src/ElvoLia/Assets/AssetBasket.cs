@@ -126,8 +126,8 @@ namespace ElvoLia.Assets
         internal AssetBasket([JsonProperty("Assets_AB")] List<NimbleAsset> assets,
             [JsonProperty("TextureAssets_AB")] List<NimbleTextureAsset> textureAssets)
         {
-            _assets = assets;
-            _textureAssets = textureAssets;
+            _assets = assets ?? new List<NimbleAsset>();
+            _textureAssets = textureAssets ?? new List<NimbleTextureAsset>();
         }
 
         /// <summary>
