@@ -271,6 +271,7 @@ namespace ElvoLia.Assets
             if (IsReadyToImport() == false)
             {
                 Logger.LogNote($"Skipping import for asset '{Name}' because it is not ready to be imported.");
+                return;
             }
 
             // The raw bytes are written to a temp file first; that file path is what gets
