@@ -153,7 +153,7 @@ namespace ElvoLia.Assets
                 {
                     // CanDownload skips maps that already hold bytes or have no link, so calling
                     // this again only fetches what is still missing.
-                    if (map.CanDownload())
+                    if (map != null && map.CanDownload())
                         tasks.Add(map.DownloadAsync(data, gate, Id, Name, ResultDescription));
                 }
 
@@ -220,9 +220,9 @@ namespace ElvoLia.Assets
 
             var refreshAssetDatabase = false;
 
-            foreach (var texture in Textures)
+            foreach (var texture in Textures ?? new List<NimbleTextureMap>())
             {
-                if (!texture.NeedsImport())
+                if (texture == null || !texture.NeedsImport())
                     continue;
 
                 // For example, a set named "Rock" with a map of type "Normal" gives "Rock" +
