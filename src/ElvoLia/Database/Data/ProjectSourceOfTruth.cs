@@ -216,9 +216,9 @@ namespace ElvoLia.Database.Data
                     }
                     else
                     {
-                        // Stops at the first record with an unknown or blank ID; later records in
-                        // the section are not applied.
-                        return;
+                        // Skips a record with an unknown or blank ID; later records in the
+                        // section are still applied.
+                        continue;
                     }
                 }
             }
