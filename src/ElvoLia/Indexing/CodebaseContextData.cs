@@ -176,19 +176,18 @@ namespace ElvoLia.Indexing
         {
             ContextBuildTask = contextBuildTask;
             ContextBuildChainOfThought = contextBuildChainOfThought;
-            // Deserialized lists and the class-name set are taken as given, not copied or
-            // null-checked, so a payload that omits a key leaves that member null and later Count,
-            // AddRange or UnionWith calls on it throw.
-            CrawlTasks = crawlTasks;
-            SystemMap = systemMap;
-            SourceView = sourceView;
-            CumulativeSourceView = cumulativeSourceView;
+            // Deserialized lists and the class-name set are taken as given, not copied; a payload
+            // that omits a key or holds null for it gets an empty list or set instead.
+            CrawlTasks = crawlTasks ?? new List<CrawlTaskData>();
+            SystemMap = systemMap ?? new List<ScriptNode>();
+            SourceView = sourceView ?? new List<SliceSet>();
+            CumulativeSourceView = cumulativeSourceView ?? new List<SliceSet>();
 
             // FullIndexedProject is never written to JSON, so it always starts empty after loading
             // and has to be supplied again, for example through CreateWithProject.
             FullIndexedProject = string.Empty;
 
-            UsedClassNames = usedClassNames;
+            UsedClassNames = usedClassNames ?? new HashSet<string>();
         }
 
         /// <summary>

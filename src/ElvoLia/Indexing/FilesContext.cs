@@ -54,8 +54,8 @@ namespace ElvoLia.Indexing
             [JsonProperty("userReferenceFileContextGroup")]
             FileContextGroup userReferenceFileContextGroup)
         {
-            // Unlike CodebaseContextData, the deserializing constructor copies and null-guards its
-            // input, so a missing key still yields an empty list.
+            // The deserializing constructor copies and null-guards its input, so a missing key still
+            // yields an empty list.
             this.groups = CloneGroups(groups);
             this.unstagedGroups = CloneGroups(unstagedGroups);
             this.userReferenceFileContextGroup = userReferenceFileContextGroup == null
