@@ -395,11 +395,15 @@ namespace ElvoLia.Interactors
                     continue;
                 }
 
+                int nodeDepth = reader.Depth;
                 JObject node = ReadSceneNodeObject(reader, maxCharacters);
                 // A node that fails to parse or exceeds the limit is dropped, and reading
                 // continues with the next element.
                 if (node == null)
                 {
+                    while ((reader.TokenType != JsonToken.EndObject || reader.Depth != nodeDepth) && reader.Read())
+                    {
+                    }
                     continue;
                 }
 
@@ -618,7 +622,7 @@ namespace ElvoLia.Interactors
                 return JToken.ReadFrom(reader);
             }
 
-            return JToken.FromObject(reader.Value);
+            return reader.Value == null ? JValue.CreateNull() : JToken.FromObject(reader.Value);
         }
 
         /// <summary>
