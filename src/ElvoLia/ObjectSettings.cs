@@ -13,7 +13,7 @@ namespace ElvoLia
         /// "Name" and value "Player".
         /// </summary>
         private static readonly Regex _lineRx = new Regex(
-            @"^\s*(?<key>[\w\-]+)\s*:\s*(?<value>.*?)\s*$",
+            @"^\s*(?<key>[\w\-]+)\s*:[ \t]*(?<value>.*?)\s*$",
             RegexOptions.Multiline | RegexOptions.CultureInvariant);
 
         [JsonProperty("IsPrefab_PBOS"), SerializeField]
