@@ -151,13 +151,14 @@ namespace ElvoLia.ParticleSystems
                         }
                         else
                         {
+                            int targetIndex = index.Enabled ? index.Value : meshIndex;
                             //If the index is within the range of the array, then we should replace the mesh at that index
-                            if (index.Value < meshes.Count)
+                            if (targetIndex < meshes.Count)
                             {
-                                meshes[index.Value] = mesh;
+                                meshes[targetIndex] = mesh;
                             }
                             //If the index is exactly outside the bounds of the array, then we should add a new mesh to the end of the array
-                            else if (index.Value == meshes.Count && meshes.Count < RendererModification.meshesMaxSize)
+                            else if (targetIndex == meshes.Count && meshes.Count < RendererModification.meshesMaxSize)
                             {
                                 meshes.Add(mesh);
                             }
