@@ -151,7 +151,10 @@ namespace ElvoLia.ParticleSystems
                 if (currentSection == Section.Noise && string.Equals(propertyName, "Strength", StringComparison.OrdinalIgnoreCase) && blockLines != null)
                 {
                     if (ParseNoiseStrengthAxes(modification.noise, blockLines))
+                    {
+                        SetBoolField(modification.noise, "separateAxes", true);
                         continue;
+                    }
                 }
 
                 object target = GetSectionTarget(modification, currentSection);
@@ -186,7 +189,7 @@ namespace ElvoLia.ParticleSystems
                 // such as startSize keep their values.
                 bool convertRotationCurves = currentSection == Section.RotationOverLifetime
                     || currentSection == Section.RotationBySpeed
-                    || (currentSection == Section.Main && propertyName.Equals("StartRotation", StringComparison.OrdinalIgnoreCase));
+                    || (currentSection == Section.Main && NormalizeName(propertyName).StartsWith("startrotation", StringComparison.Ordinal));
 
                 if (!TrySetFieldValue(target, propertyName, valueText, blockLines, convertRotationCurves, out var assignedField))
                     continue;
@@ -1565,6 +1568,8 @@ namespace ElvoLia.ParticleSystems
         {
             color = default;
             string clean = TrimTrailingSemicolons(text).Trim();
+            if (clean.Length >= 2 && (clean[0] == '"' || clean[0] == '\'') && clean[clean.Length - 1] == clean[0])
+                clean = clean.Substring(1, clean.Length - 2).Trim();
 
             // "rgba" is checked before "rgb" because "rgb" is a prefix of it. Values are used as
             // floats with no rescaling, so 255 stays 255.
@@ -1723,9 +1728,10 @@ namespace ElvoLia.ParticleSystems
             if (target == null || string.IsNullOrWhiteSpace(fieldName))
                 return;
 
-            if (!fieldName.EndsWith("X", StringComparison.OrdinalIgnoreCase) &&
-                !fieldName.EndsWith("Y", StringComparison.OrdinalIgnoreCase) &&
-                !fieldName.EndsWith("Z", StringComparison.OrdinalIgnoreCase))
+            if (!fieldName.EndsWith("X", StringComparison.Ordinal) &&
+                !fieldName.EndsWith("Y", StringComparison.Ordinal) &&
+                !fieldName.EndsWith("Z", StringComparison.Ordinal) &&
+                !(fieldName.Length == 1 && "xyz".IndexOf(fieldName[0]) >= 0))
                 return;
 
             // In the rotation modules a Z value alone does not enable separate axes, because Z is
