@@ -30,8 +30,8 @@ namespace ElvoLia.ParticleSystems
         internal CustomDataModification(CustomDataModification other)
         {
             enabled = new BoolC(other.enabled);
-            custom1 = new CustomDataStreamModification(other.custom1);
-            custom2 = new CustomDataStreamModification(other.custom2);
+            custom1 = other.custom1 != null ? new CustomDataStreamModification(other.custom1) : null;
+            custom2 = other.custom2 != null ? new CustomDataStreamModification(other.custom2) : null;
         }
         /// <summary>
         /// Missing JSON keys arrive as null. A null stream is skipped in Apply, but a null enabled
