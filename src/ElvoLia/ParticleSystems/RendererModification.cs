@@ -222,6 +222,7 @@ namespace ElvoLia.ParticleSystems
                 if (velocityScale.Enabled) particleSystemRenderer.velocityScale = velocityScale.Value;
                 if (lengthScale.Enabled) particleSystemRenderer.lengthScale = lengthScale.Value;
                 if (cameraVelocityScale.Enabled) particleSystemRenderer.cameraVelocityScale = cameraVelocityScale.Value;
+                if (applyActiveColorSpace.Enabled) particleSystemRenderer.applyActiveColorSpace = applyActiveColorSpace.Value;
                 if (enableGPUInstancing.Enabled) particleSystemRenderer.enableGPUInstancing = enableGPUInstancing.Value;
                 if (maskInteraction.Enabled) particleSystemRenderer.maskInteraction = maskInteraction.Value;
                 if (shadowCastingMode.Enabled) particleSystemRenderer.shadowCastingMode = shadowCastingMode.Value;

@@ -70,6 +70,9 @@ namespace UnityEngine
         private float CameraVelocityScale;
         public float cameraVelocityScale { get => CameraVelocityScale; set => CameraVelocityScale = value; }
 
+        private bool ApplyActiveColorSpace = true;
+        public bool applyActiveColorSpace { get => ApplyActiveColorSpace; set => ApplyActiveColorSpace = value; }
+
         private bool EnableGPUInstancing = true;
         public bool enableGPUInstancing { get => EnableGPUInstancing; set => EnableGPUInstancing = value; }
 
