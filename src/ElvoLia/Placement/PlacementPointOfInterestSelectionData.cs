@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System;
+using System.ComponentModel;
 using UnityEngine;
 
 namespace ElvoLia.Placement
@@ -14,19 +15,19 @@ namespace ElvoLia.Placement
         [SerializeField]
         internal string PointOfInterestID;
 
-        [JsonProperty("renderName")]
+        [JsonProperty("renderName", DefaultValueHandling = DefaultValueHandling.Populate), DefaultValue(true)]
         [SerializeField]
         internal bool RenderName;
 
-        [JsonProperty("renderDescription")]
+        [JsonProperty("renderDescription", DefaultValueHandling = DefaultValueHandling.Populate), DefaultValue(true)]
         [SerializeField]
         internal bool RenderDescription;
 
-        [JsonProperty("renderOffset")]
+        [JsonProperty("renderOffset", DefaultValueHandling = DefaultValueHandling.Populate), DefaultValue(true)]
         [SerializeField]
         internal bool RenderOffset;
 
-        [JsonProperty("renderConfidence")]
+        [JsonProperty("renderConfidence", DefaultValueHandling = DefaultValueHandling.Populate), DefaultValue(true)]
         [SerializeField]
         internal bool RenderConfidence;
 
