@@ -256,7 +256,7 @@ namespace ElvoLia.Planning
                 ID = string.IsNullOrEmpty(id) ? Guid.NewGuid().ToString() : id,
                 Scripts = scripts,
                 MajorDependencyNodeIDs = dependencies,
-                MajorDependencyNodeNames = dependencies
+                MajorDependencyNodeNames = new List<string>(dependencies)
             };
         }
 
