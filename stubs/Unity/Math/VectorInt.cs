@@ -17,6 +17,8 @@ namespace UnityEngine
 
         public static Vector2Int zero => new Vector2Int(0, 0);
         public static Vector2Int one => new Vector2Int(1, 1);
+        public static Vector2Int up => new Vector2Int(0, 1);
+        public static Vector2Int right => new Vector2Int(1, 0);
 
         public float magnitude => (float)Math.Sqrt(x * x + y * y);
         public int sqrMagnitude => x * x + y * y;

@@ -286,7 +286,7 @@ namespace ElvoLia.Terrain.Core
                     for (int z = 0; z < tileRes; z++)
                     {
                         // The corner sample can be raised twice, once by the right seam and once
-                        // by the top seam. The diagonal tile's corner gets no separate pass.
+                        // by the top seam. The diagonal tile's corner is matched in a later pass.
                         float blended = Math.Max(heights[z, lastIndex], rightHeights[z, 0]);
                         heights[z, lastIndex] = blended;
                         rightHeights[z, 0] = blended;
@@ -300,6 +300,29 @@ namespace ElvoLia.Terrain.Core
                         float blended = Math.Max(heights[lastIndex, x], topHeights[0, x]);
                         heights[lastIndex, x] = blended;
                         topHeights[0, x] = blended;
+                    }
+                }
+            }
+            // Each junction of up to four tiles is set to the highest of its corner samples, so
+            // diagonal tiles match as well.
+            foreach (var junction in coords.Values.SelectMany(c => new[] { c, c + Vector2Int.right, c + Vector2Int.up, c + Vector2Int.one }).Distinct().ToList())
+            {
+                float peak = float.MinValue;
+                for (int pass = 0; pass < 2; pass++)
+                {
+                    for (int dz = 0; dz < 2; dz++)
+                    {
+                        for (int dx = 0; dx < 2; dx++)
+                        {
+                            if (!lookup.TryGetValue(new Vector2Int(junction.x - 1 + dx, junction.y - 1 + dz), out var cornerTerrain) || !heightCache.TryGetValue(cornerTerrain, out var cornerHeights))
+                                continue;
+                            int zi = dz == 0 ? lastIndex : 0;
+                            int xi = dx == 0 ? lastIndex : 0;
+                            if (pass == 0)
+                                peak = Math.Max(peak, cornerHeights[zi, xi]);
+                            else
+                                cornerHeights[zi, xi] = peak;
+                        }
                     }
                 }
             }
