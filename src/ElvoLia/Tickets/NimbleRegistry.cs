@@ -168,7 +168,7 @@ namespace ElvoLia.Tickets
 
         internal bool ContainsGameObject(string instanceId)
         {
-            return GameObjectRegistry.RemovePrefabsById(instanceId);
+            return GameObjectRegistry.HasObjectWithId(instanceId);
         }
 
         internal string RegisterGameObject(string name, Transform parent, string instanceId, out string parentInstance)
