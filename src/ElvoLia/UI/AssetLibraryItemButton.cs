@@ -343,13 +343,22 @@ namespace ElvoLia.UI
             TextureExtractor downloader = new TextureExtractor();
             _getAssetPreviewTask = downloader.ImportModelAsync(_assetInfo.Id, _assetInfo.SignedAssetUrl);
             UpdateButtons();
-            await _getAssetPreviewTask;
+            try
+            {
+                await _getAssetPreviewTask;
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+            finally
+            {
+                _downloadProgressBar.style.display = DisplayStyle.None;
 
-            _downloadProgressBar.style.display = DisplayStyle.None;
+                _getAssetPreviewTask = null;
 
-            _getAssetPreviewTask = null;
-
-            UpdateButtons();
+                UpdateButtons();
+            }
         }
 
         internal void ResetExpanded()
