@@ -107,9 +107,10 @@ namespace ElvoLia.UI
 
         private void TryAddScriptReference(ReferenceElement elem, string assetPath)
         {
+            string droppedPath = assetPath;
             void OnClick()
             {
-                this.references.RemoveAll(x => x.scriptPath == assetPath);
+                this.references.RemoveAll(x => x.scriptPath == droppedPath);
                 this.referencesUIElements.Remove(elem);
                 this.scrollView.Remove(elem);
                 this.RefreshUIState();
@@ -118,8 +119,8 @@ namespace ElvoLia.UI
             
             // Slashes are normalised before the file name is taken and the script is loaded. The
             // closure below reads this normalised path, but removal compares against the path as
-            // dropped, because that closure captures the variable before it is reassigned... in C#
-            // the capture is of the variable, so both closures see the normalised value.
+            // dropped, kept in its own variable because in C# the capture is of the variable, so
+            // a closure over assetPath would see the normalised value.
             assetPath = AssetPathManager.NormalizeSlashes(assetPath);
             string fileName = Path.GetFileName(assetPath);
             
