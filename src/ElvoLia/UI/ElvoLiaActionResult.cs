@@ -288,11 +288,11 @@ namespace ElvoLia.UI
                 return;
             
             int actionsCount = ActionCounter.OnlyCountActionsInLog(_ticket?.Actions, _repo);
-            // Ten or more counted actions ask for confirmation first; yes closes the popup and no
-            // runs the actions.
+            // Ten or more counted actions ask for confirmation first; yes closes the popup and runs
+            // the actions, no closes the popup.
             if (actionsCount >= 10)
             {
-                elvoLiaConfirmationPopup.Show($"Are you sure you want to run {actionsCount} actions? \n You will be charged for them.", elvoLiaConfirmationPopup.Hide, ExecuteActionsInTicket);
+                elvoLiaConfirmationPopup.Show($"Are you sure you want to run {actionsCount} actions? \n You will be charged for them.", () => { elvoLiaConfirmationPopup.Hide(); ExecuteActionsInTicket(); }, elvoLiaConfirmationPopup.Hide);
                 return;
             }
 
