@@ -485,6 +485,7 @@ namespace ElvoLia.UI
             }
 
             PendingContainer.style.display = DisplayStyle.Flex;
+            _fillBar.style.display = DisplayStyle.Flex;
             _fillBar.style.transitionDuration = new List<TimeValue>() { new TimeValue(predictedDuration, TimeUnit.Second) };
             // Swapping the class one scheduler tick later, after the transition duration is
             // applied, lets the width change animate over the predicted duration instead of
