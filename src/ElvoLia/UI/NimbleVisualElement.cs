@@ -41,9 +41,19 @@ namespace ElvoLia.UI
             
             if (_elvoLiaEditor != null)
                 _elvoLiaEditor.onUpdate += OnUpdate;
-            // Unsubscribes on detach; if the element is attached again, it does not subscribe
+            // Unsubscribes on detach; if the element is attached again, it subscribes
             // again.
             RegisterCallback<DetachFromPanelEvent>(OnDetached);
+            RegisterCallback<AttachToPanelEvent>(OnAttached);
+        }
+
+        private void OnAttached(AttachToPanelEvent evt)
+        {
+            if (_elvoLiaEditor != null)
+            {
+                _elvoLiaEditor.onUpdate -= OnUpdate;
+                _elvoLiaEditor.onUpdate += OnUpdate;
+            }
         }
 
         protected virtual void OnDetached(DetachFromPanelEvent evt)
