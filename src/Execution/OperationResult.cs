@@ -23,11 +23,9 @@ namespace Execution
         internal bool RequiresRefresh() => _skipCleanup;
 
         /// <summary>
-        /// Only NoAssignmentCode and UpdatesFailedCode are excluded here, so PassCode also makes
-        /// this return true.
+        /// Only UpdatesFailedCode is a failure; pass, pending and no-assignment results are not.
         /// </summary>
-        internal bool IsFailure() => GetCode() != NoAssignmentCode &&
-                                     GetCode() != UpdatesFailedCode;
+        internal bool IsFailure() => GetCode() == UpdatesFailedCode;
 
         /// <summary>
         /// 2001 and 2002 are the only codes treated as pending.
