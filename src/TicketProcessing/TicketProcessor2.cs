@@ -196,6 +196,13 @@ namespace TicketProcessing
                         string.Format(
                         Localization.StringTable.aAe(),
                         e));
+                    await TicketProcessor4.ProcessAsync(
+                        Task.CompletedTask,
+                        ticketProcessData,
+                        (_) =>
+                        {
+                            ticket.Status = ElvoLia.Tickets.TicketStatus.ERROR;
+                        });
                 }
 
                 if (canceled)
