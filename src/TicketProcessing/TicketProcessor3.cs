@@ -108,8 +108,8 @@ namespace TicketProcessing {
                 projectSession.AddTicket( data.Ticket );
                 TicketEvents.RaiseTicketDisplayStatusUpdate( data.Ticket );
             } );
-            // evaluation is dereferenced here without a null check, unlike the lines above.
-            Logger.LogVerbose( StringTable.zM() + evaluation.GetPrintString(), 1 );
+            // evaluation may be null here, as in the lines above.
+            Logger.LogVerbose( StringTable.zM() + evaluation?.GetPrintString(), 1 );
             return (data, true);
         }
 
