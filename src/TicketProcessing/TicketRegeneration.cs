@@ -60,7 +60,7 @@ namespace TicketProcessing
                     {
                         result.TicketId = ticketId;
                     }
-                    else if (i + 1 < lines.Length)
+                    else if (i + 1 < lines.Length && !lines[i + 1].Trim().StartsWith(indexPrefix, StringComparison.Ordinal))
                     {
                         string nextLine = lines[i + 1].Trim();
                         result.TicketId = (string.IsNullOrWhiteSpace(nextLine) ? null : nextLine);
