@@ -38,9 +38,9 @@ namespace TicketProcessing
                 return;
             }
 
-            // A null result from deserializing the envelope, such as the literal "null", is not
-            // checked here and would throw.
-            if (string.IsNullOrWhiteSpace(wrapper.Payload))
+            // A null result from deserializing the envelope, such as the literal "null", has no
+            // payload either.
+            if (string.IsNullOrWhiteSpace(wrapper?.Payload))
             {
                 Logger.LogDetail(Localization.StringTable.EmptyBuilderContentsMessage());
                 return;
@@ -53,6 +53,12 @@ namespace TicketProcessing
             catch (Exception ex)
             {
                 Logger.LogNote(string.Format(Localization.StringTable.BuilderContentsParseErrorFormat(), ex));
+                return;
+            }
+
+            if (contents == null)
+            {
+                Logger.LogDetail(Localization.StringTable.EmptyBuilderContentsMessage());
                 return;
             }
 
