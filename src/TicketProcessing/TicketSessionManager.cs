@@ -168,23 +168,24 @@ namespace TicketProcessing
         {
             // Cancel may throw if the source was already disposed; it is disposed and cleared
             // either way.
-            if (currentCancellation != null)
+            CancellationTokenSource cancellation = currentCancellation;
+            currentCancellation = null;
+            current = null;
+            currentTask = null;
+            if (cancellation != null)
             {
                 try
                 {
-                    currentCancellation.Cancel();
+                    cancellation.Cancel();
                 }
                 catch (ObjectDisposedException)
                 {
                 }
                 finally
                 {
-                    currentCancellation.Dispose();
-                    currentCancellation = null;
+                    cancellation.Dispose();
                 }
             }
-            current = null;
-            currentTask = null;
         }
 
         private static void OnProcessingCompleted(Task task)
