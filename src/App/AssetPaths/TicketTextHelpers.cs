@@ -339,7 +339,7 @@ namespace App.AssetPaths
             {
                 return val;
             }
-            string[] lines = userReferences.Split(new[] { '\r', '\n' }, System.StringSplitOptions.None);
+            string[] lines = userReferences.Split(new[] { "\r\n", "\n", "\r" }, System.StringSplitOptions.None);
             System.Text.StringBuilder fenceBuilder = new System.Text.StringBuilder();
             bool inFence = false;
             foreach (string lineRaw in lines)
