@@ -319,7 +319,7 @@ namespace App.AssetPaths
                 }
                 string path = AssetPathManager.NormalizeSlashes(fullPath);
                 // Registry entries outside the data folder are left out of the tree.
-                if (!path.StartsWith(root, StringComparison.OrdinalIgnoreCase))
+                if (!path.StartsWith(root + "/", StringComparison.OrdinalIgnoreCase))
                 {
                     continue;
                 }
