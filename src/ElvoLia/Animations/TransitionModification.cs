@@ -120,6 +120,7 @@ namespace ElvoLia.Animations
             AnimatorStateTransition animation = GetOrCreateTransition(layer, ref animations);
             if (deleteThisTransition.Enabled && deleteThisTransition.Value)
             {
+                animations.Remove(id);
                 return AnimatorConversions.RemoveTransition(layer.stateMachine, animation);
             }
 
