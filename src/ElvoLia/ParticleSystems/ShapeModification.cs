@@ -229,7 +229,7 @@ namespace ElvoLia.ParticleSystems
             enabled = new BoolC(other.enabled);
             shapeType = new ParticleSystemShapeTypeC(other.shapeType);
             meshShapeType = new ParticleSystemMeshShapeTypeC(other.meshShapeType);
-            meshModification = new MeshModification(other.meshModification);
+            meshModification = other.meshModification != null ? new MeshModification(other.meshModification) : null;
             meshRendererRefPath = new StringC(other.meshRendererRefPath);
             skinnedMeshRendererRefPath = new StringC(other.skinnedMeshRendererRefPath);
             spriteId = new StringC(other.spriteId);
