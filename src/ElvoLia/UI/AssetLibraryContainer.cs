@@ -138,6 +138,7 @@ namespace ElvoLia.UI
             RefreshButton.clicked += RefreshLibrary;
             
             SceneView.duringSceneGui += OnSceneUpdate;
+            RegisterCallback<AttachToPanelEvent>(_ => { SceneView.duringSceneGui -= OnSceneUpdate; SceneView.duringSceneGui += OnSceneUpdate; });
         }
         
         internal void RefreshLibrary()
