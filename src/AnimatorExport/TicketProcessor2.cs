@@ -141,8 +141,8 @@ namespace AnimatorExport
                 return;
             }
             // Chit-chat gets a direct chat reply and skips project context, categorizing and
-            // planning. Unlike RunPromptPipelineAsync, this assumes PromptEvaluation is non-null.
-            if (data.PromptEvaluation.IsChitChat)
+            // planning. A null PromptEvaluation is treated as not chit-chat.
+            if (data.PromptEvaluation?.IsChitChat == true)
             {
                 Logger.LogFlagged(StringTable.GetString3153(), false);
                 if (await pipeline.ProcessWithFactoriesAsync(data, 1f, ticketProcessor.GenerateChatResponseAsync) == true)
