@@ -147,5 +147,51 @@ namespace ElvoLia.Tests
             // itself stops at the hidden path separator (AssetPathManager.ToAssetPath).
             Assert.Same(modification, ticket.FindScriptModification(assignment.ScriptModificationId));
         }
+
+        /// <summary>
+        /// A block body's script headers: a component block takes the set entries that follow it,
+        /// up to the next header (AssignmentParser.BuildScriptAssignments).
+        /// </summary>
+        [Fact]
+        public void ComponentBlockTakesTheSetEntriesThatFollowIt()
+        {
+            var handlers = AssignmentParser.BuildScriptAssignments(TestEditor.NewTicket(),
+                "[Add; Script] Rigidbody\n[Set; Rigidbody; mass; 5]\n[Remove; Script] BoxCollider");
+
+            Assert.Equal(2, handlers.Count);
+            var rigidbody = Assert.IsType<ComponentAssignment>(handlers[0]);
+            Assert.Equal("Rigidbody", rigidbody.Name);
+            Assert.False(rigidbody.RemoveComponent);
+            Assert.Equal("5", rigidbody.PropertyValues[rigidbody.PropertyNames.IndexOf("mass")]);
+            Assert.True(Assert.IsType<ComponentAssignment>(handlers[1]).RemoveComponent);
+        }
+
+        /// <summary>
+        /// A block header's settings: a key with an empty value does not take the next line as its
+        /// value (ObjectSettings.ParseSettings).
+        /// </summary>
+        [Fact]
+        public void AnEmptySettingLeavesTheNextLineItsOwn()
+        {
+            ObjectSettings settings = ObjectSettings.ParseSettings("Active:\nName: Crate");
+
+            Assert.Equal(BooleanSetState.Undefined, settings.Active);
+            Assert.Equal("Crate", settings.Name);
+        }
+
+        /// <summary>
+        /// A reply that is null, or whose Payload is the JSON null, is logged and leaves the ticket
+        /// as it was.
+        /// </summary>
+        [Fact]
+        public void NullRepliesLeaveTheTicketAsItWas()
+        {
+            Ticket ticket = TestEditor.NewTicket();
+            TicketProcessData data = Process(ticket, null);
+            TicketResponseProcessor.ProcessResponseJson("null", data);
+
+            Assert.Null(data.ScenePatch);
+            Assert.Empty(ticket.NonEmptyAnswers);
+        }
     }
 }
