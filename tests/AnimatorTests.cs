@@ -2,6 +2,7 @@ using System.Linq;
 using ElvoLia.Animations;
 using ElvoLia.Parsing;
 using ElvoLia.Tickets;
+using Localization;
 using UnityEditor;
 using UnityEditor.Animations;
 using UnityEngine;
@@ -148,6 +149,83 @@ namespace ElvoLia.Tests
             }
             """;
 
+        // Within one edit, deletes the Jump condition of Idle->Jump and the Run->Idle transition,
+        // then adds each again under the same id.
+        private const string DeleteAndReuse = """
+            {
+              "layers_ACM": [
+                { "layerName_LayerModification": { "Enabled_StringC": true, "Value_StringC": "Base" },
+                  "index_LayerModification": 0,
+                  "deleteThisLayer_LayerModification": { "Enabled_BoolC": false, "Value_BoolC": false },
+                  "defaultStateName_LayerModification": { "Enabled_StringC": false, "Value_StringC": "" },
+                  "transitions_LayerModification": [
+                    { "deleteThisTransition_TM": { "Enabled_BoolC": false, "Value_BoolC": false }, "id_TM": "Idle.Jump",
+                      "displayName_TM": { "Enabled_StringC": false, "Value_StringC": "" },
+                      "hasExitTime_TM": { "Enabled_BoolC": false, "Value_BoolC": false },
+                      "exitTime_TM": { "Enabled_FloatC": false, "Value_FloatC": 0 },
+                      "hasFixedDuration_TM": { "Enabled_BoolC": false, "Value_BoolC": true },
+                      "duration_TM": { "Enabled_FloatC": false, "Value_FloatC": 0 },
+                      "offset_TM": { "Enabled_FloatC": false, "Value_FloatC": 0 },
+                      "canTransitionToSelf_TM": { "Enabled_BoolC": false, "Value_BoolC": true },
+                      "fromStateName_TM": { "Enabled_StringC": false, "Value_StringC": "" },
+                      "toStateName_TM": { "Enabled_StringC": false, "Value_StringC": "" },
+                      "conditions_TM": [
+                        { "id_CM": "Jump = Equal true", "deleteThisCondition_CM": { "Enabled_BoolC": true, "Value_BoolC": true } },
+                        { "id_CM": "Jump = Equal true",
+                          "parameter_CM": { "Enabled_StringC": true, "Value_StringC": "Jump" },
+                          "mode_CM": { "Enabled_ConditionModeC": true, "Value_ConditionModeC": "IfNot" } } ] },
+                    { "deleteThisTransition_TM": { "Enabled_BoolC": true, "Value_BoolC": true }, "id_TM": "Run.Idle",
+                      "displayName_TM": { "Enabled_StringC": false, "Value_StringC": "" },
+                      "hasExitTime_TM": { "Enabled_BoolC": false, "Value_BoolC": false },
+                      "exitTime_TM": { "Enabled_FloatC": false, "Value_FloatC": 0 },
+                      "hasFixedDuration_TM": { "Enabled_BoolC": false, "Value_BoolC": true },
+                      "duration_TM": { "Enabled_FloatC": false, "Value_FloatC": 0 },
+                      "offset_TM": { "Enabled_FloatC": false, "Value_FloatC": 0 },
+                      "canTransitionToSelf_TM": { "Enabled_BoolC": false, "Value_BoolC": true },
+                      "fromStateName_TM": { "Enabled_StringC": false, "Value_StringC": "" },
+                      "toStateName_TM": { "Enabled_StringC": false, "Value_StringC": "" },
+                      "conditions_TM": [] },
+                    { "deleteThisTransition_TM": { "Enabled_BoolC": false, "Value_BoolC": false }, "id_TM": "Run.Idle",
+                      "displayName_TM": { "Enabled_StringC": false, "Value_StringC": "" },
+                      "hasExitTime_TM": { "Enabled_BoolC": false, "Value_BoolC": false },
+                      "exitTime_TM": { "Enabled_FloatC": false, "Value_FloatC": 0 },
+                      "hasFixedDuration_TM": { "Enabled_BoolC": false, "Value_BoolC": true },
+                      "duration_TM": { "Enabled_FloatC": true, "Value_FloatC": 0.3 },
+                      "offset_TM": { "Enabled_FloatC": false, "Value_FloatC": 0 },
+                      "canTransitionToSelf_TM": { "Enabled_BoolC": false, "Value_BoolC": true },
+                      "fromStateName_TM": { "Enabled_StringC": true, "Value_StringC": "Run" },
+                      "toStateName_TM": { "Enabled_StringC": true, "Value_StringC": "Idle" },
+                      "conditions_TM": [] }
+                  ] }
+              ]
+            }
+            """;
+
+        // An any-state transition to Jump, named by an id the controller's index does not use.
+        private static string AnyStateToJump() => $$"""
+            {
+              "layers_ACM": [
+                { "layerName_LayerModification": { "Enabled_StringC": true, "Value_StringC": "Base" },
+                  "index_LayerModification": 0,
+                  "deleteThisLayer_LayerModification": { "Enabled_BoolC": false, "Value_BoolC": false },
+                  "defaultStateName_LayerModification": { "Enabled_StringC": false, "Value_StringC": "" },
+                  "transitions_LayerModification": [
+                    { "deleteThisTransition_TM": { "Enabled_BoolC": false, "Value_BoolC": false }, "id_TM": "toJump",
+                      "displayName_TM": { "Enabled_StringC": false, "Value_StringC": "" },
+                      "hasExitTime_TM": { "Enabled_BoolC": false, "Value_BoolC": false },
+                      "exitTime_TM": { "Enabled_FloatC": false, "Value_FloatC": 0 },
+                      "hasFixedDuration_TM": { "Enabled_BoolC": false, "Value_BoolC": true },
+                      "duration_TM": { "Enabled_FloatC": false, "Value_FloatC": 0 },
+                      "offset_TM": { "Enabled_FloatC": false, "Value_FloatC": 0 },
+                      "canTransitionToSelf_TM": { "Enabled_BoolC": false, "Value_BoolC": true },
+                      "fromStateName_TM": { "Enabled_StringC": true, "Value_StringC": "{{StringTable.YX()}}" },
+                      "toStateName_TM": { "Enabled_StringC": true, "Value_StringC": "Jump" },
+                      "conditions_TM": [] }
+                  ] }
+              ]
+            }
+            """;
+
         private static AnimatorController CreateFromSetup(string path)
         {
             System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.dataPath, "AnimatorTests"));
@@ -209,6 +287,39 @@ namespace ElvoLia.Tests
             var idle = State(controller, "Idle");
             Assert.Equal(0.5f, idle.transitions.Single(t => t.destinationState == run).duration);
             Assert.Empty(idle.transitions.Single(t => t.destinationState.name == "Jump").conditions);
+        }
+
+        /// <summary>
+        /// A condition or transition deleted earlier in an edit can be added again under the same
+        /// id later in that edit.
+        /// </summary>
+        [Fact]
+        public void DeletedIdsCanBeReusedInTheSameEdit()
+        {
+            var controller = CreateFromSetup("Assets/AnimatorTests/Reuse.controller");
+
+            var (edit, _) = AnimationOutputParser.DeserializeModification(DeleteAndReuse);
+            Assert.True(edit.Apply(controller, new NimbleRegistry()));
+
+            var condition = Assert.Single(State(controller, "Idle").transitions.Single(t => t.destinationState.name == "Jump").conditions);
+            Assert.Equal(("Jump", AnimatorConditionMode.IfNot), (condition.parameter, condition.mode));
+            var runToIdle = Assert.Single(State(controller, "Run").transitions);
+            Assert.Equal(("Idle", 0.3f), (runToIdle.destinationState.name, runToIdle.duration));
+        }
+
+        /// <summary>
+        /// Applying an any-state transition again reuses the any-state transition to the same state.
+        /// </summary>
+        [Fact]
+        public void AnyStateTransitionAppliedTwiceStaysSingle()
+        {
+            var controller = CreateFromSetup("Assets/AnimatorTests/AnyState.controller");
+
+            var (edit, _) = AnimationOutputParser.DeserializeModification(AnyStateToJump());
+            Assert.True(edit.Apply(controller, new NimbleRegistry()));
+            Assert.True(edit.Apply(controller, new NimbleRegistry()));
+
+            Assert.Same(State(controller, "Jump"), Assert.Single(controller.layers[0].stateMachine.anyStateTransitions).destinationState);
         }
     }
 }
