@@ -244,5 +244,91 @@ namespace ElvoLia.Tests
                 UnityEngine.Object.DestroyImmediate(cube);
             }
         }
+
+        /// <summary>
+        /// File search areas: an area inside another one, reached from it at the depth limit, still
+        /// has its own contents collected down to the limit.
+        /// </summary>
+        [Fact]
+        public void ASearchAreaInsideAnotherIsCollectedToItsOwnDepth()
+        {
+            var index = FileSearchIndex.CreateIndex(new List<FileSearchNode>
+            {
+                new FileSearchNode("Assets", "Assets", "", "Assets", FileNodeKind.Folder),
+                new FileSearchNode("Assets/Trees", "Trees", "Assets", "Assets/Trees", FileNodeKind.Folder, "Assets"),
+                new FileSearchNode("Assets/Trees/Pine.prefab", "Pine.prefab", "Assets/Trees", "Assets/Trees/Pine.prefab", FileNodeKind.File, "Assets/Trees")
+            });
+            var areas = FileSearchResolver.ResolveSelectionList(index, null, new List<string> { "Assets", "Assets/Trees" }).MatchedNodes;
+
+            var found = DepthLimitedNodeCollector.CollectWithinDepth(areas, index, 1).Select(n => n.Id);
+            Assert.Equal(new[] { "Assets", "Assets/Trees", "Assets/Trees/Pine.prefab" }, found);
+        }
+
+        /// <summary>
+        /// File search selection: a file named by its node id, or matched among the given nodes,
+        /// comes out after its ancestor folders.
+        /// </summary>
+        [Fact]
+        public void ASelectedFileComesWithItsAncestorFolders()
+        {
+            var index = FileSearchIndex.CreateIndex(new List<FileSearchNode>
+            {
+                new FileSearchNode("d1", "Assets", "", "Assets", FileNodeKind.Folder),
+                new FileSearchNode("f1", "A.cs", "d1", "Assets/A.cs", FileNodeKind.File, "Assets")
+            });
+            string[] Select(List<FileSearchNode> nodes, HashSet<string> visible, HashSet<string> indexed)
+                => FileSearchSelector.SelectMatchingNodes(nodes, index, visible, indexed, true).Select(n => n.Id).ToArray();
+
+            Assert.Equal(new[] { "d1", "f1" }, Select(null, null, new HashSet<string> { "f1" }));
+            Assert.Equal(new[] { "d1", "f1" }, Select(index.AllNodes, new HashSet<string> { "Assets/A.cs" }, null));
+        }
+
+        /// <summary>
+        /// The registry's tree report: a file line sits one level below its folder line, and
+        /// scanning the same registry again, however often, gives the same report.
+        /// </summary>
+        [Fact]
+        public void TheTreeReportIndentsFilesUnderTheirFolderAndRescansRepeatIt()
+        {
+            // Files that the scan enumerates, named by its own patterns, in twenty folders.
+            string scanned = Path.Combine(Application.dataPath, "Scanned");
+            for (int i = 0; i < 20; i++)
+            {
+                string folder = Directory.CreateDirectory(Path.Combine(scanned, "F" + i)).FullName;
+                foreach (string extension in FileRegistry.SupportedFileExtensions)
+                {
+                    File.WriteAllText(Path.Combine(folder, StringTable.WildcardPrefix() + extension), string.Empty);
+                }
+            }
+            string type = FileRegistry.SupportedFileExtensions[0];
+            var registry = new NimbleRegistry();
+            registry.RegisterFile(Path.Combine(Application.dataPath, "Trees", "Pine." + type), type);
+            try
+            {
+                Assert.True(App.AssetPaths.RegistryReport.TryWriteTreeReport(registry, out string report));
+                Assert.Contains("\n  Trees" + StringTable.DirectorySuffix() + "\n    Pine." + type + StringTable.IdOpen(), report);
+                for (int i = 0; i < 30; i++)
+                {
+                    App.AssetPaths.RegistryReport.TryWriteTreeReport(registry, out string again);
+                    Assert.Equal(report, again);
+                }
+            }
+            finally
+            {
+                Directory.Delete(scanned, true);
+            }
+        }
+
+        /// <summary>
+        /// A files manage command keeps the target ids of its payload.
+        /// </summary>
+        [Fact]
+        public void AFilesManageCommandKeepsTheTargetIdsOfItsPayload()
+        {
+            string payload = "{\"command\":\"" + StringTable.OpManageFilesContext() + "\",\"params\":{\"operation\":\"" + StringTable.Tz()
+                             + "\",\"contextIds\":{\"base\":\"first\",\"others\":[\"second\"]},\"targetIds\":[\"f1\",\"f2\"],\"finalContextName\":\"merged\"}}";
+            var command = (App.Factories.ManageFilesContextCommand)PushedCommandFactory.CreateFromType("files.manage_result", payload);
+            Assert.Equal(new[] { "f1", "f2" }, command.TargetObjectIds);
+        }
     }
 }
