@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -7,6 +8,7 @@ using AnimatorExport;
 using App.Config;
 using TicketProcessing;
 using UnityEditor;
+using UnityEditor.Compilation;
 using UnityEngine;
 using Xunit;
 
@@ -67,6 +69,44 @@ namespace ElvoLia.Tests
             RunOnWorker(() => ProgressBarGuard.UpdateProgress(false));
             EditorApplication.Step();
             Assert.Null(EditorUtility.Progress);
+        }
+
+        /// <summary>
+        /// A compile error in a script inside the plug-in's watched folder deletes that script; one
+        /// in a sibling folder whose name only begins with the watched folder's name keeps it.
+        /// </summary>
+        [Fact]
+        public void ACompileErrorDeletesAScriptOfTheWatchedFolderButNotOfASiblingFolder()
+        {
+            string watched = ((List<string>)typeof(CompilerErrorScanner).GetField("WatchedFolders", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))[0];
+            // The scanner resolves the watched folder from the current folder, which is the
+            // project's in Unity.
+            string root = Path.GetFullPath(PathProvider.GetRootPath());
+            string inside = Path.Combine(root, watched, "Broken.cs");
+            string sibling = Path.Combine(root, watched + "Old", "Broken.cs");
+            try
+            {
+                foreach (string script in new[] { inside, sibling })
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(script));
+                    File.WriteAllText(script, "class Broken {");
+                }
+
+                var finished = (Action<string, CompilerMessage[]>)typeof(CompilationPipeline)
+                    .GetField(nameof(CompilationPipeline.assemblyCompilationFinished), BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                finished("Library/ScriptAssemblies/Assembly-CSharp.dll", new[]
+                {
+                    new CompilerMessage { type = CompilerMessageType.Error, file = sibling, message = "error CS1513: } expected" },
+                    new CompilerMessage { type = CompilerMessageType.Error, file = inside, message = "error CS1513: } expected" }
+                });
+
+                Assert.True(File.Exists(sibling));
+                Assert.False(File.Exists(inside));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
         }
 
         private static void RunOnWorker(ThreadStart work)

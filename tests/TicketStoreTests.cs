@@ -1,10 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using AnimatorExport;
 using App.AssetPaths;
 using App.Config;
 using ElvoLia.Interactors.Commands;
 using ElvoLia.Tickets;
+using Newtonsoft.Json;
 using UnityEditor;
 using UnityEngine;
 using Xunit;
@@ -74,6 +76,22 @@ namespace ElvoLia.Tests
             Assert.Null(AssetDatabase.LoadAssetAtPath<GameObject>(prefabPath));
             Assert.False(File.Exists(Path.Combine(Project, prefabPath)));
             Assert.Same(crate, registry.GameObjectRegistry.FindObjectById(id));
+        }
+
+        /// <summary>
+        /// A stored ticket whose code context and asset basket lack their lists reads back with
+        /// empty ones: the context is empty and done, and the basket holds no assets or textures.
+        /// </summary>
+        [Fact]
+        public void AStoredTicketWithoutItsContextAndBasketListsReadsBackEmpty()
+        {
+            const string stored = "{\"ID\": \"stored\", \"ticketContext\": {\"codebaseContextData\": {}}, \"AssetBasket\": {}}";
+            Ticket ticket = JsonConvert.DeserializeObject<Ticket>(stored, JsonEncryption.GetJsonSettings());
+
+            Assert.True(ticket.ticketContext.codebaseContextData.IsEmpty());
+            Assert.True(ticket.ticketContext.codebaseContextData.AllDone);
+            Assert.Empty(ticket.AssetBasket.Assets);
+            Assert.Empty(ticket.AssetBasket.TextureAssets);
         }
     }
 }
