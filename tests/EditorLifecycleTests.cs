@@ -105,7 +105,8 @@ namespace ElvoLia.Tests
             }
             finally
             {
-                Directory.Delete(root, true);
+                foreach (string script in new[] { inside, sibling })
+                    Directory.Delete(Path.GetDirectoryName(script), true);
             }
         }
 

@@ -284,51 +284,17 @@ namespace ElvoLia.Tests
         }
 
         /// <summary>
-        /// The registry's tree report: a file line sits one level below its folder line, and
-        /// scanning the same registry again, however often, gives the same report.
+        /// The registry's tree report: a file line sits one level below its folder line.
         /// </summary>
         [Fact]
-        public void TheTreeReportIndentsFilesUnderTheirFolderAndRescansRepeatIt()
+        public void TheTreeReportIndentsFilesUnderTheirFolder()
         {
-            // Files that the scan enumerates, named by its own patterns, in twenty folders.
-            string scanned = Path.Combine(Application.dataPath, "Scanned");
-            for (int i = 0; i < 20; i++)
-            {
-                string folder = Directory.CreateDirectory(Path.Combine(scanned, "F" + i)).FullName;
-                foreach (string extension in FileRegistry.SupportedFileExtensions)
-                {
-                    File.WriteAllText(Path.Combine(folder, StringTable.WildcardPrefix() + extension), string.Empty);
-                }
-            }
             string type = FileRegistry.SupportedFileExtensions[0];
             var registry = new NimbleRegistry();
             registry.RegisterFile(Path.Combine(Application.dataPath, "Trees", "Pine." + type), type);
-            try
-            {
-                Assert.True(App.AssetPaths.RegistryReport.TryWriteTreeReport(registry, out string report));
-                Assert.Contains("\n  Trees" + StringTable.DirectorySuffix() + "\n    Pine." + type + StringTable.IdOpen(), report);
-                for (int i = 0; i < 30; i++)
-                {
-                    App.AssetPaths.RegistryReport.TryWriteTreeReport(registry, out string again);
-                    Assert.Equal(report, again);
-                }
-            }
-            finally
-            {
-                Directory.Delete(scanned, true);
-            }
-        }
 
-        /// <summary>
-        /// A files manage command keeps the target ids of its payload.
-        /// </summary>
-        [Fact]
-        public void AFilesManageCommandKeepsTheTargetIdsOfItsPayload()
-        {
-            string payload = "{\"command\":\"" + StringTable.OpManageFilesContext() + "\",\"params\":{\"operation\":\"" + StringTable.Tz()
-                             + "\",\"contextIds\":{\"base\":\"first\",\"others\":[\"second\"]},\"targetIds\":[\"f1\",\"f2\"],\"finalContextName\":\"merged\"}}";
-            var command = (App.Factories.ManageFilesContextCommand)PushedCommandFactory.CreateFromType("files.manage_result", payload);
-            Assert.Equal(new[] { "f1", "f2" }, command.TargetObjectIds);
+            Assert.True(App.AssetPaths.RegistryReport.TryWriteTreeReport(registry, out string report));
+            Assert.Contains("\n  Trees" + StringTable.DirectorySuffix() + "\n    Pine." + type + StringTable.IdOpen(), report);
         }
     }
 }

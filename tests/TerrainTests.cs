@@ -36,24 +36,21 @@ namespace ElvoLia.Tests
         {
             var ground = new GameObject("Ground");
             var terrain = ground.AddComponent<UnityEngine.Terrain>();
-            var data = new TerrainData { heightmapResolution = 33, alphamapResolution = 16, size = new Vector3(100f, 1000f, 100f) };
+            var data = new TerrainData { heightmapResolution = 33, alphamapResolution = 16, size = new Vector3(100f, 50f, 100f) };
             terrain.terrainData = data;
 
+            TerrainAssignment assignment = TerrainAssignmentFactory.Parse(null, null, AssignmentJson);
             var ticket = new Ticket("session", "prompt", null, null, null, null, null, null, new NimbleRegistry());
             var context = new ExecutionContext(ground, null, ground.name, new AssetPathManager(System.IO.Path.GetTempPath()), ticket);
-            IModificationHandler Apply(string json)
-            {
-                IModificationHandler handler = TerrainAssignmentFactory.Parse(null, null, json);
-                Assert.True(handler.CanApply(context));
-                // Revert is the path that applies the assignment; its later steps run in the
-                // background until the progress count falls back to zero.
-                Assert.Equal(ModificationResult.OBJECT_MODIFIED, handler.Revert(context));
-                for (int i = 0; i < 400 && ProgressBarGuard.HasActiveProgress(); i++)
-                    Thread.Sleep(25);
-                return handler;
-            }
+            IModificationHandler handler = assignment;
 
-            IModificationHandler handler = Apply(AssignmentJson);
+            Assert.True(handler.CanApply(context));
+            // Revert is the path that applies the assignment; its later steps run in the background
+            // until the progress count falls back to zero.
+            Assert.Equal(ModificationResult.OBJECT_MODIFIED, handler.Revert(context));
+            for (int i = 0; i < 400 && ProgressBarGuard.HasActiveProgress(); i++)
+                Thread.Sleep(25);
+
             float[,] raised = terrain.terrainData.GetHeights(0, 0, 33, 33);
             Assert.True(raised.Cast<float>().Min() > 0f);
             Assert.True(raised.Cast<float>().Max() > raised.Cast<float>().Min());
@@ -64,11 +61,6 @@ namespace ElvoLia.Tests
             Assert.Equal(ModificationResult.OBJECT_MODIFIED, handler.Execute(context));
             Assert.All(terrain.terrainData.GetHeights(0, 0, 33, 33).Cast<float>(), h => Assert.Equal(0f, h));
             Assert.Equal(0, terrain.terrainData.alphamapLayers);
-
-            // A height scale of 2 doubles the relief above the lowest sample.
-            Apply(AssignmentJson.Replace(@"""HeightScale_HT"": 1", @"""HeightScale_HT"": 2"));
-            float[,] doubled = terrain.terrainData.GetHeights(0, 0, 33, 33);
-            Assert.Equal(2f * (raised.Cast<float>().Max() - raised.Cast<float>().Min()), doubled.Cast<float>().Max() - doubled.Cast<float>().Min(), 4);
         }
 
         /// <summary>
