@@ -91,6 +91,38 @@ namespace ElvoLia.Tests
             Assert.Equal(2f, ps.trigger.radiusScale);
         }
 
+        /// <summary>
+        /// Parser rules: an inline start rotation axis is read in degrees, a quoted hex colour is
+        /// a colour, and only per-axis noise strengths turn on separate axes.
+        /// </summary>
+        [Fact]
+        public void ParserReadsRotationAxesHexColoursAndNoiseAxes()
+        {
+            var ps = NewSystem();
+            Assert.True(Parse(string.Join("\n",
+                "Main",
+                "- Start Rotation X: 90;",
+                "- Start Color: \"#FF0000\";",
+                "[Enabled] Noise",
+                "- Frequency: 0.5;")).Apply(ps, null));
+
+            Assert.Equal(Mathf.PI / 2f, ps.main.startRotationX.constant, 4);
+            Assert.Equal(Color.red, ps.main.startColor.color);
+            Assert.Equal(0.5f, ps.noise.frequency);
+            Assert.False(ps.noise.separateAxes);
+
+            var axes = NewSystem();
+            Assert.True(Parse(string.Join("\n",
+                "[Enabled] Noise",
+                "- Strength:",
+                "  - X: 0.2;",
+                "  - Y: 0.4;",
+                "  - Z: 0.6;")).Apply(axes, null));
+
+            Assert.True(axes.noise.separateAxes);
+            Assert.Equal(0.4f, axes.noise.strengthY.constant, 4);
+        }
+
         [Fact]
         public void ListEntriesEditWhatTheSystemAlreadyHolds()
         {
@@ -128,6 +160,26 @@ namespace ElvoLia.Tests
             Assert.Same(plane1, ps.collision.GetPlane(0));
             Assert.Equal(1, ps.trigger.colliderCount);
             Assert.Same(collider0, ps.trigger.GetCollider(0));
+        }
+
+        /// <summary>
+        /// A component assignment on a particle system writes a property reached through a
+        /// module, whose accessor is get-only.
+        /// </summary>
+        [Fact]
+        public void ComponentAssignmentWritesThroughAModule()
+        {
+            var ps = NewSystem();
+            IModificationHandler assignment = new ComponentAssignment
+            {
+                Name = nameof(ParticleSystem),
+                PropertyNames = new List<string> { "main.startSpeedMultiplier" },
+                PropertyValues = new List<string> { "3" }
+            };
+
+            assignment.Revert(new ExecutionContext(ps.gameObject, "fx", "fx", null, TestEditor.NewTicket()));
+
+            Assert.Equal(3f, ps.main.startSpeedMultiplier);
         }
 
         [Fact]
