@@ -30,7 +30,7 @@ internal partial class ApiClient : IProcessingClient
     private const int MaxRecentKeys = 256;
     private static string baseUrl;
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.2.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.SessionAndAssets.cs
     /// <summary>
     /// Ensures the session before building the URL. The URL has any trailing '?' or '&amp;' removed
     /// so the query from QueryBuilder can be appended without a doubled separator.
@@ -75,7 +75,7 @@ internal partial class ApiClient : IProcessingClient
         };
     }
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.3.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.TicketEndpoints.cs
     /// <summary>
     /// Builds one result per request type and pushes it back with retries fixed at 0. Any exception
     /// thrown here, including cancellation during the delay, is turned into a de-duplicated error
@@ -284,7 +284,7 @@ internal partial class ApiClient : IProcessingClient
     }
 
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.5.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.Posting.cs
     /// <summary>
     /// Serializes the payload with the database JSON settings; when Database or its settings are
     /// null the settings argument becomes null.
@@ -388,7 +388,7 @@ internal partial class ApiClient : IProcessingClient
         }
     }
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.2.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.SessionAndAssets.cs
     internal static async Task<UserSubscriptionData?> GetUserSubscriptionAsync()
     {
         string jsonResponse;
@@ -421,7 +421,7 @@ internal partial class ApiClient : IProcessingClient
         return await RequestAsync();
     }
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.2.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.SessionAndAssets.cs
     internal static async Task<VersionResponse?> GetVersionAsync()
     {
         return JsonHandler.Deserialize<VersionResponse>(await RequestAsync(false));
@@ -434,14 +434,14 @@ internal partial class ApiClient : IProcessingClient
             JsonHandler.Serialize(reaction, JsonEncryption.GetJsonSettings()));
     }
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.2.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.SessionAndAssets.cs
     async Task IProcessingClient.CloseSession(string apiKey)
     {
         await EndSessionAsync(apiKey);
     }
 #endif
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.3.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.TicketEndpoints.cs
     async Task<UserSubscriptionData?> IProcessingClient.GetUserSubscription(string apiKey)
     {
         var jsonResponse = await SendAsync(StringTable.aAD(),
@@ -507,7 +507,7 @@ internal partial class ApiClient : IProcessingClient
         return machine.Builder.Task;
     }
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.3.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.TicketEndpoints.cs
     async Task<string> IProcessingClient.CrawlPages(Ticket ticket, string prompt, string channel, int limit, List<CrawlerMessageData> messages)
     {
         return (await SendTypedAsync(new
@@ -518,7 +518,7 @@ internal partial class ApiClient : IProcessingClient
     }
 #endif
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.3.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.TicketEndpoints.cs
     async Task<string> IProcessingClient.ProcessTicket(TicketProcessData processData, string message, ElvoLia.Tickets.ChatHistory? history)
     {
         return (await ProcessChatRequestAsync(processData, message, history))
@@ -526,7 +526,7 @@ internal partial class ApiClient : IProcessingClient
     }
 #endif
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.3.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.TicketEndpoints.cs
     async Task<string> IProcessingClient.RunTicketWorkflow(TicketProcessData processData, string message, ElvoLia.Tickets.ChatHistory? history)
     {
         return await ProcessChatRequestAsync(processData, message, history);
@@ -540,7 +540,7 @@ internal partial class ApiClient : IProcessingClient
         return machine.Builder.Task;
     }
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.3.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.TicketEndpoints.cs
     async Task<string> IProcessingClient.ApplyTicketChanges(TicketProcessData processData, string message, ElvoLia.Tickets.ChatHistory? history)
     {
         var result = await ProcessChatRequestAsync(processData, message, history);
@@ -556,7 +556,7 @@ internal partial class ApiClient : IProcessingClient
         return machine.Builder.Task;
     }
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.3.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.TicketEndpoints.cs
     async Task<PromptEvaluation> IProcessingClient.EvaluatePrompt(TicketProcessData processData, string message, ElvoLia.Tickets.ChatHistory? history)
     {
         var result = await ProcessChatRequestAsync(processData, message, history);
@@ -571,7 +571,7 @@ internal partial class ApiClient : IProcessingClient
         return machine.Builder.Task;
     }
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.3.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.TicketEndpoints.cs
     async Task<AssetAnalysisBatchResponseDto?> IProcessingClient.AnalyzeAssetBatch(Ticket ticket,
         IReadOnlyList<AssetRawData> assets, string key,
         CancellationToken token)
@@ -585,7 +585,7 @@ internal partial class ApiClient : IProcessingClient
     }
 #endif
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.3.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.TicketEndpoints.cs
     async Task<AssetAnalysisCheckResponseDto?> IProcessingClient.CheckAssetAnalysis(AssetAnalysisCheckRequestDto request,
         string key, CancellationToken token)
     {
@@ -606,7 +606,7 @@ internal partial class ApiClient : IProcessingClient
     }
 
     /// <summary>
-    /// The fields of the mesh request's state machine, whose steps stand in ApiClient.4.cs.
+    /// The fields of the mesh request's state machine, whose steps stand in ApiClient.StateMachines.cs.
     /// </summary>
     private partial struct GenerateMeshForTicketState
     {
@@ -628,7 +628,7 @@ internal partial class ApiClient : IProcessingClient
         return machine.Builder.Task;
     }
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.5.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.Posting.cs
     async Task<UnifiedPlanSummaryResponsePayload> IProcessingClient.GetPlanSummary(Ticket ticket, string prompt)
     {
         var result = await SendTypedAsync(new
@@ -671,7 +671,7 @@ internal partial class ApiClient : IProcessingClient
         return machine.Builder.Task;
     }
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.5.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.Posting.cs
     private static async Task<string> ComposeMessageAsync(string url, object body)
     {
         return await PostContentAsync(url,
@@ -681,7 +681,7 @@ internal partial class ApiClient : IProcessingClient
     }
 #endif
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.5.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.Posting.cs
     private static async Task<string> ComposeMessageWithRetryAsync(string url, object body, int attempt)
     {
         return await PostContentAsync(url,
@@ -692,7 +692,7 @@ internal partial class ApiClient : IProcessingClient
     }
 #endif
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.5.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.Posting.cs
     private static async Task<string> PostMultipartAsync(string url, MultipartFormDataContent content,
         CancellationToken token = default)
     {
@@ -740,7 +740,7 @@ internal partial class ApiClient : IProcessingClient
         return httpClient;
     }
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.2.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.SessionAndAssets.cs
     private static async Task<string> UnwrapTextAsync(string url)
     {
         // Headers are read first and the body is read after; both the client and the response are
@@ -755,7 +755,7 @@ internal partial class ApiClient : IProcessingClient
     }
 #endif
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.2.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses ApiClient.SessionAndAssets.cs
     private async Task<string> ProcessMessagesAsync(string filePath, string prompt, string ticketId, string model)
     {
         // Reads the whole file into memory; a missing path throws before anything is sent.

@@ -994,7 +994,7 @@ namespace AnimatorExport
             }
         }
 
-#if ELVOLIA_SECOND_COPY // second copy; the build uses GetPlanSummary in ApiClient.5.cs
+#if ELVOLIA_SECOND_COPY // second copy; the build uses GetPlanSummary in ApiClient.Posting.cs
         private partial struct GetPlanSummaryState : IAsyncStateMachine
         {
             public int State;
