@@ -14,7 +14,7 @@ namespace Localization {
         }
 
         /// <summary>
-        /// The same decoder under the name that StringTable.2.cs calls.
+        /// The same decoder under the name that StringTable.GetString.cs calls.
         /// </summary>
         internal static string bkm(int index, int start, int count) {
             return DecodeString(index, start, count);

@@ -4,7 +4,7 @@ namespace Localization {
     internal partial class StringTable {
         /// <summary>
         /// The accessors behind the missing AssetIdentity constants of the terrain presets, numbered on
-        /// from index 5131 (5032 to 5130 are StringTable.4.cs's and StringTable.5.cs's on other branches)
+        /// from index 5131 (5032 to 5130 are StringTable.Keyword.cs's and StringTable.ConstantHolders.cs's on other branches)
         /// in ordinal order of their names. Their encoded text is not in this checkout, so every start is
         /// the end of the last block (87111) and every count is 0.
         /// </summary>

@@ -3,7 +3,7 @@
 namespace Localization {
     internal partial class StringTable {
         /// <summary>
-        /// The accessors that the code calls and StringTable.cs and StringTable.2.cs do not hold, numbered on from
+        /// The accessors that the code calls and StringTable.cs and StringTable.GetString.cs do not hold, numbered on from
         /// index 3160 in ordinal order of their names. Their encoded text is not in this checkout, so
         /// every start is the end of the last block (87111) and every count is 0.
         /// </summary>

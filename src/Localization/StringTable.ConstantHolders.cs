@@ -6,7 +6,7 @@ namespace Localization {
         /// The accessors behind the missing constant holders of the UI and code-context files (EditorGUIDs,
         /// Paths3DModel, PathUtils, NFStatics, UINames, UIPaths, Styles, ModuleStatics, NimbleConstants) and the
         /// page that PageNavigator opens from the window's Discord button, numbered on from index 5033 (5032
-        /// is StringTable.4.cs's) in ordinal order of their names; then the tooltip of an action's run button
+        /// is StringTable.Keyword.cs's) in ordinal order of their names; then the tooltip of an action's run button
         /// when it affects no ticket (ElvoLiaConfirmationPopup.noTicketsTooltip) at 5133, after the terrain
         /// accessors. Their encoded text is not in this checkout, so every start is the end of the last
         /// block (87111) and every count is 0.

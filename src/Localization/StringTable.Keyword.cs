@@ -3,7 +3,7 @@
 namespace Localization {
     internal partial class StringTable {
         /// <summary>
-        /// The one accessor the code calls by a keyword name (Logger.cs), missed by StringTable.3.cs;
+        /// The one accessor the code calls by a keyword name (Logger.cs), missed by StringTable.Missing.cs;
         /// numbered on from its last index (5031), with the same start and count.
         /// </summary>
         public static string @do() {
