@@ -39,7 +39,7 @@ namespace ElvoLia.Tests
         }
 
         /// <summary>
-        /// The scene-patch part of TicketProcessor2.BuildActionsAsync.
+        /// The scene-patch part of TicketResultApplier.BuildActionsAsync.
         /// </summary>
         private static List<NimbleAction> BuildSceneActions(TicketProcessData data)
         {
@@ -131,7 +131,7 @@ namespace ElvoLia.Tests
                 ScriptWriterOutputs = new[] { new { ScriptName = " Spinner ", Contents = code } }
             });
 
-            // The script part of TicketProcessor2.BuildActionsAsync.
+            // The script part of TicketResultApplier.BuildActionsAsync.
             ticket.ScriptModifications = ScriptBuilder.BuildFromScripts(ticket.ticketContext.codebaseContextData, data.ScriptBuilderResponses);
             ticket.Actions = new List<NimbleAction>();
             List<NimbleAction> actions = TicketActionBuilder.BuildScriptActions(ticket, data.fileUtils);

@@ -100,7 +100,7 @@ internal class PlanningTicketProcessor : ITicketListener
 				}
 				// The node map is applied through the Unity scheduler because the project session
 				// is touched from the editor thread.
-				await TicketProcessor4.ProcessOnSchedulerAsync(Task.CompletedTask, data.Ticket, data.UnityScheduler, saved =>
+				await UnityThreadContinuation.ProcessOnSchedulerAsync(Task.CompletedTask, data.Ticket, data.UnityScheduler, saved =>
 				{
 					ProjectSourceOfTruth sourceOfTruth = new ProjectSourceOfTruth(data.finalNodeMap);
 					projectSession.SetSourceOfTruth(sourceOfTruth);
@@ -113,7 +113,7 @@ internal class PlanningTicketProcessor : ITicketListener
 			Logger.LogNote(StringTable.ProcessingErrorPrefix() + error?.ToString());
 			// On failure the ticket is reset and re-added on the Unity scheduler, and the listener
 			// is reset, which cancels the active token.
-			await TicketProcessor4.ProcessOnSchedulerAsync(Task.CompletedTask, data.Ticket, data.UnityScheduler, saved =>
+			await UnityThreadContinuation.ProcessOnSchedulerAsync(Task.CompletedTask, data.Ticket, data.UnityScheduler, saved =>
 			{
 				Logger.LogDetail(string.Format(StringTable.ProcessingFailedFormat(), error));
 				data.Ticket.registry.RefreshGameObjects();

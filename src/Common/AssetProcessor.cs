@@ -60,7 +60,7 @@ internal static class AssetProcessor {
             return;
         // Project import runs through the ticket processor; assets not ready at this point are
         // logged and skipped rather than retried.
-        await TicketProcessor4.ProcessAsync(Task.CompletedTask, data, (b) => {
+        await UnityThreadContinuation.ProcessAsync(Task.CompletedTask, data, (b) => {
             foreach (var ass in assets)
             {
                 if (!ass.IsReadyToImport()) {

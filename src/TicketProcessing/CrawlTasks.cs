@@ -40,7 +40,7 @@ namespace TicketProcessing
                 
                 // Bitwise AND keeps the check running on every step, while one failed step still
                 // leaves the final result false.
-                hasLoopedToConclusion &= TicketProcessor4.CheckTaskOutcome(intentTask, ticketProcess.Ticket);
+                hasLoopedToConclusion &= UnityThreadContinuation.CheckTaskOutcome(intentTask, ticketProcess.Ticket);
                 
                 if (ticketProcess.Ticket.Status == TicketStatus.ERROR)
                     return (data,false);

@@ -30,7 +30,7 @@ internal class PlannerProcessRunner
             // scheduler invokes it.
             failureLogger.Error = ex;
             Logger.LogNote(Localization.StringTable.zy() + $"{failureLogger.Error}");
-            await TicketProcessor4.ProcessOnSchedulerAsync(Task.CompletedTask, data.Ticket, data.UnityScheduler, failureLogger.Report);
+            await UnityThreadContinuation.ProcessOnSchedulerAsync(Task.CompletedTask, data.Ticket, data.UnityScheduler, failureLogger.Report);
         }
     }
 

@@ -36,7 +36,7 @@ namespace TicketProcessing
 			}
 			// The session copy is stored only when option generation changed the ticket, so an
 			// unchanged ticket is not written back.
-			await TicketProcessor4.ProcessAsync(Task.CompletedTask, data, (bool completed) =>
+			await UnityThreadContinuation.ProcessAsync(Task.CompletedTask, data, (bool completed) =>
 			{
 				if (changedTicket)
 				{

@@ -578,7 +578,7 @@ namespace TicketProcessing
         }
     }
 
-    internal static class TicketProcessor4
+    internal static class UnityThreadContinuation
     {
         internal static async Task<bool> ProcessAsync(Task task, TicketProcessData data, Action<bool> onCompleted)
         {

@@ -13,18 +13,18 @@ namespace TicketProcessing
 	internal class TicketProcessor
 	{
 		private readonly IProjectSession _projectSession;
-		private readonly TicketProcessor2 _ticketProcessor2;
-		private readonly TicketProcessor3 _ticketProcessor3;
+		private readonly TicketResultApplier _resultApplier;
+		private readonly TicketPipelineStages _pipelineStages;
 		private readonly ElvoLiaEditor _elvoLiaEditor;
 		private readonly IProcessingClient _processingClient;
 		private readonly TicketErrorHandler _errorHandler;
 		private readonly CancellationRegistry _cancellationRegistry;
 
-		internal TicketProcessor(IProjectSession projectSession, TicketProcessor3 ticketProcessor3, ElvoLiaEditor elvoLiaEditor, IProcessingClient processingClient, CancellationRegistry cancellationRegistry)
+		internal TicketProcessor(IProjectSession projectSession, TicketPipelineStages pipelineStages, ElvoLiaEditor elvoLiaEditor, IProcessingClient processingClient, CancellationRegistry cancellationRegistry)
 		{
 			_projectSession = projectSession;
-			_ticketProcessor2 = new TicketProcessor2(projectSession, elvoLiaEditor);
-			_ticketProcessor3 = ticketProcessor3;
+			_resultApplier = new TicketResultApplier(projectSession, elvoLiaEditor);
+			_pipelineStages = pipelineStages;
 			_elvoLiaEditor = elvoLiaEditor;
 			_processingClient = processingClient;
 			_errorHandler = new TicketErrorHandler(projectSession);
@@ -58,9 +58,9 @@ namespace TicketProcessing
 		            if (ticketProcessData.CancellationToken.IsCancellationRequested || ticketProcessData.Ticket.TicketDisplayData.WasCanceled)
 			            return;
 
-		            await _ticketProcessor2.ProcessTicketAsync(ticketProcessData, _processingClient);
+		            await _resultApplier.ProcessTicketAsync(ticketProcessData, _processingClient);
 
-		            await TicketProcessor4.ProcessAsync(Task.CompletedTask, ticketProcessData, success =>
+		            await UnityThreadContinuation.ProcessAsync(Task.CompletedTask, ticketProcessData, success =>
 		            {
 			            _projectSession.AddTicket(ticketProcessData.Ticket);
 		            });
@@ -89,7 +89,7 @@ namespace TicketProcessing
 			// Any null data or false flag finishes the ticket and leaves progress unchanged.
 			if (!ResolveResults(results, _projectSession, progress))
 			{
-				_ticketProcessor2.FinishTicket(ticketProcessData, _ticketProcessor3);
+				_resultApplier.FinishTicket(ticketProcessData, _pipelineStages);
 				return false;
 			}
 
@@ -149,8 +149,8 @@ namespace TicketProcessing
 
                 // Finishing the ticket is run on the Unity scheduler before the exception is
                 // rethrown to the caller.
-                await TicketProcessor4.ProcessOnSchedulerAsync(Task.CompletedTask, ticketProcessData.Ticket, ticketProcessData.UnityScheduler, success => {
-                    _ticketProcessor2.FinishTicket(ticketProcessData, _ticketProcessor3);
+                await UnityThreadContinuation.ProcessOnSchedulerAsync(Task.CompletedTask, ticketProcessData.Ticket, ticketProcessData.UnityScheduler, success => {
+                    _resultApplier.FinishTicket(ticketProcessData, _pipelineStages);
 
                     Logger.LogDetail(string.Format(StringTable.CY(), exception));
                 });

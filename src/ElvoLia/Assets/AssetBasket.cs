@@ -573,9 +573,9 @@ namespace ElvoLia.Assets
                 return;
             }
 
-            // The refresh goes through TicketProcessor4 rather than being called directly. It
+            // The refresh goes through UnityThreadContinuation rather than being called directly. It
             // forces a synchronous import so the textures are usable once this task completes.
-            await TicketProcessor4.ProcessAsync(Task.CompletedTask, data, delegate(bool _)
+            await UnityThreadContinuation.ProcessAsync(Task.CompletedTask, data, delegate(bool _)
             {
                 AssetDatabase.Refresh(ImportAssetOptions.ForceSynchronousImport |
                                       ImportAssetOptions.ForceUpdate);

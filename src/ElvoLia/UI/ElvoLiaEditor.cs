@@ -625,7 +625,7 @@ namespace ElvoLia.UI {
         private void SetUpGenerativeServices(AssetPathManager fileUtils) {
             _generativeService = CreateGenerativeService(_database, fileUtils);
             _UISynchronizer = new ApiKeySynchronizer(_database);
-            _ticketProcessingService = new AnimatorExport.TicketProcessor2(_generativeService, _database, this);
+            _ticketProcessingService = new AnimatorExport.TicketDispatcher(_generativeService, _database, this);
         }
 
         internal void ReinitializeConfigBoundServices() {

@@ -7,7 +7,7 @@ using TicketProcessing;
 using Localization;
 namespace AnimatorExport
 {
-    internal partial class TicketProcessor2 : ITicketListener
+    internal partial class TicketDispatcher : ITicketListener
     {
         /// <summary>
         /// Returns false on failure or cancellation and true only after HandleTicket runs. The
@@ -15,7 +15,7 @@ namespace AnimatorExport
         /// </summary>
         private async Task<bool> RunChatStepsAsync(TicketProcessData data, TicketProcessor pipeline)
         {
-            Task<bool> preliminary = pipeline.ProcessWithFactoriesAsync(data, 1f, ticketProcessor.GeneratePreliminaryResponseAsync);
+            Task<bool> preliminary = pipeline.ProcessWithFactoriesAsync(data, 1f, pipelineStages.GeneratePreliminaryResponseAsync);
             if (data.CancellationToken.IsCancellationRequested == true)
             {
                 return false;
@@ -32,7 +32,7 @@ namespace AnimatorExport
             {
                 return false;
             }
-            if (await pipeline.ProcessWithFactoriesAsync(data, 1f, ticketProcessor.GenerateChatResponseAsync) == false)
+            if (await pipeline.ProcessWithFactoriesAsync(data, 1f, pipelineStages.GenerateChatResponseAsync) == false)
             {
                 return false;
             }
@@ -51,7 +51,7 @@ namespace AnimatorExport
                 using (TicketSession session = TicketSessionManager.Create(data, processingClient, data.CancellationToken, ToggleState.On))
                 {
                     Logger.LogFlagged(StringTable.acY(), false);
-                    TicketProcessor pipeline = new TicketProcessor(projectSession, ticketProcessor, editor, processingClient, cancellationRegistry);
+                    TicketProcessor pipeline = new TicketProcessor(projectSession, pipelineStages, editor, processingClient, cancellationRegistry);
                     await pipeline.ExecuteWithCancellationAsync(data, new Func<TicketProcessData, CancellationToken, Task>(delegate (TicketProcessData processData, CancellationToken token)
                     {
                         return RunPromptPipelineAsync(processData, data, pipeline);
@@ -65,7 +65,7 @@ namespace AnimatorExport
                 Logger.LogNote(StringTable.zy() + error);
                 // The error is handled on the Unity scheduler, and then all runs are reset,
                 // cancelling every ticket and not only this one.
-                await TicketProcessor4.ProcessOnSchedulerAsync(Task.CompletedTask, data.Ticket, data.UnityScheduler, delegate (bool completed)
+                await UnityThreadContinuation.ProcessOnSchedulerAsync(Task.CompletedTask, data.Ticket, data.UnityScheduler, delegate (bool completed)
                 {
                     errorHandler.HandleError(data.Ticket, error);
                     ((ITicketListener)this).Reset();
@@ -84,7 +84,7 @@ namespace AnimatorExport
             {
                 using (TicketSession session = TicketSessionManager.Create(data, processingClient, data.CancellationToken, ToggleState.On))
                 {
-                    TicketProcessor pipeline = new TicketProcessor(projectSession, ticketProcessor, editor, processingClient, cancellationRegistry);
+                    TicketProcessor pipeline = new TicketProcessor(projectSession, pipelineStages, editor, processingClient, cancellationRegistry);
                     await pipeline.ExecuteWithCancellationAsync(data, new Func<TicketProcessData, CancellationToken, Task>(delegate (TicketProcessData processData, CancellationToken token)
                     {
                         return RunPipelineAsync(processData, data, pipeline);
@@ -97,7 +97,7 @@ namespace AnimatorExport
                 Logger.LogNote(StringTable.zy() + error);
                 // On failure the error is reported and every registered run is cancelled, not just
                 // this ticket's.
-                await TicketProcessor4.ProcessOnSchedulerAsync(Task.CompletedTask, data.Ticket, data.UnityScheduler, delegate (bool completed)
+                await UnityThreadContinuation.ProcessOnSchedulerAsync(Task.CompletedTask, data.Ticket, data.UnityScheduler, delegate (bool completed)
                 {
                     errorHandler.HandleError(data.Ticket, error);
                     ((ITicketListener)this).Reset();

@@ -10,12 +10,12 @@ using Localization;
 
 namespace AnimatorExport
 {
-    internal partial class TicketProcessor2 : ITicketListener
+    internal partial class TicketDispatcher : ITicketListener
     {
         private readonly IProcessingClient processingClient;
         private readonly IProjectSession projectSession;
         private readonly ElvoLiaEditor editor;
-        private readonly TicketProcessor3 ticketProcessor;
+        private readonly TicketPipelineStages pipelineStages;
         private readonly CrawlRunner crawlRunner;
         private readonly ScreenshotEvaluator screenshotEvaluator;
         private readonly TicketCompletionHandler completionHandler;
@@ -59,12 +59,12 @@ namespace AnimatorExport
         }
         private readonly CancellationRegistry cancellationRegistry = new CancellationRegistry();
         #region Public
-        internal TicketProcessor2(IProcessingClient processingClient, IProjectSession projectSession, ElvoLiaEditor editor)
+        internal TicketDispatcher(IProcessingClient processingClient, IProjectSession projectSession, ElvoLiaEditor editor)
         {
             this.processingClient = processingClient;
             this.projectSession = projectSession;
             this.editor = editor;
-            ticketProcessor = new TicketProcessor3(processingClient, projectSession);
+            pipelineStages = new TicketPipelineStages(processingClient, projectSession);
             crawlRunner = new CrawlRunner(processingClient, projectSession);
             screenshotEvaluator = new ScreenshotEvaluator(processingClient);
             completionHandler = new TicketCompletionHandler(projectSession);
@@ -132,7 +132,7 @@ namespace AnimatorExport
                 sc.A(processData.Ticket);
                 processData.Ticket.ticketContext.sceneContext.groups.Add(sc.ContextGroup);
             }
-            if (await pipeline.ProcessWithFactoriesAsync(data, 1f, ticketProcessor.EvaluatePromptAsync) == false)
+            if (await pipeline.ProcessWithFactoriesAsync(data, 1f, pipelineStages.EvaluatePromptAsync) == false)
             {
                 return;
             }
@@ -145,7 +145,7 @@ namespace AnimatorExport
             if (data.PromptEvaluation?.IsChitChat == true)
             {
                 Logger.LogFlagged(StringTable.GetString3153(), false);
-                if (await pipeline.ProcessWithFactoriesAsync(data, 1f, ticketProcessor.GenerateChatResponseAsync) == true)
+                if (await pipeline.ProcessWithFactoriesAsync(data, 1f, pipelineStages.GenerateChatResponseAsync) == true)
                 {
                     if (data.CancellationToken.IsCancellationRequested == true)
                     {
@@ -155,7 +155,7 @@ namespace AnimatorExport
                 }
                 return;
             }
-            if (await pipeline.ProcessWithFactoriesAsync(data, 1f, ticketProcessor.LoadProjectContextAsync, ticketProcessor.GeneratePreliminaryResponseAsync) == false)
+            if (await pipeline.ProcessWithFactoriesAsync(data, 1f, pipelineStages.LoadProjectContextAsync, pipelineStages.GeneratePreliminaryResponseAsync) == false)
             {
                 return;
             }
@@ -163,7 +163,7 @@ namespace AnimatorExport
             {
                 return;
             }
-            if (await pipeline.ProcessWithFactoriesAsync(data, 1f, ticketProcessor.CategorizePromptAsync) == false)
+            if (await pipeline.ProcessWithFactoriesAsync(data, 1f, pipelineStages.CategorizePromptAsync) == false)
             {
                 return;
             }
@@ -183,7 +183,7 @@ namespace AnimatorExport
                 Logger.LogSuccess(StringTable.GetString3155(), 1);
                 // The response and the plan are started together and run concurrently.
                 Task<bool> response = pipeline.GenerateResponseAsync(data);
-                Task<bool> plan = pipeline.ProcessWithFactoriesAsync(data, 1f, ticketProcessor.ProcessUnifiedPlanAsync);
+                Task<bool> plan = pipeline.ProcessWithFactoriesAsync(data, 1f, pipelineStages.ProcessUnifiedPlanAsync);
 
                 Task<bool> first = await Task.WhenAny(response, plan);
                 if (data.CancellationToken.IsCancellationRequested == true)
@@ -218,7 +218,7 @@ namespace AnimatorExport
                 if (await inputs == false)
                     return;
 
-                ticketProcessor.SendPreliminaryResponse(data);
+                pipelineStages.SendPreliminaryResponse(data);
                 // One basket attempt per input request, after the preliminary response is sent.
                 foreach (NimbleUserInputRequest request in data.Ticket.UserInputRequests)
                 {
@@ -243,7 +243,7 @@ namespace AnimatorExport
                 sc.A(processData.Ticket);
                 processData.Ticket.ticketContext.sceneContext.groups.Add(sc.ContextGroup);
             }
-            if (await pipeline.ProcessWithFactoriesAsync(data, 1f, ticketProcessor.EvaluatePromptAsync) == false)
+            if (await pipeline.ProcessWithFactoriesAsync(data, 1f, pipelineStages.EvaluatePromptAsync) == false)
             {
                 return;
             }
@@ -255,7 +255,7 @@ namespace AnimatorExport
             // Here a null PromptEvaluation is treated as not chit-chat.
             if (data.PromptEvaluation != null && data.PromptEvaluation.IsChitChat)
             {
-                if (await pipeline.ProcessWithFactoriesAsync(data, 1f, ticketProcessor.GenerateChatResponseAsync) == true)
+                if (await pipeline.ProcessWithFactoriesAsync(data, 1f, pipelineStages.GenerateChatResponseAsync) == true)
                 {
                     if (data.CancellationToken.IsCancellationRequested == true)
                     {
@@ -265,7 +265,7 @@ namespace AnimatorExport
                 }
                 return;
             }
-            if (await pipeline.ProcessWithFactoriesAsync(data, 1f, ticketProcessor.LoadProjectContextAsync, ticketProcessor.GeneratePreliminaryResponseAsync) == false)
+            if (await pipeline.ProcessWithFactoriesAsync(data, 1f, pipelineStages.LoadProjectContextAsync, pipelineStages.GeneratePreliminaryResponseAsync) == false)
             {
                 return;
             }
@@ -273,7 +273,7 @@ namespace AnimatorExport
             {
                 return;
             }
-            if (await pipeline.ProcessWithFactoriesAsync(data, 1f, ticketProcessor.CategorizePromptAsync) == false)
+            if (await pipeline.ProcessWithFactoriesAsync(data, 1f, pipelineStages.CategorizePromptAsync) == false)
             {
                 return;
             }
@@ -283,7 +283,7 @@ namespace AnimatorExport
             }
             // Runs after categorizing, right before the chat reply is generated.
             data.Ticket.ticketContext.A(data.Ticket);
-            if (await pipeline.ProcessWithFactoriesAsync(data, 1f, ticketProcessor.GenerateChatResponseAsync) == false)
+            if (await pipeline.ProcessWithFactoriesAsync(data, 1f, pipelineStages.GenerateChatResponseAsync) == false)
             {
                 return;
             }

@@ -15,11 +15,11 @@ using Newtonsoft.Json;
 using UnityEngine;
 
 namespace TicketProcessing {
-    internal class TicketProcessor3 {
+    internal class TicketPipelineStages {
         readonly IProcessingClient processingClient;
         readonly IProjectSession projectSession;
 
-        internal TicketProcessor3( IProcessingClient processingClient, IProjectSession projectSession ) {
+        internal TicketPipelineStages( IProcessingClient processingClient, IProjectSession projectSession ) {
             this.processingClient = processingClient;
             this.projectSession = projectSession;
         }
@@ -104,7 +104,7 @@ namespace TicketProcessing {
             data.Ticket.TicketDisplayData.PromptEvaluationComplete = true;
             // A null evaluation is treated as not chit-chat.
             data.Ticket.TicketDisplayData.PromptEvaluationIsChitChat = data.PromptEvaluation?.IsChitChat ?? false;
-            await TicketProcessor4.ProcessAsync( evaluationTask, data, _ => {
+            await UnityThreadContinuation.ProcessAsync( evaluationTask, data, _ => {
                 projectSession.AddTicket( data.Ticket );
                 TicketEvents.RaiseTicketDisplayStatusUpdate( data.Ticket );
             } );
@@ -141,7 +141,7 @@ namespace TicketProcessing {
                 Logger.LogFlagged( string.Format( StringTable.zh(), previousMode, mode,
                     ResponseTextExtractor.BuildModeMessage( data.PromptCategorizer, previousMode ) ), false );
                 data.Ticket.processingMode = mode;
-                await TicketProcessor4.ProcessAsync( Task.CompletedTask, data, _ => {
+                await UnityThreadContinuation.ProcessAsync( Task.CompletedTask, data, _ => {
                     projectSession.AddTicket( data.Ticket );
                     TicketEvents.RaiseTicketDisplayStatusUpdate( data.Ticket );
                 } );

@@ -13,7 +13,7 @@ namespace TicketProcessing
     /// <summary>
     /// Turns the server response of a ticket into actions and updates the ticket state.
     /// </summary>
-    internal class TicketProcessor2
+    internal class TicketResultApplier
     {
         #region fields
         private readonly AnimatorExport.IProjectSession session;
@@ -27,7 +27,7 @@ namespace TicketProcessing
         /// </summary>
         /// <param name="toolDatabase">The project session.</param>
         /// <param name="editor">The editor window.</param>
-        internal TicketProcessor2(
+        internal TicketResultApplier(
             AnimatorExport.IProjectSession toolDatabase,
             ElvoLia.UI.ElvoLiaEditor editor)
         {
@@ -43,7 +43,7 @@ namespace TicketProcessing
         /// editor window was given, then raises the actions-generated event. The ticketProcessor
         /// argument is not read here.
         /// </summary>
-        internal void FinishTicket(ElvoLia.TicketProcessData ticketProcessData, TicketProcessor3 ticketProcessor)
+        internal void FinishTicket(ElvoLia.TicketProcessData ticketProcessData, TicketPipelineStages ticketProcessor)
         {
             session.AddTicket(ticketProcessData.Ticket);
             editor?.MarkNimbleResponseAsCompleted();
@@ -82,7 +82,7 @@ namespace TicketProcessing
             async Task ShowStatusAsync(string message)
             {
                 Logger.LogDetail(Localization.StringTable.acy() + message);
-                await TicketProcessor4.ProcessAsync(
+                await UnityThreadContinuation.ProcessAsync(
                     Task.CompletedTask,
                     ticketProcessData,
                     (_) =>
@@ -98,7 +98,7 @@ namespace TicketProcessing
             if (ticket.Status == ElvoLia.Tickets.TicketStatus.ERROR)
             {
                 Logger.LogNote(Localization.StringTable.aAc());
-                await TicketProcessor4.ProcessAsync(
+                await UnityThreadContinuation.ProcessAsync(
                     Task.CompletedTask,
                     ticketProcessData,
                     (_) =>
@@ -141,7 +141,7 @@ namespace TicketProcessing
 
                 #region script patch
 
-                        await TicketProcessor4.ProcessAsync(
+                        await UnityThreadContinuation.ProcessAsync(
                             Task.CompletedTask,
                             ticketProcessData,
                             (_) =>
@@ -167,7 +167,7 @@ namespace TicketProcessing
                             // actions left to run.
                             if (ticket.Status == ElvoLia.Tickets.TicketStatus.IN_PROGRESS)
                             {
-                                await TicketProcessor4.ProcessAsync(
+                                await UnityThreadContinuation.ProcessAsync(
                                     Task.CompletedTask,
                                     ticketProcessData,
                                     (_) =>
@@ -196,7 +196,7 @@ namespace TicketProcessing
                         string.Format(
                         Localization.StringTable.aAe(),
                         e));
-                    await TicketProcessor4.ProcessAsync(
+                    await UnityThreadContinuation.ProcessAsync(
                         Task.CompletedTask,
                         ticketProcessData,
                         (_) =>
@@ -219,7 +219,7 @@ namespace TicketProcessing
             // was parsed.
             subscription = await client.GetUserSubscription(ticket.ID);
 
-            await TicketProcessor4.ProcessAsync(
+            await UnityThreadContinuation.ProcessAsync(
                 Task.CompletedTask,
                 ticketProcessData,
                 (_) =>
@@ -275,7 +275,7 @@ namespace TicketProcessing
         private async Task BuildActionsAsync(
             ElvoLia.TicketProcessData ticketProcessData)
         {
-            await TicketProcessor4.ProcessAsync(
+            await UnityThreadContinuation.ProcessAsync(
                     Task.CompletedTask,
                     ticketProcessData,
                     (_) =>
