@@ -170,7 +170,7 @@ namespace AnimatorExport
 
             // BuildUploadContent returning null means nothing to upload; an empty response is
             // returned and no request is sent.
-            using var cmultipartFormDataContent = AssetImporter2.BuildUploadContent(assets);
+            using var cmultipartFormDataContent = AssetAnalysisUpload.BuildUploadContent(assets);
 
             if (cmultipartFormDataContent == null)
             {

@@ -205,7 +205,7 @@ namespace App.AssetPaths
                 AssetPathManager pathManager = new AssetPathManager(PathProvider.GetRootPath());
                 
                 // The checkpoint is taken before the evaluation that changes the scene.
-                SceneContext2.SafeCheckpoint();
+                UndoCheckpoint.SafeCheckpoint();
                 
                 int status = execAction.Exe.GetEntryCount(new TicketTracker(this.ticket, pathManager));
                 // Status 2001 or 2002 from the evaluation leads to a rebuild of the action data

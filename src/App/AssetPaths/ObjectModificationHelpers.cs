@@ -322,7 +322,7 @@ namespace App.AssetPaths
 
             // When placement cannot finish now, it is retried once on the next editor update. The
             // retry is skipped if the object has been destroyed by then.
-            if (PlacementSolver2.Deprecated_ApplyPlacement(gameObject, placement, registry, placementRelativeTarget))
+            if (ObjectPlacementApplier.Deprecated_ApplyPlacement(gameObject, placement, registry, placementRelativeTarget))
             {
                 return;
             }
@@ -334,7 +334,7 @@ namespace App.AssetPaths
                     return;
                 }
 
-                PlacementSolver2.Deprecated_ApplyPlacement(gameObject, placement, registry, placementRelativeTarget);
+                ObjectPlacementApplier.Deprecated_ApplyPlacement(gameObject, placement, registry, placementRelativeTarget);
             };
         }
 

@@ -80,7 +80,7 @@ namespace App.Config
             for (pathIndex = 0; pathIndex < allPaths.Length; pathIndex++)
             {
                 string path;
-                path = PathNormalizer2.NormalizePath(allPaths[pathIndex]);
+                path = FilePathNormalizer.NormalizePath(allPaths[pathIndex]);
                 if (string.IsNullOrEmpty(path) || path.EndsWith(StringTable.hH(), StringComparison.OrdinalIgnoreCase))
                 {
                     continue;
@@ -152,7 +152,7 @@ namespace App.Config
                 }
 
                 string folderPath;
-                folderPath = PathNormalizer2.NormalizePath(folder);
+                folderPath = FilePathNormalizer.NormalizePath(folder);
 
                 string parentPath;
                 // The root folder gets no parent, so the index makes it a root node.
@@ -189,7 +189,7 @@ namespace App.Config
             }
 
             string current;
-            current = PathNormalizer2.NormalizePath(path);
+            current = FilePathNormalizer.NormalizePath(path);
 
             while (!string.IsNullOrEmpty(current))
             {
@@ -350,14 +350,14 @@ namespace App.Config
                 return string.Empty;
             }
 
-            string normalized = PathNormalizer2.NormalizePath(path);
+            string normalized = FilePathNormalizer.NormalizePath(path);
             if (!Path.IsPathRooted(normalized))
             {
                 return normalized;
             }
 
             string dataRoot;
-            dataRoot = PathNormalizer2.NormalizePath(Directory.GetParent(Application.dataPath).FullName);
+            dataRoot = FilePathNormalizer.NormalizePath(Directory.GetParent(Application.dataPath).FullName);
             if (string.IsNullOrEmpty(dataRoot))
             {
                 return normalized;
@@ -386,7 +386,7 @@ namespace App.Config
             }
 
             string normalized;
-            normalized = PathNormalizer2.NormalizePath(path);
+            normalized = FilePathNormalizer.NormalizePath(path);
             int split;
             split = normalized.LastIndexOf('/');
             // With no separator, or one only at the start, there is no parent, so empty is
@@ -407,7 +407,7 @@ namespace App.Config
             }
 
             string normalized;
-            normalized = PathNormalizer2.NormalizePath(path);
+            normalized = FilePathNormalizer.NormalizePath(path);
             int split;
             split = normalized.LastIndexOf('/');
             if (split <= 0)

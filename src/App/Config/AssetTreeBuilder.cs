@@ -26,7 +26,7 @@ namespace App.Config
 
             for (int i = 0; i < contentPaths.Length; i++)
             {
-                string path = PathNormalizer2.NormalizePath(contentPaths[i]);
+                string path = FilePathNormalizer.NormalizePath(contentPaths[i]);
                 if (string.IsNullOrEmpty(path))
                 {
                     continue;
@@ -129,7 +129,7 @@ namespace App.Config
         {
             return string.IsNullOrWhiteSpace(path)
                 ? string.Empty
-                : PathNormalizer2.NormalizePath(path).TrimEnd('/');
+                : FilePathNormalizer.NormalizePath(path).TrimEnd('/');
         }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace App.Config
 
             for (int i = 0; i < entriesSnapshot.Count; i++)
             {
-                string path = PathNormalizer2.NormalizePath(entriesSnapshot[i].Path);
+                string path = FilePathNormalizer.NormalizePath(entriesSnapshot[i].Path);
                 if (string.IsNullOrEmpty(path))
                 {
                     continue;
@@ -344,7 +344,7 @@ namespace App.Config
 
         private static string GetName(string path)
         {
-            string normalized = PathNormalizer2.NormalizePath(path);
+            string normalized = FilePathNormalizer.NormalizePath(path);
             if (string.IsNullOrEmpty(normalized))
             {
                 return string.Empty;
@@ -364,7 +364,7 @@ namespace App.Config
                 return;
             }
 
-            string normalized = PathNormalizer2.NormalizePath(path);
+            string normalized = FilePathNormalizer.NormalizePath(path);
             while (!string.IsNullOrEmpty(normalized))
             {
                 if (!normalized.StartsWith(
@@ -391,7 +391,7 @@ namespace App.Config
                 return string.Empty;
             }
 
-            string normalized = PathNormalizer2.NormalizePath(path);
+            string normalized = FilePathNormalizer.NormalizePath(path);
             int index = normalized.LastIndexOf('/');
             // An index of 0 or below means there is no parent, so a top-level segment like
             // "Assets" returns empty.
@@ -410,7 +410,7 @@ namespace App.Config
                 return string.Empty;
             }
 
-            string normalized = PathNormalizer2.NormalizePath(path);
+            string normalized = FilePathNormalizer.NormalizePath(path);
             int index = normalized.LastIndexOf('/');
             if (index <= 0)
             {

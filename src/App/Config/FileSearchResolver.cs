@@ -114,7 +114,7 @@ namespace App.Config
                 return true;
             }
 
-            string normalizedPath = PathNormalizer2.NormalizePath(selection);
+            string normalizedPath = FilePathNormalizer.NormalizePath(selection);
             if (string.IsNullOrEmpty(normalizedPath))
             {
                 return false;
@@ -146,7 +146,7 @@ namespace App.Config
                 return false;
             }
 
-            assetPath = PathNormalizer2.NormalizePath(assetPath);
+            assetPath = FilePathNormalizer.NormalizePath(assetPath);
 
             ElvoLia.Interactors.Commands.FileSearchNode node;
             if (!index.NodesByAssetPath.TryGetValue(assetPath, out node) || node == null)

@@ -70,8 +70,8 @@ namespace ElvoLia.Interactors.Commands
             Id = App.Config.ArgumentNormalizer.TrimOrEmpty(Id);
             Name = App.Config.ArgumentNormalizer.TrimOrEmpty(Name);
             ParentId = App.Config.ArgumentNormalizer.TrimOrEmpty(ParentId);
-            ParentAssetPath = App.Config.PathNormalizer2.NormalizePath(ParentAssetPath);
-            AssetPath = App.Config.PathNormalizer2.NormalizePath(AssetPath);
+            ParentAssetPath = App.Config.FilePathNormalizer.NormalizePath(ParentAssetPath);
+            AssetPath = App.Config.FilePathNormalizer.NormalizePath(AssetPath);
             // Kind values outside the enum become Unknown, so comparison and filtering only see
             // known kinds.
             if (!Enum.IsDefined(typeof(FileNodeKind), Kind))

@@ -11,7 +11,7 @@ namespace App.AssetPaths
     /// from height 0, with its lowest point on the hit plus the vertical offset. True when the
     /// placement is done; false when it cannot be done yet, so the caller tries again later.
     /// </summary>
-    internal static class PlacementSolver2
+    internal static class ObjectPlacementApplier
     {
         private const float SkyHeight = 10000f;
 

@@ -5,7 +5,7 @@ namespace App.AssetPaths
     /// <summary>
     /// Scene state around a run started from an action row.
     /// </summary>
-    internal static class SceneContext2
+    internal static class UndoCheckpoint
     {
         /// <summary>
         /// Starts a new undo group, so the run's changes never merge into the user's last edit.

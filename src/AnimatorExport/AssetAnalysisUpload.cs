@@ -13,7 +13,7 @@ namespace AnimatorExport
     /// Builds multipart uploads of raw asset files and turns analysis responses into points of
     /// interest.
     /// </summary>
-    internal static class AssetImporter2
+    internal static class AssetAnalysisUpload
     {
         /// <summary>
         /// Returns null on any rejected input. This covers a null list, an empty list, more than 25

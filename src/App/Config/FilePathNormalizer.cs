@@ -4,7 +4,7 @@ namespace App.Config
     /// Trims the path, turns backslashes into forward slashes, collapses repeated separators and
     /// drops a trailing slash.
     /// </summary>
-    internal static class PathNormalizer2
+    internal static class FilePathNormalizer
     {
         internal static string NormalizePath(string path)
         {
