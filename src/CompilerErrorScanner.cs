@@ -20,7 +20,7 @@ public static class CompilerErrorScanner
     
     static CompilerErrorScanner()
     {
-        // Suscribirnos al evento de finalización de todas las compilaciones de assemblies
+        // Subscribes to the end of every assembly compilation
         CompilationPipeline.assemblyCompilationFinished += OnAssemblyCompilationFinished;
     }
 
@@ -32,36 +32,36 @@ public static class CompilerErrorScanner
     {
         foreach (var message in messages)
         {
-            if (message.type == CompilerMessageType.Error) // Solo errores
+            if (message.type == CompilerMessageType.Error) // Errors only
             {
                 if (string.IsNullOrEmpty(message.file))
                 {
                     continue;
                 }
-                // Verificamos si el error viene de la carpeta que deseas eliminar
-                bool esDeCarpetaInvalida = false;
+                // Checks whether the error comes from a watched folder
+                bool isInWatchedFolder = false;
 
-                foreach (var carpeta in WatchedFolders)
+                foreach (var folder in WatchedFolders)
                 {
-                    string rutaCompletaCarpeta = Path.Combine(App.Config.PathProvider.GetRootPath(), carpeta);
+                    string folderFullPath = Path.Combine(App.Config.PathProvider.GetRootPath(), folder);
 
                     // Both paths are cut to start at the same segment before comparing, so
                     // absolute path prefixes that differ do not block the match.
-                    string cadena = StartStringFrom(Path.GetFullPath(message.file).Replace('\\', '/'), StringTable.Y());
-                    // Normalizamos las rutas para evitar problemas de comparación
-                    string carpetaNormalizada = Path.GetFullPath(rutaCompletaCarpeta).Replace('\\', '/');
-                    carpetaNormalizada = StartStringFrom(carpetaNormalizada, StringTable.Y());
+                    string errorFilePath = StartStringFrom(Path.GetFullPath(message.file).Replace('\\', '/'), StringTable.Y());
+                    // Normalizes the paths so that they compare alike
+                    string normalizedFolder = Path.GetFullPath(folderFullPath).Replace('\\', '/');
+                    normalizedFolder = StartStringFrom(normalizedFolder, StringTable.Y());
 
-                    if (cadena.StartsWith(carpetaNormalizada.TrimEnd('/') + '/'))
+                    if (errorFilePath.StartsWith(normalizedFolder.TrimEnd('/') + '/'))
                     {
-                        esDeCarpetaInvalida = true;
+                        isInWatchedFolder = true;
                         break;
                     }
                 }
 
-                if (esDeCarpetaInvalida)
+                if (isInWatchedFolder)
                 {
-                    // Elimina el archivo del proyecto
+                    // Deletes the file from the project
                     AssetDatabase.DeleteAsset(ToProjectRelativePath(message.file));
                 }
             }
@@ -76,31 +76,31 @@ public static class CompilerErrorScanner
         if (string.IsNullOrEmpty(input) || string.IsNullOrEmpty(wordToStart))
             return input;
 
-        // Separamos el input en palabras usando '/' como delimitador
-        string[] Split = input.Split('/');
+        // Splits the input into segments at '/'
+        string[] segments = input.Split('/');
 
-        // Buscamos el índice de la palabra que será el punto de inicio
-        int startIndex = System.Array.IndexOf(Split, wordToStart);
+        // Finds the index of the segment to start from
+        int startIndex = System.Array.IndexOf(segments, wordToStart);
 
-        // Si la palabra no se encuentra, devolvemos el input original
+        // When no segment matches, the input is returned unchanged
         if (startIndex == -1)
             return input;
 
-        // Devolvemos la porción de la cadena a partir de la palabra encontrada
-        return string.Join(StringTable.n(), Split.Skip(startIndex));
+        // Returns the path from the matched segment onward
+        return string.Join(StringTable.n(), segments.Skip(startIndex));
     }
 
     private static string ToProjectRelativePath(string path)
     {
-        // Convertimos el path absoluto a relativo al proyecto de Unity
-        string normalizada = path.Replace('\\', '/');
+        // Turns the absolute path into one relative to the Unity project
+        string normalizedPath = path.Replace('\\', '/');
         string projectPath = Application.dataPath.Replace('\\', '/');
         // Strips the final segment from the data path to get the project root; assumes the data
         // path ends with that segment text.
         projectPath = projectPath.Substring(0, projectPath.Length - StringTable.Y().Length);
 
-        if (normalizada.StartsWith(projectPath))
-            return StringTable.Y() + normalizada.Substring(projectPath.Length);
+        if (normalizedPath.StartsWith(projectPath))
+            return StringTable.Y() + normalizedPath.Substring(projectPath.Length);
 
         return path;
     }
