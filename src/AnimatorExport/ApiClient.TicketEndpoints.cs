@@ -38,31 +38,31 @@ namespace AnimatorExport
 
             // The signature is computed over an empty body, since this GET request sends no
             // content.
-            string csignature = ComputeHmacSignature(string.Empty, GlobalState.Text09);
+            string signature = ComputeHmacSignature(string.Empty, GlobalState.Text09);
 
             try
             {
                 // Create HttpClient per request
                 using var client = CreateDefaultHttpClient();
-                using var chttpRequest = new HttpRequestMessage
+                using var httpRequest = new HttpRequestMessage
                 {
                     RequestUri = new Uri(url),
                     Method = HttpMethod.Get
                 };
 
-                chttpRequest.Headers.Add(StringTable.aDb(), context.TicketData.Ticket.ID);
+                httpRequest.Headers.Add(StringTable.aDb(), context.TicketData.Ticket.ID);
                 // The session header is only sent when a session id exists; the ticket id header
                 // is always sent.
                 if (!string.IsNullOrWhiteSpace(context.TicketData.Ticket.SessionID))
                 {
-                    chttpRequest.Headers.Add(StringTable.aDC(), context.TicketData.Ticket.SessionID);
+                    httpRequest.Headers.Add(StringTable.aDC(), context.TicketData.Ticket.SessionID);
                 }
-                chttpRequest.Headers.Add(StringTable.aDc(), StringTable.aDI());
-                chttpRequest.Headers.Add(StringTable.aDD(), csignature);
-                chttpRequest.Headers.Accept.ParseAdd(StringTable.aDi());
+                httpRequest.Headers.Add(StringTable.aDc(), StringTable.aDI());
+                httpRequest.Headers.Add(StringTable.aDD(), signature);
+                httpRequest.Headers.Accept.ParseAdd(StringTable.aDi());
 
                 // Use ResponseHeadersRead to avoid buffering large responses
-                using var httpResponse = await client.SendAsync(chttpRequest, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
+                using var httpResponse = await client.SendAsync(httpRequest, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
                 // A failed status is logged and not thrown, so callers cannot tell failure from an
                 // empty event stream.
                 if (!httpResponse.IsSuccessStatusCode)
@@ -161,7 +161,7 @@ namespace AnimatorExport
             return tempData;
         }
 
-        public async Task<AssetAnalysisBatchResponseDto> AnalyzeAssetBatch(Ticket ticket, IReadOnlyList<AssetRawData> assets, string cguid, CancellationToken cancellationToken = default(CancellationToken))
+        public async Task<AssetAnalysisBatchResponseDto> AnalyzeAssetBatch(Ticket ticket, IReadOnlyList<AssetRawData> assets, string guid, CancellationToken cancellationToken = default(CancellationToken))
         {
             if (string.IsNullOrWhiteSpace(baseUrl))
             {
@@ -170,33 +170,33 @@ namespace AnimatorExport
 
             // BuildUploadContent returning null means nothing to upload; an empty response is
             // returned and no request is sent.
-            using var cmultipartFormDataContent = AssetAnalysisUpload.BuildUploadContent(assets);
+            using var multipartFormDataContent = AssetAnalysisUpload.BuildUploadContent(assets);
 
-            if (cmultipartFormDataContent == null)
+            if (multipartFormDataContent == null)
             {
                 return new AssetAnalysisBatchResponseDto();
             }
 
-            var cjsonString = await PostMultipartAsync(baseUrl + StringTable.aDk(), cmultipartFormDataContent, cancellationToken);
+            var jsonString = await PostMultipartAsync(baseUrl + StringTable.aDk(), multipartFormDataContent, cancellationToken);
 
             // The response is logged pretty-printed when it parses as JSON, and raw when it does
             // not, so a non-JSON body never stops the method here.
             try
             {
-                Logger.LogHighlight(Logger.CompressText, JsonConvert.SerializeObject(JsonConvert.DeserializeObject<object>(cjsonString), Formatting.Indented));
+                Logger.LogHighlight(Logger.CompressText, JsonConvert.SerializeObject(JsonConvert.DeserializeObject<object>(jsonString), Formatting.Indented));
             }
             catch
             {
-                Logger.LogHighlight(Logger.CompressText, cjsonString);
+                Logger.LogHighlight(Logger.CompressText, jsonString);
             }
 
             // A null deserialize result, from a JSON null body, is replaced by an empty DTO, so
             // callers never get null.
-            var cresult = JsonConvert.DeserializeObject<AssetAnalysisBatchResponseDto>(cjsonString) ?? new AssetAnalysisBatchResponseDto();
-            return cresult;
+            var result = JsonConvert.DeserializeObject<AssetAnalysisBatchResponseDto>(jsonString) ?? new AssetAnalysisBatchResponseDto();
+            return result;
         }
 
-        public async Task<AssetAnalysisCheckResponseDto> CheckAssetAnalysis(AssetAnalysisCheckRequestDto request, string cguid, CancellationToken cancellationToken = default(CancellationToken))
+        public async Task<AssetAnalysisCheckResponseDto> CheckAssetAnalysis(AssetAnalysisCheckRequestDto request, string guid, CancellationToken cancellationToken = default(CancellationToken))
         {
             if (string.IsNullOrWhiteSpace(baseUrl))
             {
@@ -211,94 +211,94 @@ namespace AnimatorExport
                 return new AssetAnalysisCheckResponseDto();
             }
 
-            var cendpoint = baseUrl + StringTable.aDl();
+            var endpoint = baseUrl + StringTable.aDl();
 
-            string cpayloadJson = JsonConvert.SerializeObject(request);
-            Logger.LogFlagged(StringTable.aDM() + cguid + StringTable.aDm() + cendpoint + StringTable.aDN() + cpayloadJson, true);
+            string payloadJson = JsonConvert.SerializeObject(request);
+            Logger.LogFlagged(StringTable.aDM() + guid + StringTable.aDm() + endpoint + StringTable.aDN() + payloadJson, true);
 
-            var cresponseJson = await ComposeMessageAsync(cendpoint, request);
+            var responseJson = await ComposeMessageAsync(endpoint, request);
 
-            Logger.LogFlagged(StringTable.aDn() + cguid + StringTable.aDO() + cendpoint + StringTable.aDo() + cresponseJson, true);
+            Logger.LogFlagged(StringTable.aDn() + guid + StringTable.aDO() + endpoint + StringTable.aDo() + responseJson, true);
 
-            var cresult = JsonConvert.DeserializeObject<AssetAnalysisCheckResponseDto>(cresponseJson) ?? new AssetAnalysisCheckResponseDto();
-            return cresult;
+            var result = JsonConvert.DeserializeObject<AssetAnalysisCheckResponseDto>(responseJson) ?? new AssetAnalysisCheckResponseDto();
+            return result;
         }
 
-        public async Task<string> ProcessTicket(TicketProcessData ticketData, string cprompt, ChatHistory history)
+        public async Task<string> ProcessTicket(TicketProcessData ticketData, string prompt, ChatHistory history)
         {
-            var cresponse = await ProcessChatWithTicketDataAsync(StringTable.aDP(), ticketData, cprompt, history);
-            var cresult = ParseQueryResult(cresponse);
-            Logger.LogHighlight(Logger.SubtitleText, cresult);
+            var response = await ProcessChatWithTicketDataAsync(StringTable.aDP(), ticketData, prompt, history);
+            var result = ParseQueryResult(response);
+            Logger.LogHighlight(Logger.SubtitleText, result);
 
-            return cresult;
+            return result;
         }
 
-        public async Task<string> CrawlPages(Ticket ticket, string cprompt, string cguid, int depth, List<CrawlerMessageData> history)
+        public async Task<string> CrawlPages(Ticket ticket, string prompt, string guid, int depth, List<CrawlerMessageData> history)
         {
-            var cendpoint = baseUrl + StringTable.aDp();
-            var crequestBody = new CrawlerPromptData 
+            var endpoint = baseUrl + StringTable.aDp();
+            var requestBody = new CrawlerPromptData 
             {
-                prompt = cprompt,
+                prompt = prompt,
                 project_type = ticket.ticketContext.projectMetaContext.projectDimension,
                 History = history != null && history.Count > 0 ? history : null
             };
 
-            var cresponse = await SendPromptAsync(ticket, cendpoint, cguid, crequestBody, false, default(CancellationToken));
-            var cresult = ParseQueryResult(cresponse);
+            var response = await SendPromptAsync(ticket, endpoint, guid, requestBody, false, default(CancellationToken));
+            var result = ParseQueryResult(response);
 
-            Logger.LogTriple(cguid, cresult, cprompt);
+            Logger.LogTriple(guid, result, prompt);
 
-            return cresult;
+            return result;
         }
 
-        public async Task<string> RunTicketWorkflow(TicketProcessData ticketData, string cprompt, ChatHistory history)
+        public async Task<string> RunTicketWorkflow(TicketProcessData ticketData, string prompt, ChatHistory history)
         {
-            var cresponse = await ProcessChatWithTicketDataAsync(StringTable.aDQ(), ticketData, cprompt, history);
-            var cresult = ParseQueryResult(cresponse);
+            var response = await ProcessChatWithTicketDataAsync(StringTable.aDQ(), ticketData, prompt, history);
+            var result = ParseQueryResult(response);
 
-            Logger.LogHighlight(Logger.FooterText, cresult);
-            return cresult;
+            Logger.LogHighlight(Logger.FooterText, result);
+            return result;
         }
 
-        public async Task<ElvoLia.WebDataTypes.PromptEvaluation> EvaluatePrompt(TicketProcessData ticketData, string cprompt, ChatHistory history)
+        public async Task<ElvoLia.WebDataTypes.PromptEvaluation> EvaluatePrompt(TicketProcessData ticketData, string prompt, ChatHistory history)
         {
-            var cresponse = await ProcessChatWithTicketDataAsync(StringTable.aDq(), ticketData, cprompt, history);
+            var response = await ProcessChatWithTicketDataAsync(StringTable.aDq(), ticketData, prompt, history);
             // This returns the deserialized evaluation as-is, with no ParseQueryResult step, so
             // the response body must be the evaluation JSON itself.
-            var cpromptEvaluation = JsonConvert.DeserializeObject<ElvoLia.WebDataTypes.PromptEvaluation>(cresponse);
+            var promptEvaluation = JsonConvert.DeserializeObject<ElvoLia.WebDataTypes.PromptEvaluation>(response);
 
-            return cpromptEvaluation;
+            return promptEvaluation;
         }
 
-        public async Task<string> ApplyTicketChanges(TicketProcessData ticketData, string cprompt, ChatHistory history)
+        public async Task<string> ApplyTicketChanges(TicketProcessData ticketData, string prompt, ChatHistory history)
         {
             if (string.IsNullOrWhiteSpace(baseUrl))
             {
                 ResetProcessing();
             }
 
-            var cprompts = PromptBuilder.SerializePrompt(ticketData, history);
-            var cresponse = await SendPromptAsync(ticketData.Ticket, baseUrl + StringTable.aDR(), cprompt, cprompts, false, default(CancellationToken));
+            var prompts = PromptBuilder.SerializePrompt(ticketData, history);
+            var response = await SendPromptAsync(ticketData.Ticket, baseUrl + StringTable.aDR(), prompt, prompts, false, default(CancellationToken));
 
             // A null or empty response gives an empty string, so the result deserialize below
             // never sees empty input.
-            if (string.IsNullOrEmpty(cresponse))
+            if (string.IsNullOrEmpty(response))
             {
                 return string.Empty;
             }
 
-            var ccodeResult = JsonConvert.DeserializeObject<KeywordPlacerQueryResult>(cresponse);
+            var codeResult = JsonConvert.DeserializeObject<KeywordPlacerQueryResult>(response);
 
-            if (!string.IsNullOrWhiteSpace(ccodeResult.aiResponse))
+            if (!string.IsNullOrWhiteSpace(codeResult.aiResponse))
             {
-                Logger.LogHighlight(Logger.RejectText, ccodeResult.aiResponse);
+                Logger.LogHighlight(Logger.RejectText, codeResult.aiResponse);
             }
 
             // Only the result field is returned, with structural keywords removed; aiResponse is
             // logged and nothing more.
-            var crawText = TicketTextHelpers.RemoveStructuralKeywords(ccodeResult.result);
+            var rawText = TicketTextHelpers.RemoveStructuralKeywords(codeResult.result);
 
-            return crawText;
+            return rawText;
         }
     }
 }
