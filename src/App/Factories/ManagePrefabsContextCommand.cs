@@ -3,16 +3,13 @@ using ElvoLia;
 using ElvoLia.Interactors.Commands;
 using System;
 using UnityEngine;
-using w = TicketProcessing;
-using x = ElvoLia.Tickets;
-using z = App.Config;
 
 namespace App.Factories {
 	/// <summary>
 	/// Command holding one named group of prefab objects; the same shape as the scene variant but
 	/// without a collapse flag, so new groups are always created with CollapseContext false.
 	/// </summary>
-	internal class ManagePrefabsContextCommand : z.IResultProvider<ManagePrefabsContextCommandResult> {
+	internal class ManagePrefabsContextCommand : App.Config.IResultProvider<ManagePrefabsContextCommandResult> {
 		[JsonProperty("Command_IC"), SerializeField]
 		internal string Command;
 		[JsonProperty("Operation_IC"), SerializeField]
@@ -33,7 +30,7 @@ namespace App.Factories {
 		/// and logs the raw input, so a bad payload yields an inert command instead of an
 		/// exception. TargetObjectIds is not reset on failure and NormalizeFields is not run there.
 		/// </summary>
-		internal ManagePrefabsContextCommand(string d) { try { ManagePrefabsContextCommand j = z.CommandFactory.CreateFileSearchCommand(d); Command = j.Command; Operation = j.Operation; BaseContextGroupId = j.BaseContextGroupId; OtherContextGroupIds = j.OtherContextGroupIds; FinalContextName = j.FinalContextName; TargetObjectIds = j.TargetObjectIds; Result = j.Result; NormalizeFields(); } catch (JsonSerializationException) { Command = string.Empty; Operation = string.Empty; BaseContextGroupId = string.Empty; OtherContextGroupIds = new string[0]; FinalContextName = string.Empty; Result = null; w.Logger.LogNote(Localization.StringTable.uJ() + d); } catch (JsonReaderException) { Command = string.Empty; Operation = string.Empty; BaseContextGroupId = string.Empty; OtherContextGroupIds = new string[0]; FinalContextName = string.Empty; Result = null; w.Logger.LogNote(Localization.StringTable.uj() + d); } catch (ArgumentException l) { Command = string.Empty; Operation = string.Empty; BaseContextGroupId = string.Empty; OtherContextGroupIds = new string[0]; FinalContextName = string.Empty; Result = null; w.Logger.LogNote(l.Message + Localization.StringTable.Up() + d); } catch (Exception k) { Command = string.Empty; Operation = string.Empty; BaseContextGroupId = string.Empty; OtherContextGroupIds = new string[0]; FinalContextName = string.Empty; Result = null; w.Logger.LogNote(string.Format(Localization.StringTable.Un(), k.Message, k)); } }
+		internal ManagePrefabsContextCommand(string d) { try { ManagePrefabsContextCommand j = App.Config.CommandFactory.CreateFileSearchCommand(d); Command = j.Command; Operation = j.Operation; BaseContextGroupId = j.BaseContextGroupId; OtherContextGroupIds = j.OtherContextGroupIds; FinalContextName = j.FinalContextName; TargetObjectIds = j.TargetObjectIds; Result = j.Result; NormalizeFields(); } catch (JsonSerializationException) { Command = string.Empty; Operation = string.Empty; BaseContextGroupId = string.Empty; OtherContextGroupIds = new string[0]; FinalContextName = string.Empty; Result = null; TicketProcessing.Logger.LogNote(Localization.StringTable.uJ() + d); } catch (JsonReaderException) { Command = string.Empty; Operation = string.Empty; BaseContextGroupId = string.Empty; OtherContextGroupIds = new string[0]; FinalContextName = string.Empty; Result = null; TicketProcessing.Logger.LogNote(Localization.StringTable.uj() + d); } catch (ArgumentException l) { Command = string.Empty; Operation = string.Empty; BaseContextGroupId = string.Empty; OtherContextGroupIds = new string[0]; FinalContextName = string.Empty; Result = null; TicketProcessing.Logger.LogNote(l.Message + Localization.StringTable.Up() + d); } catch (Exception k) { Command = string.Empty; Operation = string.Empty; BaseContextGroupId = string.Empty; OtherContextGroupIds = new string[0]; FinalContextName = string.Empty; Result = null; TicketProcessing.Logger.LogNote(string.Format(Localization.StringTable.Un(), k.Message, k)); } }
 
 		/// <summary>
 		/// Copy constructor. A null source gives empty fields with a fresh Result. Otherwise the
@@ -48,13 +45,13 @@ namespace App.Factories {
 		/// </summary>
 		internal ManagePrefabsContextCommand([JsonProperty("Command_IC")] string Command, [JsonProperty("Operation_IC")] string Operation, [JsonProperty("BaseId_IC")] string BaseContextGroupId = null, [JsonProperty("FilterId_IC")] string[] OtherContextGroupIds = null, [JsonProperty("TargetIds_IC")] string[] TargetObjectIds = null, [JsonProperty("FinalName_IC")] string FinalContextName = null, [JsonProperty("Result_IC")] ManagePrefabsContextCommandResult Result = null) { this.Command = Command; this.Operation = Operation; this.BaseContextGroupId = BaseContextGroupId; this.OtherContextGroupIds = OtherContextGroupIds; this.TargetObjectIds = TargetObjectIds; this.FinalContextName = FinalContextName; this.Result = Result; NormalizeFields(); }
 
-		internal ManagePrefabsContextCommand(string d, z.ManageRequest e) { Command = d; Operation = e.GetContextId(); BaseContextGroupId = e.GetTargetName(); OtherContextGroupIds = e.GetAliases(); TargetObjectIds = e.GetTags(); FinalContextName = e.GetDescription(); Result = null; NormalizeFields(); }
+		internal ManagePrefabsContextCommand(string d, App.Config.ManageRequest e) { Command = d; Operation = e.GetContextId(); BaseContextGroupId = e.GetTargetName(); OtherContextGroupIds = e.GetAliases(); TargetObjectIds = e.GetTags(); FinalContextName = e.GetDescription(); Result = null; NormalizeFields(); }
 
 		/// <summary>
 		/// Turns null strings into empty ones and passes both id arrays through the same array
 		/// normalization, so the later steps can rely on non-null values.
 		/// </summary>
-		internal void NormalizeFields() { Command = z.ArgumentNormalizer.OrEmpty(Command); Operation = z.ArgumentNormalizer.OrEmpty(Operation); BaseContextGroupId = z.ArgumentNormalizer.OrEmpty(BaseContextGroupId); OtherContextGroupIds = z.ArgumentNormalizer.NormalizeStringArray(OtherContextGroupIds, true, true, false, false); FinalContextName = z.ArgumentNormalizer.OrEmpty(FinalContextName); TargetObjectIds = z.ArgumentNormalizer.NormalizeStringArray(TargetObjectIds, true, true, false, false); }
+		internal void NormalizeFields() { Command = App.Config.ArgumentNormalizer.OrEmpty(Command); Operation = App.Config.ArgumentNormalizer.OrEmpty(Operation); BaseContextGroupId = App.Config.ArgumentNormalizer.OrEmpty(BaseContextGroupId); OtherContextGroupIds = App.Config.ArgumentNormalizer.NormalizeStringArray(OtherContextGroupIds, true, true, false, false); FinalContextName = App.Config.ArgumentNormalizer.OrEmpty(FinalContextName); TargetObjectIds = App.Config.ArgumentNormalizer.NormalizeStringArray(TargetObjectIds, true, true, false, false); }
 
 		public ManagePrefabsContextCommandResult GetResult() => Result;
 
@@ -65,15 +62,15 @@ namespace App.Factories {
 		/// stop with a fixed message. Sometimes hands off to another handler and takes its name as
 		/// the context text. Any other status runs the groups directly.
 		/// </summary>
-		public bool CanProcess(TicketProcessData d) { if (Result == null) Result = new ManagePrefabsContextCommandResult(); z.ManageResult r = z.ManageDispatcher.ManagePrefabs(d.Ticket.ticketContext, new z.ManageRequest(Operation, BaseContextGroupId, OtherContextGroupIds, TargetObjectIds, FinalContextName, false)); switch (r.Status) { case z.RetryPolicy.Never: Result.Context = Localization.StringTable.uh(); return false; case z.RetryPolicy.Always: Result.Context = Localization.StringTable.uI(); return false; case z.RetryPolicy.Sometimes: bool i = r.Handler.CanProcess(d); Result.Context = r.Handler.GetName(); return i; default: return RunContextGroups(d.Ticket); } }
+		public bool CanProcess(TicketProcessData d) { if (Result == null) Result = new ManagePrefabsContextCommandResult(); App.Config.ManageResult r = App.Config.ManageDispatcher.ManagePrefabs(d.Ticket.ticketContext, new App.Config.ManageRequest(Operation, BaseContextGroupId, OtherContextGroupIds, TargetObjectIds, FinalContextName, false)); switch (r.Status) { case App.Config.RetryPolicy.Never: Result.Context = Localization.StringTable.uh(); return false; case App.Config.RetryPolicy.Always: Result.Context = Localization.StringTable.uI(); return false; case App.Config.RetryPolicy.Sometimes: bool i = r.Handler.CanProcess(d); Result.Context = r.Handler.GetName(); return i; default: return RunContextGroups(d.Ticket); } }
 
-		public bool ProcessTicket(x.Ticket d) { if (Result == null) Result = new ManagePrefabsContextCommandResult(); return RunContextGroups(d); }
+		public bool ProcessTicket(ElvoLia.Tickets.Ticket d) { if (Result == null) Result = new ManagePrefabsContextCommandResult(); return RunContextGroups(d); }
 
 		/// <summary>
 		/// The callback gives the new group the final name and an id derived from it. It then adds
 		/// the group to the unstaged list, binds its objects, and adds it to the group list. Output
 		/// beyond 7000 characters is cut and gets a suffix.
 		/// </summary>
-		private bool RunContextGroups(x.Ticket d) { bool n = z.ContextGroupRunner.TryRunGroup(Operation, BaseContextGroupId, OtherContextGroupIds, FinalContextName, d.ticketContext.prefabsContext.unstagedGroups, g => { g.CollapseContext = false; g.Name = FinalContextName; g.Id = d.ticketContext.A(FinalContextName); d.ticketContext.prefabsContext.unstagedGroups.Add(g); Execution.GameObjectBinder.a(g, d.registry.GameObjectRegistry); d.ticketContext.prefabsContext.groups.Add(g); }, g => g.ToReadableString(null), out string m); Result.Context = App.AssetPaths.TicketTextHelpers.TruncateWithSuffix(m, 7000, Localization.StringTable.ui()); return n; }
+		private bool RunContextGroups(ElvoLia.Tickets.Ticket d) { bool n = App.Config.ContextGroupRunner.TryRunGroup(Operation, BaseContextGroupId, OtherContextGroupIds, FinalContextName, d.ticketContext.prefabsContext.unstagedGroups, g => { g.CollapseContext = false; g.Name = FinalContextName; g.Id = d.ticketContext.A(FinalContextName); d.ticketContext.prefabsContext.unstagedGroups.Add(g); Execution.GameObjectBinder.a(g, d.registry.GameObjectRegistry); d.ticketContext.prefabsContext.groups.Add(g); }, g => g.ToReadableString(null), out string m); Result.Context = App.AssetPaths.TicketTextHelpers.TruncateWithSuffix(m, 7000, Localization.StringTable.ui()); return n; }
 	}
 }

@@ -3,16 +3,13 @@ using ElvoLia;
 using ElvoLia.Interactors.Commands;
 using System;
 using UnityEngine;
-using w = TicketProcessing;
-using x = ElvoLia.Tickets;
-using z = App.Config;
 
 namespace App.Factories {
 	/// <summary>
 	/// Command holding one named group of scene objects. Unlike the prefab variant, it carries a
 	/// CollapseContext flag that is copied onto each group it creates.
 	/// </summary>
-	internal class ManageSceneContextCommand : z.IResultProvider<ManageSceneContextCommandResult> {
+	internal class ManageSceneContextCommand : App.Config.IResultProvider<ManageSceneContextCommandResult> {
 		[JsonProperty("Command_IC"), SerializeField]
 		internal string Command;
 		[JsonProperty("Operation_IC"), SerializeField]
@@ -35,7 +32,7 @@ namespace App.Factories {
 		/// false and Result null, and logs the input, so parse errors never propagate.
 		/// TargetObjectIds keeps its default on failure.
 		/// </summary>
-		internal ManageSceneContextCommand(string d) { try { ManageSceneContextCommand j = z.CommandFactory.CreateObjectSearchCommand(d); Command = j.Command; Operation = j.Operation; BaseContextGroupId = j.BaseContextGroupId; OtherContextGroupIds = j.OtherContextGroupIds; FinalContextName = j.FinalContextName; CollapseContext = j.CollapseContext; TargetObjectIds = j.TargetObjectIds; Result = j.Result; NormalizeFields(); } catch (JsonSerializationException) { Command = string.Empty; Operation = string.Empty; BaseContextGroupId = string.Empty; OtherContextGroupIds = new string[0]; FinalContextName = string.Empty; CollapseContext = false; Result = null; w.Logger.LogNote(Localization.StringTable.uK() + d); } catch (JsonReaderException) { Command = string.Empty; Operation = string.Empty; BaseContextGroupId = string.Empty; OtherContextGroupIds = new string[0]; FinalContextName = string.Empty; CollapseContext = false; Result = null; w.Logger.LogNote(Localization.StringTable.uk() + d); } catch (ArgumentException l) { Command = string.Empty; Operation = string.Empty; BaseContextGroupId = string.Empty; OtherContextGroupIds = new string[0]; FinalContextName = string.Empty; CollapseContext = false; Result = null; w.Logger.LogNote(l.Message + Localization.StringTable.Up() + d); } catch (Exception k) { Command = string.Empty; Operation = string.Empty; BaseContextGroupId = string.Empty; OtherContextGroupIds = new string[0]; FinalContextName = string.Empty; CollapseContext = false; Result = null; w.Logger.LogNote(string.Format(Localization.StringTable.Un(), k.Message, k)); } }
+		internal ManageSceneContextCommand(string d) { try { ManageSceneContextCommand j = App.Config.CommandFactory.CreateObjectSearchCommand(d); Command = j.Command; Operation = j.Operation; BaseContextGroupId = j.BaseContextGroupId; OtherContextGroupIds = j.OtherContextGroupIds; FinalContextName = j.FinalContextName; CollapseContext = j.CollapseContext; TargetObjectIds = j.TargetObjectIds; Result = j.Result; NormalizeFields(); } catch (JsonSerializationException) { Command = string.Empty; Operation = string.Empty; BaseContextGroupId = string.Empty; OtherContextGroupIds = new string[0]; FinalContextName = string.Empty; CollapseContext = false; Result = null; TicketProcessing.Logger.LogNote(Localization.StringTable.uK() + d); } catch (JsonReaderException) { Command = string.Empty; Operation = string.Empty; BaseContextGroupId = string.Empty; OtherContextGroupIds = new string[0]; FinalContextName = string.Empty; CollapseContext = false; Result = null; TicketProcessing.Logger.LogNote(Localization.StringTable.uk() + d); } catch (ArgumentException l) { Command = string.Empty; Operation = string.Empty; BaseContextGroupId = string.Empty; OtherContextGroupIds = new string[0]; FinalContextName = string.Empty; CollapseContext = false; Result = null; TicketProcessing.Logger.LogNote(l.Message + Localization.StringTable.Up() + d); } catch (Exception k) { Command = string.Empty; Operation = string.Empty; BaseContextGroupId = string.Empty; OtherContextGroupIds = new string[0]; FinalContextName = string.Empty; CollapseContext = false; Result = null; TicketProcessing.Logger.LogNote(string.Format(Localization.StringTable.Un(), k.Message, k)); } }
 
 		/// <summary>
 		/// A null source gives empty values and a new Result. A non-null source shares its arrays
@@ -54,9 +51,9 @@ namespace App.Factories {
 		/// becomes the base id, aliases become other ids, tags become targets, the description
 		/// becomes the final name, and the required flag becomes CollapseContext.
 		/// </summary>
-		internal ManageSceneContextCommand(string d, z.ManageRequest e) { Command = d; Operation = e.GetContextId(); BaseContextGroupId = e.GetTargetName(); OtherContextGroupIds = e.GetAliases(); TargetObjectIds = e.GetTags(); FinalContextName = e.GetDescription(); CollapseContext = e.GetIsRequired(); Result = null; NormalizeFields(); }
+		internal ManageSceneContextCommand(string d, App.Config.ManageRequest e) { Command = d; Operation = e.GetContextId(); BaseContextGroupId = e.GetTargetName(); OtherContextGroupIds = e.GetAliases(); TargetObjectIds = e.GetTags(); FinalContextName = e.GetDescription(); CollapseContext = e.GetIsRequired(); Result = null; NormalizeFields(); }
 
-		internal void NormalizeFields() { Command = z.ArgumentNormalizer.OrEmpty(Command); Operation = z.ArgumentNormalizer.OrEmpty(Operation); BaseContextGroupId = z.ArgumentNormalizer.OrEmpty(BaseContextGroupId); OtherContextGroupIds = z.ArgumentNormalizer.NormalizeStringArray(OtherContextGroupIds, true, true, false, false); FinalContextName = z.ArgumentNormalizer.OrEmpty(FinalContextName); TargetObjectIds = z.ArgumentNormalizer.NormalizeStringArray(TargetObjectIds, true, true, false, false); }
+		internal void NormalizeFields() { Command = App.Config.ArgumentNormalizer.OrEmpty(Command); Operation = App.Config.ArgumentNormalizer.OrEmpty(Operation); BaseContextGroupId = App.Config.ArgumentNormalizer.OrEmpty(BaseContextGroupId); OtherContextGroupIds = App.Config.ArgumentNormalizer.NormalizeStringArray(OtherContextGroupIds, true, true, false, false); FinalContextName = App.Config.ArgumentNormalizer.OrEmpty(FinalContextName); TargetObjectIds = App.Config.ArgumentNormalizer.NormalizeStringArray(TargetObjectIds, true, true, false, false); }
 
 		public ManageSceneContextCommandResult GetResult() => Result;
 
@@ -66,15 +63,15 @@ namespace App.Factories {
 		/// Same dispatch as the prefab variant, except the request carries CollapseContext. Result
 		/// must exist before the switch because each branch assigns Result.Context.
 		/// </summary>
-		public bool CanProcess(TicketProcessData d) { if (Result == null) Result = new ManageSceneContextCommandResult(); z.ManageResult r = z.ManageDispatcher.ManageScene(d.Ticket.ticketContext, new z.ManageRequest(Operation, BaseContextGroupId, OtherContextGroupIds, TargetObjectIds, FinalContextName, CollapseContext)); switch (r.Status) { case z.RetryPolicy.Never: Result.Context = Localization.StringTable.uh(); return false; case z.RetryPolicy.Always: Result.Context = Localization.StringTable.uI(); return false; case z.RetryPolicy.Sometimes: bool i = r.Handler.CanProcess(d); Result.Context = r.Handler.GetName(); return i; default: return RunContextGroups(d.Ticket); } }
+		public bool CanProcess(TicketProcessData d) { if (Result == null) Result = new ManageSceneContextCommandResult(); App.Config.ManageResult r = App.Config.ManageDispatcher.ManageScene(d.Ticket.ticketContext, new App.Config.ManageRequest(Operation, BaseContextGroupId, OtherContextGroupIds, TargetObjectIds, FinalContextName, CollapseContext)); switch (r.Status) { case App.Config.RetryPolicy.Never: Result.Context = Localization.StringTable.uh(); return false; case App.Config.RetryPolicy.Always: Result.Context = Localization.StringTable.uI(); return false; case App.Config.RetryPolicy.Sometimes: bool i = r.Handler.CanProcess(d); Result.Context = r.Handler.GetName(); return i; default: return RunContextGroups(d.Ticket); } }
 
-		public bool ProcessTicket(x.Ticket d) { if (Result == null) Result = new ManageSceneContextCommandResult(); return RunContextGroups(d); }
+		public bool ProcessTicket(ElvoLia.Tickets.Ticket d) { if (Result == null) Result = new ManageSceneContextCommandResult(); return RunContextGroups(d); }
 
 		/// <summary>
 		/// New groups inherit this command's CollapseContext, are registered in both the unstaged
 		/// list and the group list, and are bound to the scene object registry. The readable output
 		/// is capped at 7000 characters.
 		/// </summary>
-		private bool RunContextGroups(x.Ticket d) { bool n = z.ContextGroupRunner.TryRunGroup(Operation, BaseContextGroupId, OtherContextGroupIds, FinalContextName, d.ticketContext.sceneContext.unstagedGroups, g => { g.CollapseContext = CollapseContext; g.Name = FinalContextName; g.Id = d.ticketContext.A(FinalContextName); d.ticketContext.sceneContext.unstagedGroups.Add(g); Execution.GameObjectBinder.A(g, d.registry.GameObjectRegistry); d.ticketContext.sceneContext.groups.Add(g); }, g => g.ToReadableString(null), out string m); Result.Context = App.AssetPaths.TicketTextHelpers.TruncateWithSuffix(m, 7000, Localization.StringTable.ui()); return n; }
+		private bool RunContextGroups(ElvoLia.Tickets.Ticket d) { bool n = App.Config.ContextGroupRunner.TryRunGroup(Operation, BaseContextGroupId, OtherContextGroupIds, FinalContextName, d.ticketContext.sceneContext.unstagedGroups, g => { g.CollapseContext = CollapseContext; g.Name = FinalContextName; g.Id = d.ticketContext.A(FinalContextName); d.ticketContext.sceneContext.unstagedGroups.Add(g); Execution.GameObjectBinder.A(g, d.registry.GameObjectRegistry); d.ticketContext.sceneContext.groups.Add(g); }, g => g.ToReadableString(null), out string m); Result.Context = App.AssetPaths.TicketTextHelpers.TruncateWithSuffix(m, 7000, Localization.StringTable.ui()); return n; }
 	}
 }

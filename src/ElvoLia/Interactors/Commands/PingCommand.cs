@@ -8,7 +8,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
-using w = TicketProcessing;
 
 namespace ElvoLia.Interactors.Commands
 {

@@ -8,7 +8,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
-using w = TicketProcessing;
 
 namespace ElvoLia.Interactors.Commands
 {
@@ -51,7 +50,7 @@ namespace ElvoLia.Interactors.Commands
                 Result = new CaptureResult();
                 ErrorMessage = StringTable.uM();
 
-                w.Logger.LogNote(ErrorMessage + StringTable.Up() + d);
+                TicketProcessing.Logger.LogNote(ErrorMessage + StringTable.Up() + d);
             }
             catch (JsonReaderException)
             {
@@ -60,7 +59,7 @@ namespace ElvoLia.Interactors.Commands
                 Result = new CaptureResult();
                 ErrorMessage = StringTable.um();
 
-                w.Logger.LogNote(ErrorMessage + StringTable.Up() + d);
+                TicketProcessing.Logger.LogNote(ErrorMessage + StringTable.Up() + d);
             }
             catch (ArgumentException dd)
             {
@@ -69,7 +68,7 @@ namespace ElvoLia.Interactors.Commands
                 Result = new CaptureResult();
                 ErrorMessage = StringTable.uc() + dd.Message;
 
-                w.Logger.LogNote(ErrorMessage + StringTable.Up() + d);
+                TicketProcessing.Logger.LogNote(ErrorMessage + StringTable.Up() + d);
             }
             catch (Exception dd)
             {
@@ -78,7 +77,7 @@ namespace ElvoLia.Interactors.Commands
                 Result = new CaptureResult();
                 ErrorMessage = StringTable.uN();
 
-                w.Logger.LogNote(string.Format(StringTable.Un(), ErrorMessage, dd));
+                TicketProcessing.Logger.LogNote(string.Format(StringTable.Un(), ErrorMessage, dd));
             }
         }
 

@@ -8,7 +8,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
-using w = TicketProcessing;
 
 namespace ElvoLia.Interactors.Commands
 {
@@ -98,7 +97,7 @@ namespace ElvoLia.Interactors.Commands
                     "[ERROR] Invalid scene.hierarchy_json command: failed to build scene hierarchy JSON. " +
                     exception.Message;
 
-                w.Logger.LogNote($"{ErrorMessage} Exception: {exception}");
+                TicketProcessing.Logger.LogNote($"{ErrorMessage} Exception: {exception}");
                 return false;
             }
         }
@@ -125,7 +124,7 @@ namespace ElvoLia.Interactors.Commands
                 // The hierarchy is read through the scheduler passed in the ticket data, and only
                 // the resulting token is used afterwards.
                 JToken sceneHierarchyJson =
-                    await w.EditorTaskRunner.RunOnScheduler(
+                    await TicketProcessing.EditorTaskRunner.RunOnScheduler(
                         d.UnityScheduler,
                         () =>
                         {
@@ -146,7 +145,7 @@ namespace ElvoLia.Interactors.Commands
 
                 // The truncation and result building run as a separate named task after the scene
                 // read, with cancellation checked again.
-                Result = await w.EditorTaskRunner.RunAsync(
+                Result = await TicketProcessing.EditorTaskRunner.RunAsync(
                     CommandName,
                     cancellationToken =>
                     {
@@ -170,7 +169,7 @@ namespace ElvoLia.Interactors.Commands
                     "[ERROR] Invalid scene.hierarchy_json command: failed to build scene hierarchy JSON. " +
                     exception.Message;
 
-                w.Logger.LogNote($"{ErrorMessage} Exception: {exception}");
+                TicketProcessing.Logger.LogNote($"{ErrorMessage} Exception: {exception}");
                 return false;
             }
         }
@@ -210,7 +209,7 @@ namespace ElvoLia.Interactors.Commands
                 ErrorMessage =
                     "[ERROR] Invalid scene.hierarchy_json command: malformed JSON payload.";
 
-                w.Logger.LogNote(ErrorMessage + " Raw JSON: " + Payload);
+                TicketProcessing.Logger.LogNote(ErrorMessage + " Raw JSON: " + Payload);
             }
             catch (Exception exception)
             {
@@ -218,7 +217,7 @@ namespace ElvoLia.Interactors.Commands
                     "[ERROR] Invalid scene.hierarchy_json command: could not parse payload. " +
                     exception.Message;
 
-                w.Logger.LogNote($"{ErrorMessage} Exception: {exception}");
+                TicketProcessing.Logger.LogNote($"{ErrorMessage} Exception: {exception}");
             }
         }
 
