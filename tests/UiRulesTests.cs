@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using AAA;
 using AnimatorExport;
 using App.Config;
 using ElvoLia.Tickets;

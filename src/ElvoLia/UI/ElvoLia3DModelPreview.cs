@@ -1,5 +1,4 @@
 using System;
-using AAA;
 using Execution;
 using UnityEngine;
 using UnityEngine.UIElements;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AAA;
 using AnimatorExport;
 using App.AssetPaths;
 using App.Config;

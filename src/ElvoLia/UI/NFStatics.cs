@@ -1,6 +1,6 @@
 using Localization;
 
-namespace AAA
+namespace ElvoLia.UI
 {
     /// <summary>
     /// Texts and class names of the action result panel.

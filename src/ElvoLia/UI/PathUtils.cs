@@ -1,6 +1,6 @@
 using Localization;
 
-namespace AAA
+namespace ElvoLia.UI
 {
     /// <summary>
     /// Layout paths and popup names of the 3D model previews.

@@ -1,6 +1,6 @@
 using Localization;
 
-namespace AAA
+namespace ElvoLia.UI
 {
     /// <summary>
     /// Element and class names of the 3D model preview and action result panels.
