@@ -474,7 +474,7 @@ namespace Common
             {
                 if (!liveGameObjectIds.Contains(gameObjectId))
                 {
-                    gameObjectRegistry.HasExistingObject(gameObjectId);
+                    gameObjectRegistry.RemoveExistingObject(gameObjectId);
                 }
             }
 

@@ -264,15 +264,14 @@ namespace ElvoLia.Tickets
         }
 
         /// <summary>
-        /// Despite its name, this removes the binding for id when present and returns whether it
-        /// removed one.
+        /// Removes the binding for id when present and returns whether it removed one.
         /// </summary>
-        internal bool HasExistingObject(string id)
+        internal bool RemoveExistingObject(string id)
         {
             return DelGenericObject(id, existingGameObjects, ExistingGameObjectIds);
         }
 
-        internal bool HasCreatedObject(string id)
+        internal bool RemoveCreatedObject(string id)
         {
             return DelGenericObject(id, createdGameObjects, CreatedGameObjectIds);
         }

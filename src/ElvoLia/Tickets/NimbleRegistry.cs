@@ -163,7 +163,7 @@ namespace ElvoLia.Tickets
 
         internal void RemoveGameObject(string instance)
         {
-            GameObjectRegistry.HasCreatedObject(instance);
+            GameObjectRegistry.RemoveCreatedObject(instance);
         }
 
         internal bool ContainsGameObject(string instanceId)
