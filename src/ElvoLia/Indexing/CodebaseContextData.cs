@@ -291,10 +291,10 @@ namespace ElvoLia.Indexing
         }
 
         /// <summary>
-        /// Despite the name, invalid entries are removed too, by whatever rule SliceSetCloner
+        /// Null and invalid entries are removed, by whatever rule SliceSetCloner
         /// applies. Each call replaces the lists with new instances.
         /// </summary>
-        internal void RemoveNullEntries()
+        internal void RemoveInvalidEntries()
         {
             SystemMap = SystemMap.Where(SliceSetCloner.IsValidScriptNode).ToList();
             SourceView = SliceSetCloner.CloneValidSlices(SourceView);

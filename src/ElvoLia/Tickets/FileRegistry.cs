@@ -30,7 +30,7 @@ namespace ElvoLia.Tickets
 
         internal FileRegistryCache()
         {
-            EnsureInitialized();
+            ResetIndexes();
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace ElvoLia.Tickets
         /// </summary>
         internal void IndexAll(List<NimbleRegistryEntry> entries)
         {
-            EnsureInitialized();
+            ResetIndexes();
             if (entries == null)
             {
                 return;
@@ -81,10 +81,10 @@ namespace ElvoLia.Tickets
         }
 
         /// <summary>
-        /// Despite the name this always allocates fresh collections, discarding whatever was
+        /// This always allocates fresh collections, discarding whatever was
         /// indexed before. Ordinal comparers make ids and paths case-sensitive here.
         /// </summary>
-        private void EnsureInitialized()
+        private void ResetIndexes()
         {
             EntriesById = new Dictionary<string, NimbleRegistryEntry>(StringComparer.Ordinal);
             EntriesByPath = new Dictionary<string, NimbleRegistryEntry>(StringComparer.Ordinal);

@@ -198,10 +198,10 @@ namespace ElvoLia.UI
         }
 
         /// <summary>
-        /// Despite the name this only sets selection state and swaps the selected/unselected style
+        /// This only sets selection state and swaps the selected/unselected style
         /// classes; it does not touch the spinner.
         /// </summary>
-        internal void SetSpinning(bool isSelected)
+        internal void SetSelected(bool isSelected)
         {
             _isSelected = isSelected;
 

@@ -37,12 +37,12 @@ namespace ElvoLia.UI
         private VisualElement _fillBar;
         float _totalWorkingTime;
         private readonly StringBuilder _initialResponseMessageStringBuilder = new();
-        int _initialResponseMessageLetterDisplayCount = 1;
+        int _initialResponseMessageWordDisplayCount = 1;
         string[] _initialResponseMessageWordsToDisplay;
         int _initialResponseMessageNextWordIndex;
         bool _initialResponseMessagePendingWhitespace;
         private readonly StringBuilder _closureResponseMessageStringBuilder = new();
-        int _closureResponseMessageLetterDisplayCount = 1;
+        int _closureResponseMessageWordDisplayCount = 1;
         private float _messageFadeDuration = 0.1f;
         string[] _closureResponseMessageWordsToDisplay;
         int _closureResponseMessageNextWordIndex;
@@ -301,8 +301,8 @@ namespace ElvoLia.UI
             // to one when rebuilt.
             _initialResponseMessageWordsToDisplay = responseMessage.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             _initialResponseMessageNextWordIndex = 0;
-            // Despite the name, this counts words, not letters: each tick appends this many words.
-            _initialResponseMessageLetterDisplayCount = GetCharactersPerTick(_initialResponseMessageWordsToDisplay.Length, _messageFadeDuration);
+            // Each tick appends this many words.
+            _initialResponseMessageWordDisplayCount = GetWordsPerTick(_initialResponseMessageWordsToDisplay.Length, _messageFadeDuration);
         }
 
         public void SetTicketFinished()
@@ -384,7 +384,7 @@ namespace ElvoLia.UI
                 _closureResponseMessageStringBuilder.Clear();
                 _closureResponseMessageWordsToDisplay = responseMessage.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 _closureResponseMessageNextWordIndex = 0;
-                _closureResponseMessageLetterDisplayCount = GetCharactersPerTick(_closureResponseMessageWordsToDisplay.Length, _messageFadeDuration);
+                _closureResponseMessageWordDisplayCount = GetWordsPerTick(_closureResponseMessageWordsToDisplay.Length, _messageFadeDuration);
                 _elvoLiaEditor.TryResetChatLogScroller();
             }
 
@@ -414,7 +414,7 @@ namespace ElvoLia.UI
             _accumulatedFadeTime -= _messageFadeDuration;
             if (_initialResponseMessageWordsToDisplay is not null && _initialResponseMessageNextWordIndex < _initialResponseMessageWordsToDisplay.Length)
             {
-                for (int i = 0; i < _initialResponseMessageLetterDisplayCount && _initialResponseMessageNextWordIndex < _initialResponseMessageWordsToDisplay.Length; i++)
+                for (int i = 0; i < _initialResponseMessageWordDisplayCount && _initialResponseMessageNextWordIndex < _initialResponseMessageWordsToDisplay.Length; i++)
                 {
                     // A separator goes before every word except the first, unless the base text
                     // asked for one.
@@ -434,7 +434,7 @@ namespace ElvoLia.UI
 
             if (_closureResponseMessageWordsToDisplay is not null && _closureResponseMessageNextWordIndex < _closureResponseMessageWordsToDisplay.Length)
             {
-                for (int i = 0; i < _closureResponseMessageLetterDisplayCount && _closureResponseMessageNextWordIndex < _closureResponseMessageWordsToDisplay.Length; i++)
+                for (int i = 0; i < _closureResponseMessageWordDisplayCount && _closureResponseMessageNextWordIndex < _closureResponseMessageWordsToDisplay.Length; i++)
                 {
                     // The closure text always streams from empty, so only words after the first
                     // need a separator.
@@ -456,10 +456,10 @@ namespace ElvoLia.UI
         /// Sizes each tick so a message finishes in about three seconds. With a 0.1 s tick there
         /// are 30 ticks, so 45 words give ceil(45 / 30) = 2 words per tick, and 10 words give 1.
         /// </summary>
-        private static int GetCharactersPerTick(int totalLetters, float tickDuration)
+        private static int GetWordsPerTick(int totalWords, float tickDuration)
         {
             // An empty word list still yields 1, so the tick loop's step count is never zero.
-            if (totalLetters <= 0)
+            if (totalWords <= 0)
             {
                 return 1;
             }
@@ -469,10 +469,10 @@ namespace ElvoLia.UI
             // tick.
             if (ticksForThreeSecondsMax <= 1.0f)
             {
-                return totalLetters;
+                return totalWords;
             }
 
-            return Mathf.Max(1, Mathf.CeilToInt(totalLetters / ticksForThreeSecondsMax));
+            return Mathf.Max(1, Mathf.CeilToInt(totalWords / ticksForThreeSecondsMax));
         }
 
         public void SetFillGoal(float predictedDuration, string statusMessage)

@@ -316,12 +316,12 @@ namespace ElvoLia.UI
             string currentChoice = isLocked ? string.Empty : request.currentChoice;
 
             foreach (var preview in _3dModelPreviewDictionary.Values) preview.SetSelected(false);
-            if (Generated3DModelPreview != null) Generated3DModelPreview.SetSpinning(false);
+            if (Generated3DModelPreview != null) Generated3DModelPreview.SetSelected(false);
 
             if (!string.IsNullOrEmpty(currentChoice))
             {
                 if (_3dModelPreviewDictionary.ContainsKey(currentChoice)) _3dModelPreviewDictionary[currentChoice].SetSelected(true);
-                else if (Generated3DModelPreview != null && Generated3DModelPreview.CurrentModelId == currentChoice) Generated3DModelPreview.SetSpinning(true);
+                else if (Generated3DModelPreview != null && Generated3DModelPreview.CurrentModelId == currentChoice) Generated3DModelPreview.SetSelected(true);
             }
 
             // After ForceHide the button's enabled state is left alone.
