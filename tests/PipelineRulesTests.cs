@@ -85,10 +85,10 @@ namespace ElvoLia.Tests
             var sure = new PromptCategorizationData { Intent = " " + create.ToLowerInvariant() + " ", Confidence = 15 };
             var unsure = new PromptCategorizationData { Intent = create, Confidence = 14 };
 
-            Assert.Equal(TicketprocessingMode.CREATE, ResponseTextExtractor.ResolveProcessingMode(sure, TicketprocessingMode.CREATE));
-            Assert.Equal(TicketprocessingMode.CHAT, ResponseTextExtractor.ResolveProcessingMode(unsure, TicketprocessingMode.CREATE));
-            Assert.Equal(TicketprocessingMode.CHAT, ResponseTextExtractor.ResolveProcessingMode(sure, TicketprocessingMode.CHAT));
-            Assert.Equal(TicketprocessingMode.CHAT, ResponseTextExtractor.ResolveProcessingMode(null, TicketprocessingMode.CREATE));
+            Assert.Equal(TicketProcessingMode.CREATE, ResponseTextExtractor.ResolveProcessingMode(sure, TicketProcessingMode.CREATE));
+            Assert.Equal(TicketProcessingMode.CHAT, ResponseTextExtractor.ResolveProcessingMode(unsure, TicketProcessingMode.CREATE));
+            Assert.Equal(TicketProcessingMode.CHAT, ResponseTextExtractor.ResolveProcessingMode(sure, TicketProcessingMode.CHAT));
+            Assert.Equal(TicketProcessingMode.CHAT, ResponseTextExtractor.ResolveProcessingMode(null, TicketProcessingMode.CREATE));
         }
     }
 }

@@ -102,7 +102,7 @@ namespace AnimatorExport
             TicketProcessData data = new TicketProcessData(ticket, token, scheduler, processingClient, 6f);
             // The basket gets the process data before the chat or full pipeline starts.
             data.Ticket.AssetBasket.SetProcessData(data);
-            if (ticket.processingMode == TicketprocessingMode.CHAT)
+            if (ticket.processingMode == TicketProcessingMode.CHAT)
             {
                 // Neither pipeline is awaited; failures surface through the catch blocks in the
                 // ProcessChatTicketAsync and ProcessTicketAsync methods.
@@ -173,7 +173,7 @@ namespace AnimatorExport
             }
 
             // The mode is checked again after categorizing because that step may change it.
-            if (data.Ticket.processingMode == TicketprocessingMode.CHAT)
+            if (data.Ticket.processingMode == TicketProcessingMode.CHAT)
             {
                 Logger.LogDetail(StringTable.GetString3154());
                 await RunChatStepsAsync(data, pipeline);

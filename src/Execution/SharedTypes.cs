@@ -858,7 +858,7 @@ namespace ElvoLia.Tickets
 	}
 
 	[Serializable]
-	internal enum TicketprocessingMode
+	internal enum TicketProcessingMode
 	{
 		/// <summary>
 		/// The default value 0 is CREATE.

@@ -290,7 +290,7 @@ namespace TicketProcessing
         private static string ResolveElvoLiaModeForUnifiedInput(TicketProcessData d)
         {
             // Every mode other than CHAT gets the enable label.
-            if (d.Ticket.processingMode != ElvoLia.Tickets.TicketprocessingMode.CHAT)
+            if (d.Ticket.processingMode != ElvoLia.Tickets.TicketProcessingMode.CHAT)
             {
                 return ElvoLiaMod.ElvoLiaBaseLog.EnableInnovationForAllowedContexts;
             }

@@ -66,31 +66,31 @@ internal static class ResponseTextExtractor
 	/// CREATE needs CREATE mode, the create intent matched case-insensitively, and confidence of at
 	/// least 15; e.g. confidence 14 falls back to CHAT. Anything else is CHAT.
 	/// </summary>
-	internal static TicketprocessingMode ResolveProcessingMode(PromptCategorizationData categorization, TicketprocessingMode mode)
+	internal static TicketProcessingMode ResolveProcessingMode(PromptCategorizationData categorization, TicketProcessingMode mode)
 	{
 		string text = categorization?.Intent?.Trim() ?? string.Empty;
 		int num = categorization?.Confidence ?? 0;
-		if (mode == TicketprocessingMode.CREATE && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase) && num >= 15)
+		if (mode == TicketProcessingMode.CREATE && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase) && num >= 15)
 		{
-			return TicketprocessingMode.CREATE;
+			return TicketProcessingMode.CREATE;
 		}
-		return TicketprocessingMode.CHAT;
+		return TicketProcessingMode.CHAT;
 	}
 
 	/// <summary>
 	/// Uses the same threshold of 15 as ResolveProcessingMode; the two must stay in step so the
 	/// message matches the chosen mode.
 	/// </summary>
-	internal static string BuildModeMessage(PromptCategorizationData categorization, TicketprocessingMode mode)
+	internal static string BuildModeMessage(PromptCategorizationData categorization, TicketProcessingMode mode)
 	{
 		string text = categorization?.Intent?.Trim() ?? string.Empty;
 		int num = categorization?.Confidence ?? 0;
-		if (mode == TicketprocessingMode.CREATE && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase) && num >= 15)
+		if (mode == TicketProcessingMode.CREATE && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase) && num >= 15)
 		{
 			return string.Format(StringTable.CreateModeMessageFormat(), (object)num, (object)15);
 		}
 		// Reached only when the intent is create but confidence is below 15.
-		if (mode == TicketprocessingMode.CREATE && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase))
+		if (mode == TicketProcessingMode.CREATE && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase))
 		{
 			return string.Format(StringTable.LowConfidenceMessageFormat(), (object)num, (object)15);
 		}

@@ -408,7 +408,7 @@ namespace TicketProcessing
 
         private static void SendSupportAssistantAfterAction(Ticket ticket, string followUpPrompt)
         {
-            if (!ElvoLiaEditor.TrySendAssistantMessageFromBackend(followUpPrompt, TicketprocessingMode.CREATE, ticket))
+            if (!ElvoLiaEditor.TrySendAssistantMessageFromBackend(followUpPrompt, TicketProcessingMode.CREATE, ticket))
             {
                 Logger.LogDetail(StringTable.TicketExeLlmSupportAfterCreateFailed());
             }

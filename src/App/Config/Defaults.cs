@@ -12,7 +12,7 @@ namespace App.Config
         internal const string NULL_KEY = "null";
     }
 
-    internal static class TweakdConstants
+    internal static class TweakedConstants
     {
         internal const string DefaultNoneValue = "none";
     }

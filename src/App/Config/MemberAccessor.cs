@@ -523,7 +523,7 @@ namespace App.Config
             {
                 // Matching the DefaultNoneValue text, case-insensitively, stores null instead of
                 // that text.
-                parsed = string.Equals(data, TweakdConstants.DefaultNoneValue, StringComparison.OrdinalIgnoreCase) ? null : data;
+                parsed = string.Equals(data, TweakedConstants.DefaultNoneValue, StringComparison.OrdinalIgnoreCase) ? null : data;
                 return true;
             }
 

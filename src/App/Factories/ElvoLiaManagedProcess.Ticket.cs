@@ -24,7 +24,7 @@ namespace App.Factories
 
         internal static Ticket CreateEmptyTicket()
         {
-            var dummy = new Ticket(Localization.StringTable.o(), Localization.StringTable.o(), new ObjectContextGroup(), new ObjectContextGroup(), new FileContextGroup(), Localization.StringTable.o(), new List<string>(), new ChatHistory(), new NimbleRegistry(), TicketprocessingMode.CREATE);
+            var dummy = new Ticket(Localization.StringTable.o(), Localization.StringTable.o(), new ObjectContextGroup(), new ObjectContextGroup(), new FileContextGroup(), Localization.StringTable.o(), new List<string>(), new ChatHistory(), new NimbleRegistry(), TicketProcessingMode.CREATE);
 
             // Marks indexing done so anything awaiting IndexingProcessTask on this placeholder
             // does not wait for a task that never runs.
@@ -65,7 +65,7 @@ namespace App.Factories
 
             // The three context groups are null here. The ticket's context is built from a
             // settings object instead.
-            Ticket ticket = new Ticket(lastTicketID, Localization.StringTable.o(), null, null, null, currentUserReference, new List<string>(), history, registry, TicketprocessingMode.CREATE);
+            Ticket ticket = new Ticket(lastTicketID, Localization.StringTable.o(), null, null, null, currentUserReference, new List<string>(), history, registry, TicketProcessingMode.CREATE);
             var fullIndexedProject = Common.ScriptIndexer.IndexProjectScripts();
 
             // Copies the context so later changes to codebase data stay on this ticket.
@@ -86,7 +86,7 @@ namespace App.Factories
         internal static Ticket CreateTicketFromReferences(string cleanedUserReference,
                                  List<TicketReference> brightChatData,
                                  IProjectSession chatVersion,
-                                 TicketprocessingMode ticketCreationMode = TicketprocessingMode.CREATE,
+                                 TicketProcessingMode ticketCreationMode = TicketProcessingMode.CREATE,
                                  TicketMessageSource ticketMessageSource = TicketMessageSource.User)
         {
             NimbleRegistry registry = new NimbleRegistry();
@@ -169,7 +169,7 @@ namespace App.Factories
         /// Without a reference ticket, this becomes a fresh reference-based ticket with no
         /// references, marked as from the assistant.
         /// </summary>
-        internal static Ticket CreateFollowUpTicket(string cleanedUserQuery, IProjectSession version, TicketprocessingMode ticketCreationMode = TicketprocessingMode.CREATE, Ticket referenceTicket = null)
+        internal static Ticket CreateFollowUpTicket(string cleanedUserQuery, IProjectSession version, TicketProcessingMode ticketCreationMode = TicketProcessingMode.CREATE, Ticket referenceTicket = null)
         {
             if (referenceTicket == null)
             {

@@ -57,7 +57,7 @@ namespace ElvoLia.Tickets
 
         [UnityEngine.SerializeField]
         [JsonProperty("processingMode")]
-        internal TicketprocessingMode processingMode;
+        internal TicketProcessingMode processingMode;
 
         [UnityEngine.SerializeField]
         [JsonProperty("ticketSourceData")]
@@ -252,7 +252,7 @@ namespace ElvoLia.Tickets
         /// A new ticket starts IN_PROGRESS with its progress at 0, and its collections are empty
         /// and not null.
         /// </summary>
-        internal Ticket(string SessionID, string UserPrompt, ObjectContextGroup UserReferenceSceneContextGroup, ObjectContextGroup UserReferencePrefabContextGroup, FileContextGroup UserReferenceFileContextGroup, string userReferences, List<string> referencedScriptAssetPaths, ChatHistory chatHistory, NimbleRegistry nimbleRegistry, TicketprocessingMode processingMode = TicketprocessingMode.CREATE)
+        internal Ticket(string SessionID, string UserPrompt, ObjectContextGroup UserReferenceSceneContextGroup, ObjectContextGroup UserReferencePrefabContextGroup, FileContextGroup UserReferenceFileContextGroup, string userReferences, List<string> referencedScriptAssetPaths, ChatHistory chatHistory, NimbleRegistry nimbleRegistry, TicketProcessingMode processingMode = TicketProcessingMode.CREATE)
         {
             this.SessionID = SessionID;
             this.userPrompt = UserPrompt;
@@ -415,7 +415,7 @@ namespace ElvoLia.Tickets
             [JsonProperty("userReferencePrefabContextGroup")] ObjectContextGroup userReferencePrefabContextGroup,
             [JsonProperty("userReferenceFileContextGroup")] FileContextGroup userReferenceFileContextGroup,
             [JsonProperty("userReferences")] string userReferences,
-            [JsonProperty("processingMode")] TicketprocessingMode processingMode,
+            [JsonProperty("processingMode")] TicketProcessingMode processingMode,
             [JsonProperty("ticketSourceData")] TicketMessageSourceData ticketSourceData,
             [JsonProperty("likeDislike")] TicketLikeDislike likeDislikeState,
             [JsonProperty("likeDislikeUpdateCount")] int likeDislikeBackendUpdateCount,

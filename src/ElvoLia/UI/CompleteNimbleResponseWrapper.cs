@@ -37,7 +37,7 @@ namespace ElvoLia.UI
             Add(_message);
 
             // Chat tickets carry no actions, so only the other modes get the actions panel.
-            if (ticket.processingMode != TicketprocessingMode.CHAT)
+            if (ticket.processingMode != TicketProcessingMode.CHAT)
             {
                 _actionResult = new ElvoLiaActionResult(editor, confirmationPopup, session, pathManager, ticket);
                 Add(_actionResult);
@@ -139,7 +139,7 @@ namespace ElvoLia.UI
                 return;
             }
 
-            bool isChat = ticket.processingMode == TicketprocessingMode.CHAT;
+            bool isChat = ticket.processingMode == TicketProcessingMode.CHAT;
             foreach (NimbleUserInputRequest request in ticket.UserInputRequests)
             {
                 if (request == null || string.IsNullOrEmpty(request.userInputRequestId) || _requestViews.ContainsKey(request.userInputRequestId))

@@ -693,7 +693,7 @@ namespace ElvoLia.UI {
             }
         }
 
-        internal bool TrySubmitUserPrompt(string rawPrompt, TicketprocessingMode? processingModeOverride = null, List<TicketReference> ticketReferences = null, bool clearReferences = false) {
+        internal bool TrySubmitUserPrompt(string rawPrompt, TicketProcessingMode? processingModeOverride = null, List<TicketReference> ticketReferences = null, bool clearReferences = false) {
             if (!CanSubmitTicket()) {
                 Logger.LogDetail(StringTable.nl());
                 Logger.LogUnityInfo(StringTable.nM());
@@ -706,18 +706,18 @@ namespace ElvoLia.UI {
             }
 
             Logger.ClearLog();
-            TicketprocessingMode processingMode =
+            TicketProcessingMode processingMode =
                 processingModeOverride
                 ?? (mode == NimbleEditorMode.ChatMode
-                    ? TicketprocessingMode.CHAT
-                    : TicketprocessingMode.CREATE);
+                    ? TicketProcessingMode.CHAT
+                    : TicketProcessingMode.CREATE);
             Ticket ticket = SubmitTicket(rawPrompt, processingMode, TicketMessageSource.User, ticketReferences, clearReferences);
             Logger.ResetLog();
 
             return ticket != null;
         }
 
-        internal static bool TrySendAssistantMessageFromBackend(string assistantPrompt, TicketprocessingMode processingMode, Ticket seededTicket = null)
+        internal static bool TrySendAssistantMessageFromBackend(string assistantPrompt, TicketProcessingMode processingMode, Ticket seededTicket = null)
         {
             // The static entry point acts on the first open editor window found. With no window
             // open, the message is dropped and false is returned.
@@ -742,7 +742,7 @@ namespace ElvoLia.UI {
                 seededTicket) != null;
         }
 
-        private Ticket SubmitTicket(string rawPrompt, TicketprocessingMode processingMode, TicketMessageSource messageSource, List<TicketReference> ticketReferences, bool clearReferences, Ticket seededTicket = null) {
+        private Ticket SubmitTicket(string rawPrompt, TicketProcessingMode processingMode, TicketMessageSource messageSource, List<TicketReference> ticketReferences, bool clearReferences, Ticket seededTicket = null) {
             List<Ticket> tickets = _database.GetTickets();
             // A second guard checks every stored ticket, not only the latest, for an IN_PROGRESS
             // status.

@@ -73,7 +73,7 @@ namespace ElvoLia.UI
 
             _workStatusStatement.text = StringTable.InitialWorkStatus();
 
-            if (ticket.processingMode == TicketprocessingMode.CHAT)
+            if (ticket.processingMode == TicketProcessingMode.CHAT)
             {
                 this.Q<VisualElement>(StringTable.ChatModeHiddenElementName()).Show(false);
                 ChatActions.Show(false);
@@ -526,7 +526,7 @@ namespace ElvoLia.UI
 
         private bool IsDraftCollectionTicket()
         {
-            if (_ticket.processingMode != TicketprocessingMode.CREATE)
+            if (_ticket.processingMode != TicketProcessingMode.CREATE)
             {
                 return false;
             }
