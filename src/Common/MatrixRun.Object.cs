@@ -13,9 +13,9 @@ internal sealed class SlotCostTracker
     private const int SlotCount = 8;
     private readonly FenwickTree costs;
     internal readonly LineMarkers Defaults;
-    private readonly bool[] hasSlot = new bool[8];
-    private readonly int[] slotStart = new int[8];
-    private readonly int[] slotEnd = new int[8];
+    private readonly bool[] hasSlot = new bool[SlotCount];
+    private readonly int[] slotStart = new int[SlotCount];
+    private readonly int[] slotEnd = new int[SlotCount];
 
     internal SlotCostTracker(int totalBudget, LineMarkers rawComponentCaps)
     {
@@ -23,11 +23,11 @@ internal sealed class SlotCostTracker
         // range.
         this.costs = new FenwickTree(totalBudget + 2);
         this.Defaults = rawComponentCaps;
-        for (int index = 0; index < 8; ++index)
+        for (int index = 0; index < SlotCount; ++index)
         {
             this.hasSlot[index] = false;
             this.slotStart[index] = this.GetDefaultStart(index);
-            this.slotEnd[index] = -999999;
+            this.slotEnd[index] = TicketProcessing.GlobalState.NoneSentinel;
         }
     }
 
@@ -53,9 +53,9 @@ internal sealed class SlotCostTracker
     /// </summary>
     private int OrEndLine(int raw)
     {
-        if (raw != -999999)
+        if (raw != TicketProcessing.GlobalState.NoneSentinel)
             return raw;
-        if (this.Defaults.EndLine != -999999)
+        if (this.Defaults.EndLine != TicketProcessing.GlobalState.NoneSentinel)
             return this.Defaults.EndLine;
         return 1;
     }
@@ -63,12 +63,12 @@ internal sealed class SlotCostTracker
     internal void Record(SliceRewriter.SliceEdit cmp)
     {
         // An edit with no end line is filed at line 1.
-        int token = cmp.EndLine != -999999 ? cmp.EndLine : 1;
+        int token = cmp.EndLine != TicketProcessing.GlobalState.NoneSentinel ? cmp.EndLine : 1;
         int val = cmp.LineDelta;
         this.costs.Add(token, val);
         if (val != 0)
         {
-            for (int index = 0; index < 8; ++index)
+            for (int index = 0; index < SlotCount; ++index)
             {
                 if (this.hasSlot[index])
                 {
@@ -78,7 +78,7 @@ internal sealed class SlotCostTracker
                 }
             }
         }
-        if (cmp.SymbolType < 0 || cmp.SymbolType >= 8)
+        if (cmp.SymbolType < 0 || cmp.SymbolType >= SlotCount)
             return;
         int maxVal = cmp.LineCount;
         // Start and end only grow, so each slot covers the furthest position recorded for it.
@@ -89,7 +89,7 @@ internal sealed class SlotCostTracker
 
     internal int EstimateSlot(int rank)
     {
-        if (rank < 0 || rank >= 8)
+        if (rank < 0 || rank >= SlotCount)
             return this.Defaults.EndLine;
         if (this.hasSlot[rank])
             return this.slotStart[rank];
@@ -137,7 +137,7 @@ internal sealed class SlotCostTracker
 
     internal int EstimateLimit(int item)
     {
-        if (item < 0 || item >= 8)
+        if (item < 0 || item >= SlotCount)
             return this.Defaults.EndLine;
         // For a recorded slot the limit is one past its end.
         if (this.hasSlot[item])
@@ -170,7 +170,7 @@ internal sealed class SlotCostTracker
     {
         foreach (int candidate in candidates)
         {
-            if (candidate != -999999)
+            if (candidate != TicketProcessing.GlobalState.NoneSentinel)
                 return candidate;
         }
         return 1;

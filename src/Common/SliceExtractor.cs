@@ -87,7 +87,7 @@ namespace Common
                         // A slice that comes without line numbers gets the same -999999 marker.
                         // Source slices always carry real one-based lines, so this span never
                         // matches one in ResolveSymbols.
-                        span = new Vector2Int(-999999, -999999);
+                        span = new Vector2Int(TicketProcessing.GlobalState.NoneSentinel, TicketProcessing.GlobalState.NoneSentinel);
                     }
 
                     var code = match.Groups[StringTable.MH()]
@@ -423,14 +423,14 @@ namespace Common
 
             // -999999 marks a member kind the class does not have. Real line numbers are always at
             // least 1, so the marker cannot be mistaken for a real line.
-            var firstMethod = methodLines.DefaultIfEmpty(-999999).Min();
-            var lastMethod = methodLines.DefaultIfEmpty(-999999).Max();
-            var firstConstructor = constructorLines.DefaultIfEmpty(-999999).Min();
-            var firstField = fieldLines.DefaultIfEmpty(-999999).Min();
-            var lastField = fieldLines.DefaultIfEmpty(-999999).Max();
-            var firstProperty = propertyLines.DefaultIfEmpty(-999999).Min();
-            var lastProperty = propertyLines.DefaultIfEmpty(-999999).Max();
-            var firstEvent = eventLines.DefaultIfEmpty(-999999).Min();
+            var firstMethod = methodLines.DefaultIfEmpty(TicketProcessing.GlobalState.NoneSentinel).Min();
+            var lastMethod = methodLines.DefaultIfEmpty(TicketProcessing.GlobalState.NoneSentinel).Max();
+            var firstConstructor = constructorLines.DefaultIfEmpty(TicketProcessing.GlobalState.NoneSentinel).Min();
+            var firstField = fieldLines.DefaultIfEmpty(TicketProcessing.GlobalState.NoneSentinel).Min();
+            var lastField = fieldLines.DefaultIfEmpty(TicketProcessing.GlobalState.NoneSentinel).Max();
+            var firstProperty = propertyLines.DefaultIfEmpty(TicketProcessing.GlobalState.NoneSentinel).Min();
+            var lastProperty = propertyLines.DefaultIfEmpty(TicketProcessing.GlobalState.NoneSentinel).Max();
+            var firstEvent = eventLines.DefaultIfEmpty(TicketProcessing.GlobalState.NoneSentinel).Min();
             // Brace lines are one-based, so they are comparable with the member start lines above.
             var openBraceSpan = tree.GetLineSpan(classDeclaration.OpenBraceToken.Span);
             var openBraceLine = openBraceSpan.StartLinePosition.Line + 1;

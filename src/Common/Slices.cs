@@ -28,17 +28,17 @@ namespace Common
         /// </summary>
         internal int GetAnchorLine()
         {
-            return (_anchorLine != -999999) ? _anchorLine : -999999;
+            return (_anchorLine != TicketProcessing.GlobalState.NoneSentinel) ? _anchorLine : TicketProcessing.GlobalState.NoneSentinel;
         }
 
         internal int GetAnchorColumn()
         {
-            return (_anchorColumn != -999999) ? _anchorColumn : -999999;
+            return (_anchorColumn != TicketProcessing.GlobalState.NoneSentinel) ? _anchorColumn : TicketProcessing.GlobalState.NoneSentinel;
         }
 
         internal int GetMarkerLine()
         {
-            return (_markerLine != -999999) ? _markerLine : -999999;
+            return (_markerLine != TicketProcessing.GlobalState.NoneSentinel) ? _markerLine : TicketProcessing.GlobalState.NoneSentinel;
         }
 
         /// <summary>
