@@ -170,7 +170,7 @@ namespace Execution
 
             // Padding the half extents by 0.0005 catches neighbours that sit exactly flush against
             // the target's bounds.
-            Vector3 halfExtents = sourceBounds.extents + Vector3.one * 0.0005f;
+            Vector3 halfExtents = sourceBounds.extents + Vector3.one * BoundsPadding;
             Collider[] overlaps = Physics.OverlapBox(sourceBounds.center, halfExtents, Quaternion.identity, ~0, QueryTriggerInteraction.Ignore);
             // No overlaps is success with zero fitted meshes, not an error.
             if ((overlaps == null || overlaps.Length == 0) && !searchAllFilters)
@@ -588,7 +588,7 @@ namespace Execution
 
             // Resting contact without penetration counts as touching if closest points lie within
             // 0.0005, checked from both sides.
-            float sqrTolerance = 0.0005f * 0.0005f;
+            float sqrTolerance = Tolerance * Tolerance;
             Vector3 pointOnFirst = first.ClosestPoint(second.bounds.center);
             Vector3 pointOnSecond = second.ClosestPoint(pointOnFirst);
             delta = pointOnFirst - pointOnSecond;
