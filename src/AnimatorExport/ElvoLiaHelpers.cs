@@ -224,11 +224,11 @@ namespace AnimatorExport
             return results;
         }
 
-        internal static string FormatFloat(float f)
+        internal static string FormatFloat(float value)
         {
             // Invariant culture keeps the dot as decimal separator whatever the editor locale, so
             // keys match across machines. The pattern drops trailing zeros and prints 1.0 as "1".
-            return f.ToString("0.############", CultureInfo.InvariantCulture);
+            return value.ToString("0.############", CultureInfo.InvariantCulture);
         }
 
         internal static string ConditionModeText(AnimatorConditionMode mode)

@@ -20,7 +20,7 @@ namespace Common
         /// The body is empty, so tracing has no effect, but the string arguments are still built at
         /// every call site.
         /// </summary>
-        private static void Trace(string d)
+        private static void Trace(string message)
         {
         }
 
@@ -29,34 +29,34 @@ namespace Common
         /// then the asset's own materials and finally a primitive's default material.
         /// Returns null when the path belongs to a registered block.
         /// </summary>
-        internal static Material LoadMaterial(string d, NimbleBlockRegistry e = null)
+        internal static Material LoadMaterial(string path, NimbleBlockRegistry blockRegistry = null)
         {
             // A path that belongs to a registered block returns null before any path normalization
             // or asset loading.
-            if (e != null && e.TryGetBlock(d, out NimbleBlock f))
+            if (blockRegistry != null && blockRegistry.TryGetBlock(path, out NimbleBlock block))
             {
-                TicketProcessing.Logger.LogDetail(StringTable.hj() + d + StringTable.hK() + f.Id + StringTable.hk());
+                TicketProcessing.Logger.LogDetail(StringTable.hj() + path + StringTable.hK() + block.Id + StringTable.hk());
                 return null;
             }
 
-            Trace(StringTable.hL() + d + StringTable.bH());
-            string g = App.AssetPaths.AssetPathManager.NormalizeAssetPath(d);
+            Trace(StringTable.hL() + path + StringTable.bH());
+            string assetPath = App.AssetPaths.AssetPathManager.NormalizeAssetPath(path);
 
-            if (string.IsNullOrEmpty(g))
+            if (string.IsNullOrEmpty(assetPath))
             {
                 Trace(StringTable.hl());
                 return null;
             }
 
-            Trace(StringTable.hM() + g + StringTable.bH());
+            Trace(StringTable.hM() + assetPath + StringTable.bH());
             try
             {
                 // Forces an import only when the main asset cannot be loaded. Import errors are
                 // only traced, so the search still goes on.
-                if (AssetDatabase.LoadMainAssetAtPath(g) == null)
+                if (AssetDatabase.LoadMainAssetAtPath(assetPath) == null)
                 {
                     Trace(StringTable.hm());
-                    AssetDatabase.ImportAsset(g, ImportAssetOptions.ForceUpdate);
+                    AssetDatabase.ImportAsset(assetPath, ImportAssetOptions.ForceUpdate);
                 }
                 else
                 {
@@ -69,7 +69,7 @@ namespace Common
             }
             // The directory is empty for a path with no folder part, which skips both folder
             // searches.
-            string text = App.AssetPaths.AssetPathManager.NormalizeSlashes(Path.GetDirectoryName(g) ?? string.Empty);
+            string text = App.AssetPaths.AssetPathManager.NormalizeSlashes(Path.GetDirectoryName(assetPath) ?? string.Empty);
             if (!string.IsNullOrEmpty(text))
             {
                 Trace(StringTable.ho() + text + StringTable.bH());
@@ -91,7 +91,7 @@ namespace Common
                     Trace(StringTable.hR());
                     // Case-insensitive, so names that differ only in case are tried once.
                     HashSet<string> hashSet = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-                    GameObject gameObject = AssetDatabase.LoadAssetAtPath<GameObject>(g);
+                    GameObject gameObject = AssetDatabase.LoadAssetAtPath<GameObject>(assetPath);
                     if (gameObject != null)
                     {
                         Trace(StringTable.hr());
@@ -169,7 +169,7 @@ namespace Common
                 }
                 // The second candidate folder is built from the model's file name without
                 // extension, next to the model.
-                string text8 = App.AssetPaths.AssetPathManager.NormalizeSlashes(Path.Combine(text, Path.GetFileNameWithoutExtension(g) + StringTable.hy()));
+                string text8 = App.AssetPaths.AssetPathManager.NormalizeSlashes(Path.Combine(text, Path.GetFileNameWithoutExtension(assetPath) + StringTable.hy()));
                 Trace(StringTable.hZ() + text8 + StringTable.bH());
                 if (AssetDatabase.IsValidFolder(text8))
                 {
@@ -219,14 +219,14 @@ namespace Common
                 Trace(StringTable.IE());
             }
             // Falls back to materials embedded as sub-assets of the model file itself.
-            Material material8 = AssetDatabase.LoadAllAssetsAtPath(g).OfType<Material>().FirstOrDefault(_ => _ != null);
+            Material material8 = AssetDatabase.LoadAllAssetsAtPath(assetPath).OfType<Material>().FirstOrDefault(_ => _ != null);
             if (material8 != null)
             {
                 Trace(StringTable.Ie());
                 return material8;
             }
             Trace(StringTable.IF());
-            GameObject gameObject2 = AssetDatabase.LoadAssetAtPath<GameObject>(g);
+            GameObject gameObject2 = AssetDatabase.LoadAssetAtPath<GameObject>(assetPath);
             if (gameObject2 != null)
             {
                 // Takes the first renderer in the model prefab that has a shared material.
@@ -253,12 +253,12 @@ namespace Common
         /// <summary>
         /// Returns a primitive's default material, as a temporary clone when requested.
         /// </summary>
-        internal static Material CreatePrimitiveMaterial(PrimitiveType d = PrimitiveType.Cube, bool e = true)
+        internal static Material CreatePrimitiveMaterial(PrimitiveType primitiveType = PrimitiveType.Cube, bool temporaryClone = true)
         {
             GameObject gameObject = null;
             try
             {
-                gameObject = GameObject.CreatePrimitive(d);
+                gameObject = GameObject.CreatePrimitive(primitiveType);
                 if (gameObject == null)
                 {
                     return null;
@@ -273,7 +273,7 @@ namespace Common
                     return null;
                 }
 
-                if (!e)
+                if (!temporaryClone)
                 {
                     return component.sharedMaterial;
                 }

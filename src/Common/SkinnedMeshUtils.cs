@@ -19,21 +19,21 @@ namespace Common
         /// Counts renderers on inactive children too, so a disabled skinned child still reports
         /// true.
         /// </summary>
-        internal static bool HasSkinnedRenderer(GameObject d) =>
-            d != null && d.GetComponentInChildren<SkinnedMeshRenderer>(includeInactive: true) != null;
+        internal static bool HasSkinnedRenderer(GameObject gameObject) =>
+            gameObject != null && gameObject.GetComponentInChildren<SkinnedMeshRenderer>(includeInactive: true) != null;
 
         /// <summary>
         /// True only when some renderer has skeleton data, either a root bone or a non-empty bones
         /// array. A renderer that has just a mesh does not count.
         /// </summary>
-        internal static bool HasSkinnedBones(GameObject d)
+        internal static bool HasSkinnedBones(GameObject gameObject)
         {
-            if (d == null)
+            if (gameObject == null)
             {
                 return false;
             }
 
-            foreach (SkinnedMeshRenderer f in d.GetComponentsInChildren<SkinnedMeshRenderer>(includeInactive: true))
+            foreach (SkinnedMeshRenderer f in gameObject.GetComponentsInChildren<SkinnedMeshRenderer>(includeInactive: true))
             {
                 if (f.rootBone != null)
                 {
@@ -48,14 +48,14 @@ namespace Common
 
             return false;
         }
-        internal static SkinnedMeshRenderer FindSkinnedRenderer(GameObject d)
+        internal static SkinnedMeshRenderer FindSkinnedRenderer(GameObject gameObject)
         {
-            if (d == null)
+            if (gameObject == null)
             {
                 return null;
             }
 
-            SkinnedMeshRenderer[] e = d.GetComponentsInChildren<SkinnedMeshRenderer>(includeInactive: true);
+            SkinnedMeshRenderer[] e = gameObject.GetComponentsInChildren<SkinnedMeshRenderer>(includeInactive: true);
             // Prefers the first renderer that actually has a mesh and falls back to the first
             // renderer of any kind. Returns null when the hierarchy has no skinned renderer.
             return (from _ in e
@@ -63,131 +63,131 @@ namespace Common
                     select _).FirstOrDefault() ?? e.FirstOrDefault();
         }
 
-        internal static SkinnedMeshRenderer GetOrAddSkinnedRenderer(GameObject d)
+        internal static SkinnedMeshRenderer GetOrAddSkinnedRenderer(GameObject gameObject)
         {
-            if (d == null)
+            if (gameObject == null)
             {
                 return null;
             }
             // Only the object itself is checked, not its children, so a skinned child never stops
             // a new renderer from being added here.
-            SkinnedMeshRenderer e = d.GetComponent<SkinnedMeshRenderer>();
-            return e != null ? e : ObjectUtility.AddComponent<SkinnedMeshRenderer>(d);
+            SkinnedMeshRenderer renderer = gameObject.GetComponent<SkinnedMeshRenderer>();
+            return renderer != null ? renderer : ObjectUtility.AddComponent<SkinnedMeshRenderer>(gameObject);
         }
 
-        internal static void CopySkinnedMesh(SkinnedMeshRenderer d, SkinnedMeshRenderer e)
+        internal static void CopySkinnedMesh(SkinnedMeshRenderer source, SkinnedMeshRenderer target)
         {
-            if ((UnityEngine.Object)d == null || (UnityEngine.Object)e == null)
+            if ((UnityEngine.Object)source == null || (UnityEngine.Object)target == null)
             {
                 return;
             }
 
             // Undo is recorded before any assignment so the whole copy reverts as a single step.
-            ObjectUtility.RecordUndo(e, StringTable.hh());
-            e.sharedMesh = d.sharedMesh;
-            e.bones = d.bones;
+            ObjectUtility.RecordUndo(target, StringTable.hh());
+            target.sharedMesh = source.sharedMesh;
+            target.bones = source.bones;
             // Without a source root bone, the first bone stands in. The root stays null only when
             // the source has neither.
-            e.rootBone = d.rootBone ?? ((d.bones != null && d.bones.Length > 0) ? d.bones[0] : null);
-            e.localBounds = d.localBounds;
+            target.rootBone = source.rootBone ?? ((source.bones != null && source.bones.Length > 0) ? source.bones[0] : null);
+            target.localBounds = source.localBounds;
             // An empty source material list leaves the target's existing materials in place.
-            if (d.sharedMaterials != null && d.sharedMaterials.Length > 0)
+            if (source.sharedMaterials != null && source.sharedMaterials.Length > 0)
             {
-                e.sharedMaterials = d.sharedMaterials;
+                target.sharedMaterials = source.sharedMaterials;
             }
-            ObjectUtility.MarkDirty(e, false);
+            ObjectUtility.MarkDirty(target, false);
         }
 
         /// <summary>
-        /// Walks up from <paramref name="d"/> and returns the topmost ancestor that sits
-        /// directly below <paramref name="e"/> (or has no parent), or null when that
-        /// ancestor is <paramref name="e"/> itself.
+        /// Walks up from <paramref name="start"/> and returns the topmost ancestor that sits
+        /// directly below <paramref name="ancestor"/> (or has no parent), or null when that
+        /// ancestor is <paramref name="ancestor"/> itself.
         /// </summary>
-        internal static Transform FindChildUnderAncestor(Transform d, Transform e)
+        internal static Transform FindChildUnderAncestor(Transform start, Transform ancestor)
         {
-            if ((UnityEngine.Object)d == null || (UnityEngine.Object)e == null)
+            if ((UnityEngine.Object)start == null || (UnityEngine.Object)ancestor == null)
             {
                 return null;
             }
 
-            // If e is not an ancestor of d, the loop runs up to the scene root and returns that
-            // root rather than null.
-            while (d != e && d.parent != null && d.parent != e)
+            // If ancestor is not an ancestor of start, the loop runs up to the scene root and
+            // returns that root rather than null.
+            while (start != ancestor && start.parent != null && start.parent != ancestor)
             {
-                d = d.parent;
+                start = start.parent;
             }
-            // Null only when d and e are the same transform.
-            return d != e ? d : null;
+            // Null only when start and ancestor are the same transform.
+            return start != ancestor ? start : null;
         }
 
-        internal static bool ReparentBones(SkinnedMeshRenderer d, Transform e, Transform f)
+        internal static bool ReparentBones(SkinnedMeshRenderer renderer, Transform sourceRoot, Transform newParent)
         {
-            if (d == null || e == null || f == null)
+            if (renderer == null || sourceRoot == null || newParent == null)
             {
                 return false;
             }
 
             // Several bones usually resolve to the same top-level child. The set makes sure each
             // one is cleaned and reparented only once.
-            HashSet<Transform> g = new HashSet<Transform>();
+            HashSet<Transform> boneRoots = new HashSet<Transform>();
 
             // Try every bone first
-            if (d.bones != null)
+            if (renderer.bones != null)
             {
-                foreach (Transform t in d.bones)
+                foreach (Transform t in renderer.bones)
                 {
-                    Transform j = FindChildUnderAncestor(t, e);
-                    if (j != null)
+                    Transform boneRoot = FindChildUnderAncestor(t, sourceRoot);
+                    if (boneRoot != null)
                     {
-                        g.Add(j);
+                        boneRoots.Add(boneRoot);
                     }
                 }
             }
 
             // Try rootBone
-            if (g.Count == 0)
+            if (boneRoots.Count == 0)
             {
                 // Runs only when no bone resolved. With no root bone and no bones the argument is
                 // null, and the lookup then yields null.
-                Transform k = FindChildUnderAncestor(d.rootBone ?? d.bones?.FirstOrDefault(), e);
-                if (k != null)
+                Transform rootBoneRoot = FindChildUnderAncestor(renderer.rootBone ?? renderer.bones?.FirstOrDefault(), sourceRoot);
+                if (rootBoneRoot != null)
                 {
-                    g.Add(k);
+                    boneRoots.Add(rootBoneRoot);
                 }
             }
 
             // Last resort: look for a child whose name matches
-            if (g.Count == 0)
+            if (boneRoots.Count == 0)
             {
-                Transform r = e.Find(StringTable.hI()) ??
-                              e.GetComponentsInChildren<Transform>(true)
+                Transform namedChild = sourceRoot.Find(StringTable.hI()) ??
+                              sourceRoot.GetComponentsInChildren<Transform>(true)
                                .FirstOrDefault(_ => _.name.IndexOf(StringTable.aal(), StringComparison.OrdinalIgnoreCase) >= 0);
-                // r may be null when neither name lookup matches. The helper returns null for that
+                // namedChild may be null when neither name lookup matches. The helper returns null for that
                 // case.
-                Transform l = FindChildUnderAncestor(r, e);
-                if (l != null)
+                Transform namedChildRoot = FindChildUnderAncestor(namedChild, sourceRoot);
+                if (namedChildRoot != null)
                 {
-                    g.Add(l);
+                    boneRoots.Add(namedChildRoot);
                 }
             }
 
-            if (g.Count == 0)
+            if (boneRoots.Count == 0)
             {
                 return false;
             }
 
-            foreach (Transform s in g)
+            foreach (Transform root in boneRoots)
             {
                 // Cleanup runs before the reparent. SetParent with worldPositionStays true keeps
                 // each subtree's world pose.
-                DestroyHierarchyComponents(s);
-                s.SetParent(f, true);
-                ObjectUtility.RegisterObjectUndo(s.gameObject, StringTable.hi());
+                DestroyHierarchyComponents(root);
+                root.SetParent(newParent, true);
+                ObjectUtility.RegisterObjectUndo(root.gameObject, StringTable.hi());
             }
 
             // Only the first collected transform and its first child are zeroed locally. Any
             // others keep the world position kept by SetParent.
-            Transform first = g.First();
+            Transform first = boneRoots.First();
             first.localPosition = Vector3.zero;
             if (first.childCount > 0)
             {
@@ -200,84 +200,84 @@ namespace Common
         /// <summary>
         /// Ensures the target object has an Animator with an appropriate avatar configured.
         /// </summary>
-        internal static void AssignMatchingAvatar(GameObject d, SkinnedMeshRenderer e)
+        internal static void AssignMatchingAvatar(GameObject target, SkinnedMeshRenderer renderer)
         {
-            if ((UnityEngine.Object)d == null || (UnityEngine.Object)e == null)
+            if ((UnityEngine.Object)target == null || (UnityEngine.Object)renderer == null)
             {
                 return;
             }
 
-            Animator f = FindAnimator(d);
+            Animator animator = FindAnimator(target);
 
             // An avatar that is already set is never overwritten, and nothing happens when no
             // Animator is found.
-            if ((UnityEngine.Object)f == null || (UnityEngine.Object)f.avatar != (UnityEngine.Object)null)
+            if ((UnityEngine.Object)animator == null || (UnityEngine.Object)animator.avatar != (UnityEngine.Object)null)
             {
                 return;
             }
 
             // The avatar is looked up from the mesh's asset path, so meshes that are not assets
             // get no avatar.
-            string g = (UnityEngine.Object)e.sharedMesh != (UnityEngine.Object)null
-                ? AssetDatabase.GetAssetPath((UnityEngine.Object)e.sharedMesh)
+            string meshPath = (UnityEngine.Object)renderer.sharedMesh != (UnityEngine.Object)null
+                ? AssetDatabase.GetAssetPath((UnityEngine.Object)renderer.sharedMesh)
                 : string.Empty;
-            if (string.IsNullOrWhiteSpace(g))
+            if (string.IsNullOrWhiteSpace(meshPath))
             {
                 return;
             }
 
-            Avatar h = AnimationClipProvider.LoadAvatarFromPath(g);
-            if ((UnityEngine.Object)h == (UnityEngine.Object)null)
+            Avatar avatar = AnimationClipProvider.LoadAvatarFromPath(meshPath);
+            if ((UnityEngine.Object)avatar == (UnityEngine.Object)null)
             {
                 return;
             }
 
-            ObjectUtility.RecordUndo(f, StringTable.hJ());
-            f.avatar = h;
-            ObjectUtility.MarkDirty(f, false);
+            ObjectUtility.RecordUndo(animator, StringTable.hJ());
+            animator.avatar = avatar;
+            ObjectUtility.MarkDirty(animator, false);
         }
 
-        private static Animator FindAnimator(GameObject d)
+        private static Animator FindAnimator(GameObject gameObject)
         {
-            if ((UnityEngine.Object)d == (UnityEngine.Object)null)
+            if ((UnityEngine.Object)gameObject == (UnityEngine.Object)null)
             {
                 return null;
             }
 
-            Animator f = d.GetComponent<Animator>();
-            if ((UnityEngine.Object)f != (UnityEngine.Object)null)
+            Animator animator = gameObject.GetComponent<Animator>();
+            if ((UnityEngine.Object)animator != (UnityEngine.Object)null)
             {
-                return f;
+                return animator;
             }
 
-            // Excludes d itself, since its own Animator was already checked above.
-            f = d.GetComponentsInChildren<Animator>(true).FirstOrDefault(_ => _ != null && _.gameObject != d);
+            // Excludes gameObject itself, since its own Animator was already checked above.
+            animator = gameObject.GetComponentsInChildren<Animator>(true).FirstOrDefault(_ => _ != null && _.gameObject != gameObject);
 
-            if ((UnityEngine.Object)f != (UnityEngine.Object)null)
+            if ((UnityEngine.Object)animator != (UnityEngine.Object)null)
             {
-                return f;
+                return animator;
             }
 
             // Only the direct parent is tried, not higher ancestors.
-            return (UnityEngine.Object)d.transform.parent == (UnityEngine.Object)null
+            return (UnityEngine.Object)gameObject.transform.parent == (UnityEngine.Object)null
                 ? null
-                : d.transform.parent.GetComponent<Animator>();
+                : gameObject.transform.parent.GetComponent<Animator>();
         }
 
         /// <summary>
         /// Applies the object cleanup to every transform, game object and component
-        /// in the hierarchy below <paramref name="d"/>.
+        /// in the hierarchy below <paramref name="root"/>.
         /// </summary>
-        internal static void DestroyHierarchyComponents(Transform d)
+        internal static void DestroyHierarchyComponents(Transform root)
         {
-            if ((UnityEngine.Object)d == null)
+            if ((UnityEngine.Object)root == null)
             {
                 return;
             }
 
-            // The result includes d itself and inactive descendants. Each transform, its
+            // The result includes root itself and inactive descendants. Each transform, its
             // GameObject and every non-null component are passed to cleanup.
-            foreach (Transform f in d.GetComponentsInChildren<Transform>(true))
+            foreach (Transform f in root.GetComponentsInChildren<Transform>(true))
             {
                 if ((UnityEngine.Object)f == null)
                 {

@@ -98,29 +98,29 @@ namespace ElvoLia
         /// <summary>
         /// Deep copy. A null source leaves the defaults set by the parameterless constructor.
         /// </summary>
-        internal ObjectSettings(ObjectSettings d) : this()
+        internal ObjectSettings(ObjectSettings other) : this()
         {
-            if (d == null) { return; }
+            if (other == null) { return; }
 
-            Name = d.Name;
+            Name = other.Name;
 
-            IsPrefab = d.IsPrefab;
-            Tag = d.Tag;
+            IsPrefab = other.IsPrefab;
+            Tag = other.Tag;
 
-            Layer = d.Layer;
+            Layer = other.Layer;
 
-            ParentID = d.ParentID;
+            ParentID = other.ParentID;
 
-            SourceID = d.SourceID ?? string.Empty;
-            Source = d.Source != null
-                ? new ObjectSourceSettings(d.Source)
-                : new ObjectSourceSettings(d.SourceID, false);
+            SourceID = other.SourceID ?? string.Empty;
+            Source = other.Source != null
+                ? new ObjectSourceSettings(other.Source)
+                : new ObjectSourceSettings(other.SourceID, false);
 
-            Active = d.Active;
-            Focus = d.Focus;
-            Rotation = new ObjectRotationSettings(d.Rotation);
+            Active = other.Active;
+            Focus = other.Focus;
+            Rotation = new ObjectRotationSettings(other.Rotation);
 
-            Placement = new ObjectPlacementSettings(d.Placement);
+            Placement = new ObjectPlacementSettings(other.Placement);
 
 
         }
@@ -295,17 +295,17 @@ namespace ElvoLia
             WithoutChildren = false;
         }
 
-        internal ObjectSourceSettings(ObjectSourceSettings d)
+        internal ObjectSourceSettings(ObjectSourceSettings other)
         {
-            if (d == null)
+            if (other == null)
             {
                 ID = string.Empty;
                 WithoutChildren = false;
                 return;
             }
 
-            ID = d.ID;
-            WithoutChildren = d.WithoutChildren;
+            ID = other.ID;
+            WithoutChildren = other.WithoutChildren;
         }
         [JsonConstructor]
         internal ObjectSourceSettings([JsonProperty("ID_PBOS")] string id, [JsonProperty("WithoutChildren_PBOS")] bool withoutChildren)

@@ -176,14 +176,14 @@ namespace ElvoLia
         /// <summary>
         /// A null source leaves every field null.
         /// </summary>
-        internal NewScriptData(NewScriptData d)
+        internal NewScriptData(NewScriptData other)
         {
-            if (d == null) return;
+            if (other == null) return;
 
-            ScriptName = d.ScriptName;
-            LocalPath = d.LocalPath;
-            Code = d.Code;
-            UsingDirectivesString = d.UsingDirectivesString;
+            ScriptName = other.ScriptName;
+            LocalPath = other.LocalPath;
+            Code = other.Code;
+            UsingDirectivesString = other.UsingDirectivesString;
         }
         [JsonConstructor]
         internal NewScriptData([JsonProperty("ScriptName")] string scriptName, [JsonProperty("LocalPath")] string localPath, [JsonProperty("Code")] string code, [JsonProperty("UsingDirectivesString")] string usingDirectivesString)

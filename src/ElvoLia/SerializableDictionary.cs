@@ -96,15 +96,15 @@ namespace ElvoLia
         /// other constructors. Duplicate keys in the data throw ArgumentException through Add.
         /// </summary>
         [JsonConstructor]
-        internal SerializableDictionary(IEnumerable<KeyValuePair<TKey, TValue>> d)
+        internal SerializableDictionary(IEnumerable<KeyValuePair<TKey, TValue>> pairs)
         {
             PostInit();
-            if (d == null)
+            if (pairs == null)
             {
                 return;
             }
 
-            foreach (var v in d)
+            foreach (var v in pairs)
             {
                 Add(v.Key, v.Value);
             }
@@ -463,7 +463,7 @@ namespace ElvoLia
             /// <summary>
             /// Sets the value.
             /// </summary>
-            public void SetValue(TValue d) => Value = d;
+            public void SetValue(TValue value) => Value = value;
 
             /// <summary>
             /// Parameter names match the field property names so Json can bind stored pairs to this

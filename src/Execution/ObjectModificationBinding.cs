@@ -27,12 +27,12 @@ namespace Execution
             return GetExe().ExeId;
         }
 
-        internal ObjectModificationBinding(ElvoLia.ObjectModificationExe d, EntryPriority e)
+        internal ObjectModificationBinding(ElvoLia.ObjectModificationExe exe, EntryPriority context)
         {
             // The exe is required. The context may be replaced later through SetContext and is
             // what Diagnostics returns.
-            _exe = d ?? throw new ArgumentNullException(nameof(d));
-            SetContext(e);
+            _exe = exe ?? throw new ArgumentNullException(nameof(exe));
+            SetContext(context);
         }
     }
 }

@@ -17,31 +17,31 @@ namespace TicketProcessing
         /// the transcript become null instead, so blank placeholders and absent values differ by
         /// field.
         /// </summary>
-        internal static UnifiedBuilderInputDto BuildInput(TicketProcessData d, ElvoLia.Tickets.ChatHistory chatHistory)
+        internal static UnifiedBuilderInputDto BuildInput(TicketProcessData data, ElvoLia.Tickets.ChatHistory chatHistory)
         {
-            var userPrompt = GetUnifiedInputUserPromptTrimmed(d);
-            var userReferences = FormatOptionalNonEmptyTrimmed(d.Ticket.userReferences, "[]");
-            var answerSoFar = FormatOptionalNonEmptyTrimmed(d.Ticket.GetAnswerText(), "[]");
+            var userPrompt = GetUnifiedInputUserPromptTrimmed(data);
+            var userReferences = FormatOptionalNonEmptyTrimmed(data.Ticket.userReferences, "[]");
+            var answerSoFar = FormatOptionalNonEmptyTrimmed(data.Ticket.GetAnswerText(), "[]");
             var projectDimension = FormatOptionalNonEmptyTrimmed(
-                d.Ticket.ticketContext.projectMetaContext.projectDimension, "[]");
+                data.Ticket.ticketContext.projectMetaContext.projectDimension, "[]");
             var gamePerspective = FormatOptionalNonEmptyTrimmed(
-                ResolveGamePerspectiveForUnifiedInput(d),
+                ResolveGamePerspectiveForUnifiedInput(data),
                 "[]");
             var elvoLiaMode = FormatOptionalNonEmptyTrimmed(
-                ResolveElvoLiaModeForUnifiedInput(d),
+                ResolveElvoLiaModeForUnifiedInput(data),
                 "[]");
             var gameDescription = FormatOptionalNonEmptyTrimmed(
-                d.Ticket.ticketContext.projectMetaContext.projectDescription, "[]");
+                data.Ticket.ticketContext.projectMetaContext.projectDescription, "[]");
             var unitySetting = FormatOptionalNonEmptyTrimmed(
-                d.Ticket.ticketContext.projectMetaContext.projectSetup, "[]");
+                data.Ticket.ticketContext.projectMetaContext.projectSetup, "[]");
             // Only groups[0] feeds the essential hierarchy; the rest reach the model through
             // BuildContext.
-            var groupsSceneReferences = d.Ticket.ticketContext.sceneContext.groups.Count > 0 ?
-                d.Ticket.ticketContext.sceneContext.groups[0]?.ToReadableString(null) : null;
+            var groupsSceneReferences = data.Ticket.ticketContext.sceneContext.groups.Count > 0 ?
+                data.Ticket.ticketContext.sceneContext.groups[0]?.ToReadableString(null) : null;
             var essentialSceneHierarchy = FormatOptionalNonEmptyTrimmed(groupsSceneReferences, "[]");
-            var promptEvaluationRaw = d.PromptEvaluation == null
+            var promptEvaluationRaw = data.PromptEvaluation == null
                 ? null
-                : d.PromptEvaluation.RawOutput;
+                : data.PromptEvaluation.RawOutput;
             var projectEvaluationRaw = string.IsNullOrWhiteSpace(promptEvaluationRaw)
                 ? null
                 : promptEvaluationRaw.Trim();
@@ -72,8 +72,8 @@ namespace TicketProcessing
                 {
                     ForceExecutionMode = forceExecutionMode,
                     PromptEvaluationRaw = projectEvaluationRaw,
-                    McpTranscript = ResolveOptionalMcpTranscriptTrimmed(d),
-                    ProjectTargetAnimatorControllerPairs = d.ProjectAnimatorControllerPairs,
+                    McpTranscript = ResolveOptionalMcpTranscriptTrimmed(data),
+                    ProjectTargetAnimatorControllerPairs = data.ProjectAnimatorControllerPairs,
                 },
             };
         }
@@ -82,14 +82,14 @@ namespace TicketProcessing
         /// The serialized context is trimmed first, then capped on line boundaries, so the result
         /// can be shorter than the cap but never longer.
         /// </summary>
-        internal static UnifiedBuilderContextDto BuildContext(TicketProcessData d)
+        internal static UnifiedBuilderContextDto BuildContext(TicketProcessData data)
         {
             var sw = Stopwatch.StartNew();
 
             var codebaseCrawlerOutput = FormatOptionalNonEmptyTrimmed(
-                GetSceneKnowledgeBaseFullUnifiedBuilder(d), "[][]");
+                GetSceneKnowledgeBaseFullUnifiedBuilder(data), "[][]");
             var refValPopulatedHierarchy = FormatOptionalNonEmptyTrimmed(
-                d.Ticket.ticketContext.SerializeForPrompt(d.Ticket),
+                data.Ticket.ticketContext.SerializeForPrompt(data.Ticket),
                 "[]");
             // Cheap length check; TruncateToLines would return the text unchanged anyway.
             if (refValPopulatedHierarchy.Length > 150000)
@@ -99,28 +99,28 @@ namespace TicketProcessing
             }
             sw.Restart();
 
-            return BuildContext(d, codebaseCrawlerOutput, refValPopulatedHierarchy);
+            return BuildContext(data, codebaseCrawlerOutput, refValPopulatedHierarchy);
         }
 
-        private static UnifiedBuilderContextDto BuildContext(TicketProcessData d, string codebaseCrawlerOutput, string refValPopulatedHierarchy)
+        private static UnifiedBuilderContextDto BuildContext(TicketProcessData data, string codebaseCrawlerOutput, string refValPopulatedHierarchy)
         {
             var sw = Stopwatch.StartNew();
 
             // Scene and prefab groups are deduplicated before conversion; file groups are
             // converted as given.
-            var sceneGroups = BuildSceneGroupDtos(d.Ticket.ticketContext.sceneContext.groups);
-            var sceneUserRefs = ConvertSceneGroup(d.Ticket.ticketContext.sceneContext.userReferenceSceneContextGroup);
+            var sceneGroups = BuildSceneGroupDtos(data.Ticket.ticketContext.sceneContext.groups);
+            var sceneUserRefs = ConvertSceneGroup(data.Ticket.ticketContext.sceneContext.userReferenceSceneContextGroup);
             sw.Restart();
 
-            var prefabGroups = BuildSceneGroupDtos(d.Ticket.ticketContext.prefabsContext.groups);
-            var prefabUserRefs = ConvertSceneGroup(d.Ticket.ticketContext.prefabsContext.userReferencePrefabContextGroup);
+            var prefabGroups = BuildSceneGroupDtos(data.Ticket.ticketContext.prefabsContext.groups);
+            var prefabUserRefs = ConvertSceneGroup(data.Ticket.ticketContext.prefabsContext.userReferencePrefabContextGroup);
             sw.Restart();
 
-            var fileGroups = BuildFileGroupDtos(d.Ticket.ticketContext.filesContext.groups);
-            var fileUserRefs = ConvertFileGroup(d.Ticket.ticketContext.filesContext.userReferenceFileContextGroup);
+            var fileGroups = BuildFileGroupDtos(data.Ticket.ticketContext.filesContext.groups);
+            var fileUserRefs = ConvertFileGroup(data.Ticket.ticketContext.filesContext.userReferenceFileContextGroup);
             sw.Restart();
 
-            var codebaseWholeScripts = BuildCodebaseWholeScripts(d);
+            var codebaseWholeScripts = BuildCodebaseWholeScripts(data);
 
             return new UnifiedBuilderContextDto
             {
@@ -207,10 +207,10 @@ namespace TicketProcessing
         /// Scripts without NewScriptData are skipped, so the list can be shorter than the source
         /// view; it is empty, never null, when the builder returns null.
         /// </summary>
-        private static List<NimbleScript> BuildCodebaseWholeScripts(TicketProcessData d)
+        private static List<NimbleScript> BuildCodebaseWholeScripts(TicketProcessData data)
         {
             var list = new List<NimbleScript>();
-            var ctxData = d.Ticket.ticketContext.codebaseContextData;
+            var ctxData = data.Ticket.ticketContext.codebaseContextData;
             var scriptsList = ScriptBuilder.BuildFromSourceView(ctxData);
             if (scriptsList == null)
             {
@@ -236,9 +236,9 @@ namespace TicketProcessing
             return list;
         }
 
-        private static string ResolveOptionalMcpTranscriptTrimmed(TicketProcessData d)
+        private static string ResolveOptionalMcpTranscriptTrimmed(TicketProcessData data)
         {
-            var s = d.Ticket.EvaluatorMcpTranscript;
+            var s = data.Ticket.EvaluatorMcpTranscript;
             if (!string.IsNullOrWhiteSpace(s))
             {
                 return s.Trim();
@@ -248,25 +248,25 @@ namespace TicketProcessing
         }
 
         internal static string SerializePrompt(
-            TicketProcessData d, ElvoLia.Tickets.ChatHistory chatHistory)
+            TicketProcessData data, ElvoLia.Tickets.ChatHistory chatHistory)
         {
-            var innerInput = BuildInput(d, chatHistory);
+            var innerInput = BuildInput(data, chatHistory);
             return JsonConvert.SerializeObject(new PromptData { inputData = innerInput });
         }
 
-        private static string GetUnifiedInputUserPromptTrimmed(TicketProcessData d)
+        private static string GetUnifiedInputUserPromptTrimmed(TicketProcessData data)
         {
-            return (d.Ticket.userPrompt ?? string.Empty).Trim();
+            return (data.Ticket.userPrompt ?? string.Empty).Trim();
         }
 
         /// <summary>
         /// Null ticket context or meta context gives an empty string, which BuildInput turns into
         /// "[]".
         /// </summary>
-        private static string ResolveGamePerspectiveForUnifiedInput(TicketProcessData d)
+        private static string ResolveGamePerspectiveForUnifiedInput(TicketProcessData data)
         {
-            if (d.Ticket.ticketContext == null ||
-                d.Ticket.ticketContext.projectMetaContext == null)
+            if (data.Ticket.ticketContext == null ||
+                data.Ticket.ticketContext.projectMetaContext == null)
             {
                 Logger.LogNote(
                     ElvoLiaMod.ElvoLiaBaseLog.MsgCantResolveGamePerspectiveProjectMetaCtxMissing);
@@ -276,7 +276,7 @@ namespace TicketProcessing
             // A technical dimension equal to GlobalState.Text26, compared without case, overrides
             // the sprite perspective label.
             if (string.Equals(
-                    d.Ticket.ticketContext.projectMetaContext.projectDimensionTechnical,
+                    data.Ticket.ticketContext.projectMetaContext.projectDimensionTechnical,
                     GlobalState.Text26,
                     StringComparison.OrdinalIgnoreCase))
             {
@@ -284,13 +284,13 @@ namespace TicketProcessing
             }
 
             return TicketTextHelpers.GetModeLabel(
-                d.Ticket.ticketContext.projectMetaContext.spritePerspective);
+                data.Ticket.ticketContext.projectMetaContext.spritePerspective);
         }
 
-        private static string ResolveElvoLiaModeForUnifiedInput(TicketProcessData d)
+        private static string ResolveElvoLiaModeForUnifiedInput(TicketProcessData data)
         {
             // Every mode other than CHAT gets the enable label.
-            if (d.Ticket.processingMode != ElvoLia.Tickets.TicketProcessingMode.CHAT)
+            if (data.Ticket.processingMode != ElvoLia.Tickets.TicketProcessingMode.CHAT)
             {
                 return ElvoLiaMod.ElvoLiaBaseLog.EnableInnovationForAllowedContexts;
             }
@@ -302,9 +302,9 @@ namespace TicketProcessing
         /// Returns "[]" for usable but blank output, and an empty string when context is missing;
         /// BuildContext maps both to "[]".
         /// </summary>
-        private static string GetSceneKnowledgeBaseFullUnifiedBuilder(TicketProcessData d)
+        private static string GetSceneKnowledgeBaseFullUnifiedBuilder(TicketProcessData data)
         {
-            var tc = d.Ticket.ticketContext;
+            var tc = data.Ticket.ticketContext;
             if (tc == null || tc.codebaseContextData == null)
             {
                 Logger.LogNote(

@@ -31,18 +31,18 @@ namespace ElvoLia.Indexing
         /// <summary>
         /// Copies each token deeply and leaves out null tokens; a null source gives an empty row.
         /// </summary>
-        internal AssetRowData(AssetRowData d)
+        internal AssetRowData(AssetRowData other)
         {
-            if (d == null)
+            if (other == null)
             {
                 Header = string.Empty;
                 Tokens = new List<AssetRowTokenData>();
                 return;
             }
 
-            Header = d.Header;
-            Tokens = d.Tokens != null
-                ? d.Tokens.Where(t => t != null).Select(t => new AssetRowTokenData(t)).ToList()
+            Header = other.Header;
+            Tokens = other.Tokens != null
+                ? other.Tokens.Where(t => t != null).Select(t => new AssetRowTokenData(t)).ToList()
                 : new List<AssetRowTokenData>();
         }
 
@@ -79,9 +79,9 @@ namespace ElvoLia.Indexing
             Properties = new SerializableDictionary<string, string>();
         }
 
-        internal AssetRowTokenData(AssetRowTokenData d)
+        internal AssetRowTokenData(AssetRowTokenData other)
         {
-            if (d == null)
+            if (other == null)
             {
                 Kind = AssetRowTokenKind.Raw;
                 Name = string.Empty;
@@ -90,11 +90,11 @@ namespace ElvoLia.Indexing
                 return;
             }
 
-            Kind = d.Kind;
-            Name = d.Name;
-            Value = d.Value;
-            Properties = d.Properties != null
-                ? new SerializableDictionary<string, string>(d.Properties)
+            Kind = other.Kind;
+            Name = other.Name;
+            Value = other.Value;
+            Properties = other.Properties != null
+                ? new SerializableDictionary<string, string>(other.Properties)
                 : new SerializableDictionary<string, string>();
         }
 

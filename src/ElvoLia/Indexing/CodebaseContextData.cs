@@ -67,9 +67,9 @@ namespace ElvoLia.Indexing
         /// Deep copy: every crawl task, script node and slice set is cloned, and null entries are
         /// kept at their positions so both lists have the same length and order.
         /// </summary>
-        internal CodebaseContextData(CodebaseContextData d)
+        internal CodebaseContextData(CodebaseContextData other)
         {
-            if (d == null)
+            if (other == null)
             {
                 ContextBuildTask = string.Empty;
                 ContextBuildChainOfThought = string.Empty;
@@ -82,14 +82,14 @@ namespace ElvoLia.Indexing
                 return;
             }
 
-            ContextBuildTask = d.ContextBuildTask;
-            ContextBuildChainOfThought = d.ContextBuildChainOfThought;
+            ContextBuildTask = other.ContextBuildTask;
+            ContextBuildChainOfThought = other.ContextBuildChainOfThought;
             CrawlTasks = new List<CrawlTaskData>();
-            if (d.CrawlTasks != null)
+            if (other.CrawlTasks != null)
             {
-                for (int i = 0; i < d.CrawlTasks.Count; i++)
+                for (int i = 0; i < other.CrawlTasks.Count; i++)
                 {
-                    CrawlTaskData crawlTask = d.CrawlTasks[i];
+                    CrawlTaskData crawlTask = other.CrawlTasks[i];
                     if (crawlTask == null)
                     {
                         CrawlTasks.Add(null);
@@ -102,11 +102,11 @@ namespace ElvoLia.Indexing
             }
 
             SystemMap = new List<ScriptNode>();
-            if (d.SystemMap != null)
+            if (other.SystemMap != null)
             {
-                for (int i = 0; i < d.SystemMap.Count; i++)
+                for (int i = 0; i < other.SystemMap.Count; i++)
                 {
-                    ScriptNode scriptNode = d.SystemMap[i];
+                    ScriptNode scriptNode = other.SystemMap[i];
                     if (scriptNode == null)
                     {
                         SystemMap.Add(null);
@@ -119,11 +119,11 @@ namespace ElvoLia.Indexing
             }
 
             SourceView = new List<SliceSet>();
-            if (d.SourceView != null)
+            if (other.SourceView != null)
             {
-                for (int i = 0; i < d.SourceView.Count; i++)
+                for (int i = 0; i < other.SourceView.Count; i++)
                 {
-                    SliceSet sliceSet = d.SourceView[i];
+                    SliceSet sliceSet = other.SourceView[i];
                     if (sliceSet == null)
                     {
                         SourceView.Add(null);
@@ -136,11 +136,11 @@ namespace ElvoLia.Indexing
             }
 
             CumulativeSourceView = new List<SliceSet>();
-            if (d.CumulativeSourceView != null)
+            if (other.CumulativeSourceView != null)
             {
-                for (int i = 0; i < d.CumulativeSourceView.Count; i++)
+                for (int i = 0; i < other.CumulativeSourceView.Count; i++)
                 {
-                    SliceSet sliceSet = d.CumulativeSourceView[i];
+                    SliceSet sliceSet = other.CumulativeSourceView[i];
                     if (sliceSet == null)
                     {
                         CumulativeSourceView.Add(null);
@@ -152,9 +152,9 @@ namespace ElvoLia.Indexing
                 }
             }
 
-            FullIndexedProject = d.FullIndexedProject;
+            FullIndexedProject = other.FullIndexedProject;
             // A new set is built so that adding names to the copy never changes the source's set.
-            UsedClassNames = d.UsedClassNames != null ? new HashSet<string>(d.UsedClassNames) : new HashSet<string>();
+            UsedClassNames = other.UsedClassNames != null ? new HashSet<string>(other.UsedClassNames) : new HashSet<string>();
         }
 
         [JsonConstructor]

@@ -30,9 +30,9 @@ namespace ElvoLia.Indexing
             userReferenceFileContextGroup = new FileContextGroup();
         }
 
-        internal FilesContext(FilesContext d)
+        internal FilesContext(FilesContext other)
         {
-            if (d == null)
+            if (other == null)
             {
                 groups = new List<FileContextGroup>();
                 unstagedGroups = new List<FileContextGroup>();
@@ -40,9 +40,9 @@ namespace ElvoLia.Indexing
                 return;
             }
 
-            groups = CloneGroups(d.groups);
-            unstagedGroups = CloneGroups(d.unstagedGroups);
-            userReferenceFileContextGroup = new FileContextGroup(d.userReferenceFileContextGroup);
+            groups = CloneGroups(other.groups);
+            unstagedGroups = CloneGroups(other.unstagedGroups);
+            userReferenceFileContextGroup = new FileContextGroup(other.userReferenceFileContextGroup);
         }
 
         [JsonConstructor]

@@ -28,17 +28,17 @@ namespace ElvoLia.Indexing
             AvailableObjects = new PlacementAvailableObjects();
         }
 
-        internal PlacementContext(PlacementContext d)
+        internal PlacementContext(PlacementContext other)
         {
-            if (d == null)
+            if (other == null)
             {
                 CurrentScene = new ObjectContextGroup();
                 AvailableObjects = new PlacementAvailableObjects();
                 return;
             }
 
-            CurrentScene = d.CurrentScene == null ? new ObjectContextGroup() : new ObjectContextGroup(d.CurrentScene);
-            AvailableObjects = d.AvailableObjects == null ? new PlacementAvailableObjects() : new PlacementAvailableObjects(d.AvailableObjects);
+            CurrentScene = other.CurrentScene == null ? new ObjectContextGroup() : new ObjectContextGroup(other.CurrentScene);
+            AvailableObjects = other.AvailableObjects == null ? new PlacementAvailableObjects() : new PlacementAvailableObjects(other.AvailableObjects);
         }
 
         [JsonConstructor]
@@ -78,9 +78,9 @@ namespace ElvoLia.Indexing
             AvailableFiles = new FileContextGroup();
         }
 
-        internal PlacementAvailableObjects(PlacementAvailableObjects d)
+        internal PlacementAvailableObjects(PlacementAvailableObjects other)
         {
-            if (d == null)
+            if (other == null)
             {
                 AvailableSceneObjects = new ObjectContextGroup();
                 AvailablePrefabObjects = new ObjectContextGroup();
@@ -88,9 +88,9 @@ namespace ElvoLia.Indexing
                 return;
             }
 
-            AvailableSceneObjects = d.AvailableSceneObjects == null ? new ObjectContextGroup() : new ObjectContextGroup(d.AvailableSceneObjects);
-            AvailablePrefabObjects = d.AvailablePrefabObjects == null ? new ObjectContextGroup() : new ObjectContextGroup(d.AvailablePrefabObjects);
-            AvailableFiles = d.AvailableFiles == null ? new FileContextGroup() : new FileContextGroup(d.AvailableFiles);
+            AvailableSceneObjects = other.AvailableSceneObjects == null ? new ObjectContextGroup() : new ObjectContextGroup(other.AvailableSceneObjects);
+            AvailablePrefabObjects = other.AvailablePrefabObjects == null ? new ObjectContextGroup() : new ObjectContextGroup(other.AvailablePrefabObjects);
+            AvailableFiles = other.AvailableFiles == null ? new FileContextGroup() : new FileContextGroup(other.AvailableFiles);
         }
 
         [JsonConstructor]

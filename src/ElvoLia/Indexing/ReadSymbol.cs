@@ -31,21 +31,21 @@ namespace ElvoLia.Indexing
             SymType = symbolType;
         }
 
-        internal ReadSymbol(ReadSymbol d)
+        internal ReadSymbol(ReadSymbol other)
         {
-            if (d == null)
+            if (other == null)
                 return;
 
-            Name = d.Name;
-            SymType = d.SymType;
+            Name = other.Name;
+            SymType = other.SymType;
         }
 
-        internal bool IsSameAs(ReadSymbol d)
+        internal bool IsSameAs(ReadSymbol other)
         {
-            if (d == null)
+            if (other == null)
                 return false;
 
-            return Name == d.Name && SymType == d.SymType;
+            return Name == other.Name && SymType == other.SymType;
         }
 
         public override string ToString()

@@ -16,9 +16,9 @@ namespace ElvoLia.Indexing
         {
         }
 
-        internal ScriptNodeContainer(ScriptNodeContainer d) : this()
+        internal ScriptNodeContainer(ScriptNodeContainer other) : this()
         {
-            if (d == null)
+            if (other == null)
             {
                 nodes = new List<ScriptNode>();
             }
@@ -26,8 +26,8 @@ namespace ElvoLia.Indexing
             {
                 // Deep copy: each node is duplicated and null entries stay null, so the copies
                 // share no node objects; a null source list gives an empty list.
-                nodes = d.nodes != null
-                    ? d.nodes.Select(n => n == null ? null : new ScriptNode(n)).ToList()
+                nodes = other.nodes != null
+                    ? other.nodes.Select(n => n == null ? null : new ScriptNode(n)).ToList()
                     : new List<ScriptNode>();
             }
         }

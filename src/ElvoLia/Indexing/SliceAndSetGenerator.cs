@@ -87,20 +87,20 @@ namespace ElvoLia.Indexing
             SliceSetPointer = sliceSetPointer ?? new ClassSnapshotsPointer();
         }
 
-        internal SliceSet(SliceSet d)
+        internal SliceSet(SliceSet other)
         {
-            if (d == null)
+            if (other == null)
                 return;
 
-            _scriptNameRaw = d._scriptNameRaw;
-            LocalPath = d.LocalPath;
-            _classNameRaw = d._classNameRaw;
+            _scriptNameRaw = other._scriptNameRaw;
+            LocalPath = other.LocalPath;
+            _classNameRaw = other._classNameRaw;
             // LineMarkers is a struct, so this copies its values rather than sharing them.
-            ImportantLines = d.ImportantLines;
+            ImportantLines = other.ImportantLines;
             
-            if (d.ExposedSlices != null)
+            if (other.ExposedSlices != null)
             {
-                foreach (Slice slice in d.ExposedSlices)
+                foreach (Slice slice in other.ExposedSlices)
                 {
                     // Each slice is deep-copied, so editing a copied set never changes the slices
                     // of the source.
@@ -108,8 +108,8 @@ namespace ElvoLia.Indexing
                 }
             }
             
-            SliceSetPointer = new ClassSnapshotsPointer(d.SliceSetPointer);
-            ExposedUsings = d.ExposedUsings != null ? new List<string>(d.ExposedUsings) : new List<string>();
+            SliceSetPointer = new ClassSnapshotsPointer(other.SliceSetPointer);
+            ExposedUsings = other.ExposedUsings != null ? new List<string>(other.ExposedUsings) : new List<string>();
         }
 
         /// <summary>
@@ -266,13 +266,13 @@ namespace ElvoLia.Indexing
             SymbolID = symbolID ?? new ReadSymbol();
         }
 
-        internal Slice(Slice d)
+        internal Slice(Slice other)
         {
-            SliceSpan = new Vector2Int(d.SliceSpan.x, d.SliceSpan.y);
-            Code = d.Code;
+            SliceSpan = new Vector2Int(other.SliceSpan.x, other.SliceSpan.y);
+            Code = other.Code;
             // Throws if the source is null, unlike the other copy constructors. A null SymbolID
             // stays null, which makes ToString throw.
-            SymbolID = d.SymbolID != null ? new ReadSymbol(d.SymbolID) : null;
+            SymbolID = other.SymbolID != null ? new ReadSymbol(other.SymbolID) : null;
         }
 
         /// <summary>
@@ -339,20 +339,20 @@ namespace ElvoLia.Indexing
 
         internal ScriptNode() { }
 
-        internal ScriptNode(ScriptNode d)
+        internal ScriptNode(ScriptNode other)
         {
-            if (d == null)
+            if (other == null)
                 return;
 
-            scriptName = d.scriptName;
-            scriptPath = d.scriptPath;
-            @class = d.@class;
-            isMonoBehaviour = d.isMonoBehaviour;
-            usings = d.usings != null ? new List<string>(d.usings) : new List<string>();
-            exposedFields = d.exposedFields != null ? new List<string>(d.exposedFields) : new List<string>();
+            scriptName = other.scriptName;
+            scriptPath = other.scriptPath;
+            @class = other.@class;
+            isMonoBehaviour = other.isMonoBehaviour;
+            usings = other.usings != null ? new List<string>(other.usings) : new List<string>();
+            exposedFields = other.exposedFields != null ? new List<string>(other.exposedFields) : new List<string>();
             // Null methods in the source stay null, and Merge would throw on them.
-            methods = d.methods != null ? d.methods.Select(m => m != null ? new MethodInfo(m) : null).ToList() : new List<MethodInfo>();
-            referencedScripts = d.referencedScripts != null ? new List<string>(d.referencedScripts) : new List<string>();
+            methods = other.methods != null ? other.methods.Select(m => m != null ? new MethodInfo(m) : null).ToList() : new List<MethodInfo>();
+            referencedScripts = other.referencedScripts != null ? new List<string>(other.referencedScripts) : new List<string>();
         }
 
         [JsonConstructor]
@@ -388,17 +388,17 @@ namespace ElvoLia.Indexing
         /// Mutates and returns this. Lists are merged as ordered sets, and methods are matched by
         /// their exact ordinal name.
         /// </summary>
-        internal ScriptNode Merge(ScriptNode d)
+        internal ScriptNode Merge(ScriptNode other)
         {
-            if (d == null)
+            if (other == null)
             {
                 Logger.LogNote(StringTable.lJ());
                 return this;
             }
 
-            if (d.usings != null)
+            if (other.usings != null)
             {
-                foreach (string u in d.usings)
+                foreach (string u in other.usings)
                 {
                     // Contains is linear, so merging n items into m costs O(n*m), and duplicates
                     // already in this list are kept.
@@ -407,20 +407,20 @@ namespace ElvoLia.Indexing
                 }
             }
 
-            if (d.exposedFields != null)
+            if (other.exposedFields != null)
             {
-                foreach (string f in d.exposedFields)
+                foreach (string f in other.exposedFields)
                 {
                     if (!exposedFields.Contains(f))
                         exposedFields.Add(f);
                 }
             }
 
-            if (d.methods != null)
+            if (other.methods != null)
             {
                 // Methods that exist only in the source are dropped; just the methods already in
                 // this node get enriched.
-                foreach (MethodInfo m in d.methods.ToList())
+                foreach (MethodInfo m in other.methods.ToList())
                 {
                     // Throws if a method in either list is null, since x.name and m.name are read
                     // without a check.
@@ -430,9 +430,9 @@ namespace ElvoLia.Indexing
                 }
             }
 
-            if (d.referencedScripts != null)
+            if (other.referencedScripts != null)
             {
-                foreach (string r in d.referencedScripts)
+                foreach (string r in other.referencedScripts)
                 {
                     if (!referencedScripts.Contains(r))
                         referencedScripts.Add(r);
@@ -453,15 +453,15 @@ namespace ElvoLia.Indexing
 
         internal MethodInfo() { }
 
-        internal MethodInfo(MethodInfo d)
+        internal MethodInfo(MethodInfo other)
         {
-            if (d == null)
+            if (other == null)
                 return;
 
-            name = d.name;
-            calls = d.calls != null ? new List<string>(d.calls) : new List<string>();
-            accesses = d.accesses != null ? new List<string>(d.accesses) : new List<string>();
-            event_listeners = d.event_listeners != null ? new List<string>(d.event_listeners) : new List<string>();
+            name = other.name;
+            calls = other.calls != null ? new List<string>(other.calls) : new List<string>();
+            accesses = other.accesses != null ? new List<string>(other.accesses) : new List<string>();
+            event_listeners = other.event_listeners != null ? new List<string>(other.event_listeners) : new List<string>();
         }
 
         [JsonConstructor]
@@ -481,9 +481,9 @@ namespace ElvoLia.Indexing
         /// Adds the other method's calls, accesses and listeners only when the names match
         /// ordinally; otherwise only null lists are replaced.
         /// </summary>
-        internal MethodInfo MergeFrom(MethodInfo d)
+        internal MethodInfo MergeFrom(MethodInfo other)
         {
-            if (d == null)
+            if (other == null)
             {
                 Logger.LogNote(StringTable.lj());
                 return this;
@@ -499,27 +499,27 @@ namespace ElvoLia.Indexing
             }
             if (event_listeners == null)
                 event_listeners = new List<string>();
-            if (string.Equals(name, d.name, StringComparison.Ordinal))
+            if (string.Equals(name, other.name, StringComparison.Ordinal))
             {
-                if (d.calls != null)
+                if (other.calls != null)
                 {
-                    foreach (string c in d.calls)
+                    foreach (string c in other.calls)
                     {
                         if (!calls.Contains(c))
                             calls.Add(c);
                     }
                 }
-                if (d.accesses != null)
+                if (other.accesses != null)
                 {
-                    foreach (string a in d.accesses)
+                    foreach (string a in other.accesses)
                     {
                         if (!accesses.Contains(a))
                             accesses.Add(a);
                     }
                 }
-                if (d.event_listeners != null)
+                if (other.event_listeners != null)
                 {
-                    foreach (string e in d.event_listeners)
+                    foreach (string e in other.event_listeners)
                     {
                         if (!event_listeners.Contains(e))
                             event_listeners.Add(e);

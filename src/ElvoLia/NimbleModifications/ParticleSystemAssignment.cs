@@ -45,35 +45,35 @@ internal class ParticleSystemAssignment : IModificationHandler
     /// Copy constructor duplicates the settings block but leaves CanRevert false, so a copy never
     /// claims an applied state.
     /// </summary>
-    internal ParticleSystemAssignment(ParticleSystemAssignment? f)
+    internal ParticleSystemAssignment(ParticleSystemAssignment? other)
     {
-        if (f == null)
+        if (other == null)
         {
             this.ParticleSystemModification = new();
             return;
         }
 
-        this.ParticleSystemModification = f.ParticleSystemModification != null
-            ? new(f.ParticleSystemModification)
+        this.ParticleSystemModification = other.ParticleSystemModification != null
+            ? new(other.ParticleSystemModification)
             : new();
     }
 
-    ModificationResult IModificationHandler.Revert(ExecutionContext f)
+    ModificationResult IModificationHandler.Revert(ExecutionContext context)
         => ModificationResult.NOTHING_CHANGED;
 
-    ModificationResult IModificationHandler.Preview(ExecutionContext f)
+    ModificationResult IModificationHandler.Preview(ExecutionContext context)
     {
-        f.SourceObject.TryGetComponent<ParticleSystem>(out ParticleSystem t);
+        context.SourceObject.TryGetComponent<ParticleSystem>(out ParticleSystem t);
         if (t == null)
         {
-            Logger.LogTrace(StringTable.PSA_NO_ENT_NULL() + f.SourceObject.name + StringTable.PSA_NO_ENT_NULL2(), 1);
+            Logger.LogTrace(StringTable.PSA_NO_ENT_NULL() + context.SourceObject.name + StringTable.PSA_NO_ENT_NULL2(), 1);
             return ModificationResult.NOTHING_CHANGED;
         }
         
         // The system is paused before the settings are written and re-enabled afterwards, keeping
         // the change from mixing with a running simulation.
         ObjectUtility.RecordUndo(t, StringTable.PSA_NO_UPD_PAUSED());
-        ParticleSystemModification.Apply(t, f.OwnerTicket.registry);
+        ParticleSystemModification.Apply(t, context.OwnerTicket.registry);
         // Set only after Apply has run; the no-component path returns earlier and leaves it
         // unchanged.
         CanRevert = true;
@@ -90,15 +90,15 @@ internal class ParticleSystemAssignment : IModificationHandler
         this.CanRevert = false;
     }
 
-    bool IModificationHandler.CanApply(ExecutionContext f)
-        => f.SourceObject.GetComponent<ParticleSystem>() != null;
+    bool IModificationHandler.CanApply(ExecutionContext context)
+        => context.SourceObject.GetComponent<ParticleSystem>() != null;
 
-    bool IModificationHandler.CanRevert(ExecutionContext f)
+    bool IModificationHandler.CanRevert(ExecutionContext context)
         => CanRevert;
 
-    ModificationResult IModificationHandler.Apply(ExecutionContext f)
+    ModificationResult IModificationHandler.Apply(ExecutionContext context)
         => ModificationResult.NOTHING_CHANGED;
 
-    ModificationResult IModificationHandler.Execute(ExecutionContext f)
+    ModificationResult IModificationHandler.Execute(ExecutionContext context)
         => ModificationResult.NOTHING_CHANGED;
 }

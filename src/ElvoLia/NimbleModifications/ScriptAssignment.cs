@@ -55,31 +55,31 @@ internal class ScriptAssignment : IModificationHandler
         this.AppliedLocalPath = appliedLocalPath;
     }
 
-    internal ScriptAssignment(ScriptModification? f, bool g)
+    internal ScriptAssignment(ScriptModification? scriptModification, bool ensureComponentExists)
     {
-        Name = AssetPathManager.AddExtension(f?.ScriptName);
-        this.EnsureComponentExists = g;
-        this.ScriptModificationId = f?.ScriptModificationId;
+        Name = AssetPathManager.AddExtension(scriptModification?.ScriptName);
+        this.EnsureComponentExists = ensureComponentExists;
+        this.ScriptModificationId = scriptModification?.ScriptModificationId;
         this.ThisCreatedScript = false;
         this.ThisModifiedCode = false;
         this.ThisAppliedEnsurationChange = false;
         this.BackupCode = string.Empty;
-        this.AppliedLocalPath = f?.NewScriptData?.LocalPath;
+        this.AppliedLocalPath = scriptModification?.NewScriptData?.LocalPath;
     }
 
     /// <summary>
     /// Copies the applied flags and backup too, so a copy can undo the same changes as the source.
     /// </summary>
-    internal ScriptAssignment(ScriptAssignment f)
+    internal ScriptAssignment(ScriptAssignment other)
     {
-        this.Name = f.Name;
-        this.EnsureComponentExists = f.EnsureComponentExists;
-        this.ScriptModificationId = f.ScriptModificationId;
-        this.ThisCreatedScript = f.ThisCreatedScript;
-        this.ThisModifiedCode = f.ThisModifiedCode;
-        this.ThisAppliedEnsurationChange = f.ThisAppliedEnsurationChange;
-        this.BackupCode = f.BackupCode;
-        this.AppliedLocalPath = f.AppliedLocalPath;
+        this.Name = other.Name;
+        this.EnsureComponentExists = other.EnsureComponentExists;
+        this.ScriptModificationId = other.ScriptModificationId;
+        this.ThisCreatedScript = other.ThisCreatedScript;
+        this.ThisModifiedCode = other.ThisModifiedCode;
+        this.ThisAppliedEnsurationChange = other.ThisAppliedEnsurationChange;
+        this.BackupCode = other.BackupCode;
+        this.AppliedLocalPath = other.AppliedLocalPath;
     }
 
     [JsonConstructor]
@@ -103,15 +103,15 @@ internal class ScriptAssignment : IModificationHandler
         this.AppliedLocalPath = appliedLocalPath;
     }
 
-    ModificationResult IModificationHandler.Execute(ExecutionContext f)
+    ModificationResult IModificationHandler.Execute(ExecutionContext context)
     {
         bool result = false;
 
         // Only removes a component that Revert itself added, and only when it was asked to ensure
         // one.
-        if (ThisAppliedEnsurationChange && f.SourceObject != null && EnsureComponentExists)
+        if (ThisAppliedEnsurationChange && context.SourceObject != null && EnsureComponentExists)
         {
-            if (ObjectPathAccessor.RemoveComponentByType(Name, f.SourceObject) == 1)
+            if (ObjectPathAccessor.RemoveComponentByType(Name, context.SourceObject) == 1)
             {
                 result = true;
             }
@@ -125,9 +125,9 @@ internal class ScriptAssignment : IModificationHandler
         {
             if (!string.IsNullOrEmpty(AppliedLocalPath))
             {
-                result = f.Registry.DeleteFileWithMeta(this.Name, AppliedLocalPath);
+                result = context.Registry.DeleteFileWithMeta(this.Name, AppliedLocalPath);
             }
-            else if (f.Registry.DeleteFileAndBackup(Name))
+            else if (context.Registry.DeleteFileAndBackup(Name))
             {
                 result = true;
             }
@@ -143,11 +143,11 @@ internal class ScriptAssignment : IModificationHandler
             bool restored;
             if (string.IsNullOrEmpty(AppliedLocalPath))
             {
-                restored = !string.IsNullOrEmpty(f.Registry.GetSliceText(Name, BackupCode));
+                restored = !string.IsNullOrEmpty(context.Registry.GetSliceText(Name, BackupCode));
             }
             else
             {
-                restored = !string.IsNullOrEmpty(f.Registry.GetRelativeFileMapping(Name, AppliedLocalPath, BackupCode));
+                restored = !string.IsNullOrEmpty(context.Registry.GetRelativeFileMapping(Name, AppliedLocalPath, BackupCode));
             }
 
             // The flags are cleared even when the restore fails, but the backup is kept so the
@@ -164,9 +164,9 @@ internal class ScriptAssignment : IModificationHandler
         return !result ? ModificationResult.NOTHING_CHANGED : ModificationResult.SCRIPT_MODIFIED;
     }
 
-    bool IModificationHandler.CanRevert(ExecutionContext? f)
+    bool IModificationHandler.CanRevert(ExecutionContext? context)
     {
-        if (f == null)
+        if (context == null)
         {
             Logger.LogNote(StringTable.ApplierDataIsNull());
             return false;
@@ -176,8 +176,8 @@ internal class ScriptAssignment : IModificationHandler
         // held.
         bool isValidLateModRevert = this.ThisModifiedCode && 
                                     (!string.IsNullOrEmpty(AppliedLocalPath)
-                                         ? f.Registry.FileExists(Name, AppliedLocalPath)
-                                         : !string.IsNullOrEmpty(f.Registry.ReadFileText(Name, null))) &&
+                                         ? context.Registry.FileExists(Name, AppliedLocalPath)
+                                         : !string.IsNullOrEmpty(context.Registry.ReadFileText(Name, null))) &&
                                     !string.IsNullOrEmpty(this.BackupCode);
 
         if (!isValidLateModRevert)
@@ -187,8 +187,8 @@ internal class ScriptAssignment : IModificationHandler
             if (ThisCreatedScript)
             {
                 return !string.IsNullOrEmpty(AppliedLocalPath)
-                    ? f.Registry.FileExists(Name, AppliedLocalPath)
-                    : !string.IsNullOrEmpty(f.Registry.ReadFileText(this.Name, null));
+                    ? context.Registry.FileExists(Name, AppliedLocalPath)
+                    : !string.IsNullOrEmpty(context.Registry.ReadFileText(this.Name, null));
             }
 
             return false;
@@ -197,9 +197,9 @@ internal class ScriptAssignment : IModificationHandler
         return true;
     }
 
-    ModificationResult IModificationHandler.Apply(ExecutionContext f)
+    ModificationResult IModificationHandler.Apply(ExecutionContext context)
     {
-        ScriptModification? modification = f.OwnerTicket.FindScriptModification(ScriptModificationId);
+        ScriptModification? modification = context.OwnerTicket.FindScriptModification(ScriptModificationId);
         if (modification == null)
         {
             Logger.LogHint(StringTable.ScriptDoesNotExistInModFile());
@@ -208,13 +208,13 @@ internal class ScriptAssignment : IModificationHandler
 
         // The target path and current text are read before the modification runs, so the pre-edit
         // text can be kept as the backup.
-        string? localPath = f.Registry.GetRelativeFilePath(modification.NewScriptData?.ScriptName ?? this.Name,
+        string? localPath = context.Registry.GetRelativeFilePath(modification.NewScriptData?.ScriptName ?? this.Name,
             modification.NewScriptData?.LocalPath);
         string? luaCode = string.IsNullOrEmpty(localPath)
             ? null
-            : f.Registry.ReadFileTextAt(this.Name, localPath);
+            : context.Registry.ReadFileTextAt(this.Name, localPath);
 
-        switch (modification.Apply(f.Registry, f.OwnerTicket))
+        switch (modification.Apply(context.Registry, context.OwnerTicket))
         {
             case ScriptModification.ScriptModificationState.UNMODIFIED:
                 return ModificationResult.NOTHING_CHANGED;
@@ -238,7 +238,7 @@ internal class ScriptAssignment : IModificationHandler
         }
     }
 
-    ModificationResult IModificationHandler.Revert(ExecutionContext f)
+    ModificationResult IModificationHandler.Revert(ExecutionContext context)
     {
         int result = 0;
 
@@ -246,11 +246,11 @@ internal class ScriptAssignment : IModificationHandler
         // result of 1 means the object was changed.
         if (EnsureComponentExists)
         {
-            result = ObjectPathAccessor.EnsureComponentAtPath(f.OwnerTicket.registry, Name, f.SourceObject);
+            result = ObjectPathAccessor.EnsureComponentAtPath(context.OwnerTicket.registry, Name, context.SourceObject);
         }
         else
         {
-            result = ObjectPathAccessor.RemoveComponentByType(Name, f.SourceObject);
+            result = ObjectPathAccessor.RemoveComponentByType(Name, context.SourceObject);
         }
 
         // Recorded so Execute removes only a component that was really added here.
@@ -264,10 +264,10 @@ internal class ScriptAssignment : IModificationHandler
         return ModificationResult.OBJECT_MODIFIED;
     }
 
-    ModificationResult IModificationHandler.Preview(ExecutionContext f)
+    ModificationResult IModificationHandler.Preview(ExecutionContext context)
         => ModificationResult.NOTHING_CHANGED;
 
-    bool IModificationHandler.CanApply(ExecutionContext f)
+    bool IModificationHandler.CanApply(ExecutionContext context)
         => !string.IsNullOrEmpty(Name);
 
     public override string ToString()

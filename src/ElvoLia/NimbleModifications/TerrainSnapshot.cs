@@ -109,21 +109,21 @@ namespace ElvoLia.NimbleModifications
         /// <summary>
         /// A null source leaves every field at its default, so the lists stay null in that case.
         /// </summary>
-        internal TerrainSnapshot(TerrainSnapshot d)
+        internal TerrainSnapshot(TerrainSnapshot other)
         {
-            if (d == null) return;
+            if (other == null) return;
 
-            TerrainDataGuid = d.TerrainDataGuid;
-            TerrainDataPath = d.TerrainDataPath;
-            HeightmapResolution = d.HeightmapResolution;
-            AlphamapResolution = d.AlphamapResolution;
-            AlphamapLayers = d.AlphamapLayers;
-            TerrainLayersCaptured = d.TerrainLayersCaptured;
-            TerrainLayerGuids = d.TerrainLayerGuids != null ? new List<string>(d.TerrainLayerGuids) : new List<string>();
-            TerrainLayerPaths = d.TerrainLayerPaths != null ? new List<string>(d.TerrainLayerPaths) : new List<string>();
-            Size = d.Size;
-            Heights = d.Heights != null ? new List<float>(d.Heights) : new List<float>();
-            Alphas = d.Alphas != null ? new List<float>(d.Alphas) : new List<float>();
+            TerrainDataGuid = other.TerrainDataGuid;
+            TerrainDataPath = other.TerrainDataPath;
+            HeightmapResolution = other.HeightmapResolution;
+            AlphamapResolution = other.AlphamapResolution;
+            AlphamapLayers = other.AlphamapLayers;
+            TerrainLayersCaptured = other.TerrainLayersCaptured;
+            TerrainLayerGuids = other.TerrainLayerGuids != null ? new List<string>(other.TerrainLayerGuids) : new List<string>();
+            TerrainLayerPaths = other.TerrainLayerPaths != null ? new List<string>(other.TerrainLayerPaths) : new List<string>();
+            Size = other.Size;
+            Heights = other.Heights != null ? new List<float>(other.Heights) : new List<float>();
+            Alphas = other.Alphas != null ? new List<float>(other.Alphas) : new List<float>();
         }
 
         #region Capture

@@ -48,16 +48,16 @@ namespace ElvoLia.Tickets
         /// <summary>
         /// Builds a fingerprint of a path in child-index space.
         /// </summary>
-        internal static string IndexPathKey(IReadOnlyList<int> d)
+        internal static string IndexPathKey(IReadOnlyList<int> indexPath)
         {
             // Null and empty paths share the empty key, so the root and an absent path cannot be
             // told apart by key.
-            if (d == null || d.Count == 0)
+            if (indexPath == null || indexPath.Count == 0)
             {
                 return string.Empty;
             }
 
-            return string.Join(EditorCore.a("'\u0002GjuFkfxFk{ztx}GU"), d);
+            return string.Join(EditorCore.a("'\u0002GjuFkfxFk{ztx}GU"), indexPath);
         }
 
         /// <summary>

@@ -88,11 +88,11 @@ namespace ElvoLia.Database.Data
         /// <summary>
         /// For Loading an exisiting project.
         /// </summary>
-        internal CachedData(CachedData d) : this()
+        internal CachedData(CachedData other) : this()
         {
             // On null input the object keeps the defaults set by this(), including a newly
             // generated ClientID.
-            if (d == null)
+            if (other == null)
             {
                 Logger.LogNote("Trying to copy cached data but is null");
                 return;
@@ -101,9 +101,9 @@ namespace ElvoLia.Database.Data
             // Lists are rebuilt from copies, so later edits do not reach the source object; null
             // entries are dropped.
             FloatingTasks = new List<FloatingAction>();
-            if (d.FloatingTasks != null)
+            if (other.FloatingTasks != null)
             {
-                foreach (var floatingTask in d.FloatingTasks)
+                foreach (var floatingTask in other.FloatingTasks)
                 {
                     if (floatingTask == null)
                         continue;
@@ -113,9 +113,9 @@ namespace ElvoLia.Database.Data
             }
 
             LoadingActions = new List<LoadingAction>();
-            if (d.LoadingActions != null)
+            if (other.LoadingActions != null)
             {
-                foreach (var loadingAction in d.LoadingActions)
+                foreach (var loadingAction in other.LoadingActions)
                 {
                     if (loadingAction == null)
                         continue;
@@ -126,9 +126,9 @@ namespace ElvoLia.Database.Data
 
 
             PendingModelDownloads = new SerializableDictionary<string, DownloadData>();
-            if (d.PendingModelDownloads != null)
+            if (other.PendingModelDownloads != null)
             {
-                foreach (var pendingModelDownload in d.PendingModelDownloads)
+                foreach (var pendingModelDownload in other.PendingModelDownloads)
                 {
                     // A null download entry is kept under its key as null rather than removed, so
                     // callers iterating this map must check Value.
@@ -138,16 +138,16 @@ namespace ElvoLia.Database.Data
 
 
             // Unlike a new instance, a missing ClientID here becomes empty rather than a new GUID.
-            ClientID = d.ClientID ?? string.Empty;
-            PublicAPIKey = d.PublicAPIKey ?? string.Empty;
-            APIKey = d.APIKey ?? string.Empty;
-            SessionID = d.SessionID ?? string.Empty;
+            ClientID = other.ClientID ?? string.Empty;
+            PublicAPIKey = other.PublicAPIKey ?? string.Empty;
+            APIKey = other.APIKey ?? string.Empty;
+            SessionID = other.SessionID ?? string.Empty;
 
             Tickets = new List<Ticket>();
 
-            if (d.Tickets != null)
+            if (other.Tickets != null)
             {
-                foreach (var ticket in d.Tickets)
+                foreach (var ticket in other.Tickets)
                 {
                     if (ticket == null)
                         continue;
@@ -156,9 +156,9 @@ namespace ElvoLia.Database.Data
                 }
             }
 
-            if (d.SubscriptionData != null)
+            if (other.SubscriptionData != null)
             {
-                SubscriptionData = new UserSubscriptionData(d.SubscriptionData);
+                SubscriptionData = new UserSubscriptionData(other.SubscriptionData);
             }
             else
             {
@@ -166,9 +166,9 @@ namespace ElvoLia.Database.Data
             }
 
 
-            UIState = d.UIState != null ? new UIStateData(d.UIState) : new UIStateData();
-            Settings = d.Settings != null ? new ElvoLiaSettings(d.Settings) : BulidDefaultSettings();
-            ProjectSourceOfTruth = d.ProjectSourceOfTruth != null ? new ProjectSourceOfTruth(d.ProjectSourceOfTruth) : new ProjectSourceOfTruth(new NodeMap());
+            UIState = other.UIState != null ? new UIStateData(other.UIState) : new UIStateData();
+            Settings = other.Settings != null ? new ElvoLiaSettings(other.Settings) : BulidDefaultSettings();
+            ProjectSourceOfTruth = other.ProjectSourceOfTruth != null ? new ProjectSourceOfTruth(other.ProjectSourceOfTruth) : new ProjectSourceOfTruth(new NodeMap());
         }
 
         /// <summary>

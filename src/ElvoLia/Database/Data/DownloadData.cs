@@ -31,15 +31,15 @@ namespace ElvoLia.Database.Data
         /// <summary>
         /// A null source leaves both fields null without logging.
         /// </summary>
-        internal DownloadData(DownloadData d)
+        internal DownloadData(DownloadData other)
         {
-            if (d == null)
+            if (other == null)
             {
                 return;
             }
 
-            AssetID = d.AssetID;
-            AssetDownloadURL = d.AssetDownloadURL;
+            AssetID = other.AssetID;
+            AssetDownloadURL = other.AssetDownloadURL;
         }
 
         [JsonConstructor]

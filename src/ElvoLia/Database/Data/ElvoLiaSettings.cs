@@ -35,20 +35,20 @@ namespace ElvoLia.Database.Data
         /// <summary>
         /// A null source is logged and leaves every field at its type default.
         /// </summary>
-        internal ElvoLiaSettings(ElvoLiaSettings d) 
+        internal ElvoLiaSettings(ElvoLiaSettings other) 
         {
-            if (d == null)
+            if (other == null)
             {
                 Logger.LogNote("Trying to set missing settings data");
                 return;
             }
 
-            ProjectDescription = d.ProjectDescription;
-            AllowScriptAccess = d.AllowScriptAccess;
-            GenerateSprites = d.GenerateSprites;
-            AutomaticRun = d.AutomaticRun;
-            SpritePerspective = d.SpritePerspective;
-            SettingsHaveBeenViewed = d.SettingsHaveBeenViewed;
+            ProjectDescription = other.ProjectDescription;
+            AllowScriptAccess = other.AllowScriptAccess;
+            GenerateSprites = other.GenerateSprites;
+            AutomaticRun = other.AutomaticRun;
+            SpritePerspective = other.SpritePerspective;
+            SettingsHaveBeenViewed = other.SettingsHaveBeenViewed;
         }
 
         /// <summary>

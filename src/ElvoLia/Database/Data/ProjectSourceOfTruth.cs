@@ -26,11 +26,11 @@ namespace ElvoLia.Database.Data
         }
 
         /// <summary>
-        /// Throws if d is null, since ProjectNodeMap is read without a check.
+        /// Throws if other is null, since ProjectNodeMap is read without a check.
         /// </summary>
-        internal ProjectSourceOfTruth(ProjectSourceOfTruth d)
+        internal ProjectSourceOfTruth(ProjectSourceOfTruth other)
         {
-            ProjectNodeMap = new NodeMap(d.ProjectNodeMap);
+            ProjectNodeMap = new NodeMap(other.ProjectNodeMap);
         }
 
         [ContextMenu("Print project")]

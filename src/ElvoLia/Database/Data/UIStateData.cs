@@ -30,15 +30,15 @@ namespace ElvoLia.Database.Data
         internal float NodeViewZoomLevel = 1;
 
         internal UIStateData() { }
-        internal UIStateData(UIStateData d)
+        internal UIStateData(UIStateData other)
         {
-            if (d == null)
+            if (other == null)
                 return;
 
-            ScrollPosition = d.ScrollPosition;
-            ChatMode = d.ChatMode;
-            ChatViewWidth = d.ChatViewWidth;
-            NodeViewZoomLevel = d.NodeViewZoomLevel;
+            ScrollPosition = other.ScrollPosition;
+            ChatMode = other.ChatMode;
+            ChatViewWidth = other.ChatViewWidth;
+            NodeViewZoomLevel = other.NodeViewZoomLevel;
         }
 
         /// <summary>

@@ -52,19 +52,19 @@ namespace ElvoLia.Database.Data
         /// <summary>
         /// Calls this() first, so a null source leaves the defaults in place rather than nulls.
         /// </summary>
-        internal UserSubscriptionData(UserSubscriptionData d) : this()
+        internal UserSubscriptionData(UserSubscriptionData other) : this()
         {
-            if (d == null)
+            if (other == null)
             {
                 Logger.LogNote("Trying to set missing subscription data");
                 return;
             }
 
-            Email = d.Email;
-            Subscription = d.Subscription;
-            TokensLeft = d.TokensLeft;
-            MaxTokens = d.MaxTokens;
-            tokensResetDateTicks = d.tokensResetDateTicks;
+            Email = other.Email;
+            Subscription = other.Subscription;
+            TokensLeft = other.TokensLeft;
+            MaxTokens = other.MaxTokens;
+            tokensResetDateTicks = other.tokensResetDateTicks;
         }
 
         [JsonConstructor]

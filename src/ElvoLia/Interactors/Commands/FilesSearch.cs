@@ -49,9 +49,9 @@ internal class FilesSearchArguments
 		MaxResults = 75;
 	}
 
-	internal FilesSearchArguments(FilesSearchArguments d)
+	internal FilesSearchArguments(FilesSearchArguments other)
 	{
-		if (d == null)
+		if (other == null)
 		{
 			SearchQueries = new List<string>();
 			SearchAreas = new List<string>();
@@ -64,13 +64,13 @@ internal class FilesSearchArguments
 		}
 		// The query list is reused from the source rather than copied, unlike the other lists, so
 		// changes to it show up in both objects.
-		SearchQueries = d.SearchQueries ?? new List<string>();
-		SearchAreas = ((d.SearchAreas == null) ? new List<string>() : new List<string>(d.SearchAreas));
-		MaxDepth = d.MaxDepth;
-		Extensions = ((d.Extensions == null) ? new List<string>() : new List<string>(d.Extensions));
-		Targets = ((d.Targets == null) ? new List<string>() : new List<string>(d.Targets));
-		Include = ((d.Include == null) ? new FilesSearchIncludeArguments() : new FilesSearchIncludeArguments(d.Include));
-		MaxResults = d.MaxResults;
+		SearchQueries = other.SearchQueries ?? new List<string>();
+		SearchAreas = ((other.SearchAreas == null) ? new List<string>() : new List<string>(other.SearchAreas));
+		MaxDepth = other.MaxDepth;
+		Extensions = ((other.Extensions == null) ? new List<string>() : new List<string>(other.Extensions));
+		Targets = ((other.Targets == null) ? new List<string>() : new List<string>(other.Targets));
+		Include = ((other.Include == null) ? new FilesSearchIncludeArguments() : new FilesSearchIncludeArguments(other.Include));
+		MaxResults = other.MaxResults;
 		// Normalize replaces the copied lists with normalized results, so the copies above only
 		// guard against null before that step.
 		Normalize();
@@ -144,9 +144,9 @@ internal class FilesSearchIncludeArguments
 		LineCount = false;
 	}
 
-	internal FilesSearchIncludeArguments(FilesSearchIncludeArguments d)
+	internal FilesSearchIncludeArguments(FilesSearchIncludeArguments other)
 	{
-		if (d == null)
+		if (other == null)
 		{
 			Path = false;
 			Size = false;
@@ -154,9 +154,9 @@ internal class FilesSearchIncludeArguments
 		}
 		else
 		{
-			Path = d.Path;
-			Size = d.Size;
-			LineCount = d.LineCount;
+			Path = other.Path;
+			Size = other.Size;
+			LineCount = other.LineCount;
 			Validate();
 		}
 	}

@@ -24,14 +24,14 @@ namespace ElvoLia.Interactors.Commands
         [JsonProperty("Result_PC"), SerializeField]
         internal PingCommandResult Result;
 
-        internal PingCommand(string d)
+        internal PingCommand(string payload)
         {
             // A null payload is stored as empty so the blank check in CanProcess covers it.
-            Payload = d ?? string.Empty;
+            Payload = payload ?? string.Empty;
             Result = null;
         }
 
-        public bool CanProcess(TicketProcessData d)
+        public bool CanProcess(TicketProcessData data)
         {
             // Result is rebuilt on every call, so a repeated ping reflects the current payload.
             Result = new PingCommandResult

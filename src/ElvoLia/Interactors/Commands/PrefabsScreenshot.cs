@@ -30,11 +30,11 @@ namespace ElvoLia.Interactors.Commands
         /// Parsing failures never throw. They leave non-null Arguments and Result, record an error
         /// message that blocks CanProcess, and log the raw input.
         /// </summary>
-        internal PrefabsScreenshot(string d)
+        internal PrefabsScreenshot(string payload)
         {
             try
             {
-                PrefabsScreenshot dd = CommandFactory.CreatePrefabsScreenshot(d);
+                PrefabsScreenshot dd = CommandFactory.CreatePrefabsScreenshot(payload);
 
                 Command = dd.Command;
                 // Arguments and Result are wrapped in new instances from the parsed command rather
@@ -50,7 +50,7 @@ namespace ElvoLia.Interactors.Commands
                 Result = new CaptureResult();
                 ErrorMessage = StringTable.uM();
 
-                TicketProcessing.Logger.LogNote(ErrorMessage + StringTable.Up() + d);
+                TicketProcessing.Logger.LogNote(ErrorMessage + StringTable.Up() + payload);
             }
             catch (JsonReaderException)
             {
@@ -59,7 +59,7 @@ namespace ElvoLia.Interactors.Commands
                 Result = new CaptureResult();
                 ErrorMessage = StringTable.um();
 
-                TicketProcessing.Logger.LogNote(ErrorMessage + StringTable.Up() + d);
+                TicketProcessing.Logger.LogNote(ErrorMessage + StringTable.Up() + payload);
             }
             catch (ArgumentException dd)
             {
@@ -68,7 +68,7 @@ namespace ElvoLia.Interactors.Commands
                 Result = new CaptureResult();
                 ErrorMessage = StringTable.uc() + dd.Message;
 
-                TicketProcessing.Logger.LogNote(ErrorMessage + StringTable.Up() + d);
+                TicketProcessing.Logger.LogNote(ErrorMessage + StringTable.Up() + payload);
             }
             catch (Exception dd)
             {
@@ -85,9 +85,9 @@ namespace ElvoLia.Interactors.Commands
         /// A null source yields empty defaults with no error, so the copy can still run. Otherwise
         /// Arguments and Result are copied into new instances.
         /// </summary>
-        internal PrefabsScreenshot(PrefabsScreenshot d)
+        internal PrefabsScreenshot(PrefabsScreenshot other)
         {
-            if (d == null)
+            if (other == null)
             {
                 Command = string.Empty;
                 Arguments = new ScreenshotArguments();
@@ -96,10 +96,10 @@ namespace ElvoLia.Interactors.Commands
                 return;
             }
 
-            Command = d.Command;
-            Arguments = new ScreenshotArguments(d.Arguments);
-            Result = new CaptureResult(d.Result);
-            ErrorMessage = d.ErrorMessage;
+            Command = other.Command;
+            Arguments = new ScreenshotArguments(other.Arguments);
+            Result = new CaptureResult(other.Result);
+            ErrorMessage = other.ErrorMessage;
         }
 
         [JsonConstructor]
@@ -117,14 +117,14 @@ namespace ElvoLia.Interactors.Commands
             ErrorMessage = errorMessage ?? string.Empty;
         }
 
-        public bool CanProcess(TicketProcessData d)
+        public bool CanProcess(TicketProcessData data)
         {
             if (!string.IsNullOrEmpty(ErrorMessage))
             {
                 return false;
             }
 
-            return PrefabCapture.CapturePrefabs(this, d.Ticket.registry);
+            return PrefabCapture.CapturePrefabs(this, data.Ticket.registry);
         }
 
         public string GetName()

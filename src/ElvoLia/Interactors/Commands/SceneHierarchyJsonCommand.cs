@@ -28,9 +28,9 @@ namespace ElvoLia.Interactors.Commands
         [JsonProperty("ErrorMessage_SHJC"), SerializeField]
         internal string ErrorMessage;
 
-        internal SceneHierarchyJsonCommand(string d)
+        internal SceneHierarchyJsonCommand(string payload)
         {
-            Payload = d ?? string.Empty;
+            Payload = payload ?? string.Empty;
             MaxCharacters = 0;
             Result = null;
             ErrorMessage = string.Empty;
@@ -40,7 +40,7 @@ namespace ElvoLia.Interactors.Commands
             ParsePayload();
         }
 
-        public bool CanProcess(TicketProcessData d)
+        public bool CanProcess(TicketProcessData data)
         {
             if (!string.IsNullOrEmpty(ErrorMessage))
             {
@@ -49,7 +49,7 @@ namespace ElvoLia.Interactors.Commands
 
             try
             {
-                if (d == null)
+                if (data == null)
                 {
                     ErrorMessage = "[ERROR] Invalid scene.hierarchy_json command: missing ticket process data.";
                     return false;
@@ -57,7 +57,7 @@ namespace ElvoLia.Interactors.Commands
 
                 // The builder runs on the calling thread in this path; the async path moves it
                 // onto the Unity scheduler instead.
-                JToken dd = SceneHierarchyAndPrefabsJsonBuilder.BuildFilteredJson(d, 300000000);
+                JToken dd = SceneHierarchyAndPrefabsJsonBuilder.BuildFilteredJson(data, 300000000);
 
                 if (dd is null)
                 {
@@ -102,7 +102,7 @@ namespace ElvoLia.Interactors.Commands
             }
         }
 
-        public async Task<bool> ProcessAsync(TicketProcessData d)
+        public async Task<bool> ProcessAsync(TicketProcessData data)
         {
             if (!string.IsNullOrEmpty(ErrorMessage))
             {
@@ -111,7 +111,7 @@ namespace ElvoLia.Interactors.Commands
 
             try
             {
-                if (d == null)
+                if (data == null)
                 {
                     ErrorMessage = "[ERROR] Invalid scene.hierarchy_json command: missing ticket process data.";
                     return false;
@@ -119,21 +119,21 @@ namespace ElvoLia.Interactors.Commands
 
                 // Cancellation is checked before, inside and after the scheduled build, so a
                 // cancel at any stage ends in the cancelled message rather than a partial result.
-                d.CancellationToken.ThrowIfCancellationRequested();
+                data.CancellationToken.ThrowIfCancellationRequested();
 
                 // The hierarchy is read through the scheduler passed in the ticket data, and only
                 // the resulting token is used afterwards.
                 JToken sceneHierarchyJson =
                     await TicketProcessing.EditorTaskRunner.RunOnScheduler(
-                        d.UnityScheduler,
+                        data.UnityScheduler,
                         () =>
                         {
-                            d.CancellationToken.ThrowIfCancellationRequested();
-                            return SceneHierarchyAndPrefabsJsonBuilder.BuildFilteredJson(d, 300000000);
+                            data.CancellationToken.ThrowIfCancellationRequested();
+                            return SceneHierarchyAndPrefabsJsonBuilder.BuildFilteredJson(data, 300000000);
                         },
-                        d.CancellationToken);
+                        data.CancellationToken);
 
-                d.CancellationToken.ThrowIfCancellationRequested();
+                data.CancellationToken.ThrowIfCancellationRequested();
 
                 if (sceneHierarchyJson is null)
                 {
@@ -152,7 +152,7 @@ namespace ElvoLia.Interactors.Commands
                         cancellationToken.ThrowIfCancellationRequested();
                         return CreateResult(sceneHierarchyJson);
                     },
-                    d.CancellationToken);
+                    data.CancellationToken);
 
                 return true;
             }
@@ -225,11 +225,11 @@ namespace ElvoLia.Interactors.Commands
         /// Applies the same truncation rule as the synchronous path. Serialization uses no
         /// formatting, so the limit counts compact JSON characters.
         /// </summary>
-        private object CreateResult(JToken d)
+        private object CreateResult(JToken token)
         {
             if (MaxCharacters > 0)
             {
-                string dd = d.ToString(Formatting.None);
+                string dd = token.ToString(Formatting.None);
 
                 if (dd.Length > MaxCharacters)
                 {
@@ -244,7 +244,7 @@ namespace ElvoLia.Interactors.Commands
             return new SceneHierarchyJsonCommandResult
             {
                 ExportedAtUtc = DateTime.UtcNow.ToString("o"),
-                SceneHierarchyJson = d
+                SceneHierarchyJson = token
             };
         }
     }
