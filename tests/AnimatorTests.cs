@@ -11,7 +11,7 @@ using Xunit;
 namespace ElvoLia.Tests
 {
     /// <summary>
-    /// J27: an animation setup's output, parsed by AnimationOutputParser and applied to an
+    /// An animation setup's output, parsed by AnimationOutputParser and applied to an
     /// animator controller by the Animations modifications.
     /// </summary>
     [Collection("Unity editor")]

@@ -21,7 +21,7 @@ namespace ElvoLia.Tests
 {
     /// <summary>
     /// The plug-in's own ApiClient against a loopback server (the client's rules) and against the
-    /// backend stand-in (issue 12). The base URL reaches the client through ELVOLIA_API_URL, a
+    /// backend stand-in. The base URL reaches the client through ELVOLIA_API_URL, a
     /// process-wide setting, hence the shared collection.
     /// </summary>
     [Collection("Unity editor")]

@@ -27,9 +27,9 @@ namespace Execution
         internal const int Code207 = 207;
         internal const int Code208 = 208;
         
-        internal static string GetLabelText(int issue)
+        internal static string GetLabelText(int code)
         {
-            switch (issue)
+            switch (code)
             {
                 case First:
                     return StringTable.LabelFirst();
