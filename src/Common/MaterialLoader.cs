@@ -69,33 +69,33 @@ namespace Common
             }
             // The directory is empty for a path with no folder part, which skips both folder
             // searches.
-            string text = App.AssetPaths.AssetPathManager.NormalizeSlashes(Path.GetDirectoryName(assetPath) ?? string.Empty);
-            if (!string.IsNullOrEmpty(text))
+            string modelFolder = App.AssetPaths.AssetPathManager.NormalizeSlashes(Path.GetDirectoryName(assetPath) ?? string.Empty);
+            if (!string.IsNullOrEmpty(modelFolder))
             {
-                Trace(StringTable.ho() + text + StringTable.bH());
-                string text2 = App.AssetPaths.AssetPathManager.NormalizeSlashes(Path.Combine(text, StringTable.eD()));
-                Trace(StringTable.hP() + text2 + StringTable.bH());
+                Trace(StringTable.ho() + modelFolder + StringTable.bH());
+                string siblingFolder = App.AssetPaths.AssetPathManager.NormalizeSlashes(Path.Combine(modelFolder, StringTable.eD()));
+                Trace(StringTable.hP() + siblingFolder + StringTable.bH());
                 // Search order in the sibling folder: a fixed file name first. Then the model's
                 // renderer material names plus one fixed name, tried by exact path. Then the same
                 // names by asset search. Finally any material in the folder.
-                if (AssetDatabase.IsValidFolder(text2))
+                if (AssetDatabase.IsValidFolder(siblingFolder))
                 {
                     Trace(StringTable.hp());
-                    string text3 = App.AssetPaths.AssetPathManager.NormalizeSlashes(Path.Combine(text2, StringTable.hQ()));
-                    Material material = AssetDatabase.LoadAssetAtPath<Material>(text3);
-                    if (material != null)
+                    string fixedMaterialPath = App.AssetPaths.AssetPathManager.NormalizeSlashes(Path.Combine(siblingFolder, StringTable.hQ()));
+                    Material fixedMaterial = AssetDatabase.LoadAssetAtPath<Material>(fixedMaterialPath);
+                    if (fixedMaterial != null)
                     {
-                        Trace(StringTable.hq() + text3 + StringTable.bH());
-                        return material;
+                        Trace(StringTable.hq() + fixedMaterialPath + StringTable.bH());
+                        return fixedMaterial;
                     }
                     Trace(StringTable.hR());
                     // Case-insensitive, so names that differ only in case are tried once.
-                    HashSet<string> hashSet = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-                    GameObject gameObject = AssetDatabase.LoadAssetAtPath<GameObject>(assetPath);
-                    if (gameObject != null)
+                    HashSet<string> materialNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                    GameObject model = AssetDatabase.LoadAssetAtPath<GameObject>(assetPath);
+                    if (model != null)
                     {
                         Trace(StringTable.hr());
-                        Renderer[] componentsInChildren = gameObject.GetComponentsInChildren<Renderer>(true);
+                        Renderer[] componentsInChildren = model.GetComponentsInChildren<Renderer>(true);
                         foreach (Renderer renderer in componentsInChildren)
                         {
                             if (renderer == null)
@@ -104,11 +104,11 @@ namespace Common
                             }
 
                             Material[] sharedMaterials = renderer.sharedMaterials;
-                            foreach (Material material2 in sharedMaterials)
+                            foreach (Material sharedMaterial in sharedMaterials)
                             {
-                                if (material2 != null && !string.IsNullOrWhiteSpace(material2.name))
+                                if (sharedMaterial != null && !string.IsNullOrWhiteSpace(sharedMaterial.name))
                                 {
-                                    hashSet.Add(material2.name);
+                                    materialNames.Add(sharedMaterial.name);
                                 }
                             }
                         }
@@ -117,48 +117,48 @@ namespace Common
                     {
                         Trace(StringTable.hS());
                     }
-                    hashSet.Add(StringTable.hs());
-                    Trace(StringTable.hT() + string.Join(StringTable.CI(), hashSet));
-                    foreach (string item in hashSet)
+                    materialNames.Add(StringTable.hs());
+                    Trace(StringTable.hT() + string.Join(StringTable.CI(), materialNames));
+                    foreach (string materialName in materialNames)
                     {
-                        string text4 = App.AssetPaths.AssetPathManager.NormalizeSlashes(Path.Combine(text2, item + StringTable.GX()));
-                        Material material3 = AssetDatabase.LoadAssetAtPath<Material>(text4);
-                        if (material3 != null)
+                        string namedMaterialPath = App.AssetPaths.AssetPathManager.NormalizeSlashes(Path.Combine(siblingFolder, materialName + StringTable.GX()));
+                        Material namedMaterial = AssetDatabase.LoadAssetAtPath<Material>(namedMaterialPath);
+                        if (namedMaterial != null)
                         {
-                            Trace(StringTable.ht() + text4 + StringTable.bH());
-                            return material3;
+                            Trace(StringTable.ht() + namedMaterialPath + StringTable.bH());
+                            return namedMaterial;
                         }
                     }
                     Trace(StringTable.hU());
-                    foreach (string item2 in hashSet)
+                    foreach (string searchedName in materialNames)
                     {
                         // FindAssets matches names loosely, so the file-name check below keeps
                         // only an exact (case-insensitive) name.
-                        string[] array = AssetDatabase.FindAssets(StringTable.hu() + item2, new string[1] { text2 });
-                        Trace(string.Format(StringTable.hV(), item2, array.Length));
-                        foreach (string text5 in array)
+                        string[] foundGuids = AssetDatabase.FindAssets(StringTable.hu() + searchedName, new string[1] { siblingFolder });
+                        Trace(string.Format(StringTable.hV(), searchedName, foundGuids.Length));
+                        foreach (string foundGuid in foundGuids)
                         {
-                            string text6 = AssetDatabase.GUIDToAssetPath(text5);
-                            Material material4 = AssetDatabase.LoadAssetAtPath<Material>(text6);
-                            if (!(material4 == null) && string.Equals(Path.GetFileNameWithoutExtension(text6), item2, StringComparison.OrdinalIgnoreCase))
+                            string foundPath = AssetDatabase.GUIDToAssetPath(foundGuid);
+                            Material foundMaterial = AssetDatabase.LoadAssetAtPath<Material>(foundPath);
+                            if (!(foundMaterial == null) && string.Equals(Path.GetFileNameWithoutExtension(foundPath), searchedName, StringComparison.OrdinalIgnoreCase))
                             {
-                                Trace(StringTable.hv() + text6 + StringTable.bH());
-                                return material4;
+                                Trace(StringTable.hv() + foundPath + StringTable.bH());
+                                return foundMaterial;
                             }
                         }
                     }
                     Trace(StringTable.hW());
-                    string[] array2 = AssetDatabase.FindAssets(StringTable.hw(), new string[1] { text2 });
-                    if (array2 != null && array2.Length != 0)
+                    string[] anyMaterialGuids = AssetDatabase.FindAssets(StringTable.hw(), new string[1] { siblingFolder });
+                    if (anyMaterialGuids != null && anyMaterialGuids.Length != 0)
                     {
                         // Only the first search result is tried, in whatever order FindAssets
                         // returns them.
-                        string text7 = AssetDatabase.GUIDToAssetPath(array2[0]);
-                        Material material5 = AssetDatabase.LoadAssetAtPath<Material>(text7);
-                        if (material5 != null)
+                        string anyMaterialPath = AssetDatabase.GUIDToAssetPath(anyMaterialGuids[0]);
+                        Material anyMaterial = AssetDatabase.LoadAssetAtPath<Material>(anyMaterialPath);
+                        if (anyMaterial != null)
                         {
-                            Trace(StringTable.hX() + text7 + StringTable.bH());
-                            return material5;
+                            Trace(StringTable.hX() + anyMaterialPath + StringTable.bH());
+                            return anyMaterial;
                         }
                     }
                     Trace(StringTable.hx());
@@ -169,37 +169,37 @@ namespace Common
                 }
                 // The second candidate folder is built from the model's file name without
                 // extension, next to the model.
-                string text8 = App.AssetPaths.AssetPathManager.NormalizeSlashes(Path.Combine(text, Path.GetFileNameWithoutExtension(assetPath) + StringTable.hy()));
-                Trace(StringTable.hZ() + text8 + StringTable.bH());
-                if (AssetDatabase.IsValidFolder(text8))
+                string modelNamedFolder = App.AssetPaths.AssetPathManager.NormalizeSlashes(Path.Combine(modelFolder, Path.GetFileNameWithoutExtension(assetPath) + StringTable.hy()));
+                Trace(StringTable.hZ() + modelNamedFolder + StringTable.bH());
+                if (AssetDatabase.IsValidFolder(modelNamedFolder))
                 {
                     Trace(StringTable.hz());
-                    string[] array3 = AssetDatabase.FindAssets(StringTable.hw(), new string[1] { text8 });
-                    if (array3 != null && array3.Length != 0)
+                    string[] modelNamedGuids = AssetDatabase.FindAssets(StringTable.hw(), new string[1] { modelNamedFolder });
+                    if (modelNamedGuids != null && modelNamedGuids.Length != 0)
                     {
-                        string text9 = AssetDatabase.GUIDToAssetPath(array3[0]);
-                        Material material6 = AssetDatabase.LoadAssetAtPath<Material>(text9);
-                        if (material6 != null)
+                        string modelNamedPath = AssetDatabase.GUIDToAssetPath(modelNamedGuids[0]);
+                        Material modelNamedMaterial = AssetDatabase.LoadAssetAtPath<Material>(modelNamedPath);
+                        if (modelNamedMaterial != null)
                         {
-                            Trace(StringTable.IA() + text9 + StringTable.bH());
-                            return material6;
+                            Trace(StringTable.IA() + modelNamedPath + StringTable.bH());
+                            return modelNamedMaterial;
                         }
                     }
                     Trace(StringTable.Ia());
-                    string text10 = App.AssetPaths.AssetPathManager.NormalizeSlashes(Path.Combine(text8, StringTable.eD()));
-                    Trace(StringTable.IB() + text10 + StringTable.bH());
-                    if (AssetDatabase.IsValidFolder(text10))
+                    string modelNamedSubfolder = App.AssetPaths.AssetPathManager.NormalizeSlashes(Path.Combine(modelNamedFolder, StringTable.eD()));
+                    Trace(StringTable.IB() + modelNamedSubfolder + StringTable.bH());
+                    if (AssetDatabase.IsValidFolder(modelNamedSubfolder))
                     {
                         Trace(StringTable.Ib());
-                        array3 = AssetDatabase.FindAssets(StringTable.hw(), new string[1] { text10 });
-                        if (array3 != null && array3.Length != 0)
+                        modelNamedGuids = AssetDatabase.FindAssets(StringTable.hw(), new string[1] { modelNamedSubfolder });
+                        if (modelNamedGuids != null && modelNamedGuids.Length != 0)
                         {
-                            string text11 = AssetDatabase.GUIDToAssetPath(array3[0]);
-                            Material material7 = AssetDatabase.LoadAssetAtPath<Material>(text11);
-                            if (material7 != null)
+                            string subfolderMaterialPath = AssetDatabase.GUIDToAssetPath(modelNamedGuids[0]);
+                            Material subfolderMaterial = AssetDatabase.LoadAssetAtPath<Material>(subfolderMaterialPath);
+                            if (subfolderMaterial != null)
                             {
-                                Trace(StringTable.IC() + text11 + StringTable.bH());
-                                return material7;
+                                Trace(StringTable.IC() + subfolderMaterialPath + StringTable.bH());
+                                return subfolderMaterial;
                             }
                         }
                         Trace(StringTable.Ic());
@@ -219,32 +219,32 @@ namespace Common
                 Trace(StringTable.IE());
             }
             // Falls back to materials embedded as sub-assets of the model file itself.
-            Material material8 = AssetDatabase.LoadAllAssetsAtPath(assetPath).OfType<Material>().FirstOrDefault(_ => _ != null);
-            if (material8 != null)
+            Material embeddedMaterial = AssetDatabase.LoadAllAssetsAtPath(assetPath).OfType<Material>().FirstOrDefault(_ => _ != null);
+            if (embeddedMaterial != null)
             {
                 Trace(StringTable.Ie());
-                return material8;
+                return embeddedMaterial;
             }
             Trace(StringTable.IF());
-            GameObject gameObject2 = AssetDatabase.LoadAssetAtPath<GameObject>(assetPath);
-            if (gameObject2 != null)
+            GameObject modelPrefab = AssetDatabase.LoadAssetAtPath<GameObject>(assetPath);
+            if (modelPrefab != null)
             {
                 // Takes the first renderer in the model prefab that has a shared material.
-                Renderer renderer2 = gameObject2.GetComponentsInChildren<Renderer>(true).FirstOrDefault(_ => _ != null && _.sharedMaterial != null);
-                if (renderer2 != null)
+                Renderer materialRenderer = modelPrefab.GetComponentsInChildren<Renderer>(true).FirstOrDefault(_ => _ != null && _.sharedMaterial != null);
+                if (materialRenderer != null)
                 {
                     Trace(StringTable.If());
-                    return renderer2.sharedMaterial;
+                    return materialRenderer.sharedMaterial;
                 }
             }
             Trace(StringTable.IG());
             // Passing false returns the primitive's shared built-in material, not a copy, so
             // callers must not edit or destroy it.
-            Material material9 = CreatePrimitiveMaterial(PrimitiveType.Cube, false);
-            if (material9 != null)
+            Material primitiveMaterial = CreatePrimitiveMaterial(PrimitiveType.Cube, false);
+            if (primitiveMaterial != null)
             {
                 Trace(StringTable.Ig());
-                return material9;
+                return primitiveMaterial;
             }
             Trace(StringTable.IH());
             return null;
