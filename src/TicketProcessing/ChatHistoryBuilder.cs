@@ -24,24 +24,24 @@ namespace TicketProcessing
 		/// </summary>
 		internal static ChatHistory BuildChatHistory(IProjectSession session)
 		{
-			System.Collections.Generic.List<MessageQuestionAndAnswer> list = new System.Collections.Generic.List<MessageQuestionAndAnswer>();
+			System.Collections.Generic.List<MessageQuestionAndAnswer> history = new System.Collections.Generic.List<MessageQuestionAndAnswer>();
 			if (session == null)
 			{
-				return new ChatHistory(list);
+				return new ChatHistory(history);
 			}
-			System.Collections.Generic.List<Ticket> list2 = session.GetTickets();
-			if (list2 == null || list2.Count == 0)
+			System.Collections.Generic.List<Ticket> tickets = session.GetTickets();
+			if (tickets == null || tickets.Count == 0)
 			{
-				return new ChatHistory(list);
+				return new ChatHistory(history);
 			}
-			Ticket[] array = (from x in list2.Where(IsPartOfHistory)
+			Ticket[] recentTickets = (from x in tickets.Where(IsPartOfHistory)
 				orderby x.DateCreatedTicks
 				select x).TakeLast(5).ToArray();
-			foreach (Ticket ticket in array)
+			foreach (Ticket ticket in recentTickets)
 			{
-				list.Add(ToQuestionAndAnswer(ticket));
+				history.Add(ToQuestionAndAnswer(ticket));
 			}
-			return new ChatHistory(list);
+			return new ChatHistory(history);
 		}
 
 		/// <summary>
@@ -69,15 +69,15 @@ namespace TicketProcessing
 		{
 			TicketMessageSourceData ticketSourceData = ticket.ticketSourceData;
 			TicketMessageSource ticketMessageSource = ((ticketSourceData != null) ? ticketSourceData.messageSource : TicketMessageSource.User);
-			string text = OrEmpty(ticket.userPrompt);
-			string text2 = BuildAnswer(ticket);
+			string question = OrEmpty(ticket.userPrompt);
+			string answer = BuildAnswer(ticket);
 			ActionSetState actionSetState = GetActionSetState(ticket);
 			if (ticketMessageSource == TicketMessageSource.Assistant)
 			{
-				text = StringTable.cf() + text;
-				text2 = StringTable.cG() + text2;
+				question = StringTable.cf() + question;
+				answer = StringTable.cG() + answer;
 			}
-			return new MessageQuestionAndAnswer(text, text2, ticketMessageSource, actionSetState);
+			return new MessageQuestionAndAnswer(question, answer, ticketMessageSource, actionSetState);
 		}
 
 		private static ActionSetState GetActionSetState(Ticket ticket)

@@ -273,13 +273,12 @@ namespace App.AssetPaths
 
             if (Directory.Exists(dataRoot))
             {
-                string[] array = Directory.GetFiles(dataRoot, StringTable.qO(), SearchOption.AllDirectories);
-                int num = 0;
-                string[] array2 = array;
+                string[] dataFiles = Directory.GetFiles(dataRoot, StringTable.qO(), SearchOption.AllDirectories);
+                int added = 0;
 
-                foreach (string file in array2)
+                foreach (string file in dataFiles)
                 {
-                    if (limit > 0 && num >= limit)
+                    if (limit > 0 && added >= limit)
                     {
                         break;
                     }
@@ -290,7 +289,7 @@ namespace App.AssetPaths
                     {
                         string assetPath = ToAssetPath(file);
                         list.Add(NormalizeSlashes(assetPath));
-                        num++;
+                        added++;
                     }
                 }
             }
@@ -504,30 +503,30 @@ namespace App.AssetPaths
         /// </summary>
         internal void ClearCacheFolder()
         {
-            string text = Path.Combine(this.CacheDirectory, GlobalState.Text51);
-            text = NormalizeSlashes(text);
+            string cacheFolder = Path.Combine(this.CacheDirectory, GlobalState.Text51);
+            cacheFolder = NormalizeSlashes(cacheFolder);
 
-            if (!Directory.Exists(text))
+            if (!Directory.Exists(cacheFolder))
             {
                 Logger.LogDetail(StringTable.qq());
                 
                 return;
             }
 
-            foreach (string path in Directory.GetFiles(text, StringTable.pF(), SearchOption.AllDirectories))
+            foreach (string path in Directory.GetFiles(cacheFolder, StringTable.pF(), SearchOption.AllDirectories))
             {
                 File.Delete(path);
             }
 
-            string[] array = Directory.GetDirectories(text, StringTable.pF(), SearchOption.AllDirectories);
+            string[] directories = Directory.GetDirectories(cacheFolder, StringTable.pF(), SearchOption.AllDirectories);
             // Sorting longest path first deletes nested folders before their parents. That is
             // required because non-recursive Directory.Delete throws on a directory that is not
             // empty.
-            Array.Sort(array, (string ap, string cp) => cp.Length.CompareTo(ap.Length));
+            Array.Sort(directories, (string ap, string cp) => cp.Length.CompareTo(ap.Length));
 
-            foreach (string text2 in array)
+            foreach (string directory in directories)
             {
-                Directory.Delete(text2, false);
+                Directory.Delete(directory, false);
             }
             
             AssetDatabase.Refresh();
@@ -539,31 +538,31 @@ namespace App.AssetPaths
         /// </summary>
         internal void ClearSnapshotFolder()
         {
-            string text = this.GetSnapshotPath();
+            string snapshotFolder = this.GetSnapshotPath();
 
-            if (!Directory.Exists(text))
+            if (!Directory.Exists(snapshotFolder))
             {
                 return;
             }
 
             try
             {
-                foreach (string path in Directory.GetFiles(text, StringTable.pF(), SearchOption.AllDirectories))
+                foreach (string path in Directory.GetFiles(snapshotFolder, StringTable.pF(), SearchOption.AllDirectories))
                 {
                     File.Delete(path);
                 }
 
-                string[] array = Directory.GetDirectories(text, StringTable.pF(), SearchOption.AllDirectories);
-                Array.Sort(array, (string ap, string cp) => cp.Length.CompareTo(ap.Length));
+                string[] directories = Directory.GetDirectories(snapshotFolder, StringTable.pF(), SearchOption.AllDirectories);
+                Array.Sort(directories, (string ap, string cp) => cp.Length.CompareTo(ap.Length));
 
-                foreach (string text2 in array)
+                foreach (string directory in directories)
                 {
-                    Directory.Delete(text2, false);
+                    Directory.Delete(directory, false);
                 }
 
-                if (Directory.Exists(text))
+                if (Directory.Exists(snapshotFolder))
                 {
-                    Directory.Delete(text, false);
+                    Directory.Delete(snapshotFolder, false);
                 }
 
                 AssetDatabase.Refresh();
