@@ -483,7 +483,7 @@ namespace AnimatorExport
         /// Chooses one of three search routes from the type resolved from the query summary: audio,
         /// animation, or the general typed search. The request body differs per route.
         /// </summary>
-        private struct GenerateFromCQState : IAsyncStateMachine
+        private struct SendRequestState : IAsyncStateMachine
         {
             public int State;
 
@@ -693,7 +693,7 @@ namespace AnimatorExport
         /// Texture search. The type is the normalised extension of the query value, and the limit
         /// comes from the query revision.
         /// </summary>
-        private struct GenerateFromCRState : IAsyncStateMachine
+        private struct SendMessageState : IAsyncStateMachine
         {
             public int State;
 

@@ -488,14 +488,14 @@ internal partial class ApiClient : IProcessingClient
 
     Task<string> IProcessingClient.SendRequest(Ticket ticket, LabelInfo query, string key)
     {
-        var machine = new GenerateFromCQState { Builder = AsyncTaskMethodBuilder<string>.Create(), State = -1, Query = query, CacheKey = key };
+        var machine = new SendRequestState { Builder = AsyncTaskMethodBuilder<string>.Create(), State = -1, Query = query, CacheKey = key };
         machine.Builder.Start(ref machine);
         return machine.Builder.Task;
     }
 
     Task<string> IProcessingClient.SendMessage(Ticket ticket, RevisionedKey message, string key)
     {
-        var machine = new GenerateFromCRState { Builder = AsyncTaskMethodBuilder<string>.Create(), State = -1, Query = message, CacheKey = key };
+        var machine = new SendMessageState { Builder = AsyncTaskMethodBuilder<string>.Create(), State = -1, Query = message, CacheKey = key };
         machine.Builder.Start(ref machine);
         return machine.Builder.Task;
     }

@@ -25,23 +25,23 @@ namespace Common
         /// <summary>
         /// A null session does nothing. A null listener is handled downstream by ProcessTickets.
         /// </summary>
-        internal static void ProcessTicketSource(IProjectSession serviceConfig, ITicketListener ticketItemProvider)
+        internal static void ProcessTicketSource(IProjectSession session, ITicketListener listener)
         {
-            if (serviceConfig == null)
+            if (session == null)
             {
                 return;
             }
 
-            ProcessTickets(serviceConfig.GetTickets(), ticketItemProvider);
+            ProcessTickets(session.GetTickets(), listener);
         }
 
         /// <summary>
         /// Tickets with any status other than IN_EVALUATION or None are passed over silently. A
         /// null ticket element would throw, because only the list itself is null-checked.
         /// </summary>
-        internal static void ProcessTickets(IReadOnlyList<Ticket> tickets, ITicketListener ticketItemProvider)
+        internal static void ProcessTickets(IReadOnlyList<Ticket> tickets, ITicketListener listener)
         {
-            if (tickets == null || ticketItemProvider == null)
+            if (tickets == null || listener == null)
             {
                 return;
             }
@@ -53,7 +53,7 @@ namespace Common
                     Logger.LogFlagged($"{NimbleConstants.TICKET_ALREADY_IN_EVALUATION}{ticket.ID}", false);
                     // The listener is told again so the UI reflects tickets that are already in
                     // evaluation, and nothing is restarted for them.
-                    ticketItemProvider.OnTicketUpdated(ticket);
+                    listener.OnTicketUpdated(ticket);
                 }
                 else if (ticket.Status == TicketStatus.IN_PROGRESS)
                 {
@@ -137,7 +137,7 @@ namespace Common
                     // This is logged and notified right after scheduling, while indexing may still
                     // be running in the background.
                     Logger.LogFlagged($"{NimbleConstants.CREATING_CONTEXTS_IN_BACKGROUND}{ticket.ID}", false);
-                    ticketItemProvider.OnTicketUpdated(ticket);
+                    listener.OnTicketUpdated(ticket);
                 }
             }
         }

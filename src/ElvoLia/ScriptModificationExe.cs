@@ -67,7 +67,7 @@ namespace ElvoLia
         /// Drops the assignment; after this IsEntryEmpty and IsAvailable return false, and
         /// NimbleAssignments yields a list holding one null entry.
         /// </summary>
-        internal bool GetLabel()
+        internal bool ClearAssignment()
         {
             _scriptAssignment = null;
             return true;

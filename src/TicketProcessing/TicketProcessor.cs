@@ -203,7 +203,7 @@ namespace TicketProcessing
 
 		internal static bool ResolveResults(
 	        (TicketProcessData ticketProcessData, bool flag)[] arrayOfData,
-	        IProjectSession ticketPending,
+	        IProjectSession session,
 	        float progress)
         {
 	        // Throws on an empty array. Progress is stored on the last result's ticket, e.g.
@@ -221,19 +221,19 @@ namespace TicketProcessing
 				if (!flag)
 					return false;
 			}
-			return AllTrue(latestData, ticketPending, progress, true);
+			return AllTrue(latestData, session, progress, true);
 		}
 
 		private static bool AllTrue(
 			TicketProcessData ticketProcessData,
-			IProjectSession ticketPending,
+			IProjectSession session,
 			float progress,
 			bool boolean)
 		{
 			if (boolean)
 			{
 				ticketProcessData.Ticket.Progress = progress;
-				ticketPending.AddTicket(ticketProcessData.Ticket);
+				session.AddTicket(ticketProcessData.Ticket);
 				return true;
 			}
 

@@ -25,13 +25,13 @@ namespace TicketProcessing
         /// <summary>
         /// Creates a new ticket processor.
         /// </summary>
-        /// <param name="toolDatabase">The project session.</param>
+        /// <param name="projectSession">The project session.</param>
         /// <param name="editor">The editor window.</param>
         internal TicketResultApplier(
-            AnimatorExport.IProjectSession toolDatabase,
+            AnimatorExport.IProjectSession projectSession,
             ElvoLia.UI.ElvoLiaEditor editor)
         {
-            session = toolDatabase;
+            session = projectSession;
             this.editor = editor;
         }
 
