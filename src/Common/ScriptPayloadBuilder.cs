@@ -94,11 +94,11 @@ internal static class ScriptPayloadBuilder
             if (knowledge == null)
                 continue;
             var gameObject = NimbleRegistry.GameObjectRegistry.FindObjectById(knowledge.Id, Direction.Neutral);
-            if ((UnityEngine.Object) gameObject == (UnityEngine.Object) null)
+            if (gameObject == null)
                 continue;
             foreach (var behaviour in gameObject.GetComponents<MonoBehaviour>())
             {
-                if ((UnityEngine.Object) behaviour == (UnityEngine.Object) null)
+                if (behaviour == null)
                     continue;
                 string typeName = behaviour.GetType().Name;
                 if (!IsComponentTypeName(typeName))
@@ -122,7 +122,7 @@ internal static class ScriptPayloadBuilder
 
     internal static bool IsUserMonoBehaviour(Component monoComponent)
     {
-        return !((UnityEngine.Object) monoComponent == (UnityEngine.Object) null) && monoComponent is MonoBehaviour && !IsComponentTypeName(monoComponent.GetType().Name);
+        return !(monoComponent == null) && monoComponent is MonoBehaviour && !IsComponentTypeName(monoComponent.GetType().Name);
     }
 
     /// <summary>

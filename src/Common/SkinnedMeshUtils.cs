@@ -33,14 +33,14 @@ namespace Common
                 return false;
             }
 
-            foreach (SkinnedMeshRenderer f in gameObject.GetComponentsInChildren<SkinnedMeshRenderer>(includeInactive: true))
+            foreach (SkinnedMeshRenderer renderer in gameObject.GetComponentsInChildren<SkinnedMeshRenderer>(includeInactive: true))
             {
-                if (f.rootBone != null)
+                if (renderer.rootBone != null)
                 {
                     return true;
                 }
 
-                if (f.bones != null && f.bones.Length > 0)
+                if (renderer.bones != null && renderer.bones.Length > 0)
                 {
                         return true;
                 }
@@ -77,7 +77,7 @@ namespace Common
 
         internal static void CopySkinnedMesh(SkinnedMeshRenderer source, SkinnedMeshRenderer target)
         {
-            if ((UnityEngine.Object)source == null || (UnityEngine.Object)target == null)
+            if (source == null || target == null)
             {
                 return;
             }
@@ -105,7 +105,7 @@ namespace Common
         /// </summary>
         internal static Transform FindChildUnderAncestor(Transform start, Transform ancestor)
         {
-            if ((UnityEngine.Object)start == null || (UnityEngine.Object)ancestor == null)
+            if (start == null || ancestor == null)
             {
                 return null;
             }
@@ -202,7 +202,7 @@ namespace Common
         /// </summary>
         internal static void AssignMatchingAvatar(GameObject target, SkinnedMeshRenderer renderer)
         {
-            if ((UnityEngine.Object)target == null || (UnityEngine.Object)renderer == null)
+            if (target == null || renderer == null)
             {
                 return;
             }
@@ -211,15 +211,15 @@ namespace Common
 
             // An avatar that is already set is never overwritten, and nothing happens when no
             // Animator is found.
-            if ((UnityEngine.Object)animator == null || (UnityEngine.Object)animator.avatar != (UnityEngine.Object)null)
+            if (animator == null || animator.avatar != null)
             {
                 return;
             }
 
             // The avatar is looked up from the mesh's asset path, so meshes that are not assets
             // get no avatar.
-            string meshPath = (UnityEngine.Object)renderer.sharedMesh != (UnityEngine.Object)null
-                ? AssetDatabase.GetAssetPath((UnityEngine.Object)renderer.sharedMesh)
+            string meshPath = renderer.sharedMesh != null
+                ? AssetDatabase.GetAssetPath(renderer.sharedMesh)
                 : string.Empty;
             if (string.IsNullOrWhiteSpace(meshPath))
             {
@@ -227,7 +227,7 @@ namespace Common
             }
 
             Avatar avatar = AnimationClipProvider.LoadAvatarFromPath(meshPath);
-            if ((UnityEngine.Object)avatar == (UnityEngine.Object)null)
+            if (avatar == null)
             {
                 return;
             }
@@ -239,13 +239,13 @@ namespace Common
 
         private static Animator FindAnimator(GameObject gameObject)
         {
-            if ((UnityEngine.Object)gameObject == (UnityEngine.Object)null)
+            if (gameObject == null)
             {
                 return null;
             }
 
             Animator animator = gameObject.GetComponent<Animator>();
-            if ((UnityEngine.Object)animator != (UnityEngine.Object)null)
+            if (animator != null)
             {
                 return animator;
             }
@@ -253,13 +253,13 @@ namespace Common
             // Excludes gameObject itself, since its own Animator was already checked above.
             animator = gameObject.GetComponentsInChildren<Animator>(true).FirstOrDefault(_ => _ != null && _.gameObject != gameObject);
 
-            if ((UnityEngine.Object)animator != (UnityEngine.Object)null)
+            if (animator != null)
             {
                 return animator;
             }
 
             // Only the direct parent is tried, not higher ancestors.
-            return (UnityEngine.Object)gameObject.transform.parent == (UnityEngine.Object)null
+            return gameObject.transform.parent == null
                 ? null
                 : gameObject.transform.parent.GetComponent<Animator>();
         }
@@ -270,33 +270,33 @@ namespace Common
         /// </summary>
         internal static void DestroyHierarchyComponents(Transform root)
         {
-            if ((UnityEngine.Object)root == null)
+            if (root == null)
             {
                 return;
             }
 
             // The result includes root itself and inactive descendants. Each transform, its
             // GameObject and every non-null component are passed to cleanup.
-            foreach (Transform f in root.GetComponentsInChildren<Transform>(true))
+            foreach (Transform node in root.GetComponentsInChildren<Transform>(true))
             {
-                if ((UnityEngine.Object)f == null)
+                if (node == null)
                 {
                     continue;
                 }
 
-                ObjectUtility.DestroySafely((UnityEngine.Object)f);
+                ObjectUtility.DestroySafely(node);
 
-                if ((UnityEngine.Object)f.gameObject != (UnityEngine.Object)null)
+                if (node.gameObject != null)
                 {
-                    ObjectUtility.DestroySafely((UnityEngine.Object)f.gameObject);
+                    ObjectUtility.DestroySafely(node.gameObject);
                 }
 
-                Component[] components = f.GetComponents<Component>();
+                Component[] components = node.GetComponents<Component>();
                 for (int i = 0; i < components.Length; i++)
                 {
-                    if ((UnityEngine.Object)components[i] != (UnityEngine.Object)null)
+                    if (components[i] != null)
                     {
-                        ObjectUtility.DestroySafely((UnityEngine.Object)components[i]);
+                        ObjectUtility.DestroySafely(components[i]);
                     }
                 }
             }
