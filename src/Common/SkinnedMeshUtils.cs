@@ -55,12 +55,12 @@ namespace Common
                 return null;
             }
 
-            SkinnedMeshRenderer[] e = gameObject.GetComponentsInChildren<SkinnedMeshRenderer>(includeInactive: true);
+            SkinnedMeshRenderer[] renderers = gameObject.GetComponentsInChildren<SkinnedMeshRenderer>(includeInactive: true);
             // Prefers the first renderer that actually has a mesh and falls back to the first
             // renderer of any kind. Returns null when the hierarchy has no skinned renderer.
-            return (from _ in e
+            return (from _ in renderers
                     where _.sharedMesh != null
-                    select _).FirstOrDefault() ?? e.FirstOrDefault();
+                    select _).FirstOrDefault() ?? renderers.FirstOrDefault();
         }
 
         internal static SkinnedMeshRenderer GetOrAddSkinnedRenderer(GameObject gameObject)
