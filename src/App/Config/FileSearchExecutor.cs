@@ -68,16 +68,15 @@ namespace App.Config
                 matchedNodeIds.Clear();
             }
 
-            bool includePaths = command.Arguments.Include.Path;
-            // Without queries, or when search areas are given, every collected node is kept
-            // instead of only the matches.
-            bool keepAllNodes = !hasSearchQueries || command.Arguments.SearchAreas.Count > 0;
+            // Without queries, or when search areas are given, the matches come with their
+            // ancestor folders.
+            bool includeAncestors = !hasSearchQueries || command.Arguments.SearchAreas.Count > 0;
             List<FileSearchNode> visibleNodes = FileSearchSelector.SelectMatchingNodes(
                 searchNodes,
                 searchIndex,
                 matchedNodeIds,
                 explicitTargetNodeIds,
-                keepAllNodes);
+                includeAncestors);
 
             // Ids must be assigned before parents are resolved, because ResolveParentIds maps
             // parent paths to these ids.
