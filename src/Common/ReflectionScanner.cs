@@ -94,10 +94,10 @@ namespace Common
 
                         if (hasUsing && (Convert.ToInt32(flagsField.GetValue(emptyUsingTypeStruct)) & namespaceKind) != 0)
                         {
-                            var usin1 = namespaceField.GetValue(emptyUsingTypeStruct) as string;
-                            if (!string.IsNullOrWhiteSpace(usin1))
+                            var usingName = namespaceField.GetValue(emptyUsingTypeStruct) as string;
+                            if (!string.IsNullOrWhiteSpace(usingName))
                             {
-                                usings.Add(usin1.Trim());
+                                usings.Add(usingName.Trim());
                             }
                         }
                     }

@@ -707,23 +707,23 @@ namespace App.Config
                 return TrySetValue(memberContext, resolved);
             }
 
-            var elementType2 = GetTypeOfType(elementType);
+            var listElementType = GetTypeOfType(elementType);
 
-            if (elementType2 == null || !typeof(UnityEngine.Object).IsAssignableFrom(elementType2))
+            if (listElementType == null || !typeof(UnityEngine.Object).IsAssignableFrom(listElementType))
             {
                 return false;
             }
 
             for (int i = 0; i < objects.Count; i++)
             {
-                objects[i] = ResolveObjectForType(objects[i], elementType2);
+                objects[i] = ResolveObjectForType(objects[i], listElementType);
             }
 
             foreach (var obj in objects)
             {
                 // Type checks run over every element before anything is assigned, so a mismatch
                 // leaves the member unchanged.
-                if (obj != null && !elementType2.IsAssignableFrom(obj.GetType()))
+                if (obj != null && !listElementType.IsAssignableFrom(obj.GetType()))
                 {
                     return false;
                 }
@@ -731,7 +731,7 @@ namespace App.Config
 
             if (isArray)
             {
-                var typedArray = Array.CreateInstance(elementType2, objects.Count);
+                var typedArray = Array.CreateInstance(listElementType, objects.Count);
                 for (int i = 0; i < objects.Count; i++)
                 {
                     typedArray.SetValue(objects[i], i);
@@ -1089,13 +1089,13 @@ namespace App.Config
 
             string t = s.Trim().TrimEnd(';');
 
-            int unc1 = t.IndexOf('{');
+            int openBrace = t.IndexOf('{');
 
-            int unc2 = t.LastIndexOf('}');
+            int closeBrace = t.LastIndexOf('}');
 
-            if (unc1 >= 0 && unc2 > unc1)
+            if (openBrace >= 0 && closeBrace > openBrace)
             {
-                t = t.Substring(unc1 + 1, unc2 - unc1 - 1);
+                t = t.Substring(openBrace + 1, closeBrace - openBrace - 1);
             }
             else
             {
@@ -1193,38 +1193,38 @@ namespace App.Config
                 }
 
                 System.Collections.IList ilist;
-                MemberTarget ctx2;
+                MemberTarget boundTarget;
 
                 if (i == parts.Length - 1)
                 {
                     if (pIndex.HasValue)
                     {
-                        object finalTarget2 = null;
+                        object listValue = null;
 
                         //If this specific variable exists
-                        MemberAccessor.TryGetFieldValue(curr, pName, out finalTarget2);
+                        MemberAccessor.TryGetFieldValue(curr, pName, out listValue);
                         // Indexing the last part grows the list to index+1 when needed, so setting
                         // "list[4]" on a list of 2 extends it to 5.
-                        if (!MemberAccessor.PrepareListForResize(curr, pName, type, ref finalTarget2, pIndex.Value + 1))
+                        if (!MemberAccessor.PrepareListForResize(curr, pName, type, ref listValue, pIndex.Value + 1))
 
                         {
                             return false;
                         }
 
-                        if ((ilist = finalTarget2 as System.Collections.IList) == null ||
+                        if ((ilist = listValue as System.Collections.IList) == null ||
                             pIndex.Value >= ilist.Count)
                         {
                             return false;
                         }
 
-                        ctx2 = default;
-                        ctx2.ValueType = MemberAccessor.GetListElementType(type);
-                        ctx2.Kind = BindingKind.ListItem;
-                        ctx2.Owner = curr;
-                        ctx2.MemberName = pName;
-                        ctx2.ListIndex = pIndex.Value;
-                        ctx2.ParentChain = rebind;
-                        memberContext = ctx2;
+                        boundTarget = default;
+                        boundTarget.ValueType = MemberAccessor.GetListElementType(type);
+                        boundTarget.Kind = BindingKind.ListItem;
+                        boundTarget.Owner = curr;
+                        boundTarget.MemberName = pName;
+                        boundTarget.ListIndex = pIndex.Value;
+                        boundTarget.ParentChain = rebind;
+                        memberContext = boundTarget;
 
                         return true;
                     }
@@ -1235,26 +1235,26 @@ namespace App.Config
                             out var number) && number >= 0
                        )
                     {
-                        ctx2 = default;
-                        ctx2.ValueType = typeof(int);
-                        ctx2.Kind = BindingKind.IntValue;
-                        ctx2.Owner = curr;
-                        ctx2.MemberName = pName;
-                        ctx2.ListIndex = default;
-                        ctx2.ParentChain = rebind;
-                        memberContext = ctx2;
+                        boundTarget = default;
+                        boundTarget.ValueType = typeof(int);
+                        boundTarget.Kind = BindingKind.IntValue;
+                        boundTarget.Owner = curr;
+                        boundTarget.MemberName = pName;
+                        boundTarget.ListIndex = default;
+                        boundTarget.ParentChain = rebind;
+                        memberContext = boundTarget;
 
                         return true;
                     }
 
-                    ctx2 = default;
-                    ctx2.ValueType = type;
-                    ctx2.Kind = BindingKind.Direct;
-                    ctx2.Owner = curr;
-                    ctx2.MemberName = pName;
-                    ctx2.ListIndex = default;
-                    ctx2.ParentChain = rebind;
-                    memberContext = ctx2;
+                    boundTarget = default;
+                    boundTarget.ValueType = type;
+                    boundTarget.Kind = BindingKind.Direct;
+                    boundTarget.Owner = curr;
+                    boundTarget.MemberName = pName;
+                    boundTarget.ListIndex = default;
+                    boundTarget.ParentChain = rebind;
+                    memberContext = boundTarget;
                     return true;
                 }
 
@@ -1269,10 +1269,10 @@ namespace App.Config
                         (ilist = value2 as System.Collections.IList) != null && pIndex.Value < ilist.Count)
                     {
                         var typeOfType2 = MemberAccessor.GetListElementType(type);
-                        var obj2 = ilist[pIndex.Value];
+                        var element = ilist[pIndex.Value];
                         // Stepping through an indexed element requires it to be non-null; null
                         // elements are not created.
-                        if (obj2 == null)
+                        if (element == null)
                         {
                             return false;
                         }
@@ -1282,7 +1282,7 @@ namespace App.Config
                             Parent = curr, MemberName = pName, ListIndex = pIndex, IsValueType = typeOfType2.IsValueType
                         });
 
-                        curr = obj2;
+                        curr = element;
                         continue;
                     }
 
