@@ -1,12 +1,7 @@
 using App.Config;
-using App.Factories;
-using Execution;
 using Localization;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using System;
-using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 
 namespace ElvoLia.Interactors.Commands

@@ -1,7 +1,4 @@
 using App.Config;
-using App.Factories;
-using Execution;
-using Localization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
