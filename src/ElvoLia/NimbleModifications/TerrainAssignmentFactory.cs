@@ -16,8 +16,8 @@ namespace ElvoLia.NimbleModifications
         /// <summary>
         /// Returns null for blank input. A layer whose TextureAsset names a registry entry takes
         /// that entry's file; otherwise a texture of the basket with that name (or the layer's
-        /// name) gives its imported base-colour map, or its first imported map. Layers that match
-        /// neither keep the path they came with.
+        /// name) gives its imported base-colour map, or its first imported map that is not a
+        /// normal map. Layers that match neither keep the path they came with.
         /// </summary>
         internal static TerrainAssignment Parse(AssetBasket basket, NimbleRegistry registry, string json)
         {
@@ -49,7 +49,10 @@ namespace ElvoLia.NimbleModifications
                 if (maps == null || maps.Count == 0)
                     continue;
 
-                var baseMap = Common.MaterialTextureSync.FindTexture(maps, GlobalState.Text30) ?? maps[0];
+                var baseMap = Common.MaterialTextureSync.FindTexture(maps, GlobalState.Text30) ?? maps.FirstOrDefault(map =>
+                    !string.Equals(Common.AssetFileImporter.MapExtensionToKind(map.TextureType, false), GlobalState.Text29, System.StringComparison.OrdinalIgnoreCase));
+                if (baseMap == null)
+                    continue;
                 texture.Path = AssetPathManager.NormalizeAssetPath(baseMap.FilePath);
             }
 
