@@ -171,12 +171,9 @@ namespace Common
                 return;
             }
 
-            // The base color slot falls back to the first usable map that is not a normal map when
-            // no map has that kind; the other slots stay unset when not matched.
+            // The other slots stay unset when not matched.
             RegisterTexturePath(registry, PathFormatter.JoinPathSegment(data.Checksum, GlobalState.Text30),
-                FindTexture(textureMaps, GlobalState.Text30) ?? textureMaps.FirstOrDefault(i =>
-                    !string.Equals(AssetFileImporter.MapExtensionToKind(i.TextureType, false), GlobalState.Text29,
-                        StringComparison.OrdinalIgnoreCase)));
+                FindBaseColorTexture(textureMaps));
             RegisterTexturePath(registry, PathFormatter.JoinPathSegment(data.Checksum, GlobalState.Text29),
                 FindTexture(textureMaps, GlobalState.Text29));
             RegisterTexturePath(registry, PathFormatter.JoinPathSegment(data.Checksum, GlobalState.Text28),
@@ -194,6 +191,17 @@ namespace Common
 
             // Matches a map's kind to a slot without case.
             return textures.FirstOrDefault(i => i != null && string.Equals(AssetFileImporter.MapExtensionToKind(i.TextureType, false), slot, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// The base color map, or else the first map that is not a normal map; null when there is
+        /// neither.
+        /// </summary>
+        internal static NimbleTextureMap FindBaseColorTexture(IReadOnlyList<NimbleTextureMap> textures)
+        {
+            return FindTexture(textures, GlobalState.Text30) ?? textures.FirstOrDefault(i =>
+                !string.Equals(AssetFileImporter.MapExtensionToKind(i.TextureType, false), GlobalState.Text29,
+                    StringComparison.OrdinalIgnoreCase));
         }
 
         private static void RegisterTexturePath(NimbleRegistry registry, string registryId, NimbleTextureMap texture)

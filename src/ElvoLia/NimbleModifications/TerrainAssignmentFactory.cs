@@ -3,7 +3,6 @@ using App.AssetPaths;
 using ElvoLia.Assets;
 using ElvoLia.Tickets;
 using Newtonsoft.Json;
-using TicketProcessing;
 
 namespace ElvoLia.NimbleModifications
 {
@@ -49,8 +48,7 @@ namespace ElvoLia.NimbleModifications
                 if (maps == null || maps.Count == 0)
                     continue;
 
-                var baseMap = Common.MaterialTextureSync.FindTexture(maps, GlobalState.Text30) ?? maps.FirstOrDefault(map =>
-                    !string.Equals(Common.AssetFileImporter.MapExtensionToKind(map.TextureType, false), GlobalState.Text29, System.StringComparison.OrdinalIgnoreCase));
+                var baseMap = Common.MaterialTextureSync.FindBaseColorTexture(maps);
                 if (baseMap == null)
                     continue;
                 texture.Path = AssetPathManager.NormalizeAssetPath(baseMap.FilePath);
