@@ -307,24 +307,19 @@ namespace ElvoLia.Terrain.Core
             // diagonal tiles match as well.
             foreach (var junction in coords.Values.SelectMany(c => new[] { c, c + Vector2Int.right, c + Vector2Int.up, c + Vector2Int.one }).Distinct().ToList())
             {
-                float peak = float.MinValue;
-                for (int pass = 0; pass < 2; pass++)
+                var corners = new List<(float[,] heights, int z, int x)>();
+                for (int dz = 0; dz < 2; dz++)
                 {
-                    for (int dz = 0; dz < 2; dz++)
+                    for (int dx = 0; dx < 2; dx++)
                     {
-                        for (int dx = 0; dx < 2; dx++)
-                        {
-                            if (!lookup.TryGetValue(new Vector2Int(junction.x - 1 + dx, junction.y - 1 + dz), out var cornerTerrain) || !heightCache.TryGetValue(cornerTerrain, out var cornerHeights))
-                                continue;
-                            int zi = dz == 0 ? lastIndex : 0;
-                            int xi = dx == 0 ? lastIndex : 0;
-                            if (pass == 0)
-                                peak = Math.Max(peak, cornerHeights[zi, xi]);
-                            else
-                                cornerHeights[zi, xi] = peak;
-                        }
+                        if (lookup.TryGetValue(new Vector2Int(junction.x - 1 + dx, junction.y - 1 + dz), out var cornerTerrain) && heightCache.TryGetValue(cornerTerrain, out var cornerHeights))
+                            corners.Add((cornerHeights, dz == 0 ? lastIndex : 0, dx == 0 ? lastIndex : 0));
                     }
                 }
+
+                float peak = corners.Max(c => c.heights[c.z, c.x]);
+                foreach (var corner in corners)
+                    corner.heights[corner.z, corner.x] = peak;
             }
             // Writing happens after all blending, so every tile is written once with its final
             // edges.
