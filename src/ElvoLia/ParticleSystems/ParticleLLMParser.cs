@@ -1567,9 +1567,8 @@ namespace ElvoLia.ParticleSystems
         internal static bool TryParseColor(string text, out Color color)
         {
             color = default;
-            string clean = TrimTrailingSemicolons(text).Trim();
-            if (clean.Length >= 2 && (clean[0] == '"' || clean[0] == '\'') && clean[clean.Length - 1] == clean[0])
-                clean = clean.Substring(1, clean.Length - 2).Trim();
+            // CleanValue drops the semicolons and matching outer quotes, and turns "null" into null.
+            string clean = (CleanValue(text) ?? string.Empty).Trim();
 
             // "rgba" is checked before "rgb" because "rgb" is a prefix of it. Values are used as
             // floats with no rescaling, so 255 stays 255.
