@@ -129,7 +129,7 @@ namespace AnimatorExport
             if (processData.Ticket.ticketContext.sceneContext.groups.Count == 0)
             {
                 var sc = PushedCommandFactory.CreateEssentialSceneContextCommand(StringTable.GetString3152());
-                sc.A(processData.Ticket);
+                sc.RunSearch(processData.Ticket);
                 processData.Ticket.ticketContext.sceneContext.groups.Add(sc.ContextGroup);
             }
             if (await pipeline.ProcessWithFactoriesAsync(data, 1f, pipelineStages.EvaluatePromptAsync) == false)
@@ -240,7 +240,7 @@ namespace AnimatorExport
             if (processData.Ticket.ticketContext.sceneContext.groups.Count == 0)
             {
                 var sc = PushedCommandFactory.CreateEssentialSceneContextCommand(StringTable.GetString3152());
-                sc.A(processData.Ticket);
+                sc.RunSearch(processData.Ticket);
                 processData.Ticket.ticketContext.sceneContext.groups.Add(sc.ContextGroup);
             }
             if (await pipeline.ProcessWithFactoriesAsync(data, 1f, pipelineStages.EvaluatePromptAsync) == false)
@@ -282,7 +282,7 @@ namespace AnimatorExport
                 return;
             }
             // Runs after categorizing, right before the chat reply is generated.
-            data.Ticket.ticketContext.A(data.Ticket);
+            data.Ticket.ticketContext.BindGroups(data.Ticket);
             if (await pipeline.ProcessWithFactoriesAsync(data, 1f, pipelineStages.GenerateChatResponseAsync) == false)
             {
                 return;

@@ -208,9 +208,9 @@ namespace Common
             // Group names are derived in order, and each later group receives the names before it.
             // The prefab group depends on the objects group, and the files group depends on both,
             // so this order must be kept.
-            var objectsGroupName = createContextTicketContext.A(objectContextName, Array.Empty<string>());
-            var objectPrefabsGroupName = createContextTicketContext.A(objectPrefabContextName, new []{objectsGroupName});
-            var filesGroupName = createContextTicketContext.A(fileContextGroupName, new []{objectsGroupName, objectPrefabsGroupName});
+            var objectsGroupName = createContextTicketContext.NewGroupId(objectContextName, Array.Empty<string>());
+            var objectPrefabsGroupName = createContextTicketContext.NewGroupId(objectPrefabContextName, new []{objectsGroupName});
+            var filesGroupName = createContextTicketContext.NewGroupId(fileContextGroupName, new []{objectsGroupName, objectPrefabsGroupName});
             createContextTicketContext = null;
 
             var objectsGroup = new ObjectContextGroup(objectsGroupName, new ContextGroupRenderingSettings(), objectContextName, sceneObjectKnowledge, true);
@@ -221,11 +221,11 @@ namespace Common
             // returned unbound.
             if (registry != null && registry.GameObjectRegistry != null)
             {
-                global::Execution.GameObjectBinder.A(objectsGroup, registry.GameObjectRegistry);
-                global::Execution.GameObjectBinder.a(objectPrefabsGroup, registry.GameObjectRegistry);
+                global::Execution.GameObjectBinder.BindSceneGroup(objectsGroup, registry.GameObjectRegistry);
+                global::Execution.GameObjectBinder.BindPrefabGroup(objectPrefabsGroup, registry.GameObjectRegistry);
                 
-                global::Execution.ScriptBinder.A(objectsGroup, registry.GameObjectRegistry);
-                global::Execution.ScriptBinder.A(objectPrefabsGroup, registry.GameObjectRegistry);
+                global::Execution.ScriptBinder.BindScripts(objectsGroup, registry.GameObjectRegistry);
+                global::Execution.ScriptBinder.BindScripts(objectPrefabsGroup, registry.GameObjectRegistry);
             }
             
             return (objectsGroup, objectPrefabsGroup, filesGroup);

@@ -15,7 +15,7 @@ namespace Execution
         /// <summary>
         /// Scene groups: each record is resolved through the registry.
         /// </summary>
-        internal static void A(ObjectContextGroup group, GameObjectRegistry registry)
+        internal static void BindSceneGroup(ObjectContextGroup group, GameObjectRegistry registry)
         {
             if (group?.ObjectKnowledges == null || registry == null)
             {
@@ -32,7 +32,7 @@ namespace Execution
         /// Prefab groups: the records name prefab objects, which the registry resolves from the
         /// prefab data when no scene object has the id.
         /// </summary>
-        internal static void a(ObjectContextGroup group, GameObjectRegistry registry) => A(group, registry);
+        internal static void BindPrefabGroup(ObjectContextGroup group, GameObjectRegistry registry) => BindSceneGroup(group, registry);
     }
 
     /// <summary>
@@ -41,7 +41,7 @@ namespace Execution
     /// </summary>
     internal static class ScriptBinder
     {
-        internal static void A(ObjectContextGroup group, GameObjectRegistry registry)
+        internal static void BindScripts(ObjectContextGroup group, GameObjectRegistry registry)
         {
             if (group?.ObjectKnowledges == null || registry == null)
             {

@@ -28,7 +28,7 @@ namespace App.AssetPaths
         {
             // Runs the minimal scene search on the empty ticket, which fills ticket.registry for
             // Populate.
-            PushedCommandFactory.CreateMinimalSceneSearchCommand(StringTable.Ro(), false, 2).A(ticket);
+            PushedCommandFactory.CreateMinimalSceneSearchCommand(StringTable.Ro(), false, 2).RunSearch(ticket);
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace App.Config
         /// True when the property path ends in the terrain's material template, the property that
         /// other properties must not leave overridden.
         /// </summary>
-        internal static bool B(string propertyName)
+        internal static bool IsMaterialTemplate(string propertyName)
         {
             if (string.IsNullOrWhiteSpace(propertyName))
                 return false;

@@ -38,7 +38,7 @@ namespace App.Config
 
                 // Track the last matching property so that it can be applied again
                 // once all values have been loaded onto the terrain.
-                if (PropertyNameRules.B(key))
+                if (PropertyNameRules.IsMaterialTemplate(key))
                 {
                     trimmedMaterial = key;
                     trimmedMaterialValue = value;

@@ -115,7 +115,7 @@ namespace App.Factories
                 OrthographicSize = camera.orthographic ? camera.orthographicSize : 0f,
                 NearClipPlane = camera.nearClipPlane,
                 FarClipPlane = camera.farClipPlane,
-                Position = JsonVector3Data.A(camera.transform.position),
+                Position = JsonVector3Data.FromVector3(camera.transform.position),
                 Rotation = JsonQuaternionData.FromQuaternion(camera.transform.rotation)
             };
         }
@@ -145,8 +145,8 @@ namespace App.Factories
                             V = v,
                             Hit = true,
                             RayDepth = hitInfo.distance,
-                            WorldPoint = JsonVector3Data.A(hitInfo.point),
-                            WorldNormal = JsonVector3Data.A(hitInfo.normal)
+                            WorldPoint = JsonVector3Data.FromVector3(hitInfo.point),
+                            WorldNormal = JsonVector3Data.FromVector3(hitInfo.normal)
                         });
                     }
                     else
@@ -159,8 +159,8 @@ namespace App.Factories
                             V = v,
                             Hit = false,
                             RayDepth = 0f,
-                            WorldPoint = JsonVector3Data.A(Vector3.zero),
-                            WorldNormal = JsonVector3Data.A(Vector3.zero)
+                            WorldPoint = JsonVector3Data.FromVector3(Vector3.zero),
+                            WorldNormal = JsonVector3Data.FromVector3(Vector3.zero)
                         });
                     }
                 }

@@ -239,7 +239,7 @@ namespace App.Factories
                 ticket.ticketContext.filesContext.unstagedGroups,
                 delegate(FileContextGroup o) {
                     o.Name = FinalContextName;
-                    o.Id = ticket.ticketContext.A(FinalContextName);
+                    o.Id = ticket.ticketContext.NewGroupId(FinalContextName);
                     ticket.ticketContext.filesContext.unstagedGroups.Add(o);
                     ticket.ticketContext.filesContext.groups.Add(o);
                 },

@@ -366,7 +366,7 @@ namespace App.Factories
                 placement.OrthoSize,
                 placement.NearClip,
                 placement.FarClip,
-                JsonVector3Data.A(placement.Position),
+                JsonVector3Data.FromVector3(placement.Position),
                 JsonQuaternionData.FromQuaternion(placement.Rotation));
         }
     }

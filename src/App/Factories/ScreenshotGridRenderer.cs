@@ -438,8 +438,8 @@ namespace App.Factories
             int textX = panelX + padding;
             int labelY = panelY + padding;
             int captionY = labelY + glyphHeight + lineGap;
-            global::TextRenderer.A(pixels, width, height, textX, labelY, labelText, new Color32(235, 235, 235, 255), scale);
-            global::TextRenderer.A(pixels, width, height, textX, captionY, captionText, new Color32(235, 235, 235, 255), scale);
+            global::TextRenderer.DrawText(pixels, width, height, textX, labelY, labelText, new Color32(235, 235, 235, 255), scale);
+            global::TextRenderer.DrawText(pixels, width, height, textX, captionY, captionText, new Color32(235, 235, 235, 255), scale);
         }
 
         private static int MeasureTextWidth(string text, int glyphWidth, int glyphSpacing)

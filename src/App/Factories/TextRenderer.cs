@@ -64,7 +64,7 @@ internal static class TextRenderer
         0x04, 0x04, 0x08, 0x00, 0x00, 0x00, 0x00, // '
     };
 
-    internal static void A(Color32[] pixels, int width, int height, int x, int y, string text, Color32 color, int scale)
+    internal static void DrawText(Color32[] pixels, int width, int height, int x, int y, string text, Color32 color, int scale)
     {
         if (pixels == null || string.IsNullOrEmpty(text) || scale <= 0)
         {

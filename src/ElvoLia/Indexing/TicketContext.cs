@@ -67,7 +67,7 @@ namespace ElvoLia.Indexing
         /// A context group id made from the name that no group of this context and none of the
         /// reserved ids already use: the name itself, else the name with "_2", "_3", ...
         /// </summary>
-        internal string A(string name, string[] reservedIds = null)
+        internal string NewGroupId(string name, string[] reservedIds = null)
         {
             string baseId = string.IsNullOrWhiteSpace(name) ? "context" : name.Trim();
             HashSet<string> taken = new HashSet<string>(StringComparer.Ordinal);
@@ -91,7 +91,7 @@ namespace ElvoLia.Indexing
         /// Binds the object groups to the ticket's registry, so their records resolve to the scene
         /// objects and prefabs they name.
         /// </summary>
-        internal void A(Ticket ticket)
+        internal void BindGroups(Ticket ticket)
         {
             var registry = ticket?.registry?.GameObjectRegistry;
             if (registry == null)
@@ -101,11 +101,11 @@ namespace ElvoLia.Indexing
 
             foreach (ObjectContextGroup group in sceneContext.AllGroups())
             {
-                Execution.GameObjectBinder.A(group, registry);
+                Execution.GameObjectBinder.BindSceneGroup(group, registry);
             }
             foreach (ObjectContextGroup group in prefabsContext.AllGroups())
             {
-                Execution.GameObjectBinder.a(group, registry);
+                Execution.GameObjectBinder.BindPrefabGroup(group, registry);
             }
         }
 

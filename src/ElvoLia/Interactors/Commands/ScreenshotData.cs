@@ -277,7 +277,7 @@ namespace ElvoLia.Interactors.Commands
             Z = z;
         }
 
-        internal static JsonVector3Data A(UnityEngine.Vector3 v)
+        internal static JsonVector3Data FromVector3(UnityEngine.Vector3 v)
         {
             return new JsonVector3Data(v.x, v.y, v.z);
         }

@@ -74,7 +74,7 @@ namespace ElvoLia.Interactors.Commands
         /// Runs the search against the ticket's registry and names the found group after the
         /// requested context, with an id that is new in the ticket's context.
         /// </summary>
-        internal void A(Ticket ticket)
+        internal void RunSearch(Ticket ticket)
         {
             if (!string.IsNullOrEmpty(ErrorMessage) || ticket == null)
             {
@@ -88,13 +88,13 @@ namespace ElvoLia.Interactors.Commands
 
             ContextGroup.Name = ContextName;
             ContextGroup.CollapseContext = CollapseContext;
-            ContextGroup.Id = ticket.ticketContext?.A(ContextName) ?? ContextName;
+            ContextGroup.Id = ticket.ticketContext?.NewGroupId(ContextName) ?? ContextName;
         }
 
         public bool CanProcess(TicketProcessData ticketData)
         {
             Ticket ticket = ticketData?.Ticket;
-            A(ticket);
+            RunSearch(ticket);
             if (!string.IsNullOrEmpty(ErrorMessage) || ticket == null)
             {
                 return false;
@@ -194,7 +194,7 @@ namespace ElvoLia.Interactors.Commands
 
             ContextGroup.Name = ContextName;
             ContextGroup.CollapseContext = CollapseContext;
-            ContextGroup.Id = ticket.ticketContext?.A(ContextName) ?? ContextName;
+            ContextGroup.Id = ticket.ticketContext?.NewGroupId(ContextName) ?? ContextName;
             ticket.ticketContext?.prefabsContext.unstagedGroups.Add(ContextGroup);
             Result = SearchScene.ToResult(ContextGroup);
             return true;
@@ -276,7 +276,7 @@ namespace ElvoLia.Interactors.Commands
             }
 
             ContextGroup.Name = ContextName;
-            ContextGroup.Id = ticket.ticketContext?.A(ContextName) ?? ContextName;
+            ContextGroup.Id = ticket.ticketContext?.NewGroupId(ContextName) ?? ContextName;
             ticket.ticketContext?.filesContext.unstagedGroups.Add(ContextGroup);
             Result = new UnifiedBuilderFileContextGroupDto
             {
