@@ -71,7 +71,7 @@ namespace AnimatorExport
                             // mesh response from the reply text. The label is kept in a field
                             // because the reply log line after the await uses it again.
                             label = ApiClient.baseUrl + global::Localization.StringTable.GetString3051();
-                            global::TicketProcessing.Logger.LogFlagged(string.Concat(global::Localization.StringTable.GetString3052(), label, global::Localization.StringTable.GetString3042(), JsonConvert.SerializeObject((object)Request)), false);
+                            global::TicketProcessing.Logger.LogFlagged(string.Concat(global::Localization.StringTable.GetString3052(), label, global::Localization.StringTable.GetString3042(), JsonConvert.SerializeObject(Request)), false);
                             // This route uses the retrying send with an argument of 300, where the
                             // search routes use the single-attempt send. The request is logged
                             // before sending, so a failed call still leaves the outgoing JSON in
@@ -530,10 +530,10 @@ namespace AnimatorExport
                             ? new AudioSearchRequestData
                                 { query = Query.GetTitle(), k_limit = Query.GetPriority(), is_client_request = true }
                             : ((!isAnimation)
-                                ? ((object)new RequestData
-                                    { query = Query.GetTitle(), k_limit = Query.GetPriority(), type = text, is_character = Query.GetEnabled() })
-                                : ((object)new AnimationSearchRequestData
-                                    { query = Query.GetTitle(), is_client_request = false })));
+                                ? new RequestData
+                                    { query = Query.GetTitle(), k_limit = Query.GetPriority(), type = text, is_character = Query.GetEnabled() }
+                                : new AnimationSearchRequestData
+                                    { query = Query.GetTitle(), is_client_request = false }));
                         string text3 = JsonConvert.SerializeObject(obj);
                         global::TicketProcessing.Logger.LogFlagged(global::Localization.StringTable.GetString3063() + CacheKey + global::Localization.StringTable.GetString3041() + text2 + global::Localization.StringTable.GetString3042() + text3, true);
                         awaiter = ApiClient.ComposeMessageAsync(text2, obj).GetAwaiter();

@@ -68,7 +68,7 @@ namespace AnimatorExport
                 if (!httpResponse.IsSuccessStatusCode)
                 {
                     var errorContent = await httpResponse.Content.ReadAsStringAsync();
-                    Logger.LogDetail(string.Format(StringTable.aDJ(), (object)httpResponse.StatusCode, (object)errorContent));
+                    Logger.LogDetail(string.Format(StringTable.aDJ(), httpResponse.StatusCode, errorContent));
                 }
                 else
                 {
@@ -147,7 +147,7 @@ namespace AnimatorExport
 
             // Ticks are 100 ns units since 0001-01-01 UTC; callers rebuild the date from this
             // long, so keep the UTC conversion above it.
-            var tokenRenewalData = (long)data.Ticks;
+            var tokenRenewalData = data.Ticks;
 
             var tempData = new UserSubscriptionData
                 (

@@ -61,7 +61,7 @@ internal class DefaultActionTicketHandler : ITicketListener
 				Name = name
 			}, OperationType.CREATE);
 			NimbleActionLabel label = new NimbleActionLabel(StringTable.DefaultActionCategory(), name, string.Empty, GlobalState.Text17);
-			list.Add(new NimbleAction(label, actionId, (IObjectLocator)modification));
+			list.Add(new NimbleAction(label, actionId, modification));
 		}
 		return list;
 	}

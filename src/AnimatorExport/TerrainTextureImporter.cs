@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ElvoLia;
-using ElvoLia.Assets;
 using ElvoLia.NimbleModifications;
 using ElvoLia.Tickets;
 using App.Config;
@@ -23,7 +22,7 @@ namespace AnimatorExport
             try
             {
                 TerrainAssignment? assignment =
-                    TerrainAssignmentFactory.Parse((AssetBasket?)null, data.Ticket?.registry, terrainAssetPath);
+                    TerrainAssignmentFactory.Parse(null, data.Ticket?.registry, terrainAssetPath);
                 if (assignment == null)
                     return;
 

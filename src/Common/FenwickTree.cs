@@ -29,7 +29,7 @@ internal class FenwickTree
     {
         if (tokenEstimate < 1 || tokenEstimate > this.size)
         {
-            Logger.LogNote(string.Format(StringTable.ME(), (object) this.size, (object) tokenEstimate, (object) delta));
+            Logger.LogNote(string.Format(StringTable.ME(), size, tokenEstimate, delta));
             // An out-of-range index is clamped and its delta is zeroed, so a bad call changes
             // nothing.
             tokenEstimate = Math.Max(1, Math.Min(tokenEstimate, this.size));
@@ -48,7 +48,7 @@ internal class FenwickTree
     {
         if (tokenEstimate < 0 || tokenEstimate > this.size)
         {
-            Logger.LogNote(string.Format(StringTable.Me(), (object) this.size, (object) tokenEstimate));
+            Logger.LogNote(string.Format(StringTable.Me(), size, tokenEstimate));
             tokenEstimate = Math.Max(0, Math.Min(tokenEstimate, this.size));
         }
         var sum = 0;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using Localization;
 using Microsoft.CodeAnalysis;
@@ -22,7 +21,7 @@ internal static class ReferenceGraphBuilder
     {
         // Each tree keeps its file path so that a resolved symbol's declaring tree can be traced
         // back to a file.
-        List<SyntaxTree> trees = files.Select(file => CSharpSyntaxTree.ParseText(file.SourceText, (CSharpParseOptions)null, file.FilePath, (Encoding)null, default(CancellationToken))).ToList();
+        List<SyntaxTree> trees = files.Select(file => CSharpSyntaxTree.ParseText(file.SourceText, null, file.FilePath, null, default(CancellationToken))).ToList();
         List<MetadataReference> list = new List<MetadataReference>
         {
             MetadataReference.CreateFromFile(typeof(object).Assembly.Location)
@@ -51,11 +50,11 @@ internal static class ReferenceGraphBuilder
                     if (node is AttributeSyntax syntax)
                         symbol = model.GetTypeInfo(syntax).Type as INamedTypeSymbol;
                     else if (node is InvocationExpressionSyntax syntax2)
-                        symbol = model.GetSymbolInfo((ExpressionSyntax)syntax2).Symbol as IMethodSymbol;
+                        symbol = model.GetSymbolInfo(syntax2).Symbol as IMethodSymbol;
                     else if (node is MemberAccessExpressionSyntax syntax3)
-                        symbol = model.GetSymbolInfo((ExpressionSyntax)syntax3).Symbol;
+                        symbol = model.GetSymbolInfo(syntax3).Symbol;
                     else if (node is IdentifierNameSyntax syntax4)
-                        symbol = model.GetSymbolInfo((ExpressionSyntax)syntax4).Symbol;
+                        symbol = model.GetSymbolInfo(syntax4).Symbol;
                     // A property getter or setter is folded into its property before filtering, so
                     // the edge points at the property's declaration.
                     symbol = ResolveAccessorOwner(symbol);
@@ -126,7 +125,7 @@ internal static class ReferenceGraphBuilder
         if (!(symbol is IMethodSymbol methodSymbol))
             return symbol;
         if (methodSymbol.MethodKind == MethodKind.PropertyGet || methodSymbol.MethodKind == MethodKind.PropertySet)
-            return methodSymbol.AssociatedSymbol ?? (ISymbol) methodSymbol;
+            return methodSymbol.AssociatedSymbol ?? methodSymbol;
         return symbol;
     }
 }

@@ -46,19 +46,19 @@ internal static class ScriptPayloadBuilder
             Id = objectId ?? string.Empty
           }
         };
-        return JsonConvert.SerializeObject((object) payload);
+        return JsonConvert.SerializeObject(payload);
     }
 
     private static List<ExplicitComponent> BuildExplicitComponents(List<string> files)
     {
-        return NormalizeNames(files).Select<string, ExplicitComponent>((Func<string, ExplicitComponent>) (path => new ExplicitComponent()
+        return NormalizeNames(files).Select<string, ExplicitComponent>(path => new ExplicitComponent()
         {
           Name = path,
           Values = new List<string>()
           {
             StringTable.lT()
           }
-        })).ToList<ExplicitComponent>();
+        }).ToList<ExplicitComponent>();
     }
 
     /// <summary>
@@ -68,7 +68,7 @@ internal static class ScriptPayloadBuilder
     private static List<string> NormalizeNames(List<string> files)
     {
         var copied = new List<string>();
-        HashSet<string> seen = new HashSet<string>((IEqualityComparer<string>) StringComparer.OrdinalIgnoreCase);
+        HashSet<string> seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         if (files == null)
             return copied;
         for (int idx = 0; idx < files.Count; ++idx)
@@ -153,7 +153,7 @@ internal static class ScriptPayloadBuilder
             {
                 if (type == null)
                     continue;
-                if (string.Equals(type.Name, componentName, (StringComparison) StringComparison.Ordinal))
+                if (string.Equals(type.Name, componentName, StringComparison.Ordinal))
                     if (typeof(Component).IsAssignableFrom(type))
                         return type;
             }   
@@ -167,9 +167,9 @@ internal static class ScriptPayloadBuilder
             return false;
         string assemblyName = type.Assembly.GetName().Name;
         string typeNamespace = type.Namespace ?? string.Empty;
-        return assemblyName.StartsWith(StringTable.MC(), (StringComparison) StringComparison.Ordinal)
-        || assemblyName.StartsWith(StringTable.Mc(), (StringComparison) StringComparison.Ordinal)
-        || string.Equals(typeNamespace, StringTable.MC(), (StringComparison) StringComparison.Ordinal)
-        || typeNamespace.StartsWith(StringTable.MD(), (StringComparison) StringComparison.Ordinal);
+        return assemblyName.StartsWith(StringTable.MC(), StringComparison.Ordinal)
+        || assemblyName.StartsWith(StringTable.Mc(), StringComparison.Ordinal)
+        || string.Equals(typeNamespace, StringTable.MC(), StringComparison.Ordinal)
+        || typeNamespace.StartsWith(StringTable.MD(), StringComparison.Ordinal);
     }
 }

@@ -38,14 +38,14 @@ internal static class ScriptDataExtractor
                 StringTable.bZ()
             }, StringSplitOptions.None).FirstOrDefault((string line) => !string.IsNullOrWhiteSpace(line)) ?? string.Empty;
             Match fileMatch = fileHeaderPattern.Match(firstLine);
-            if (!((Group)fileMatch).Success)
+            if (!fileMatch.Success)
                 continue;
             // A fixed suffix is appended to the captured name to form the relative path.
-            string relPath = ((Capture)fileMatch.Groups[StringTable.lS()]).Value + StringTable.CH();
+            string relPath = fileMatch.Groups[StringTable.lS()].Value + StringTable.CH();
             Match codeMatch = codeBlockPattern.Match(body);
-            if (!((Group)codeMatch).Success)
+            if (!codeMatch.Success)
                 continue;
-            string fileText = ((Capture)codeMatch.Groups[StringTable.MH()]).Value;
+            string fileText = codeMatch.Groups[StringTable.MH()].Value;
             if (namespaces != null && namespaces.Count > 0)
             {
                 string injected = string.Join(StringTable.bZ(), namespaces);

@@ -2503,7 +2503,7 @@ namespace Common
 			Copy(UnityEngine.AnimationCurve
 			source)
 			{
-				return (object)source == null ?
+				return source == null ?
 				null :
 				new UnityEngine.AnimationCurve(source.keys)
 				{
@@ -2519,7 +2519,7 @@ namespace Common
 			Copy(UnityEngine.Gradient
 			source)
 			{
-				if ((object)source == null)
+				if (source == null)
 				return
 				null;
 				var

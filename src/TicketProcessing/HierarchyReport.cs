@@ -70,7 +70,7 @@ namespace TicketProcessing
             {
                 string text = ((i < names.Count) ? names[i] : StringTable.Ea());
                 GameObject go = ((objects != null && i < objects.Count) ? objects[i] : null);
-                sb.AppendLine(string.Format(StringTable.EB(), i, (object)text, (object)DescribeObject(go, registry, true)));
+                sb.AppendLine(string.Format(StringTable.EB(), i, text, DescribeObject(go, registry, true)));
                 if (!(go == null))
                 {
                     Transform parent = ((go.transform != null) ? go.transform.parent : null);

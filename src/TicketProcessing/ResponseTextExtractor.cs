@@ -48,7 +48,7 @@ internal static class ResponseTextExtractor
 					// compactly instead of being dropped.
 					return TicketTextHelpers.RemoveStructuralKeywords(textToken.ToString(Formatting.None, Array.Empty<JsonConverter>()));
 				}
-				return TicketTextHelpers.RemoveStructuralKeywords(((JToken)obj).ToString(Formatting.None, Array.Empty<JsonConverter>()));
+				return TicketTextHelpers.RemoveStructuralKeywords(obj.ToString(Formatting.None, Array.Empty<JsonConverter>()));
 			}
 			if (token.Type == JTokenType.String)
 			{
@@ -87,13 +87,13 @@ internal static class ResponseTextExtractor
 		int num = categorization?.Confidence ?? 0;
 		if (mode == TicketProcessingMode.CREATE && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase) && num >= 15)
 		{
-			return string.Format(StringTable.CreateModeMessageFormat(), (object)num, (object)15);
+			return string.Format(StringTable.CreateModeMessageFormat(), num, 15);
 		}
 		// Reached only when the intent is create but confidence is below 15.
 		if (mode == TicketProcessingMode.CREATE && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase))
 		{
-			return string.Format(StringTable.LowConfidenceMessageFormat(), (object)num, (object)15);
+			return string.Format(StringTable.LowConfidenceMessageFormat(), num, 15);
 		}
-		return string.Format(StringTable.ModeMessageFormat(), (object)mode, (object)text, (object)num);
+		return string.Format(StringTable.ModeMessageFormat(), mode, text, num);
 	}
 }

@@ -191,12 +191,12 @@ namespace App.Factories
             // the perpendicular lines meet them exactly.
             int rangeX = Mathf.CeilToInt(layout.HalfExtentX / layout.Step);
             int rangeZ = Mathf.CeilToInt(layout.HalfExtentZ / layout.Step);
-            float extentX = (float)rangeX * layout.Step;
-            float extentZ = (float)rangeZ * layout.Step;
+            float extentX = rangeX * layout.Step;
+            float extentZ = rangeZ * layout.Step;
             // Lines of constant X; the centre line is drawn blue, thicker and more opaque.
             for (int index = -rangeX; index <= rangeX; index++)
             {
-                float worldX = layout.Center.x + (float)index * layout.Step;
+                float worldX = layout.Center.x + index * layout.Step;
                 Vector3 from = new Vector3(worldX, layout.BaseHeight, layout.Center.z - extentZ);
                 Vector3 to = new Vector3(worldX, layout.BaseHeight, layout.Center.z + extentZ);
                 bool isAxis = index == 0;
@@ -209,7 +209,7 @@ namespace App.Factories
             // Lines of constant Z; the centre line is drawn red.
             for (int index = -rangeZ; index <= rangeZ; index++)
             {
-                float worldZ = layout.Center.z + (float)index * layout.Step;
+                float worldZ = layout.Center.z + index * layout.Step;
                 Vector3 from = new Vector3(layout.Center.x - extentX, layout.BaseHeight, worldZ);
                 Vector3 to = new Vector3(layout.Center.x + extentX, layout.BaseHeight, worldZ);
                 bool isAxis = index == 0;
@@ -241,7 +241,7 @@ namespace App.Factories
             hasPrevious = TryGetOverlayPoint(camera, height, from, out previousPoint);
             for (int step = 1; step <= steps; step++)
             {
-                float t = (float)step / (float)steps;
+                float t = step / (float)steps;
                 Vector3 currentWorld = Vector3.Lerp(from, to, t);
                 bool hasCurrent;
                 Vector2 currentPoint;
@@ -274,7 +274,7 @@ namespace App.Factories
             }
             // Flips Y to a top-down row; BlendPixel flips it back when it indexes the bottom-up
             // pixel array.
-            overlayPoint = new Vector2(screenPoint.x, (float)(height - 1) - screenPoint.y);
+            overlayPoint = new Vector2(screenPoint.x, height - 1 - screenPoint.y);
             return true;
         }
 
@@ -310,7 +310,7 @@ namespace App.Factories
             int steps = Mathf.Clamp(Mathf.CeilToInt(distance * 1.35f), 1, 4096);
             for (int step = 0; step <= steps; step++)
             {
-                float t = (float)step / (float)steps;
+                float t = step / (float)steps;
                 Vector2 position = Vector2.Lerp(from, to, t);
                 DrawDisc(pixels, width, height, position, thickness * 0.5f, color);
             }
@@ -333,8 +333,8 @@ namespace App.Factories
             {
                 for (int x = minX; x <= maxX; x++)
                 {
-                    float deltaX = (float)x + 0.5f - center.x;
-                    float deltaY = (float)y + 0.5f - center.y;
+                    float deltaX = x + 0.5f - center.x;
+                    float deltaY = y + 0.5f - center.y;
                     float distance = Mathf.Sqrt(deltaX * deltaX + deltaY * deltaY);
                     if (distance > outerRadius)
                     {
@@ -480,19 +480,19 @@ namespace App.Factories
             // The pixel array is bottom-up, as GetPixels32 returns it, so y counts from the top.
             int index = (height - 1 - y) * width + x;
             Color32 existing = pixels[index];
-            float alpha = (float)color.a / 255f;
+            float alpha = color.a / 255f;
             float inverse = 1f - alpha;
-            byte red = (byte)Mathf.Clamp((float)color.r * alpha + (float)existing.r * inverse, 0f, 255f);
-            byte green = (byte)Mathf.Clamp((float)color.g * alpha + (float)existing.g * inverse, 0f, 255f);
-            byte blue = (byte)Mathf.Clamp((float)color.b * alpha + (float)existing.b * inverse, 0f, 255f);
+            byte red = (byte)Mathf.Clamp(color.r * alpha + existing.r * inverse, 0f, 255f);
+            byte green = (byte)Mathf.Clamp(color.g * alpha + existing.g * inverse, 0f, 255f);
+            byte blue = (byte)Mathf.Clamp(color.b * alpha + existing.b * inverse, 0f, 255f);
             // Output alpha follows the usual "over" rule, so opaque screenshots stay opaque.
-            byte outputAlpha = (byte)Mathf.Clamp((float)color.a + (float)existing.a * inverse, 0f, 255f);
+            byte outputAlpha = (byte)Mathf.Clamp(color.a + existing.a * inverse, 0f, 255f);
             pixels[index] = new Color32(red, green, blue, outputAlpha);
         }
 
         private static Color32 WithAlpha(Color32 color, float alphaMultiplier)
         {
-            int alpha = Mathf.Clamp(Mathf.RoundToInt((float)color.a * alphaMultiplier), 0, 255);
+            int alpha = Mathf.Clamp(Mathf.RoundToInt(color.a * alphaMultiplier), 0, 255);
             return new Color32(color.r, color.g, color.b, (byte)alpha);
         }
 

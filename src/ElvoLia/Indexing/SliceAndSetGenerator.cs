@@ -188,7 +188,7 @@ namespace ElvoLia.Indexing
             }
 
             // After IsValid, the script must also exist as a file known to the path manager.
-            if (!pathManager.HasFile(ScriptName, (List<string>)null))
+            if (!pathManager.HasFile(ScriptName, null))
             {
                 Logger.LogUnityError(StringTable.le() + ScriptName + StringTable.lF() + GlobalState.Text08 + StringTable.HP());
                 return false;

@@ -139,7 +139,7 @@ namespace ElvoLia.ParticleSystems
             useAutoRandomSeed = new BoolC(false, true);
             // With useAutoRandomSeed defaulting to true, this seed would be ignored if only
             // randomSeed were enabled.
-            randomSeed = new UIntC(false, (uint)0);
+            randomSeed = new UIntC(false, 0);
             ringBufferLoopRange = new Vector2C(false, new Vector2(0f, 1f));
             ringBufferMode = new ParticleSystemRingBufferModeC(false, ParticleSystemRingBufferMode.Disabled);
             scalingMode = new ParticleSystemScalingModeC(false, ParticleSystemScalingMode.Hierarchy);

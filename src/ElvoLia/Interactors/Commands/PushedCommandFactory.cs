@@ -132,10 +132,10 @@ namespace ElvoLia.Interactors.Commands
                     Include = null
                 },
                 new ObjectContextGroup(),
-                (string)null,
+                null,
                 resultContextName,
                 collapseContext,
-                (UnifiedBuilderObjectContextGroupDto)null);
+                null);
         }
 
         /// <summary>
@@ -180,10 +180,10 @@ namespace ElvoLia.Interactors.Commands
                     }
                 },
                 new ObjectContextGroup(),
-                (string)null,
+                null,
                 resultContextName,
                 collapseContext,
-                (UnifiedBuilderObjectContextGroupDto)null);
+                null);
         }
 
     }

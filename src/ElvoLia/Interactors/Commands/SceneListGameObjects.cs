@@ -62,7 +62,7 @@ namespace ElvoLia.Interactors.Commands
                 };
 
                 Result = string.Equals(Compression, CompressionGzip, StringComparison.OrdinalIgnoreCase)
-                    ? (object)new SceneListGameObjectsCompressedResult
+                    ? new SceneListGameObjectsCompressedResult
                     {
                         Compressed = CompressPayload(baseResult)
                     }
@@ -112,7 +112,7 @@ namespace ElvoLia.Interactors.Commands
                         };
 
                         return string.Equals(Compression, CompressionGzip, StringComparison.OrdinalIgnoreCase)
-                            ? (object)new SceneListGameObjectsCompressedResult
+                            ? new SceneListGameObjectsCompressedResult
                             {
                                 Compressed = CompressPayload(baseResult)
                             }

@@ -422,8 +422,8 @@ namespace ElvoLia.Terrain.Core
                 return new float[0, 0];
             int srcHeight = src.GetLength(0);
             int srcWidth = src.GetLength(1);
-            float sampleScaleX = (float)(srcWidth - 1);
-            float sampleScaleY = (float)(srcHeight - 1);
+            float sampleScaleX = srcWidth - 1;
+            float sampleScaleY = srcHeight - 1;
             float targetScaleX = dstWidth - 1;
             float targetScaleY = dstHeight - 1;
             var dest = new float[dstHeight, dstWidth];
@@ -624,7 +624,7 @@ namespace ElvoLia.Terrain.Core
             int scaledParticles = Mathf.Max(1, Mathf.RoundToInt(basePerMillion * areaM2));
             scaled.ParticleCount = scaledParticles;
             // The lifetime is read as a distance in metres. 120 m at 2 m per pixel gives 60 steps.
-            float baseLifetimeMeters = Mathf.Max(0.01f, (float)source.MaxLifetime);
+            float baseLifetimeMeters = Mathf.Max(0.01f, source.MaxLifetime);
             int scaledLifetime = Mathf.Max(1, Mathf.RoundToInt(baseLifetimeMeters / averageMetersPerPixel));
             scaled.MaxLifetime = scaledLifetime;
             float baseStartSpeedPixels = Mathf.Max(0f, source.StartSpeed);
