@@ -241,10 +241,10 @@ public class AssetLibraryPlacerSettings
         {
             // Copies the preview into a new texture so the background does not reference the
             // editor-managed preview texture directly.
-            var tex1 = new Texture2D(tex.width, tex.height, tex.format, false);
-            tex1.SetPixels(tex.GetPixels());
-            tex1.Apply();
-            _imageRenderer.style.backgroundImage = new StyleBackground(tex1);
+            var previewCopy = new Texture2D(tex.width, tex.height, tex.format, false);
+            previewCopy.SetPixels(tex.GetPixels());
+            previewCopy.Apply();
+            _imageRenderer.style.backgroundImage = new StyleBackground(previewCopy);
         }
     }
 

@@ -64,7 +64,7 @@ namespace AnimatorExport
                     }
                     else
                     {
-                        TaskAwaiter<string> awaiter2;
+                        TaskAwaiter<string> replyAwaiter;
                         if (num != 1)
                         {
                             // Fallback path. It posts the request to the backend and builds the
@@ -76,30 +76,30 @@ namespace AnimatorExport
                             // search routes use the single-attempt send. The request is logged
                             // before sending, so a failed call still leaves the outgoing JSON in
                             // the log.
-                            awaiter2 = ApiClient.ComposeMessageWithRetryAsync(label, Request, 300).GetAwaiter();
-                            if (!awaiter2.IsCompleted)
+                            replyAwaiter = ApiClient.ComposeMessageWithRetryAsync(label, Request, 300).GetAwaiter();
+                            if (!replyAwaiter.IsCompleted)
                             {
                                 num = (State = 1);
-                                textAwaiter = awaiter2;
-                                Builder.AwaitUnsafeOnCompleted(ref awaiter2, ref this);
+                                textAwaiter = replyAwaiter;
+                                Builder.AwaitUnsafeOnCompleted(ref replyAwaiter, ref this);
                                 return;
                             }
                         }
                         else
                         {
-                            awaiter2 = textAwaiter;
+                            replyAwaiter = textAwaiter;
                             textAwaiter = default(TaskAwaiter<string>);
                             num = (State = -1);
                         }
-                        string result2 = awaiter2.GetResult();
-                        global::TicketProcessing.Logger.LogFlagged(string.Concat(global::Localization.StringTable.GetString3053(), label, global::Localization.StringTable.GetString3045(), result2), false);
+                        string reply = replyAwaiter.GetResult();
+                        global::TicketProcessing.Logger.LogFlagged(string.Concat(global::Localization.StringTable.GetString3053(), label, global::Localization.StringTable.GetString3045(), reply), false);
                         // Re-indenting the reply is only for the highlighted log entry. A reply
                         // that is not JSON is swallowed here, so the typed parse below still runs.
                         try
                         {
-                            object value = JsonConvert.DeserializeObject<object>(result2);
-                            string value2 = JsonConvert.SerializeObject(value, Formatting.Indented);
-                            global::TicketProcessing.Logger.LogHighlight(string.Concat(global::Localization.StringTable.GetString3029(), AssetId), value2);
+                            object parsed = JsonConvert.DeserializeObject<object>(reply);
+                            string indented = JsonConvert.SerializeObject(parsed, Formatting.Indented);
+                            global::TicketProcessing.Logger.LogHighlight(string.Concat(global::Localization.StringTable.GetString3029(), AssetId), indented);
                         }
                         catch
                         {
@@ -109,7 +109,7 @@ namespace AnimatorExport
                         // the task.
                         try
                         {
-                            result = JsonConvert.DeserializeObject<GeneratedMeshResponse>(result2);
+                            result = JsonConvert.DeserializeObject<GeneratedMeshResponse>(reply);
                         }
                         catch (JsonException ex)
                         {
@@ -188,11 +188,11 @@ namespace AnimatorExport
                         historyAwaiter = default(TaskAwaiter<string>);
                         num = (State = -1);
                     }
-                    string text = ApiClient.ParseQueryResult(awaiter.GetResult());
+                    string reply = ApiClient.ParseQueryResult(awaiter.GetResult());
                     // The log tag is the session key joined with the upload label, which keeps
                     // entries from different sessions apart in the log.
-                    global::TicketProcessing.Logger.LogAlternate(string.Concat(SessionKey, global::Localization.StringTable.GetString741(), global::TicketProcessing.Logger.UploadText), text);
-                    result = text;
+                    global::TicketProcessing.Logger.LogAlternate(string.Concat(SessionKey, global::Localization.StringTable.GetString741(), global::TicketProcessing.Logger.UploadText), reply);
+                    result = reply;
                 }
                 catch (Exception ex)
                 {
@@ -257,9 +257,9 @@ namespace AnimatorExport
                         processAwaiter = default(TaskAwaiter<string>);
                         num = (State = -1);
                     }
-                    string text = ApiClient.ParseQueryResult(awaiter.GetResult());
-                    global::TicketProcessing.Logger.LogHighlight(global::TicketProcessing.Logger.HintText, text);
-                    result = text;
+                    string reply = ApiClient.ParseQueryResult(awaiter.GetResult());
+                    global::TicketProcessing.Logger.LogHighlight(global::TicketProcessing.Logger.HintText, reply);
+                    result = reply;
                 }
                 catch (Exception ex)
                 {
@@ -325,9 +325,9 @@ namespace AnimatorExport
                         formatAwaiter = default(TaskAwaiter<string>);
                         num = (State = -1);
                     }
-                    string text = global::TicketProcessing.ResponseTextExtractor.ExtractText(awaiter.GetResult());
-                    global::TicketProcessing.Logger.LogHighlight(global::TicketProcessing.Logger.LabelText, text);
-                    result = text;
+                    string reply = global::TicketProcessing.ResponseTextExtractor.ExtractText(awaiter.GetResult());
+                    global::TicketProcessing.Logger.LogHighlight(global::TicketProcessing.Logger.LabelText, reply);
+                    result = reply;
                 }
                 catch (Exception ex)
                 {
@@ -391,9 +391,9 @@ namespace AnimatorExport
                         sendAwaiter = default(TaskAwaiter<string>);
                         num = (State = -1);
                     }
-                    string text = ApiClient.ParseQueryResult(awaiter.GetResult());
-                    global::TicketProcessing.Logger.LogHighlight(global::TicketProcessing.Logger.TooltipText, text);
-                    result = text;
+                    string reply = ApiClient.ParseQueryResult(awaiter.GetResult());
+                    global::TicketProcessing.Logger.LogHighlight(global::TicketProcessing.Logger.TooltipText, reply);
+                    result = reply;
                 }
                 catch (Exception ex)
                 {
@@ -457,9 +457,9 @@ namespace AnimatorExport
                         sendAwaiter = default(TaskAwaiter<string>);
                         num = (State = -1);
                     }
-                    string text = ApiClient.ParseQueryResult(awaiter.GetResult());
-                    global::TicketProcessing.Logger.LogHighlight(global::TicketProcessing.Logger.CaptionText, text);
-                    result = text;
+                    string reply = ApiClient.ParseQueryResult(awaiter.GetResult());
+                    global::TicketProcessing.Logger.LogHighlight(global::TicketProcessing.Logger.CaptionText, reply);
+                    result = reply;
                 }
                 catch (Exception ex)
                 {
@@ -513,30 +513,30 @@ namespace AnimatorExport
                         // The summary is trimmed, stripped of leading dots and lower-cased before
                         // the directory is resolved. This makes ".WAV" and "wav" resolve the same
                         // way. A null summary is treated as empty.
-                        string text = global::Common.AssetFileImporter.ResolveDirectory((Query.GetSummary() ?? string.Empty).Trim().TrimStart('.')
+                        string assetType = global::Common.AssetFileImporter.ResolveDirectory((Query.GetSummary() ?? string.Empty).Trim().TrimStart('.')
                             .ToLowerInvariant());
                         // Either of two resolved names selects the audio route. The comparisons
                         // ignore case, so the result of ResolveDirectory does not need a fixed
                         // case.
-                        bool flag = string.Equals(text, global::Localization.StringTable.GetString755(), StringComparison.OrdinalIgnoreCase)
-                                    || string.Equals(text, global::Localization.StringTable.GetString756(), StringComparison.OrdinalIgnoreCase);
-                        isAnimation = string.Equals(text, global::Localization.StringTable.GetString2559(), StringComparison.OrdinalIgnoreCase);
-                        string text2 = ApiClient.baseUrl + (flag ? global::Localization.StringTable.GetString3062() : (isAnimation ? global::Localization.StringTable.GetString3061() : global::Localization.StringTable.GetString3060()));
+                        bool isAudio = string.Equals(assetType, global::Localization.StringTable.GetString755(), StringComparison.OrdinalIgnoreCase)
+                                    || string.Equals(assetType, global::Localization.StringTable.GetString756(), StringComparison.OrdinalIgnoreCase);
+                        isAnimation = string.Equals(assetType, global::Localization.StringTable.GetString2559(), StringComparison.OrdinalIgnoreCase);
+                        string url = ApiClient.baseUrl + (isAudio ? global::Localization.StringTable.GetString3062() : (isAnimation ? global::Localization.StringTable.GetString3061() : global::Localization.StringTable.GetString3060()));
                         // Only the audio and general bodies carry a result limit taken from the
                         // query priority. The animation body sends the title alone, with
                         // is_client_request set to false. The general body also sends the resolved
                         // type and the enabled flag as is_character.
-                        object obj = (flag
+                        object body = (isAudio
                             ? new AudioSearchRequestData
                                 { query = Query.GetTitle(), k_limit = Query.GetPriority(), is_client_request = true }
                             : ((!isAnimation)
                                 ? new RequestData
-                                    { query = Query.GetTitle(), k_limit = Query.GetPriority(), type = text, is_character = Query.GetEnabled() }
+                                    { query = Query.GetTitle(), k_limit = Query.GetPriority(), type = assetType, is_character = Query.GetEnabled() }
                                 : new AnimationSearchRequestData
                                     { query = Query.GetTitle(), is_client_request = false }));
-                        string text3 = JsonConvert.SerializeObject(obj);
-                        global::TicketProcessing.Logger.LogFlagged(global::Localization.StringTable.GetString3063() + CacheKey + global::Localization.StringTable.GetString3041() + text2 + global::Localization.StringTable.GetString3042() + text3, true);
-                        awaiter = ApiClient.ComposeMessageAsync(text2, obj).GetAwaiter();
+                        string bodyJson = JsonConvert.SerializeObject(body);
+                        global::TicketProcessing.Logger.LogFlagged(global::Localization.StringTable.GetString3063() + CacheKey + global::Localization.StringTable.GetString3041() + url + global::Localization.StringTable.GetString3042() + bodyJson, true);
+                        awaiter = ApiClient.ComposeMessageAsync(url, body).GetAwaiter();
                         if (!awaiter.IsCompleted)
                         {
                             num = (State = 0);
@@ -551,7 +551,7 @@ namespace AnimatorExport
                         searchAwaiter = default(TaskAwaiter<string>);
                         num = (State = -1);
                     }
-                    string text4 = awaiter.GetResult();
+                    string reply = awaiter.GetResult();
                     // The animation route can answer with a single object. It is wrapped in a
                     // one-element array so callers always get a list. For example, {"id":1}
                     // becomes [{"id":1}]. A reply that is not JSON is passed on unchanged.
@@ -559,10 +559,10 @@ namespace AnimatorExport
                     {
                         try
                         {
-                            JToken jToken = JToken.Parse(text4);
+                            JToken jToken = JToken.Parse(reply);
                             if (jToken.Type == JTokenType.Object)
                             {
-                                text4 = new JArray(jToken).ToString(Formatting.None, Array.Empty<JsonConverter>());
+                                reply = new JArray(jToken).ToString(Formatting.None, Array.Empty<JsonConverter>());
                             }
                         }
                         catch
@@ -575,15 +575,15 @@ namespace AnimatorExport
                     // returned.
                     try
                     {
-                        text4 = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<object>(text4),
+                        reply = JsonConvert.SerializeObject(JsonConvert.DeserializeObject<object>(reply),
                             Formatting.Indented);
-                        global::TicketProcessing.Logger.LogAlternateTag(global::Localization.StringTable.GetString3064() + CacheKey, text4);
+                        global::TicketProcessing.Logger.LogAlternateTag(global::Localization.StringTable.GetString3064() + CacheKey, reply);
                     }
                     catch
                     {
                     }
 
-                    result = text4;
+                    result = reply;
                 }
                 catch (Exception ex)
                 {
@@ -632,13 +632,13 @@ namespace AnimatorExport
                     TaskAwaiter<string> awaiter;
                     if (num != 0)
                     {
-                        string text = ApiClient.baseUrl + global::Localization.StringTable.GetString3065();
-                        string text2 = global::Localization.StringTable.GetString3066();
+                        string url = ApiClient.baseUrl + global::Localization.StringTable.GetString3065();
+                        string descriptionSuffix = global::Localization.StringTable.GetString3066();
                         TextureData data = new TextureData
                         {
                             texture_parameters = new TextureQueryParameters
                             {
-                                description = Description + text2,
+                                description = Description + descriptionSuffix,
                                 image_size = new ImageSizeParameter
                                 {
                                     width = 32,
@@ -652,7 +652,7 @@ namespace AnimatorExport
                         // The flag passed as true here is passed as false by the evaluator call.
                         // No cancellation token is supplied, so this request cannot be cancelled
                         // by the caller.
-                        awaiter = ApiClient.SendPromptAsync(Ticket, text, Context, data, true, default(CancellationToken)).GetAwaiter();
+                        awaiter = ApiClient.SendPromptAsync(Ticket, url, Context, data, true, default(CancellationToken)).GetAwaiter();
                         if (!awaiter.IsCompleted)
                         {
                             num = (State = 0);
@@ -714,19 +714,19 @@ namespace AnimatorExport
                     TaskAwaiter<string> awaiter;
                     if (num != 0)
                     {
-                        string text = ApiClient.baseUrl + global::Localization.StringTable.GetString3067();
-                        string text2 = ExtensionAssetHandler.NormalizeExtension(Query.Value());
-                        object obj = new TextureSearchRequestData
+                        string url = ApiClient.baseUrl + global::Localization.StringTable.GetString3067();
+                        string extension = ExtensionAssetHandler.NormalizeExtension(Query.Value());
+                        object body = new TextureSearchRequestData
                         {
                             query = Query.Key(),
                             k_limit = Query.Revision(),
-                            type = text2,
+                            type = extension,
                             is_client_request = true
                         };
                         // The result of this serialisation is discarded. The request object itself
                         // is passed to the send.
-                        JsonConvert.SerializeObject(obj);
-                        awaiter = ApiClient.ComposeMessageAsync(text, obj).GetAwaiter();
+                        JsonConvert.SerializeObject(body);
+                        awaiter = ApiClient.ComposeMessageAsync(url, body).GetAwaiter();
                         if (!awaiter.IsCompleted)
                         {
                             num = (State = 0);
@@ -743,19 +743,19 @@ namespace AnimatorExport
                     }
                     // As with the other search routes, the indented text is returned when the
                     // reply is valid JSON, and the raw reply otherwise.
-                    string text3 = awaiter.GetResult();
+                    string reply = awaiter.GetResult();
                     try
                     {
-                        text3 = JsonConvert.SerializeObject(
-                            JsonConvert.DeserializeObject<object>(text3),
+                        reply = JsonConvert.SerializeObject(
+                            JsonConvert.DeserializeObject<object>(reply),
                             Formatting.Indented);
-                        global::TicketProcessing.Logger.LogAlternateTag(global::Localization.StringTable.GetString3068() + CacheKey, text3);
+                        global::TicketProcessing.Logger.LogAlternateTag(global::Localization.StringTable.GetString3068() + CacheKey, reply);
                     }
                     catch
                     {
                     }
 
-                    result = text3;
+                    result = reply;
                 }
                 catch (Exception ex)
                 {
@@ -819,13 +819,13 @@ namespace AnimatorExport
                         logAwaiter = default(TaskAwaiter<string>);
                         num = (State = -1);
                     }
-                    string text = awaiter.GetResult();
+                    string reply = awaiter.GetResult();
                     // The re-indent here is not wrapped in its own catch. A reply that is not JSON
                     // faults the whole task, even though the raw text was already received.
                     global::TicketProcessing.Logger.LogHighlight(global::TicketProcessing.Logger.SignText,
-                        JsonConvert.SerializeObject(JsonConvert.DeserializeObject<object>(text),
+                        JsonConvert.SerializeObject(JsonConvert.DeserializeObject<object>(reply),
                             Formatting.Indented));
-                    result = text;
+                    result = reply;
                 }
                 catch (Exception ex)
                 {
@@ -874,9 +874,9 @@ namespace AnimatorExport
                     TaskAwaiter<string> awaiter;
                     if (num != 0)
                     {
-                        string text = ApiClient.baseUrl + global::Localization.StringTable.GetString3070();
+                        string url = ApiClient.baseUrl + global::Localization.StringTable.GetString3070();
                         awaiter = ApiClient
-                            .ProcessMessagesAsync(text, Ticket.ID, Ticket.SessionID, Token).GetAwaiter();
+                            .ProcessMessagesAsync(url, Ticket.ID, Ticket.SessionID, Token).GetAwaiter();
                         if (!awaiter.IsCompleted)
                         {
                             num = (State = 0);
@@ -949,14 +949,14 @@ namespace AnimatorExport
                     TaskAwaiter<string> awaiter;
                     if (num != 0)
                     {
-                        string text = ApiClient.baseUrl + global::Localization.StringTable.GetString3071();
+                        string url = ApiClient.baseUrl + global::Localization.StringTable.GetString3071();
                         // A null input is replaced by an empty DTO, so the body always contains an
                         // inputData object.
                         UnifiedEvaluatorPromptData data = new UnifiedEvaluatorPromptData
                         {
                             inputData = InputData ?? new UnifiedEvaluatorInputDto()
                         };
-                        awaiter = ApiClient.SendPromptAsync(Ticket, text, Key, data, false, Cancellation).GetAwaiter();
+                        awaiter = ApiClient.SendPromptAsync(Ticket, url, Key, data, false, Cancellation).GetAwaiter();
                         if (!awaiter.IsCompleted)
                         {
                             num = (State = 0);
@@ -971,9 +971,9 @@ namespace AnimatorExport
                         evalAwaiter = default(TaskAwaiter<string>);
                         num = (State = -1);
                     }
-                    string text2 = ApiClient.ParseQueryResult(awaiter.GetResult());
-                    global::TicketProcessing.Logger.LogHighlight(global::TicketProcessing.Logger.EncodeText, text2);
-                    result = text2;
+                    string reply = ApiClient.ParseQueryResult(awaiter.GetResult());
+                    global::TicketProcessing.Logger.LogHighlight(global::TicketProcessing.Logger.EncodeText, reply);
+                    result = reply;
                 }
                 catch (Exception ex)
                 {

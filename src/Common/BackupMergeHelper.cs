@@ -180,10 +180,10 @@ namespace Common
             // This second lookup compares ScriptName directly, without AddExtension. A new class
             // of a known script goes after the last set for that script, keeping sets of one
             // script together.
-            var insertIndex2 = mergeInto.FindLastIndex(set => set.ScriptName == mergeFrom.ScriptName);
-            if (insertIndex2 >= 0)
+            var scriptInsertIndex = mergeInto.FindLastIndex(set => set.ScriptName == mergeFrom.ScriptName);
+            if (scriptInsertIndex >= 0)
             {
-                mergeInto.Insert(insertIndex2 + 1, mergeFrom);
+                mergeInto.Insert(scriptInsertIndex + 1, mergeFrom);
             }
             else
             {

@@ -358,9 +358,9 @@ namespace ElvoLia
             
             // The tracker's per-exe map is checked before the registry lookup. When fromFileExe is
             // false, only the cache is consulted.
-            if (gameObject == null && fromFileExe && hiveMind.TryGetGameObject(exe.ExeId,out var gameObj2) && PrefabHelpers.IsValidForContext(gameObj2,needLevel))
+            if (gameObject == null && fromFileExe && hiveMind.TryGetGameObject(exe.ExeId,out var trackedObject) && PrefabHelpers.IsValidForContext(trackedObject,needLevel))
             {
-                gameObject = gameObj2;
+                gameObject = trackedObject;
             }
             if (gameObject == null && fromFileExe)
             {

@@ -134,10 +134,10 @@ namespace TicketProcessing
             // nothing running.
             for (int j = sessions.Count - 1; j >= 0; j--)
             {
-                TicketSession session2 = sessions[j];
-                if (IsRunnable(session2))
+                TicketSession candidate = sessions[j];
+                if (IsRunnable(candidate))
                 {
-                    return session2;
+                    return candidate;
                 }
             }
             return null;

@@ -846,19 +846,19 @@ namespace App.AssetPaths
 
             if (array != null)
             {
-                foreach (string path2 in array)
+                foreach (string candidate in array)
                 {
-                    if (string.IsNullOrWhiteSpace(path2))
+                    if (string.IsNullOrWhiteSpace(candidate))
                         continue;
 
-                    string normalized2 = ResolveFullPath(path2);
-                    normalized2 = NormalizeSlashes(normalized2);
+                    string fullPath = ResolveFullPath(candidate);
+                    fullPath = NormalizeSlashes(fullPath);
 
-                    if (File.Exists(normalized2) &&
-                        string.Equals(Path.GetFileName(normalized2), fileName, StringComparison.OrdinalIgnoreCase) &&
-                        hashSet.Add(normalized2))
+                    if (File.Exists(fullPath) &&
+                        string.Equals(Path.GetFileName(fullPath), fileName, StringComparison.OrdinalIgnoreCase) &&
+                        hashSet.Add(fullPath))
                     {
-                        list.Add(ToAssetPath(normalized2).Replace('\\', '/'));
+                        list.Add(ToAssetPath(fullPath).Replace('\\', '/'));
                     }
                 }
             }
@@ -874,11 +874,11 @@ namespace App.AssetPaths
             {
                 foreach (string item in Directory.GetFiles(UnityEngine.Application.dataPath, fileName, SearchOption.AllDirectories))
                 {
-                    string item2 = NormalizeSlashes(item);
+                    string normalizedFile = NormalizeSlashes(item);
 
-                    if (hashSet.Add(item2))
+                    if (hashSet.Add(normalizedFile))
                     {
-                        list.Add(ToAssetPath(item2).Replace('\\', '/'));
+                        list.Add(ToAssetPath(normalizedFile).Replace('\\', '/'));
                     }
                 }
             }

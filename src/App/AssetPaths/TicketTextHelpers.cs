@@ -1081,15 +1081,15 @@ namespace App.AssetPaths
             System.Collections.Generic.List<string> result = new System.Collections.Generic.List<string>();
             if (string.IsNullOrWhiteSpace(s)) return result;
 
-            string cleaned1 = System.Text.RegularExpressions.Regex.Replace(NormalizeSeparators(StripNoise(s)), StringTable.Qm(), string.Empty);
-            string[] parts1 = cleaned1.Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
+            string cleaned = System.Text.RegularExpressions.Regex.Replace(NormalizeSeparators(StripNoise(s)), StringTable.Qm(), string.Empty);
+            string[] parts = cleaned.Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
 
-            System.Text.RegularExpressions.Regex r1 = new System.Text.RegularExpressions.Regex(StringTable.QN(), System.Text.RegularExpressions.RegexOptions.Compiled);
-            foreach (string p in parts1)
+            System.Text.RegularExpressions.Regex namePattern = new System.Text.RegularExpressions.Regex(StringTable.QN(), System.Text.RegularExpressions.RegexOptions.Compiled);
+            foreach (string part in parts)
             {
-                if (r1.IsMatch(p))
+                if (namePattern.IsMatch(part))
                 {
-                    result.Add(p);
+                    result.Add(part);
                 }
                 // The cap is checked after every part, so at most 100 names are returned.
                 if (result.Count >= 100) break;

@@ -1258,17 +1258,17 @@ namespace App.Config
                     return true;
                 }
 
-                if (!MemberAccessor.TryGetFieldValue(curr, pName, out object value2))
+                if (!MemberAccessor.TryGetFieldValue(curr, pName, out object fieldValue))
                 {
-                    value2 = null;
+                    fieldValue = null;
                 }
 
                 if (pIndex.HasValue)
                 {
-                    if (MemberAccessor.PrepareListForResize(curr, pName, type, ref value2, pIndex.Value + 1) &&
-                        (ilist = value2 as System.Collections.IList) != null && pIndex.Value < ilist.Count)
+                    if (MemberAccessor.PrepareListForResize(curr, pName, type, ref fieldValue, pIndex.Value + 1) &&
+                        (ilist = fieldValue as System.Collections.IList) != null && pIndex.Value < ilist.Count)
                     {
-                        var typeOfType2 = MemberAccessor.GetListElementType(type);
+                        var elementType = MemberAccessor.GetListElementType(type);
                         var element = ilist[pIndex.Value];
                         // Stepping through an indexed element requires it to be non-null; null
                         // elements are not created.
@@ -1279,7 +1279,7 @@ namespace App.Config
 
                         rebind.Add(new ParentLink
                         {
-                            Parent = curr, MemberName = pName, ListIndex = pIndex, IsValueType = typeOfType2.IsValueType
+                            Parent = curr, MemberName = pName, ListIndex = pIndex, IsValueType = elementType.IsValueType
                         });
 
                         curr = element;
@@ -1289,7 +1289,7 @@ namespace App.Config
                     return false;
                 }
 
-                if (value2 == null)
+                if (fieldValue == null)
                 {
                     return false;
                 }
@@ -1299,7 +1299,7 @@ namespace App.Config
                     Parent = curr, MemberName = pName, ListIndex = default, IsValueType = type.IsValueType
                 });
 
-                curr = value2;
+                curr = fieldValue;
             }
 
             // Reached only when the loop ends without returning, which the last-part branch

@@ -402,15 +402,15 @@ namespace App.Config
 
         private static FastNoiseSettings ResolveFastNoiseSettings(ElvoLia.NimbleModifications.HeightMapInstanceSettings instance, string template, int seedOverride)
         {
-            var template1 = instance?.Template;
+            var heightMapTemplate = instance?.Template;
             // Cloned so that sanitising and seed changes never write back into the template's own
             // settings.
-            var settings = template1?.FastNoise != null ? template1.FastNoise.Clone() : FastNoiseSettings.CreateDefault();
+            var settings = heightMapTemplate?.FastNoise != null ? heightMapTemplate.FastNoise.Clone() : FastNoiseSettings.CreateDefault();
 
-            var presetNames = template1?.Presets ?? new List<string>();
-            if (presetNames.Count == 0 && !string.IsNullOrWhiteSpace(template1?.TemplateName))
+            var presetNames = heightMapTemplate?.Presets ?? new List<string>();
+            if (presetNames.Count == 0 && !string.IsNullOrWhiteSpace(heightMapTemplate?.TemplateName))
             {
-                presetNames.Add(template1.TemplateName);
+                presetNames.Add(heightMapTemplate.TemplateName);
             }
 
             var preferredPresetName = presetNames.FirstOrDefault();

@@ -193,8 +193,8 @@ namespace ElvoLia.Parsing
                 settings.Rotation.WorldRotationOverride = worldRotationOverrideValue;
 
             // The look-at target is stored untrimmed and marked as set.
-            if (JsonTokenReader.TryGetString(properties, "LookAtTargetXZ", out string value4))
-                settings.Rotation.LookAtTargetXZ = new StringC(true, value4);
+            if (JsonTokenReader.TryGetString(properties, "LookAtTargetXZ", out string lookAtTarget))
+                settings.Rotation.LookAtTargetXZ = new StringC(true, lookAtTarget);
 
             return settings;
         }
