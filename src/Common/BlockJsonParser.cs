@@ -387,10 +387,10 @@ namespace Common
 
 		private static bool TryParsePoints(JToken token, out List<Vector2> points)
 		{
-			int num = 2;
+			int minimumPoints = 2;
 			points = new List<Vector2>();
 			// Any unreadable point rejects the entire list; two points is the minimum.
-			if (!(token is JArray jArray) || jArray.Count < num)
+			if (!(token is JArray jArray) || jArray.Count < minimumPoints)
 			{
 				return false;
 			}
@@ -402,7 +402,7 @@ namespace Common
 				}
 				points.Add(point);
 			}
-			return points.Count >= num;
+			return points.Count >= minimumPoints;
 		}
 	}
 }

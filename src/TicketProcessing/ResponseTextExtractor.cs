@@ -68,9 +68,9 @@ internal static class ResponseTextExtractor
 	/// </summary>
 	internal static TicketProcessingMode ResolveProcessingMode(PromptCategorizationData categorization, TicketProcessingMode mode)
 	{
-		string text = categorization?.Intent?.Trim() ?? string.Empty;
-		int num = categorization?.Confidence ?? 0;
-		if (mode == TicketProcessingMode.CREATE && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase) && num >= 15)
+		string intent = categorization?.Intent?.Trim() ?? string.Empty;
+		int confidence = categorization?.Confidence ?? 0;
+		if (mode == TicketProcessingMode.CREATE && string.Equals(intent, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase) && confidence >= 15)
 		{
 			return TicketProcessingMode.CREATE;
 		}
@@ -83,17 +83,17 @@ internal static class ResponseTextExtractor
 	/// </summary>
 	internal static string BuildModeMessage(PromptCategorizationData categorization, TicketProcessingMode mode)
 	{
-		string text = categorization?.Intent?.Trim() ?? string.Empty;
-		int num = categorization?.Confidence ?? 0;
-		if (mode == TicketProcessingMode.CREATE && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase) && num >= 15)
+		string intent = categorization?.Intent?.Trim() ?? string.Empty;
+		int confidence = categorization?.Confidence ?? 0;
+		if (mode == TicketProcessingMode.CREATE && string.Equals(intent, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase) && confidence >= 15)
 		{
-			return string.Format(StringTable.CreateModeMessageFormat(), num, 15);
+			return string.Format(StringTable.CreateModeMessageFormat(), confidence, 15);
 		}
 		// Reached only when the intent is create but confidence is below 15.
-		if (mode == TicketProcessingMode.CREATE && string.Equals(text, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase))
+		if (mode == TicketProcessingMode.CREATE && string.Equals(intent, StringTable.CreateIntentName(), StringComparison.OrdinalIgnoreCase))
 		{
-			return string.Format(StringTable.LowConfidenceMessageFormat(), num, 15);
+			return string.Format(StringTable.LowConfidenceMessageFormat(), confidence, 15);
 		}
-		return string.Format(StringTable.ModeMessageFormat(), mode, text, num);
+		return string.Format(StringTable.ModeMessageFormat(), mode, intent, confidence);
 	}
 }

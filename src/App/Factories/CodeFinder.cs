@@ -67,8 +67,8 @@ namespace App.Factories
           CrawlTaskData crawlTaskData = new CrawlTaskData(true, taskDescription, scripts);
           // Each crawl takes a fresh index from the shared context data, so concurrent crawls get
           // distinct numbers.
-          int num = codebaseContextData.TakeNextCrawlerIndex();
-          Task<(CrawlTaskData, bool)> crawlTask = CrawlTasks.RunCrawl(crawlTaskData, processData.GenerativeService, processData, num);
+          int crawlerIndex = codebaseContextData.TakeNextCrawlerIndex();
+          Task<(CrawlTaskData, bool)> crawlTask = CrawlTasks.RunCrawl(crawlTaskData, processData.GenerativeService, processData, crawlerIndex);
           try
           {
             // Item2 is the crawl's success flag; the returned crawl data is not used here.
