@@ -167,6 +167,23 @@ namespace ElvoLia.Tests
         }
 
         /// <summary>
+        /// Actor metadata gives one texture task for each actor section that names both a
+        /// texture and an appearance; its replaced scripts go to the ticket once
+        /// (TicketParser.BuildTextureTasks).
+        /// </summary>
+        [Fact]
+        public void EachActorWithATextureAndAnAppearanceGivesATextureTask()
+        {
+            Ticket ticket = TestEditor.NewTicket();
+            var tasks = ticket.BuildTextureTasks("[Actor]\nName: Crate\nAppearance: wood\n[Components]\nMeshRenderer { texture = bark; }\n"
+                + "[Scripts]\nReplace Spin: ```csharp\nclass Spin {}\n```\n[Actor]\nName: Lamp\n[Components]\nMeshRenderer { texture = glow; }\n");
+
+            CustomTextureTask task = Assert.Single(tasks);
+            Assert.Equal(("bark", "wood"), (task.Name, task.Appearance));
+            Assert.Single(ticket.ScriptModifications);
+        }
+
+        /// <summary>
         /// A block header's settings: a key with an empty value does not take the next line as its
         /// value (ObjectSettings.ParseSettings).
         /// </summary>

@@ -90,5 +90,22 @@ namespace ElvoLia.Tests
             Assert.Equal(TicketProcessingMode.CHAT, ResponseTextExtractor.ResolveProcessingMode(sure, TicketProcessingMode.CHAT));
             Assert.Equal(TicketProcessingMode.CHAT, ResponseTextExtractor.ResolveProcessingMode(null, TicketProcessingMode.CREATE));
         }
+
+        /// <summary>
+        /// Two crawls' maps of one script merge: a shared method gains the other's calls, and a
+        /// method that only the other holds is copied in (ScriptNode.Merge).
+        /// </summary>
+        [Fact]
+        public void MergedScriptNodesKeepTheMethodsOfBoth()
+        {
+            var node = new ElvoLia.Indexing.ScriptNode { methods = { new ElvoLia.Indexing.MethodInfo("Update", new List<string> { "Move" }, null, null) } };
+            var other = new ElvoLia.Indexing.ScriptNode { methods = { new ElvoLia.Indexing.MethodInfo("Update", new List<string> { "Jump" }, null, null),
+                                                                      new ElvoLia.Indexing.MethodInfo("Start", null, null, null) } };
+
+            node.Merge(other);
+
+            Assert.Equal(new[] { "Update", "Start" }, node.methods.Select(m => m.name));
+            Assert.Equal(new[] { "Move", "Jump" }, node.methods[0].calls);
+        }
     }
 }

@@ -27,14 +27,12 @@ namespace AnimatorExport
             var context = new FetchContext();
             context.TicketData = ticketData;
 
-            string url = baseUrl + StringTable.aDh();
-
-            // The URL is already built from baseUrl before this check, so a value that
-            // ResetProcessing assigns does not reach this request.
             if (string.IsNullOrWhiteSpace(baseUrl))
             {
                 ResetProcessing();
             }
+
+            string url = baseUrl + StringTable.aDh();
 
             // The signature is computed over an empty body, since this GET request sends no
             // content.

@@ -8,6 +8,7 @@ namespace App.AssetPaths
     /// </summary>
     internal static class NimbleConvention
     {
+        internal const string ActorSplitPattern = @"^(?=\[Actor\])";
         internal const string ActorCommonNameExePattern = @"^\[Actor\][ \t]*\r?\n((?:[^\[\n][^\n]*\r?\n?)*)";
         internal const string ParentPattern = @"^\[Components\][ \t]*\r?\n((?:[^\[\n][^\n]*\r?\n?)*)";
         internal const string AppearancePattern = @"^\[Scripts\][ \t]*\r?\n((?:[^\[\n][^\n]*\r?\n?)*)";

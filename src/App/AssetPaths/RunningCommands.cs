@@ -14,10 +14,9 @@ namespace App.AssetPaths
     internal static class RegistryPopulator
     {
         /// <summary>
-        /// The newly built registry is assigned only to the local parameter, so the caller's
-        /// reference is left unchanged by this assignment.
+        /// Hands the caller a new registry built from a scene search, in place of the one passed in.
         /// </summary>
-        internal static void Populate(NimbleRegistry registry)
+        internal static void Populate(ref NimbleRegistry registry)
         {
             Ticket ticket = TicketFactory.CreateEmptyTicket();
             RunSceneSearch(ticket);

@@ -10,14 +10,14 @@ namespace App.AssetPaths
     internal static class TicketParser
     {
         /// <summary>
-        /// Keeps only entries that have both a texture name and an appearance. Any entry missing
-        /// either one is dropped.
+        /// One entry per actor section of the metadata. Keeps only entries that have both a texture
+        /// name and an appearance. Any entry missing either one is dropped.
         /// </summary>
         internal static List<CustomTextureTask> BuildTextureTasks(this Ticket ticket, string metaData)
         {
             var customTextures = new List<CustomTextureTask>();
 
-            var modNames = new List<string>();
+            var modNames = new List<string>(Regex.Split(metaData, NimbleConvention.ActorSplitPattern, RegexOptions.Multiline));
 
             foreach (var modName in modNames) {
                 var textureName = GetTextureName(ticket, modName);
@@ -198,8 +198,8 @@ namespace App.AssetPaths
         }
 
         /// <summary>
-        /// Script changes are appended to ticket.ScriptModifications rather than returned. The
-        /// ticket must be non-null whenever a script matches.
+        /// Script changes are appended to ticket.ScriptModifications rather than returned; with a
+        /// null ticket they are only parsed.
         /// </summary>
         internal static List<ScriptAssignment> ParseScriptAssignments(Ticket ticket, string metaDataSection)
         {
@@ -224,7 +224,7 @@ namespace App.AssetPaths
 
                 var scriptModification = new ScriptModification(new NewScriptData(setText,
                     pathOnly.Trim(), null));
-                ticket.ScriptModifications.Add(scriptModification);
+                ticket?.ScriptModifications.Add(scriptModification);
             }
             #endregion
 
@@ -246,7 +246,7 @@ namespace App.AssetPaths
                     var scriptModification = new ScriptModification(new NewScriptData(setText,
                         path.Trim(), null));
 
-                    ticket.ScriptModifications.Add(scriptModification);
+                    ticket?.ScriptModifications.Add(scriptModification);
                 }
 
                 #endregion

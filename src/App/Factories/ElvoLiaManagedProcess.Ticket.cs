@@ -55,7 +55,7 @@ namespace App.Factories
             // The returned ticket is discarded.
             CreateEmptyTicket();
 
-            App.AssetPaths.RegistryPopulator.Populate(registry);
+            App.AssetPaths.RegistryPopulator.Populate(ref registry);
 
             TicketContext ticketContext = CreateTicketContext(new ElvoLiaSettings()
                                             {

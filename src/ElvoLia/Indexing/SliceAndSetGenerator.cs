@@ -418,8 +418,7 @@ namespace ElvoLia.Indexing
 
             if (other.methods != null)
             {
-                // Methods that exist only in the source are dropped; just the methods already in
-                // this node get enriched.
+                // Methods already in this node are enriched; those only in the source are copied in.
                 foreach (MethodInfo m in other.methods.ToList())
                 {
                     // Throws if a method in either list is null, since x.name and m.name are read
@@ -427,6 +426,8 @@ namespace ElvoLia.Indexing
                     int i = methods.FindIndex(x => string.Equals(x.name, m.name, StringComparison.Ordinal));
                     if (i != -1)
                         methods[i] = methods[i].MergeFrom(m);
+                    else
+                        methods.Add(new MethodInfo(m));
                 }
             }
 
